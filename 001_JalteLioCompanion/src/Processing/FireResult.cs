@@ -1,0 +1,8 @@
+namespace JalteLio.Companion.Processing;
+
+internal enum FireResult {
+    Fired,
+    Scheduled,
+    TryNext,
+    StopSignal
+}

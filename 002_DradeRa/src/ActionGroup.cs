@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Action groups of keys. Used by ActorController to check the inputs.
+/// </summary>
+[Serializable]
+public struct ActionGroup
+{
+    /// <summary>
+    /// Groups the keys below under one ActionGroupID.
+    /// </summary>
+    public ActionGroupID groupId;
+
+    public List<KeyAction> keys;
+}

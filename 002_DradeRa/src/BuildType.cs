@@ -1,0 +1,9 @@
+/// <summary>
+/// Development is 0, the value an unset build type takes.
+/// </summary>
+public enum BuildType
+{
+    Development,
+    Beta,
+    Live
+}

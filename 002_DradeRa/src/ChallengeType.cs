@@ -1,0 +1,10 @@
+public enum ChallengeType
+{
+	/// <summary>
+	/// Audiovisual is 0. Append new types to keep stored values.
+	/// </summary>
+	Audiovisual,
+	Effectiveness,
+	Training,
+	UG
+}

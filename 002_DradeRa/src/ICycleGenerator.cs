@@ -1,0 +1,7 @@
+public interface ICycleGenerator
+{
+    /// <summary>
+    /// Progress of the current cycle, as a float.
+    /// </summary>
+    float GetProgression();
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public interface IRangeDisplayColorSetter
+{
+    /// <summary>
+    /// Colour for drawing a range indicator.
+    /// </summary>
+    Color GetRangeDisplayColor();
+}

@@ -1,0 +1,7 @@
+public interface IRangeDisplayVisibility
+{
+    /// <summary>
+    /// Whether the range display should be drawn right now.
+    /// </summary>
+    bool IsVisible();
+}

@@ -1,0 +1,7 @@
+public interface IRoamPause
+{
+    /// <summary>
+    /// True while roaming is paused.
+    /// </summary>
+    bool IsPaused();
+}

@@ -1,0 +1,7 @@
+public interface ISpawnFrequency
+{
+    /// <summary>
+    /// Interval between spawns in seconds.
+    /// </summary>
+    float GetSeconds();
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Button handlers for a training card.
+/// </summary>
+public interface ITrainingCard
+{
+    void OnStartTaskButton();
+    void OnInfoButton();
+    void OnSettingsButton();
+    void OnChampionSelectionButton();
+}

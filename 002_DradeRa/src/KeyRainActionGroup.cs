@@ -1,0 +1,9 @@
+public enum KeyRainActionGroup
+{
+    None,
+    MainAbilitiesAndClick,
+    UltimateAbilitiesAndSpells,
+    CameraControl,
+    Items,
+    Others
+}

@@ -1,0 +1,6 @@
+public enum LeaderBoardPeriod
+{
+    All,
+    Month,
+    Week,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Picks one local axis.
+/// </summary>
+public enum LocalAxis
+{
+    X,
+    Y,
+    Z
+}

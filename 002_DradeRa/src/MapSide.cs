@@ -1,0 +1,9 @@
+/// <summary>
+/// None stands for no side.
+/// </summary>
+public enum MapSide
+{
+    Red,
+    Blue,
+    None
+}

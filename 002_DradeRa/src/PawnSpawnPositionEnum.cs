@@ -1,0 +1,8 @@
+public enum PawnSpawnPositionEnum
+{
+    /// <summary>
+    /// Whether the pawn appears before or after the cast time.
+    /// </summary>
+    AfterCastTime,
+    BeforeCastTime
+}

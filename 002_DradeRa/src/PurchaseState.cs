@@ -1,0 +1,12 @@
+/// <summary>
+/// Order of a purchase; Done comes after Completed.
+/// </summary>
+public enum PurchaseState
+{
+    None,
+    Created,
+    GoToConfirme,
+    Completed,
+    Expired,
+    Done
+}

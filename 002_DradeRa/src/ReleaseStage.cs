@@ -1,0 +1,9 @@
+/// <summary>
+/// Order runs Dev, then Beta, then Live.
+/// </summary>
+public enum ReleaseStage
+{
+    Dev,
+    Beta,
+    Live,
+}

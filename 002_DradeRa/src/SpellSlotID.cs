@@ -1,0 +1,8 @@
+/// <summary>
+/// The two summoner spell slots.
+/// </summary>
+public enum SpellSlotID
+{
+    SpellSlotD,
+    SpellSlotF
+}

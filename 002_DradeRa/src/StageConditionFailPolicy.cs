@@ -1,0 +1,8 @@
+/// <summary>
+/// What happens when a stage condition fails.
+/// </summary>
+public enum StageConditionFailPolicy
+{
+    Skip,
+    EndChain
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether an interruption stops the stage.
+/// </summary>
+public enum StageInterruptPolicy
+{
+    Abort,
+    Continue
+}

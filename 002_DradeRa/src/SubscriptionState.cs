@@ -1,0 +1,9 @@
+/// <summary>
+/// Valid is the default, value 0.
+/// </summary>
+public enum SubscriptionState
+{
+    Valid,
+    NoSubscription,
+    Expired
+}

@@ -1,0 +1,36 @@
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+
+public class TargetHasCooldowns : Conditional
+{
+    public SharedChampionController TargetChampion;
+
+    /// <summary>
+    /// Always succeeds; the readiness result is not used.
+    /// </summary>
+    public override TaskStatus OnUpdate()
+    {
+        var targetOnCooldown = HasReadyAbility(TargetChampion.Value.SpellCasterManager);
+        return TaskStatus.Success;
+    }
+
+    /// <summary>
+    /// True as soon as one non-null ability is off cooldown; false for no manager or no abilities.
+    /// </summary>
+    bool HasReadyAbility(SpellCasterManager casterManager)
+    {
+        if (casterManager == null)
+            return false;
+
+        foreach (var pair in casterManager.GetAllAbilities())
+        {
+            var ability = pair;
+            if (ability != null && ability.IsOnCooldown == false)
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+}

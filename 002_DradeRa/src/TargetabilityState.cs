@@ -1,0 +1,8 @@
+/// <summary>
+/// Targetable is the default, value 0.
+/// </summary>
+public enum TargetabilityState
+{
+    Targetable,
+    Untargetable,
+}

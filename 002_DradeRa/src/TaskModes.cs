@@ -1,0 +1,9 @@
+/// <summary>
+/// Uppercase members; their text may be stored or compared.
+/// </summary>
+public enum TaskModes
+{
+    TRAINING,
+    SURVIVAL,
+    CUSTOM
+}

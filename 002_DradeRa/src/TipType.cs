@@ -1,0 +1,8 @@
+/// <summary>
+/// Categories of tips.
+/// </summary>
+public enum TipType
+{
+    VIDEOGUIDE,
+    HEALTH
+}
