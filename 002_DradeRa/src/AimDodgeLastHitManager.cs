@@ -61,7 +61,7 @@ public class AimDodgeLastHitManager : MobaTrainingParent
     protected override void LoadTrainingProperties()
     {
         TrainingConfigData data = TrainingConfig.GetCurrentTrainingData();
-        Args args = data.args;
+        System.Collections.Generic.Dictionary<string, object> args = data.args;
 
         _timer = gameObject.AddComponent<ChronometerTimer>();
         // The player and the minions may only target minions in this mode.

@@ -394,7 +394,7 @@ public class CameraController : MonoBehaviour
                 mouseRayCastData.hitTerrainPosition = hit.point;
             }
 
-            if (ActorsTargetValidation.Player.GetActorValidation() == EActorsTargetValidation.None)
+            if (ActorsTargetValidation.Player.GetActorValidation() == ActorType.None)
             {
                 continue;
             }

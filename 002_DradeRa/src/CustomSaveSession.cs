@@ -1,3 +1,4 @@
+using DradeRa;
 using DradeRa.Runtime;
 using System.Collections.Generic;
 

@@ -116,7 +116,7 @@ public class OffensiveKitingMicrogameManager : MobaTrainingParent
         if(!_triggeredFirstInputEvent)
         {
             if (_championPlayer.GetState() != ActorStates.Idle ||
-                _championPlayer.GetMovementState() != MovementStates.Idle)
+                _championPlayer.GetMovementState() != ActorMovementStates.Idle)
             {
                 _spawnerEnemy.GetEnemy().GetComponent<FleeWhenPlayerInputAI>().onIdleToEvadeConditionEvent.Trigger();
                 _triggeredFirstInputEvent = true;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SpriteListSO;
+using static SpriteListSO;
 using UnityEngine;
 
 /// <summary>

@@ -123,7 +123,7 @@ public class ResultsProgressionTrack : MonoBehaviour
     // level, and recorded score for that highest unlocked level.
     private LevelSelectorState AtRest(int selectedLevel, int highestUnlockedLevel, int highestLevelScore)
     {
-        LevelProgressionRankRuntime rank = _track.Decider.Decide(highestUnlockedLevel);
+        TrainingProgressionRankDecision rank = _track.Decider.Decide(highestUnlockedLevel);
         return new LevelSelectorState(
             selectedLevel,
             LevelSelectorViewModel.RestingCenter(

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SpriteListSO;
+using static SpriteListSO;
 
 /// <summary>
 /// Keeps the lost time of each smite; negative entries are stored but left out of the average.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SpriteListSO;
+using static SpriteListSO;
 
 /// <summary>
 /// Shows smite results: three attempts, each with its reaction time in seconds.

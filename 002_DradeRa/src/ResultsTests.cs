@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SpriteListSO;
+using static SpriteListSO;
 
 /// <summary>
 /// Per-round reaction times in milliseconds, saved as separate numbered keys.

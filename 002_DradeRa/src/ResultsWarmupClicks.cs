@@ -1,4 +1,4 @@
-using SpriteListSO;
+using static SpriteListSO;
 using System.Collections.Generic;
 using UnityEngine;
 

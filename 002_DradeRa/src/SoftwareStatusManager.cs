@@ -3,7 +3,7 @@ using UnityEngine;
 using Firebase.Firestore;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Delegates;
+using static Delegates;
 
 /// <summary>
 /// Holds the remote status and settings as shared static state, so the last snapshot read is the

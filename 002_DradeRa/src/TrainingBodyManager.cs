@@ -53,7 +53,7 @@ public class TrainingBodyManager : MonoBehaviour {
 
 	private TrainingCard GetSavedVisibleCard() {
 		if (!PlayerPrefs.HasKey("LastSelectedTraining")) return null;
-		var saved = (Training)PlayerPrefs.GetInt("LastSelectedTraining");
+		var saved = (TrainingKey)PlayerPrefs.GetInt("LastSelectedTraining");
 		foreach (var card in _trainingCards) {
 			if (card != null && card.gameObject.activeSelf && card.training == saved) return card;
 		}

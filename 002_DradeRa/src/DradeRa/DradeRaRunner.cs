@@ -340,7 +340,7 @@ namespace DradeRa
                 ov.moduleIndex == moduleIndex &&
                 ov.fieldName == nameof(TrainingModule.isModuleEnabled) &&
                 ov.isEnabled &&
-                ov.mode == ValueOverride.OverrideMode.Constant &&
+                ov.mode == ValueOverride.Mode.Constant &&
                 !string.IsNullOrEmpty(ov.constantValue));
 
             if (!authoredOverride)

@@ -1,6 +1,6 @@
 using UnityEngine;
 using DradeRa.Runtime;
-using Delegates;
+using static Delegates;
 
 namespace DradeRa.Modules
 {

@@ -187,7 +187,7 @@ namespace DradeRa.Modules
         private bool ShouldBeEnabled(AbilityType type)
         {
             ValueOverride valueOverride = Brain?.valueOverrides?.Find(x => x.moduleIndex == ModuleIndex && x.fieldName == OverridePath(type));
-            if (valueOverride == null || valueOverride.mode != OverrideMode.Constant || string.IsNullOrEmpty(valueOverride.constantValue))
+            if (valueOverride == null || valueOverride.mode != ValueOverride.Mode.Constant || string.IsNullOrEmpty(valueOverride.constantValue))
             {
                 return !DisabledByDefault(type);
             }

@@ -315,7 +315,7 @@ namespace DradeRa.Modules
                 x.fieldName == "t." + entityKey + ".enabled");
             // Only a Constant override holding "False", in any case, disables an entity. Any other
             // mode or value counts as enabled.
-            if (ov == null || ov.mode != ValueOverrideMode.Constant
+            if (ov == null || ov.mode != ValueOverride.Mode.Constant
                 || string.IsNullOrEmpty(ov.constantValue)) return true;
             return !ov.constantValue.Equals("False", StringComparison.OrdinalIgnoreCase);
         }

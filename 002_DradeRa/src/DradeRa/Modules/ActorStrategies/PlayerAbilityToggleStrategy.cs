@@ -105,7 +105,7 @@ namespace DradeRa.Modules.ActorStrategies
 
             // Only a non-empty constant override counts as a player choice. Other modes or empty
             // values fall back to the default box.
-            if (recorded != null && recorded.mode == ValueOverrideMode.Constant && !string.IsNullOrEmpty(recorded.constantValue))
+            if (recorded != null && recorded.mode == ValueOverride.Mode.Constant && !string.IsNullOrEmpty(recorded.constantValue))
             {
                 // Only "False", in any letter case, disables the key. Any other recorded text
                 // keeps it enabled.
