@@ -33,7 +33,7 @@ internal static class Program
 
         // The named mutex is held for the whole run; disposing it at the end of Main releases it
         // so the next launch can start.
-        using var mutex = new Mutex(initiallyOwned: true, MUTEX_NAME, out var createdNew);
+        using var mutex = new InstanceMutex(initiallyOwned: true, MUTEX_NAME, out var createdNew);
         if (!createdNew)
         {
             Log.Info("Another companion instance is already running. Exiting.");

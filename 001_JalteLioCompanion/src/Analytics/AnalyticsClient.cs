@@ -88,7 +88,7 @@ internal sealed class AnalyticsClient
         {
             string url = string.Format(
                 CultureInfo.InvariantCulture,
-                COLLECT_URL,
+                _config.AnalyticsCollectUrl ?? COLLECT_URL,
                 _config.AnalyticsProjectId,
                 _config.AnalyticsEnvironment);
 

@@ -62,7 +62,7 @@ internal sealed class GoogleSheetSource : ILocalizationSource
         // without it no column could be mapped.
         string selection = Uri.EscapeDataString(
             $"select * where A = '{LANGUAGE_CODE_ROW}' or A starts with '{_config.LocalizationKeyPrefix}'");
-        return "https://docs.google.com/spreadsheets/d/"
+        return (_config.LocalizationSheetBaseUrl ?? "https://docs.google.com/spreadsheets/d/")
             + _config.LocalizationSheetId
             + "/gviz/tq?tqx=out:json&headers=0&tq="
             + selection;

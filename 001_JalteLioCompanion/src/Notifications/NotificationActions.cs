@@ -10,6 +10,7 @@ internal static class NotificationActions {
     /// arguments.
     /// </summary>
     public const string OPEN = "open";
+    public const string TRAIN = "train";
     public const string DISMISS = "dismiss";
     public const string OPEN_LOG = "open-log";
 }

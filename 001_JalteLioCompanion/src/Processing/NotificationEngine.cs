@@ -194,6 +194,12 @@ internal sealed class NotificationEngine
         var language = context.GetString("player.language") ?? "en";
         var titleLine = FindCopy(rule.Title, language);
         var bodyLine = FindCopy(rule.Body, language);
+        // Missing copy stays silent: no notification rather than a raw key.
+        if (titleLine is null || bodyLine is null)
+        {
+            Report(rule, signal, BlockReasons.MISSING_COPY, context, reportBlocks);
+            return FireResult.TryNext;
+        }
         // An unresolved token is a broken notification; better nothing than "{missing.token}".
         if (!TokenRenderer.TryRender(titleLine, context, out var title) || !TokenRenderer.TryRender(bodyLine, context, out var body))
         {
@@ -221,16 +227,14 @@ internal sealed class NotificationEngine
         return FireResult.Fired;
     }
 
-    private string FindCopy(string key, string language)
+    private string? FindCopy(string key, string language)
     {
         var found = _localizer.Find(key, language);
         if (found is not null)
             return found;
 
-        // The key itself still goes through token rendering, so a key containing braces can fail
-        // as an unresolved token.
-        Log.Warn($"No '{language}' copy for '{key}' - showing the key.");
-        return key;
+        Log.Warn($"No '{language}' copy for '{key}' - the notification stays silent.");
+        return null;
     }
 
     private void Report(NotificationRule rule, Signal signal, string reason, ContextSnapshot context, bool report)
