@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FullSerializer;
 
 /// <summary>
 /// Tunable turret timing whose values progress; each progression is written as three flat keys and

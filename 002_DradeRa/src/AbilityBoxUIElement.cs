@@ -31,10 +31,10 @@ public class AbilityBoxUIElement : BaseUICanvasElement
         base.OnDisable();
         // Removing handlers that were never added is harmless, so this runs safely even for
         // non-champion actors.
-        _worldObjectActor.OnSelfDestroy -= DestroyElement;
-        _worldObjectActor.OnActorDead -= HideElement;
+        cug.OnSelfDestroy -= DestroyElement;
+        cug.OnActorDead -= HideElement;
 
-        if (_worldObjectActor is ChampionController championController)
+        if (cug is ChampionController championController)
             championController.OnChampionRevive -= ShowElement;
     }
 }

@@ -10,7 +10,7 @@ public class AchievementLevel
     public readonly int difficulty;
     public readonly object[] data;
 
-    public AchievementLevel(int difficulty, object[] data)
+    public AchievementLevel(int difficulty, params object[] data)
     {
         this.difficulty = difficulty;
         this.data = data;

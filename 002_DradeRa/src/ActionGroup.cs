@@ -13,4 +13,10 @@ public struct ActionGroup
     public ActionGroupID groupId;
 
     public List<KeyAction> keys;
+
+    public ActionGroup(ActionGroupID groupId, List<KeyAction> keys)
+    {
+        this.groupId = groupId;
+        this.keys = keys;
+    }
 }

@@ -71,11 +71,11 @@ public class ActorAnimatorRules : MonoBehaviour, IActorAnimatorController
     {
         _parameters?.SetActorState(state);
 
-        // Only a return to Active raises an event. Other actor states only update the parameters,
+        // Only a return to None raises an event. Other actor states only update the parameters,
         // because attack, cast, channel and death raise their own events.
-        if (state == ActorStates.Active)
+        if (state == ActorStates.None)
         {
-            Run(AnimationEventType.ReturnedToIdle, default);
+            Run(AnimationEventType.StateNone, default);
         }
     }
 
@@ -96,24 +96,24 @@ public class ActorAnimatorRules : MonoBehaviour, IActorAnimatorController
     public void OnCastStarted(string animationKey)
     {
         _parameters?.SetActorState(ActorStates.Casting);
-        Run(AnimationEventType.CastStarted, default, animationKey);
+        Run(AnimationEventType.SpellCast, default, animationKey);
     }
 
     public void OnAbilityStageStarted(string animationKey)
     {
-        Run(AnimationEventType.AbilityStageStarted, default, animationKey);
+        Run(AnimationEventType.SpellCastStage, default, animationKey);
     }
 
     public void OnChannelStarted(string animationKey)
     {
         _parameters?.SetActorState(ActorStates.Channeling);
-        Run(AnimationEventType.ChannelStarted, default, animationKey);
+        Run(AnimationEventType.SpellChannel, default, animationKey);
     }
     
     public void OnDeath()
     {
         _parameters?.SetActorState(ActorStates.Dead);
-        Run(AnimationEventType.Died, default);
+        Run(AnimationEventType.Death, default);
     }
 
     public void SetFloatParameter(string id, float value) => _animator?.SetFloat(id, value);

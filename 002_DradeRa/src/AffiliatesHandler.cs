@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.SocialPlatforms.Impl;
 
 public static class AffiliatesHandler
 {
@@ -20,7 +19,7 @@ public static class AffiliatesHandler
         try
         {
             // The code goes into the query string as given, with no escaping here.
-            string getUrl = $"{CloudFunctionsBackend.Resolve(BackendService.Affiliates, api: SoftwareURLs.GetAffiliateCheckURL())}?affiliateCode={affiliateCode}";
+            string getUrl = $"{CloudFunctionsBackend.Resolve(BackendService.Affiliates, url: SoftwareURLs.GetAffiliateCheckURL())}?affiliateCode={affiliateCode}";
 
             using (UnityWebRequest request = UnityWebRequest.Get(getUrl))
             {
@@ -66,7 +65,7 @@ public static class AffiliatesHandler
             // Posting an empty body and then swapping the upload handler sends raw JSON rather
             // than a form.
             using (UnityWebRequest request = UnityWebRequest.Post(
-                CloudFunctionsBackend.Resolve(BackendService.Affiliates, api: SoftwareURLs.GetAffiliateAssignURL()),
+                CloudFunctionsBackend.Resolve(BackendService.Affiliates, url: SoftwareURLs.GetAffiliateAssignURL()),
                 string.Empty))
             {
                 request.SetRequestHeader("Content-Type", "application/json");

@@ -106,7 +106,7 @@ public class AimDodgeKitingManager : MobaTrainingParent
                                     as LivesTrainingEndHandler));
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse());
         MistakeHandler.AddResponse(
-            new AudioResponse(incorrectHitSource: AudioResponse.Sources.Source1));
+            new AudioResponse(1));
         MistakeHandler.AddResponse(
             new PlayerHealthPointsResponse(TrainingEndHandler
                                             as LivesTrainingEndHandler));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IxbeDex.Datas;
 using UnityEngine;
 using UnityEngine.Serialization;
 

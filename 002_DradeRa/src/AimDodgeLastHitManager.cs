@@ -1,8 +1,6 @@
 using UnityEngine;
-using IxbeDex.Datas;
 using static TrainingManager;
 using System.Linq;
-using IxbeDex.Datas.Blasters;
 
 #region COMMENTS
 /// <summary>
@@ -210,7 +208,7 @@ public class AimDodgeLastHitManager : MobaTrainingParent
     /// </summary>
     private void OnPlayerKilledChampion(Actor actorKilled, int KilledChampions)
     {
-        if (state == TrainingState.Training)
+        if (cvv == TrainingState.Training)
         {
             _resultData.resultsAim.abilityHits++;
             _hudController.UpdateParameter(ScoreType.AbilitiesHit, _resultData.resultsAim.abilityHits.ToString());
@@ -219,7 +217,7 @@ public class AimDodgeLastHitManager : MobaTrainingParent
 
     private void OnPlayerMissAbility()
     {
-        if (state == TrainingState.Training)
+        if (cvv == TrainingState.Training)
         {
             _resultData.resultsAim.abilityMisses++;
         }
@@ -227,7 +225,7 @@ public class AimDodgeLastHitManager : MobaTrainingParent
 
     private void OnPlayerKilledMinion(int minionsKilled, int gold)
     {
-        if (state == TrainingState.Training)
+        if (cvv == TrainingState.Training)
         {
             // The handler passes a running total, so the value is assigned, not added.
             _resultData.ResultsEnemyEntities.entitiesKilled = minionsKilled;
@@ -259,7 +257,7 @@ public class AimDodgeLastHitManager : MobaTrainingParent
 
     protected override void InitializeObstacles()
     {
-        MobaMapObstaclesManager.InstantiateObstacle(_lane);
+        MobaMapObstaclesManager.InstantiateObstacle(_lane, MapSide.None);
         // Blocks are placed 9 units behind each spawner, facing against the lane direction of that
         // side.
         Vector3 obstaclePos = _waveController.AllySpawner.transform.position - _waveController.AllySpawner.transform.forward * 9f;
@@ -323,7 +321,7 @@ public class AimDodgeLastHitManager : MobaTrainingParent
         _timer.StartTimer(int.MaxValue);
         _idleCounter.Play(_idleCounterSeconds);
 
-        state = TrainingState.Training;
+        cvv = TrainingState.Training;
         OnTrainingStart?.Invoke();
     }
 
@@ -338,12 +336,12 @@ public class AimDodgeLastHitManager : MobaTrainingParent
             // While a popup is shown the idle check is skipped and the idle counter is paused.
             _idleCounter.Pause(PopupsManager.instance.currentPopup is SettingsPopUp);
         }
-        if (TrainingEndHandler.CheckFinalTraining()) state = TrainingState.End;
+        if (TrainingEndHandler.CheckFinalTraining()) cvv = TrainingState.End;
     }
 
     protected override void UpdateEndState()
     {
-        state = TrainingState.None;
+        cvv = TrainingState.None;
         // Turning the component off stops further state updates once the end has been handled.
         enabled = false;
         if (EasingUtil.IsSurvival(trainingKey))
@@ -394,7 +392,7 @@ public class AimDodgeLastHitManager : MobaTrainingParent
             // class never assigns.
             if (trainingKey == TrainingKey.AIM_DODGE_LASTHIT_SURVIVAL)
             {
-                state = TrainingState.End;
+                cvv = TrainingState.End;
             }
             // A death starts a five-second countdown; the champion comes back once it reaches
             // zero.

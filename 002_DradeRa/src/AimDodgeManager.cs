@@ -94,7 +94,7 @@ public class AimDodgeManager : MobaTrainingParent
                                     as LivesTrainingEndHandler));
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse());
         MistakeHandler.AddResponse(
-            new AudioResponse(incorrectHitSource: AudioResponse.Sources.Source1));
+            new AudioResponse(1));
         MistakeHandler.AddResponse(
             new PlayerHealthPointsResponse(TrainingEndHandler
                                             as LivesTrainingEndHandler));
@@ -212,7 +212,7 @@ public class AimDodgeManager : MobaTrainingParent
         _timer.StartTimer(_trainingDuration);
         _spawner.StartSpawner(_trainingDuration);
         OnTrainingStart?.Invoke();
-        _trainingState = TrainingState.Training;
+        cvv = TrainingState.Training;
     }
 
     protected override void UpdateTrainingState()
@@ -221,7 +221,7 @@ public class AimDodgeManager : MobaTrainingParent
         // instead.
         if (TrainingEndHandler.CheckFinalTraining() && !_isSurvival)
         {
-            _trainingState = TrainingState.End;
+            cvv = TrainingState.End;
             return;
         }
         // Grows the current streak without being hit; hits and misses reset it through ResetCombo.
@@ -236,7 +236,7 @@ public class AimDodgeManager : MobaTrainingParent
 
     private void EndTraining()
     {
-        _trainingState = TrainingState.None;
+        cvv = TrainingState.None;
         // Disabling the component stops the state machine updates, so EndTraining runs only once
         // per run.
         enabled = false;
@@ -270,7 +270,7 @@ public class AimDodgeManager : MobaTrainingParent
 
     private void OnPlayerHitByAbility()
     {
-        if (_trainingState == TrainingState.Training)
+        if (cvv == TrainingState.Training)
         {
             _hudController.UpdateParameter(ScoreType.Error,
                                     _resultData.resultsDodge.abilitiesReceived
@@ -292,7 +292,7 @@ public class AimDodgeManager : MobaTrainingParent
         if (_championPlayer.GetState() == ActorStates.Dead)
             return;
 
-        if (_trainingState == TrainingState.Training)
+        if (cvv == TrainingState.Training)
         {
             // The HUD shows abilitiesDodged, which the spawner counts into resultsDodge; this
             // method only mirrors it.
@@ -305,7 +305,7 @@ public class AimDodgeManager : MobaTrainingParent
     private void OnPlayerHitAbility()
     {
         // The aim counters change in every state. Unlike dodge events, these callbacks do not
-        // check _trainingState.
+        // check the training state.
         _resultData.resultsAim.abilityHits++;
         _hudController.UpdateParameter(ScoreType.ChampionsKilled,
                                        _resultData.resultsAim.abilityHits.ToString());

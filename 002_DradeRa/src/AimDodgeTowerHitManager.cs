@@ -179,7 +179,7 @@ public class AimDodgeTowerHitManager : MobaTrainingParent
 		MistakeHandler = new MistakeHandler(this);
 		MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, (LivesTrainingEndHandler)TrainingEndHandler));
 		MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse(0.64f));
-		MistakeHandler.AddResponse(new AudioResponse(AudioResponse.AudioClips.Mistake));
+		MistakeHandler.AddResponse(new AudioResponse(1));
 		MistakeHandler.AddResponse(new PlayerHealthPointsResponse((LivesTrainingEndHandler)TrainingEndHandler));
 		InstantiateLastTowerOfLane(aimDodgeTowerHitSurvivalSO.towerDefinition.GetTowerSO());
 		InitializeSpawners(aimDodgeTowerHitSurvivalSO.minionWaveDefinition);
@@ -210,7 +210,7 @@ public class AimDodgeTowerHitManager : MobaTrainingParent
 		}
 		// SetImmune is applied before the abilities are wired, and every ability is disabled
 		// before the aim callbacks are added.
-		_championPlayer.SetImmune();
+		_championPlayer.SetImmune(true);
 		SpellCasterManager component;
 		if (_championPlayer.TryGetComponent<SpellCasterManager>(out component))
 		{
@@ -239,7 +239,7 @@ public class AimDodgeTowerHitManager : MobaTrainingParent
 		{
 			pathCompleteTerrain = pathCompleteTerrain.Reverse().ToArray();
 		}
-		LanePathUtils.GetInitialPositionAndRotation(out _championInitPosition, out _championInitEuler, pathCompleteTerrain[2], _side, lane);
+		LanePathUtils.GetInitialPositionAndRotation(ref _championInitPosition, ref _championInitEuler, pathCompleteTerrain[2], _side, lane);
 	}
 
 	private void OnPlayerReceivedAbility(List<IEffect> list)
@@ -290,7 +290,7 @@ public class AimDodgeTowerHitManager : MobaTrainingParent
 
 	protected virtual void InitializeSpawners(MinionWaveBaseDefinition levelSO)
 	{
-		_waveController.SetProperties(levelSO, isLeftField, lane, isMirrored: true, _towerController);
+		_waveController.SetProperties(levelSO, isLeftField, lane, underTower: true, _towerController);
 		_waveController.AllySpawner.VoidAttackResultDelegate = OnActorLastHit;
 		_waveController.AllySpawner.OnActorSpawner += AddBanshee;
 		_waveController.EnemySpawner.OnActorSpawner += AddMinionSpawned;
@@ -452,7 +452,7 @@ public class AimDodgeTowerHitManager : MobaTrainingParent
 		// 2 picks which defender tower of the lane is spawned for the player's side.
 		_towerController = component.InstantiateDefenderLane(isAlly: true, isLeftField, lane, 2);
 		Object.Destroy(component);
-		_towerController.InitTower("TowerDefender_Friends", towerSO);
+		_towerController.InitTower("TowerDefender_Friends", towerSO, true);
 		_towerController.SetHealth(towerSO.health);
 		_towerController.ActorLastHitEvent += OnActorLastHit;
 	}
@@ -469,7 +469,7 @@ public class AimDodgeTowerHitManager : MobaTrainingParent
 		// A last hit by anyone but the player, whether tower or ally minion, counts as a mistake.
 		if (attackResult.attackerName == _championPlayer.GetKeyName())
 		{
-			TrainingParent.OnTrainingMechanicSuccess?.Invoke();
+			OnTrainingMechanicSuccess?.Invoke();
 		}
 		else
 		{

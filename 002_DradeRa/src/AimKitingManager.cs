@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BehaviorDesigner.Runtime.Tasks.Unity.Math;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -120,7 +119,7 @@ public class AimKitingManager : MobaTrainingParent
         // line above; reordering these lines would break them.
         MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, (LivesTrainingEndHandler)TrainingEndHandler));
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse());
-        MistakeHandler.AddResponse(new AudioResponse(AudioResponse.Type.Mistake));
+        MistakeHandler.AddResponse(new AudioResponse(1));
         MistakeHandler.AddResponse(new PlayerHealthPointsResponse( (LivesTrainingEndHandler)TrainingEndHandler));
         _spawnerEnemy.SetParameters(Int32.MaxValue,aimKitingSo.PlayerAndEnemyStatsDefinition);
     }

@@ -39,7 +39,7 @@ public class AimMapTarget : BaseClickTarget
 
     public void InitializeTarget(AimMapWarmUpManager newManager, Color color, KeyAction key, float newLifetime)
     {
-        _targetType = (key == KeyAction.evtPlayerMoveClick) ? ETargetTypes.TypeClick : ETargetTypes.TypeAbility;
+        _targetType = (key == KeyAction.evtPlayerMoveClick) ? ETargetTypes.Click : ETargetTypes.Ability;
         base.InitializeTarget(newManager, newLifetime, key);
 
         _aimMapWarmUpManager = newManager;
@@ -49,7 +49,7 @@ public class AimMapTarget : BaseClickTarget
         keyAction = key;
 
         if (keyAction == KeyAction.evtPlayerMoveClick) _rigidBody.bodyType = RigidbodyType2D.Static;
-        _text.text = KeyMapHelperUI.GetKeyAvailableActionUI(keyAction, attachColor: true, upperCase: true);
+        _text.text = KeyMapHelperUI.GetKeyAvailableActionUI(keyAction, true, true);
         _background.color = color;
 
     }

@@ -234,10 +234,10 @@ public class AimMapWarmUpManager : WarmupTrainingParent, ITargetSolver
         switch (failureType)
         {
             case EFailureType.Hit:
-                AudioManager.instance.PlayEffectUp((int)SoundEffect.FEEDBACK_Hurt);
+                AudioManager.instance.PlayEffectUp(1);
                 break;
             case EFailureType.Missclick:
-                AudioManager.instance.PlayEffectUp((int)SoundEffect.FEEDBACK_Miss);
+                AudioManager.instance.PlayEffectUp(1);
                 break;
         }
 
@@ -273,11 +273,11 @@ public class AimMapWarmUpManager : WarmupTrainingParent, ITargetSolver
         switch (targetType)
         {
             case ETargetTypes.Click:
-                AudioManager.instance.PlayEffectUp((int)SoundEffect.FEEDBACK_Hit);
+                AudioManager.instance.PlayEffectUp(0);
                 _resultData.resultsWarmupClicks.clickHits++;
                 break;
             case ETargetTypes.Key:
-                AudioManager.instance.PlayEffectUp((int)SoundEffect.EVT_SkillClick);
+                AudioManager.instance.PlayEffectUp(0);
                 _resultData.resultsAim.abilityHits++;
                 break;
             case ETargetTypes.Minigame:

@@ -189,7 +189,7 @@ public class AimMicrogameManager : MobaTrainingParent
         _microgameSpawner.StartSpawner((int)_trainingDuration);
         _idleCounter.Play(_idleCounterSeconds);
         TrainingParent.OnTrainingStart?.Invoke();
-        state = TrainingState.Training;
+        cvv = TrainingState.Training;
     }
 
     protected override void UpdateTrainingState()
@@ -199,7 +199,7 @@ public class AimMicrogameManager : MobaTrainingParent
         if (_isSurvival) return;
         if (TrainingEndHandler.CheckFinalTraining())
         {
-            state = TrainingState.End;
+            cvv = TrainingState.End;
             return;
         }
 
@@ -249,7 +249,7 @@ public class AimMicrogameManager : MobaTrainingParent
     {
         // Setting state to None and disabling the component stops further Update calls from ending
         // the run twice.
-        state = TrainingState.None;
+        cvv = TrainingState.None;
         enabled = false;
         _championPlayer.ToIdle();
         DisableChampionInput();

@@ -1,4 +1,3 @@
-using Assets.Scripts.GameStadistics;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

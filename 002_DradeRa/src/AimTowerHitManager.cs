@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
-using Champions;
 using System.Collections.Generic;
-using Progressions.Agents;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Progressions.Generator;
 
 /// <summary>
 /// Drives the minion last-hit drill, optionally under a friendly tower, in timed or lives-based
@@ -427,7 +424,7 @@ public class AimTowerHitManager : MobaTrainingParent
         // dies.
         _idleCounter.Play(_idleCounterSeconds);
         
-        CurrentState = TrainingState.Training;
+        cvv = TrainingState.Training;
         OnTrainingStart?.Invoke();
     }
 
@@ -440,7 +437,7 @@ public class AimTowerHitManager : MobaTrainingParent
 
         if (TrainingEndHandler.CheckFinalTraining())
         {
-            CurrentState = TrainingState.End;
+            cvv = TrainingState.End;
         }
 
         // Runs every frame in tower drills even once the state has been set to End.
@@ -449,7 +446,7 @@ public class AimTowerHitManager : MobaTrainingParent
 
     protected override void UpdateEndState()
     {
-        CurrentState = TrainingState.None;
+        cvv = TrainingState.None;
         enabled = false;
         _championPlayer.ToIdle();
         DisableChampionInput();

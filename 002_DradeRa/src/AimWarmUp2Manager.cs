@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // Import namespace
-using Assets.Scripts.GameStadistics;
 
 // Script que controla el funcionamiento del training de Manijeo de Dron 2
 public class AimWarmUp2Manager : WarmupTrainingParent, ITargetSolver
@@ -63,7 +62,7 @@ public class AimWarmUp2Manager : WarmupTrainingParent, ITargetSolver
         // Se da la señal de inicio de progresión
         ProgressionTimer.StartProgression();
         // Establece el estado de Training
-        _state = TrainingParent.TrainingState.Training;
+        cvv = TrainingParent.TrainingState.Training;
 
         // Se reinicia el combo
         _combo = 0;
@@ -90,7 +89,7 @@ public class AimWarmUp2Manager : WarmupTrainingParent, ITargetSolver
         {
             // The end condition depends on the mode: the countdown timer in timed mode, or lives
             // in survival mode.
-            _state = TrainingParent.TrainingState.End;
+            cvv = TrainingParent.TrainingState.End;
         }
     }
 
@@ -98,7 +97,7 @@ public class AimWarmUp2Manager : WarmupTrainingParent, ITargetSolver
     protected override void UpdateEndState()
     {
         // Establecer un estado None para que no se ejecute el update
-        _state = TrainingParent.TrainingState.None;
+        cvv = TrainingParent.TrainingState.None;
 
         // Desabilita este script
         enabled = false;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Progressions.Generator;
 using UnityEngine;
 using UnityEngine.Serialization;
 
@@ -105,14 +104,14 @@ public class AimWarmUpManager : WarmupTrainingParent, ITargetSolver
         _timer.StartTimer(_trainingDuration);
         OnTrainingStart?.Invoke();
 
-        CurrentState = TrainingState.Training;
+        cvv = TrainingState.Training;
     }
 
     protected override void UpdateTrainingState()
     {
         if (TrainingEndHandler.CheckFinalTraining())
         {
-            CurrentState = TrainingState.End;
+            cvv = TrainingState.End;
         }
 
         if (PopupsManager.instance.currentPopup == null)
@@ -125,7 +124,7 @@ public class AimWarmUpManager : WarmupTrainingParent, ITargetSolver
 
     protected override void UpdateEndState()
     {
-        CurrentState = TrainingState.None;
+        cvv = TrainingState.None;
         enabled = false;
         _basicSpawner.ClearEntites();
         _basicSpawner.StopSpawner();
@@ -186,12 +185,12 @@ public class AimWarmUpManager : WarmupTrainingParent, ITargetSolver
             _resultData.resultsGeneral.maxCombo = _combo;
         }
 
-        AudioManager.instance.PlayEffectUp(AudioEffectIds.Achievement);
+        AudioManager.instance.PlayEffectUp(0);
     }
 
     public void AddFailure(ETargetTypes targetType, EFailureType failureType)
     {
-        AudioManager.instance.PlayEffectUp(AudioEffectIds.Fail);
+        AudioManager.instance.PlayEffectUp(1);
         
         _resultData.resultsGeneral.failures++;
         // In survival this mistake event takes a life; in timed mode it only flashes the screen.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 using System;
 
 [System.Serializable]

@@ -74,7 +74,7 @@ public class AimWarmUpTarget : BaseClickTarget
     private void LateUpdate()
     {
         // Targets without a key action skip the edge bounce.
-        if (_interactKeyAction != KeyAction.None)
+        if (_interactKeyAction != KeyAction.none)
         {
             _targetPos = new Vector2(transform.position.x, transform.position.y);
             HandleScreenBounds();

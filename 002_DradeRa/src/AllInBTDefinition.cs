@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BehaviorDesigner.Runtime;
-using BehaviorDesigner.Runtime.Tasks.Unity.UnityTransform;
 
 /// <summary>
 /// Exposes movement speed, skill-shot spread and candidate abilities to the matching behaviour

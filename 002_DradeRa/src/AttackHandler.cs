@@ -191,7 +191,7 @@ public class AttackHandler : MonoBehaviour
         // returning to Active after the hit has already landed.
         if (_owner.GetUpcomingState() == ActorStates.Casting
             || _owner.GetUpcomingState() == ActorStates.Channeling
-            || (_owner.GetUpcomingState() == ActorStates.Active && _attackExecuted))
+            || (_owner.GetUpcomingState() == ActorStates.None && _attackExecuted))
         {
             return;
         }

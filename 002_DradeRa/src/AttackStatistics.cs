@@ -76,9 +76,9 @@ public class AttackStatistics : MonoBehaviour
     private void UpdateResultColor(AttackOptimizationData attackData)
     {
         Color resultColor = _resetColor;
-        // Only Undetermined counts as incorrect; every other result is coloured by the
+        // Only Cancelled counts as incorrect; every other result is coloured by the
         // optimization threshold.
-        if (attackData.Result == AttackOptimizationData.AttackOptimizationResult.Undetermined)
+        if (attackData.Result == AttackOptimizationData.AttackOptimizationResult.Cancelled)
         {
             resultColor = _incorrectColor;
         }

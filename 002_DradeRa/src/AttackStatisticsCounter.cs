@@ -202,12 +202,12 @@ public class AttackStatisticsCounter : IFSSerializable
 
     public void Deserialize(Dictionary<string, object> fs)
     {
-        Dictionary<string, object> dictionary = FSConverter.ToDictionary("Auto Attack Statistics", fs, convertJson: true);
-        TotalAttacksCancelled = FSConverter.ToInt("totalAutoAttacksCancelled", dictionary, 0, convertJson: true);
-        TotalAttacksOptimized = FSConverter.ToInt("totalAutoAttacksOptimized", dictionary, 0, convertJson: true);
+        Dictionary<string, object> dictionary = FSConverter.ToDictionary("Auto Attack Statistics", fs);
+        TotalAttacksCancelled = FSConverter.ToInt("totalAutoAttacksCancelled", dictionary, 0);
+        TotalAttacksOptimized = FSConverter.ToInt("totalAutoAttacksOptimized", dictionary, 0);
         // The float totals are read back through ToInt, so any fraction they had is lost on load.
-        TotalDeviation = FSConverter.ToInt("totalDeviation", dictionary, 0, convertJson: true);
-        TotalInterruptionPercentage = FSConverter.ToInt("totalInterruptionPercentage", dictionary, 0, convertJson: true);
-        TotalOptimizationPercentage = FSConverter.ToInt("totalOptimizationPercentage", dictionary, 0, convertJson: true);
+        TotalDeviation = FSConverter.ToInt("totalDeviation", dictionary, 0);
+        TotalInterruptionPercentage = FSConverter.ToInt("totalInterruptionPercentage", dictionary, 0);
+        TotalOptimizationPercentage = FSConverter.ToInt("totalOptimizationPercentage", dictionary, 0);
     }
 }

@@ -154,7 +154,7 @@ public class AutoSpacingMicrogameManager : MobaTrainingParent
         // Both responses need the lives handler, so it must be created before this line.
         MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, (LivesTrainingEndHandler)TrainingEndHandler));
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse(0.64f));
-        MistakeHandler.AddResponse(new AudioResponse(SoundsEnum.laser_teleport));
+        MistakeHandler.AddResponse(new AudioResponse(1));
         MistakeHandler.AddResponse(new PlayerHealthPointsResponse((LivesTrainingEndHandler)TrainingEndHandler));
         _optimizationMaxDistance = EasingUtil.EspaceLolToUni(autoSpacingMicrogameSurvivalSo.autoSpacingDefinition.optimizationMaxDistance);
 
@@ -342,7 +342,7 @@ public class AutoSpacingMicrogameManager : MobaTrainingParent
 
         // Health is reapplied each wave in timed and counter modes; survival shows a level-up
         // popup from the second wave on.
-        if (EasingUtil.GetTaskMode(_resultData.trainingTitle.trainingKey) is TaskModes.TIMETRIAL or TaskModes.COUNTER)
+        if (EasingUtil.GetTaskMode(_resultData.trainingTitle.trainingKey) is TaskModes.TRAINING)
             _championPlayer.SetMaxHealth(_playerHealth.GetValue());
         else if (EasingUtil.GetTaskMode(_resultData.trainingTitle.trainingKey) is TaskModes.SURVIVAL &&
             _spawnerEnemy.Counter.Value > 1)

@@ -30,7 +30,7 @@ public class AutomaticAttackHandler
     public void Update()
     {
         float time = Time.time;
-        if (_owner.GetState() == ActorStates.Idle && _automaticAttack && !(nextSearchTime > time))
+        if (_owner.GetState() == ActorStates.None && _automaticAttack && !(nextSearchTime > time))
         {
             nextSearchTime = time + SEARCH_FREQUENCY;
             Actor actor = AttackMoveTargetSelector.FindEnemyClosestToPoint(_owner.transform.position, _acquisitionRadius);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BehaviorDesigner.Runtime;
-using BehaviorDesigner.Runtime.Structs;
 
 public class BTDefinition : IFSSerializable
 {

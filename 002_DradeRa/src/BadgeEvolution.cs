@@ -295,7 +295,7 @@ public class BadgeEvolution : MonoBehaviour
         if (config == null) { return Color.white; }
         // A wingless badge takes its ring colour from the circle outline instead of the wing
         // outline.
-        var side = config.wingSize == BadgeVisualSO.WingSize.None ? config.circleOuter : config.wingOuter;
+        var side = config.wingSize == BadgeWingSize.None ? config.circleOuter : config.wingOuter;
         return side.gradient.Evaluate(RING_COLOR_AT);
     }
 

@@ -139,9 +139,9 @@ public abstract class BaseCasteable : MonoBehaviour, IDamageSource
     {
         _casteableData.castingData.CastSoundEffect.PlayEffect(_spellCaster.ChampionController);
 
-        // ON_CAST cooldowns start when the cast begins. AFTER_CAST cooldowns start after Execute
+        // BEFORE_CAST cooldowns start when the cast begins. AFTER_CAST cooldowns start after Execute
         // in Cast.
-        if (_casteableData.cooldownStartType == CooldownStartType.ON_CAST)
+        if (_casteableData.cooldownStartType == CooldownStartType.BEFORE_CAST)
         {
             SetOnCooldown();
         }

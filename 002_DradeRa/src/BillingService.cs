@@ -208,6 +208,28 @@ public static class BillingService
     }
 
     /// <summary>
+    /// Opens the provider's checkout page for a plan. A player who is already subscribed gets the
+    /// management portal instead; a network or server failure opens the fallback page (the
+    /// Shopify checkout when none is given). Any other failure reaches the caller.
+    /// </summary>
+    public static async Task OpenCheckoutAsync(string priceKey, string fallbackUrl = null)
+    {
+        try
+        {
+            UnityEngine.Application.OpenURL(await _provider.CreateCheckoutUrlAsync(priceKey));
+        }
+        catch (BillingApiException e) when (e.IsAlreadySubscribed)
+        {
+            await OpenPortalForAlreadySubscribedAsync();
+        }
+        catch (Exception e) when (ShouldFallBackToShopify(e))
+        {
+            UnityEngine.Debug.LogError(e);
+            UnityEngine.Application.OpenURL(fallbackUrl ?? SoftwareURLs.GetShopifyCheckoutFallbackUrl());
+        }
+    }
+
+    /// <summary>
     /// True when a failure is not a typed <c>BillingApiException</c>, or
     /// is one that classifies as a network or server error.
     /// </summary>

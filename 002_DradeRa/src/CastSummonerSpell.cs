@@ -1,7 +1,7 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
-using Tooltip = BehaviorDesigner.Runtime.Tasks.TooltipAttribute;
+using TooltipAttribute = BehaviorDesigner.Runtime.Tasks.TooltipAttribute;
 
 [TaskName("Cast Summoner Spell")]
 [TaskCategory("JalteLio/Combat")]

@@ -55,7 +55,7 @@ public class ChallengeAllDeadActors : Challenge
     /// <param name="data">Result of training</param>
     public override bool UpdateProgress(ChallengeActivator activator, object data)
     {
-        if (activator == ChallengeActivator.SCORES && data is ResultAimMicrogame resultAimData)
+        if (activator == ChallengeActivator.TrainingCompleted && data is ResultAimMicrogame resultAimData)
         {
             if ((resultAimData.trainingTitle.trainingKey == _trainingKey) && (resultAimData.level == _trainingLevel))
             {

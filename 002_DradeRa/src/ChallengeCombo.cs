@@ -50,7 +50,7 @@ public class ChallengeCombo : Challenge
     public override bool UpdateProgress(ChallengeActivator activator, object data)
     {
         // Only warm-up results count; other result types are ignored.
-        if (activator == ChallengeActivator.SCORES && data is ResultWU0Data resultsData)
+        if (activator == ChallengeActivator.TrainingCompleted && data is ResultWU0Data resultsData)
         {
             if (resultsData.trainingTitle.trainingKey == _trainingKey && resultsData.level == _trainingLevel)
             {

@@ -65,7 +65,7 @@ public class ChallengeDeadActors : Challenge
     /// <param name="data">Result of training</param>
     public override bool UpdateProgress(ChallengeActivator activator, object data)
     {
-        if (activator == ChallengeActivator.SCORES && data is ResultLastHitMicrogame resutslhData)
+        if (activator == ChallengeActivator.TrainingCompleted && data is ResultLastHitMicrogame resutslhData)
         {
             if (resutslhData.trainingTitle.trainingKey == _trainingKey && resutslhData.level == _trainingLevel)
             {

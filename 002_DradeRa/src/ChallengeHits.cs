@@ -66,7 +66,7 @@ public class ChallengeHits : Challenge
     /// <param name="data">Result of training</param>
     public override bool UpdateProgress(ChallengeActivator activator, object data)
     {
-        if (activator == ChallengeActivator.SCORES && data is ResultMousePrecisionData resultsData)
+        if (activator == ChallengeActivator.TrainingCompleted && data is ResultMousePrecisionData resultsData)
         {
             if (resultsData.trainingTitle.trainingKey == _trainingKey)
             {

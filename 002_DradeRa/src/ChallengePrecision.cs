@@ -55,7 +55,7 @@ public class ChallengePrecision : Challenge
     public override bool UpdateProgress(ChallengeActivator activator, object data)
     {
         // Precision is read only from warm-up results.
-        if (activator == ChallengeActivator.SCORES && data is ResultWU0Data resultsData)
+        if (activator == ChallengeActivator.TrainingCompleted && data is ResultWU0Data resultsData)
         {
             if (resultsData.trainingTitle.trainingKey == _trainingKey && resultsData.level == _trainingLevel)
             {

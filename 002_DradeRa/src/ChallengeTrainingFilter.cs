@@ -51,7 +51,7 @@ public class ChallengeTrainingFilter : Challenge
     /// <param name="data">Result of training</param>
     public override bool UpdateProgress(ChallengeActivator activator, object data)
     {
-        if (activator == ChallengeActivator.SCORES)
+        if (activator == ChallengeActivator.TrainingCompleted)
         {
             // A direct cast, as in the score challenge; the data must be a ResultData.
             var resultData = (ResultData) data;

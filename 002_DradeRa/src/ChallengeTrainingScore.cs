@@ -54,7 +54,7 @@ public class ChallengeTrainingScore : Challenge
     /// <param name="data">Result of training</param>
     public override bool UpdateProgress(ChallengeActivator activator, object data)
     {
-        if (activator == ChallengeActivator.SCORES)
+        if (activator == ChallengeActivator.TrainingCompleted)
         {
             // A direct cast, so SCORES data that is not a ResultData throws instead of being
             // skipped.

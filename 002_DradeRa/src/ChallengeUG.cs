@@ -294,7 +294,7 @@ public class ChallengeUgLevel : Challenge
 
     public override bool UpdateProgress(ChallengeActivator activator, object data)
     {
-        if (activator != ChallengeActivator.Update && activator != ChallengeActivator.Challenge)
+        if (activator != ChallengeActivator.TrainingCompleted && activator != ChallengeActivator.Challenge)
             return false;
         if (progress >= 100)
             return false;
@@ -330,7 +330,7 @@ public class ChallengeUgLevelUp : Challenge
 
     public override bool UpdateProgress(ChallengeActivator activator, object data)
     {
-        if (activator != ChallengeActivator.Update && activator != ChallengeActivator.Challenge)
+        if (activator != ChallengeActivator.TrainingCompleted && activator != ChallengeActivator.Challenge)
             return false;
         if (progress >= 100)
             return false;

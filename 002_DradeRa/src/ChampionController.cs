@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Data.Scripts.Services;
 using UnityEngine;
 
 [RequireComponent(typeof(SpellCasterManager))]
@@ -199,7 +198,7 @@ public class ChampionController : Actor
     /// </summary>
     public void AttemptPathResuming()
     {
-        if (GetState() != ActorStates.Idle)
+        if (GetState() != ActorStates.None)
         {
             ForceMovementState(new StateIdle(this, false));
             return;

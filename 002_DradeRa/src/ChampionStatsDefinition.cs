@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Reflection;
 using System.Collections.Generic;
-using FullSerializer;
 
 /// <summary>
 /// Stat view that reads and writes straight through to the held ChampionSO; a ChampionSO must be

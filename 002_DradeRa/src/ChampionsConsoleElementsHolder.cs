@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Michsky.MUIP;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -30,8 +30,8 @@ public class ChestCameraPortrait : MonoBehaviour
 
         switch (reward.type)
         {
-            case RewardType.CHAMPION:
-            case RewardType.SKIN:
+            case RewardType.Champion:
+            case RewardType.Champion_Selectable:
 
                 // Localisation key is CHAMPION.<VALUE UPPERCASE>, e.g. "CHAMPION.ASHE".
                 _rewardText.text    = LocalizationManager.instance.GetLocalizedValue($"CHAMPION.{reward.value.ToUpper()}").ToUpper();

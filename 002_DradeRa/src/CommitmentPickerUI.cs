@@ -13,12 +13,12 @@ public class CommitmentPickerUI : BasePickerUI
     }
 
     /// <summary>
-    /// NOT_CONFIGURED shows Medium as selected. Toggle order must follow the enum values starting
+    /// None shows Medium as selected. Toggle order must follow the enum values starting
     /// at 1, because the index is the value minus 1.
     /// </summary>
     private void SetInitialCommitment ( ERoutineCommitment commitment )
     {
-        ERoutineCommitment initialCommitment = commitment == ERoutineCommitment.NOT_CONFIGURED
+        ERoutineCommitment initialCommitment = commitment == ERoutineCommitment.None
                                               ? DEFAULT_COMMITMENT_UI
                                               : commitment;
         // Setting isOn here fires OnToggledCommitment, so the initial choice is also reported

@@ -70,7 +70,7 @@ public class ConfigurationItemLevelSelector : BaseConfigurationItem, IConfigTile
         }
 
         trainingConfigData.OnLevelChange += OnLevelChange;
-        _track.Show(new LevelSelectorState(trainingConfigData.level, trainingConfigData.highestUnlockedLevel), false, false);
+        _track.Show(new LevelSelectorState(trainingConfigData.level, trainingConfigData.highestUnlockedLevel, 0), false, false);
         PlayPendingRelevel(trainingConfigData);
         LoadHighestLevelScore(trainingConfigData);
     }

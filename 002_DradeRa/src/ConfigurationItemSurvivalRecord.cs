@@ -100,7 +100,7 @@ public class ConfigurationItemSurvivalRecord : BaseConfigurationItem, IConfigTil
     /// </summary>
     private static bool TryGetSurvivalKey(TrainingDefinitionSO definition, out TrainingKey survivalKey)
     {
-        survivalKey = TrainingKey.None;
+        survivalKey = TrainingKey._MAX;
         if (definition == null)
         {
             return false;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using Michsky.MUIP;
 using TMPro;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using SmiteTraining.FirestoreTrainingAdmin;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

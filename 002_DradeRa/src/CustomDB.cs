@@ -1,4 +1,3 @@
-using FS_Core;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,4 +1,3 @@
-using FS_Core;
 using System.Collections.Generic;
 using DradeRa;
 using DradeRa.Runtime;

@@ -10,7 +10,7 @@ public class DailyMission : ChallengeClass
   /// <summary>
   /// static variable that setups the days created of challenges
   /// </summary>
-  public static int currentDays;
+  public static int currentDays = -1;
   #region variables
   /// <summary>
   /// Days when this daily mission was created

@@ -185,21 +185,21 @@ public class DefensiveKitingManager : MobaTrainingParent
         _meleeSpawner.StartSpawner(float.MaxValue);
         _minionSpawner.StartSpawner(float.MaxValue);        
         TrainingParent.OnTrainingStart?.Invoke();
-        state = TrainingState.Training;
+        cvv = TrainingState.Training;
     }
 
     protected override void UpdateTrainingState()
     {
         // Survival ignores this check and ends through the player's death handler instead.
         if(TrainingEndHandler.CheckFinalTraining() && !_isSurvival) //OnTimerFinished
-            state = TrainingState.End;
+            cvv = TrainingState.End;
     }
 
     private void EndTraining()
     {
         // The state is cleared and the component disabled so the update loop cannot run
         // EndTraining or SetResults again.
-        state = TrainingState.None;
+        cvv = TrainingState.None;
         enabled = false;
         DisableChampionInput();
         _timer.StopTimer();
@@ -254,7 +254,7 @@ public class DefensiveKitingManager : MobaTrainingParent
     {
         // Attacks are counted only during the Training state, so attacks made after the end do not
         // change the HUD.
-        if (state == TrainingState.Training)
+        if (cvv == TrainingState.Training)
         {
             _attacksDone++;
             _hudController.UpdateParameter(ScoreType.Attacks, _attacksDone.ToString());

@@ -134,14 +134,14 @@ public class DefensiveKitingWarmUpManager : WarmupTrainingParent, ITargetSolver
         _timer.StartTimer(_trainingDuration);
 
         OnTrainingStart?.Invoke();
-        _trainingState = TrainingState.Training;
+        cvv = TrainingState.Training;
     }
 
     protected override void UpdateTrainingState()
     {
         if (TrainingEndHandler.CheckFinalTraining())
         {
-            _trainingState = TrainingState.End;
+            cvv = TrainingState.End;
         }
     }
 
@@ -149,7 +149,7 @@ public class DefensiveKitingWarmUpManager : WarmupTrainingParent, ITargetSolver
     {
         // The state is cleared first so this end handling runs only once, even though the body
         // keeps running.
-        _trainingState = TrainingState.None;
+        cvv = TrainingState.None;
         this.enabled = false;
         _targetSpawner.StopSpawner();
         // Entities are cleared before the results are stored, so no sphere can add a hit or error

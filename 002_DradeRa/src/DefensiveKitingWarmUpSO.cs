@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Timed kiting drill: the standard definition plus fixed player and enemy definitions, all sharing

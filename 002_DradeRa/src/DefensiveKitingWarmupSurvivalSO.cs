@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Survival version of defensive kiting; player and enemy use progression definitions instead of

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Timed dodge drill with four enemy kinds; every part writes into the one shared table, so two

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Survival dodge drill; the player definition is the fixed one, while abilities and all four enemy

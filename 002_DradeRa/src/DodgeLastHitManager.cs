@@ -69,7 +69,7 @@ public class DodgeLastHitManager : MobaTrainingParent
         MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, TrainingEndHandler as LivesTrainingEndHandler));
         // The order of these responses is the order in which each mistake's feedback is added.
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse(0.64f));
-        MistakeHandler.AddResponse(new AudioResponse(ActionSoundToPlay.Fail));
+        MistakeHandler.AddResponse(new AudioResponse(1));
         MistakeHandler.AddResponse(new PlayerHealthPointsResponse(TrainingEndHandler as LivesTrainingEndHandler));
         InitializeSpawners(dodgeLastHitSo.minionWaveDefinition);
     }
@@ -164,7 +164,7 @@ public class DodgeLastHitManager : MobaTrainingParent
         // over.
         _timer.StartTimer(int.MaxValue);
         _idleCounter.Play(_idleCounterSeconds);
-        CurrentState = TrainingState.Training;
+        cvv = TrainingState.Training;
         OnTrainingStart?.Invoke();
     }
 
@@ -176,12 +176,12 @@ public class DodgeLastHitManager : MobaTrainingParent
             _idleCounter.Pause(PopupsManager.instance.currentPopup is SettingsPopUp);
 
         if (TrainingEndHandler.CheckFinalTraining())
-            CurrentState = TrainingState.End;
+            cvv = TrainingState.End;
     }
 
     protected override void UpdateEndState()
     {
-        CurrentState = TrainingState.None;
+        cvv = TrainingState.None;
         this.enabled = false;
         _championPlayer.ToIdle();
         DisableChampionInput();

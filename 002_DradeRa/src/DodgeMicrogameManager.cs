@@ -58,7 +58,7 @@ public class DodgeMicrogameManager : MobaTrainingParent
         MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, (LivesTrainingEndHandler)TrainingEndHandler));
         // Numeric feedback parameter for the red edge effect.
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse(0.64f));
-        MistakeHandler.AddResponse(new AudioResponse(AudioResponse.SoundType.ERROR));
+        MistakeHandler.AddResponse(new AudioResponse(1));
         MistakeHandler.AddResponse(new PlayerHealthPointsResponse((LivesTrainingEndHandler)TrainingEndHandler));
     }
 

@@ -196,7 +196,7 @@ public class DodgeTowerHitManager : MobaTrainingParent
     UpdateTowerStats();
 
     _idleCounter.Play(_idleCounterSeconds);
-    _trainingState = TrainingState.Training;
+    cvv = TrainingState.Training;
     OnTrainingStart?.Invoke();
   }
 
@@ -214,7 +214,7 @@ public class DodgeTowerHitManager : MobaTrainingParent
 
     if (TrainingEndHandler.CheckFinalTraining())
     {
-      _trainingState = TrainingState.End;
+      cvv = TrainingState.End;
     }
 
     UpdateTowerStats();
@@ -222,7 +222,7 @@ public class DodgeTowerHitManager : MobaTrainingParent
 
   protected override void UpdateEndState()
   {
-    _trainingState = TrainingState.None;
+    cvv = TrainingState.None;
 
     enabled = false;
     _championPlayer.ToIdle();

@@ -100,7 +100,7 @@ public class DodgeWarmUpManager : WarmupTrainingParent, ITargetSolver
     {
         ProgressionTimer.StartProgression();
 
-        _trainingState = TrainingState.Training;
+        cvv = TrainingState.Training;
         _afterHitDelay = 1.5f;
         _combo = 0;
 
@@ -117,7 +117,7 @@ public class DodgeWarmUpManager : WarmupTrainingParent, ITargetSolver
     {
         if (TrainingEndHandler.CheckFinalTraining())
         {
-            _trainingState = TrainingState.End;
+            cvv = TrainingState.End;
             return;
         }
 
@@ -131,7 +131,7 @@ public class DodgeWarmUpManager : WarmupTrainingParent, ITargetSolver
     protected override void UpdateEndState()
     {
         Debug.Log(">>> End serie");
-        _trainingState = TrainingState.None;
+        cvv = TrainingState.None;
         this.enabled = false;
         DodgeSpawner.StopSpawner();
         DodgeSpawner.ClearEntites();

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Timed dodge drill with plain float settings.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Survival dodge drill where lifetime and spawn rate are logarithmic values rather than plain

@@ -344,7 +344,7 @@ public static class EasingUtil
     /// <summary>
     /// Value x 100 / maxType
     /// </summary>
-    public static int GetPercentage(int value, int maxValue)
+    public static int GetPercentage(this int value, int maxValue)
     {
         if (value == 0 || maxValue == 0)
         {
@@ -438,7 +438,7 @@ public static class EasingUtil
     /// <param name="keyToGetNameOf"></param>
     /// <returns></returns>
     [Obsolete("Use TrainingDefinitionSO.GetKeyFromMode instead")]
-    public static TrainingKey GetBaseTrainingKey(TrainingKey keyToGetNameOf)
+    public static TrainingKey GetBaseTrainingKey(this TrainingKey keyToGetNameOf)
     {
         // Any key whose name contains _SURVIVAL is mapped back to its base key; if no base exists,
         // the key comes back unchanged.
@@ -516,12 +516,12 @@ public static class EasingUtil
     /// <param name="trainingKey"></param>
     /// <returns></returns>
     [Obsolete("Use TrainingDefinitionSO.GetKeyFromMode instead")]
-    public static bool IsSurvival(TrainingKey trainingKey)
+    public static bool IsSurvival(this TrainingKey trainingKey)
     {
         return trainingKey.ToString().Contains(SURVIVAL_KEYWORD);
     }
 
-    public static TaskModes GetTaskMode(TrainingKey trainingKey)
+    public static TaskModes GetTaskMode(this TrainingKey trainingKey)
     {
         return IsSurvival(trainingKey) ? TaskModes.SURVIVAL : TaskModes.TRAINING;
     }
@@ -803,7 +803,7 @@ public static class EasingUtil
             System.Globalization.UnicodeCategory.NonSpacingMark).ToArray());
     }
 
-    public static string CombineStats(int value, int total)
+    public static string CombineStats(this int value, int total)
     {
         return value.ToString() + "/" + total.ToString();
     }

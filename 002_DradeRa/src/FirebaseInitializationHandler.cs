@@ -3,7 +3,6 @@ using Firebase.Auth;
 using Firebase.Firestore;
 using System.Threading.Tasks;
 using UnityEngine;
-using UnityEngine.SocialPlatforms.Impl;
 
 public static class FirebaseInitializationHandler
 {

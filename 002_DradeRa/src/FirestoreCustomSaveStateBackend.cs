@@ -1,5 +1,4 @@
 using Firebase.Firestore;
-using FS_Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
-using Tooltip = BehaviorDesigner.Runtime.Tasks.TooltipAttribute;
+using TooltipAttribute = BehaviorDesigner.Runtime.Tasks.TooltipAttribute;
 
 [TaskName("Get Basic AimHandler And Ability")]
 [TaskCategory("JalteLio/Getters")]

@@ -223,9 +223,9 @@ public class HUDController : HUDControllerParent
         _deviationVisualizer.Initialize(_championController.AttackDeviation, _attackVisualizer);
         
 
-        // Autoattacks count as allowed unless the champion may only target the Player validation
-        // class. The statistics button and panels follow this.
-        bool autoattacksAllowed = (ActorsTargetValidation)_championController.GetActorValidation() != ActorsTargetValidation.Player;
+        // Autoattacks count as allowed unless the player's target validation allows no actor
+        // type. The statistics button and panels follow this.
+        bool autoattacksAllowed = ActorsTargetValidation.Player.GetActorValidation() != ActorType.None;
 
         if (_aaStatisticsToggleButton != null)
         {

@@ -963,7 +963,7 @@ public static class InputManager
     #region Action Group Variables
     private static readonly List<ActionGroup> actionGroups = new List<ActionGroup>()
         {
-            new ActionGroup(ActionGroupID.Chat,
+            new ActionGroup(ActionGroupID.Menus,
                             new List<KeyAction>()
                             {
                                (KeyAction.evtEnterChatOptions)
@@ -978,7 +978,7 @@ public static class InputManager
                                 (KeyAction.evtCastSpell4)
                             }
                             ),
-            new ActionGroup(ActionGroupID.Avatar,
+            new ActionGroup(ActionGroupID.Abilities,
                             new List<KeyAction>()
                             {
                                 (KeyAction.evtCastAvatarSpell1),
@@ -997,22 +997,22 @@ public static class InputManager
                                 (KeyAction.evtUseVisionItem)
                             }
                             ),
-            new ActionGroup(ActionGroupID.Cameras,
+            new ActionGroup(ActionGroupID.Camera,
                             new List<KeyAction>()
                             {
-                                (KeyAction.evtCameraSelectPlayer),
+                                (KeyAction.evtCameraSnap),
                                 (KeyAction.evtCameraZoomIn),
                                 (KeyAction.evtCameraZoomOut),
-                                (KeyAction.evtCameraLockPlayer),
-                                (KeyAction.evtCameraPanRight),
-                                (KeyAction.evtCameraPanLeft),
-                                (KeyAction.evtCameraPanUp),
-                                (KeyAction.evtCameraPanDown),
+                                (KeyAction.evtCameraLockToggle),
+                                (KeyAction.evtScrollRight),
+                                (KeyAction.evtScrollLeft),
+                                (KeyAction.evtScrollUp),
+                                (KeyAction.evtScrollDown),
                                 (KeyAction.evtCameraPanRightKeyHold),
                                 (KeyAction.evtCameraPanLeftKeyHold),
                                 (KeyAction.evtCameraPanUpKeyHold),
                                 (KeyAction.evtCameraPanDownKeyHold),
-                                (KeyAction.evtCameraPanControlled),
+                                (KeyAction.evtDragScrollLock),
                                 (KeyAction.evtCameraZoomInMouseScroll),
                                 (KeyAction.evtCameraZoomOutMouseScroll),
                                 (KeyAction.evtCameraCycleAllies),
@@ -1020,7 +1020,7 @@ public static class InputManager
                                 (KeyAction.evtCameraSkillshotToggle)
                             }
                             ),
-            new ActionGroup(ActionGroupID.Attack,
+            new ActionGroup(ActionGroupID.Mouse,
                             new List<KeyAction>()
                             {
                                 (KeyAction.evtPushAttackKey),
@@ -1029,13 +1029,13 @@ public static class InputManager
                                 (KeyAction.evtPlayerAttackMoveClick)
                             }
                             ),
-            new ActionGroup(ActionGroupID.GameActions,
+            new ActionGroup(ActionGroupID.Others,
                             new List<KeyAction>()
                             {
-                                (KeyAction.evtToggleFPSVisibility),
-                                (KeyAction.evtLockCursor),
+                                (KeyAction.evtToggleFPSAndLatency),
+                                (KeyAction.evtToggleMouseClip),
                                 (KeyAction.evtTakeScreenshot),
-                                (KeyAction.evtPlayerInfoClick)
+                                (KeyAction.evtTogglePlayerStats)
                             }
                             )
         };
@@ -1057,19 +1057,19 @@ public static class InputManager
         { KeyAction.evtUseItem5, new KeyCast(KeyAction.evtUseItem5, new KeyBind(KeyCode.Alpha5)) },
         { KeyAction.evtUseItem6, new KeyCast(KeyAction.evtUseItem6, new KeyBind(KeyCode.Alpha6)) },
         { KeyAction.evtUseVisionItem, new KeyCast(KeyAction.evtUseVisionItem) },
-        { KeyAction.evtCameraSelectPlayer, new KeyCast(KeyAction.evtCameraSelectPlayer, new KeyBind(KeyCode.Space)) },
+        { KeyAction.evtCameraSnap, new KeyCast(KeyAction.evtCameraSnap, new KeyBind(KeyCode.Space)) },
         { KeyAction.evtCameraZoomIn, new KeyCast(KeyAction.evtCameraZoomIn, new KeyBind(KeyCode.Less)) },
         { KeyAction.evtCameraZoomOut, new KeyCast(KeyAction.evtCameraZoomOut, new KeyBind(KeyCode.Greater)) },
-        { KeyAction.evtCameraLockPlayer, new KeyCast(KeyAction.evtCameraLockPlayer, new KeyBind(KeyCode.Y)) },
-        { KeyAction.evtCameraPanRight, new KeyCast(KeyAction.evtCameraPanRight, new KeyBind(KeyCode.RightArrow)) },
-        { KeyAction.evtCameraPanLeft, new KeyCast(KeyAction.evtCameraPanLeft, new KeyBind(KeyCode.LeftArrow)) },
-        { KeyAction.evtCameraPanUp, new KeyCast(KeyAction.evtCameraPanUp, new KeyBind(KeyCode.UpArrow)) },
-        { KeyAction.evtCameraPanDown, new KeyCast(KeyAction.evtCameraPanDown, new KeyBind(KeyCode.DownArrow)) },
+        { KeyAction.evtCameraLockToggle, new KeyCast(KeyAction.evtCameraLockToggle, new KeyBind(KeyCode.Y)) },
+        { KeyAction.evtScrollRight, new KeyCast(KeyAction.evtScrollRight, new KeyBind(KeyCode.RightArrow)) },
+        { KeyAction.evtScrollLeft, new KeyCast(KeyAction.evtScrollLeft, new KeyBind(KeyCode.LeftArrow)) },
+        { KeyAction.evtScrollUp, new KeyCast(KeyAction.evtScrollUp, new KeyBind(KeyCode.UpArrow)) },
+        { KeyAction.evtScrollDown, new KeyCast(KeyAction.evtScrollDown, new KeyBind(KeyCode.DownArrow)) },
         { KeyAction.evtCameraPanRightKeyHold, new KeyCast(KeyAction.evtCameraPanRightKeyHold, new KeyBind(KeyCode.None)) },
         { KeyAction.evtCameraPanLeftKeyHold, new KeyCast(KeyAction.evtCameraPanLeftKeyHold, new KeyBind(KeyCode.None)) },
         { KeyAction.evtCameraPanUpKeyHold, new KeyCast(KeyAction.evtCameraPanUpKeyHold, new KeyBind(KeyCode.None)) },
         { KeyAction.evtCameraPanDownKeyHold, new KeyCast(KeyAction.evtCameraPanDownKeyHold, new KeyBind(KeyCode.None)) },
-        { KeyAction.evtCameraPanControlled, new KeyCast(KeyAction.evtCameraPanControlled, new KeyBind(KeyCode.Home)) },
+        { KeyAction.evtDragScrollLock, new KeyCast(KeyAction.evtDragScrollLock, new KeyBind(KeyCode.Home)) },
         { KeyAction.evtCameraZoomInMouseScroll, new KeyCast(KeyAction.evtCameraZoomInMouseScroll) },
         { KeyAction.evtCameraZoomOutMouseScroll, new KeyCast(KeyAction.evtCameraZoomOutMouseScroll) },
         { KeyAction.evtPlayerMoveClick, new KeyCast(KeyAction.evtPlayerMoveClick, new KeyBind(KeyCode.Mouse1)) },
@@ -1077,10 +1077,10 @@ public static class InputManager
         { KeyAction.evtPushAttackKeyHold, new KeyCast(KeyAction.evtPushAttackKeyHold, new KeyBind(KeyCode.LeftShift)) },
         { KeyAction.evtPlayerAttackMoveClick, new KeyCast(KeyAction.evtPlayerAttackMoveClick, new KeyBind(KeyCode.A)) },
         { KeyAction.evtPlayerSelectClick, new KeyCast(KeyAction.evtPlayerSelectClick, new KeyBind(KeyCode.Mouse0))},
-        { KeyAction.evtPlayerInfoClick, new KeyCast(KeyAction.evtPlayerInfoClick, new KeyBind(KeyCode.K)) },
-        { KeyAction.evtToggleFPSVisibility, new KeyCast(KeyAction.evtToggleFPSVisibility, new KeyBind(KeyCode.F)) },
+        { KeyAction.evtTogglePlayerStats, new KeyCast(KeyAction.evtTogglePlayerStats, new KeyBind(KeyCode.K)) },
+        { KeyAction.evtToggleFPSAndLatency, new KeyCast(KeyAction.evtToggleFPSAndLatency, new KeyBind(KeyCode.F)) },
         { KeyAction.evtTakeScreenshot, new KeyCast(KeyAction.evtTakeScreenshot, new KeyBind(KeyCode.F10)) },
-        { KeyAction.evtLockCursor, new KeyCast(KeyAction.evtLockCursor, new KeyBind(KeyCode.F11)) },
+        { KeyAction.evtToggleMouseClip, new KeyCast(KeyAction.evtToggleMouseClip, new KeyBind(KeyCode.F11)) },
         { KeyAction.evtEnterChatOptions, new KeyCast(KeyAction.evtEnterChatOptions, new KeyBind(KeyCode.Return)) },
     };
 
@@ -1116,8 +1116,8 @@ public static class InputManager
         { SpellSlotID.Spell2, KeyAction.evtCastSpell2 },
         { SpellSlotID.Spell3, KeyAction.evtCastSpell3 },
         { SpellSlotID.Spell4, KeyAction.evtCastSpell4 },
-        { SpellSlotID.Summoner1, KeyAction.evtCastAvatarSpell1 },
-        { SpellSlotID.Summoner2, KeyAction.evtCastAvatarSpell2 }
+        { SpellSlotID.SpellSlotD, KeyAction.evtCastAvatarSpell1 },
+        { SpellSlotID.SpellSlotF, KeyAction.evtCastAvatarSpell2 }
     };
     #endregion
 }

@@ -277,4 +277,22 @@ public enum KeyAction
     evtMoveLeft,
     evtMoveBackward,
     evtMoveRight,
+
+    // Own actions of the game's default key map
+    evtEnterChatOptions,
+    evtCameraZoomIn,
+    evtCameraZoomOut,
+    evtCameraPanRightKeyHold,
+    evtCameraPanLeftKeyHold,
+    evtCameraPanUpKeyHold,
+    evtCameraPanDownKeyHold,
+    evtCameraZoomInMouseScroll,
+    evtCameraZoomOutMouseScroll,
+    evtCameraCycleAllies,
+    evtCameraCycleEnemies,
+    evtCameraSkillshotToggle,
+    evtPushAttackKey,
+    evtPushAttackKeyHold,
+    evtTakeScreenshot,
+    evtSwitch360MoveClick,
 }

@@ -12,11 +12,11 @@ public struct KeyCast
     public bool smartCast;
     public bool ignoreAdditionalKeys;
 
-    public KeyCast(KeyAction keyAction, KeyBind firstKeyBind, KeyBind secondKeyBind, bool smartCast, bool ignoreAdditionalKeys = false)
+    public KeyCast(KeyAction keyAction, KeyBind? firstKeyBind = null, KeyBind? secondKeyBind = null, bool smartCast = false, bool ignoreAdditionalKeys = false)
     {
         this.keyAction = keyAction;
-        this.firstKeyBind = firstKeyBind;
-        this.secondKeyBind = secondKeyBind;
+        this.firstKeyBind = firstKeyBind ?? KeyBind.UnboundKey;
+        this.secondKeyBind = secondKeyBind ?? KeyBind.UnboundKey;
         this.smartCast = smartCast;
         this.ignoreAdditionalKeys = ignoreAdditionalKeys;
     }

@@ -9,7 +9,7 @@ public static class KeyMapHelperUI
     /// <summary>
     /// Shows the first binding if it is bound, else the second, else "N/A" with the action name.
     /// </summary>
-    public static string GetKeyAvailableActionUI(KeyAction keyAction, bool nextLineIfUnassigned, bool useSprites = true)
+    public static string GetKeyAvailableActionUI(KeyAction keyAction, bool nextLineIfUnassigned = true, bool useSprites = true)
     {
         string txt = "";
 

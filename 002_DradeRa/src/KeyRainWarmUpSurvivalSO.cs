@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Survival key-rain drill; the key percentage becomes a logarithmic value here while the timed

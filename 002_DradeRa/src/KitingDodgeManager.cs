@@ -135,12 +135,12 @@ public class KitingDodgeManager : MobaTrainingParent
 
         TrainingEndHandler = new LivesTrainingEndHandler(gameSo.trainingDefinition.lives, this);
         MistakeHandler = new MistakeHandler(this);
-        MistakeHandler.AddResponse(new AudioResponse(AudioSFX.MicrogameDamageReceived));
+        MistakeHandler.AddResponse(new AudioResponse(1));
         // The casts to LivesTrainingEndHandler rely on the handler assigned just above. Reorder
         // these lines and the casts fail.
         MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, (LivesTrainingEndHandler)TrainingEndHandler));
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse(0.64f));
-        MistakeHandler.AddResponse(new AudioResponse(AudioSFX.MicrogameDamageReceived));
+        MistakeHandler.AddResponse(new AudioResponse(1));
         MistakeHandler.AddResponse(new PlayerHealthPointsResponse((LivesTrainingEndHandler)TrainingEndHandler));
 
         // Melee spawning reads the ranged and melee progressions from this call, so it has to come

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Survival kiting drill; each plain float of the timed version becomes a logarithmic value under

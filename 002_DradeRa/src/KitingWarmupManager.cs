@@ -60,13 +60,13 @@ public class KitingWarmupManager : WarmupTrainingParent, ITargetSolver
             ProgressionTimer.StartProgression();
             _timer.StartTimer(_trainingDuration);
             OnTrainingStart?.Invoke();
-            TrainingState = TrainingState.Training;
+            cvv = TrainingState.Training;
         }
         
         protected override void UpdateTrainingState()
         {
             if (TrainingEndHandler.CheckFinalTraining())
-                TrainingState = TrainingState.End;
+                cvv = TrainingState.End;
 
             // Hits are ignored while a popup is open.
             if(PopupsManager.instance.currentPopup == null)
@@ -80,7 +80,7 @@ public class KitingWarmupManager : WarmupTrainingParent, ITargetSolver
         protected override void UpdateEndState()
         {
             DeleteAliveTargets();
-            TrainingState = TrainingState.None;
+            cvv = TrainingState.None;
             enabled = false;
             Destroy(PlayerOrb.gameObject);
             DeleteAliveTargets();

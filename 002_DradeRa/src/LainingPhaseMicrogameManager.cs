@@ -1,5 +1,4 @@
 using BehaviorDesigner.Runtime;
-using MIDEVIK;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -322,9 +321,9 @@ public class LainingPhaseMicrogameManager : MobaTrainingParent
         // Subscribe to ability misses - deduct gold when player misses
         foreach (AbilityType ability in System.Enum.GetValues(typeof(AbilityType)))
         {
-            // Only aimable abilities can be missed, so only they get a miss callback; All is
-            // skipped because it is a combined flag.
-            if (ability != AbilityType.All && _championPlayer.ChampionDataSo.AimAbilities.HasFlag(ability))
+            // Only aimable abilities can be missed, so only they get a miss callback; None is
+            // skipped because every mask has it.
+            if (ability != AbilityType.None && _championPlayer.ChampionDataSo.AimAbilities.HasFlag(ability))
             {
                 _championPlayer.SpellCasterManager.GetAbility(ability).AddCallbackOnMissedAbility(OnPlayerMissedAbility);
             }
@@ -442,7 +441,7 @@ public class LainingPhaseMicrogameManager : MobaTrainingParent
         foreach (AbilityType ability in System.Enum.GetValues(typeof(AbilityType)))
         {
             // Registers on the player's abilities, not the enemy's.
-            if (ability != AbilityType.All && _championPlayer.ChampionDataSo.AimAbilities.HasFlag(ability))
+            if (ability != AbilityType.None && _championPlayer.ChampionDataSo.AimAbilities.HasFlag(ability))
             {
                 // So these calls add enemy misses when the player's own abilities miss.
                 _championPlayer.SpellCasterManager.GetAbility(ability).AddCallbackOnMissedAbility(OnEnemyAIMissedAbility);

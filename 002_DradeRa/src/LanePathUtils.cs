@@ -185,7 +185,7 @@ public static class LanePathUtils
     /// If no entry matches, FirstOrDefault returns the default value, so this either yields
     /// Vector3.zero or throws, depending on whether RelevantPositionData is a struct or a class.
     /// </summary>
-    public static Vector3 GetRelevantPositionInLane(RelevantLanePosition relevantPos, Lane lane, MapSide side)
+    public static Vector3 GetRelevantPositionInLane(RelevantLanePosition relevantPos, Lane lane, MapSide side = MapSide.None)
     {
         return _relevantPositionsList
             .FirstOrDefault(pos => pos.lane == lane && pos.name == relevantPos && pos.mapSide == side)

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Linq;
-using UI.LastHitMicrogame;
 
 /// <summary>
 /// Drives the last-hit drill: waves come down one lane, and kills landed by the player count while
@@ -138,7 +137,7 @@ public class LastHitMicrogameManager : MobaTrainingParent
             // point is taken as the spawn.
             path = path.Reverse().ToArray();
         }
-        LanePathUtils.GetInitialPositionAndRotation(out _championInitPosition, out _championInitEuler, path[1], _side, _lane);
+        LanePathUtils.GetInitialPositionAndRotation(ref _championInitPosition, ref _championInitEuler, path[1], _side, _lane);
     }
 
     protected override void InitializeEnvironment()
@@ -202,7 +201,7 @@ public class LastHitMicrogameManager : MobaTrainingParent
         }
         _idleCounter.Play(_idleCounterSeconds);
         _timer.StartTimer(int.MaxValue);
-        State = TrainingState.Training;
+        cvv = TrainingState.Training;
         OnTrainingStart?.Invoke();
     }
 
@@ -211,7 +210,7 @@ public class LastHitMicrogameManager : MobaTrainingParent
     {
         if (TrainingEndHandler.CheckFinalTraining())
         {
-            State = TrainingState.End;
+            cvv = TrainingState.End;
             return;
         }
 
@@ -224,7 +223,7 @@ public class LastHitMicrogameManager : MobaTrainingParent
 
     protected override void UpdateEndState()
     {
-        State = TrainingState.None;
+        cvv = TrainingState.None;
         enabled = false;
         _championPlayer.ToIdle();
         DisableChampionInput();

@@ -103,7 +103,7 @@ public class LastHitWarmUp2Manager : WarmupTrainingParent, ITargetSolver
     protected override void UpdateStartState()
     {
         ProgressionTimer.StartProgression();
-        State = TrainingState.Training;
+        cvv = TrainingState.Training;
         _afterHitDelay = 1.5f;
         OnTrainingStart?.Invoke();
         _timer.StartTimer(_trainingDuration);
@@ -114,7 +114,7 @@ public class LastHitWarmUp2Manager : WarmupTrainingParent, ITargetSolver
     {
         if (TrainingEndHandler.CheckFinalTraining())
         {
-            State = TrainingState.End;
+            cvv = TrainingState.End;
             return;
         }
 
@@ -229,7 +229,7 @@ public class LastHitWarmUp2Manager : WarmupTrainingParent, ITargetSolver
 
     protected override void UpdateEndState()
     {
-        State = TrainingState.None;
+        cvv = TrainingState.None;
         enabled = false;
         _minionSpawner.StopSpawner();
         _minionSpawner.ClearEntites();

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Second last-hit drill: adds a spawn-area radius and click-spawn settings to the minion and

@@ -1,4 +1,3 @@
-using SpawnerEllerex;
 using UnityEngine;
 
 /// <summary>
@@ -75,7 +74,7 @@ public class LastHitWarmUpManager : WarmupTrainingParent,ITargetSolver
         ProgressionTimer.StartProgression();
         _timer.StartTimer( _trainingDuration);
         TrainingParent.OnTrainingStart?.Invoke();
-        CurrentState=TrainingParent.TrainingState.Training;
+        cvv=TrainingParent.TrainingState.Training;
     }
 
     protected override void UpdateTrainingState()
@@ -83,14 +82,14 @@ public class LastHitWarmUpManager : WarmupTrainingParent,ITargetSolver
         // The end check runs before hit checks, so no clicks are handled on the frame the drill
         // ends.
         if(TrainingEndHandler.CheckFinalTraining()){
-            CurrentState = TrainingParent.TrainingState.End;
+            cvv = TrainingParent.TrainingState.End;
         }else if(PopupsManager.instance.currentPopup==null){
             CheckForHits();
         }
     }
     protected override void UpdateEndState(){
         // The state is cleared and the component disabled first, so this end step runs only once.
-        CurrentState=TrainingState.None;
+        cvv=TrainingState.None;
         this.enabled=false;
         _targetSpawner.StopSpawner();
         // Targets are cleared before the results are set, so they cannot report hits or failures
@@ -119,7 +118,7 @@ public class LastHitWarmUpManager : WarmupTrainingParent,ITargetSolver
     public void AddSuccess(ETargetTypes targetType)
     {
         _resultData.resultsGeneral.hits++;
-        AudioManager.instance.PlayEffectUp(ActionSoundToPlay.Hit);
+        AudioManager.instance.PlayEffectUp(0);
         _hudController.UpdateParameter(ScoreType.Hit, _resultData.resultsGeneral.hits.ToString());
     }
 
@@ -130,7 +129,7 @@ public class LastHitWarmUpManager : WarmupTrainingParent,ITargetSolver
         // TriggerMistakeEvent comes before the HUD update; in survival mode it passes through
         // MistakeHandler, which cuts a life.
         TriggerMistakeEvent();
-        AudioManager.instance.PlayEffectUp(ActionSoundToPlay.Fail);
+        AudioManager.instance.PlayEffectUp(1);
         _hudController.UpdateParameter(ScoreType.Error, _resultData.resultsGeneral.failures.ToString());
     }
 

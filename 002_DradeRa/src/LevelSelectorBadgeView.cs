@@ -93,7 +93,7 @@ public class LevelSelectorBadgeView : MonoBehaviour, IPointerEnterHandler, IPoin
         }
     }
 
-    public void Show(TrainingProgressionRank rank, bool dimmed, int atLevel = 0)
+    public void Show(TrainingProgressionRank rank, bool dimmed = false, int atLevel = 0)
     {
         Rank = rank;
         gameObject.SetActive(true);

@@ -247,7 +247,7 @@ public class LevelSelectorSlotView : MonoBehaviour, IPointerEnterHandler, IPoint
                 break;
             case LevelSlotKind.NextRankBadge:
                 SetCircleVisible(false);
-                _inTrackBadge?.Show(slot.rank, earned: true, layer: 0);
+                _inTrackBadge?.Show(slot.rank, dimmed: false, atLevel: 0);
                 break;
             case LevelSlotKind.Level:
                 _inTrackBadge?.Hide();
@@ -481,7 +481,7 @@ public class LevelSelectorSlotView : MonoBehaviour, IPointerEnterHandler, IPoint
         }
 
         _pastRankShown = true;
-        _pastRankBadge.Show(Slot.rank, earned: false, layer: 0);
+        _pastRankBadge.Show(Slot.rank, dimmed: true, atLevel: 0);
         RectTransform rect = _pastRankBadge.RectTransform;
 
         rect.DOKill();

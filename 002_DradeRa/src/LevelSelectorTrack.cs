@@ -516,8 +516,8 @@ public class LevelSelectorTrack : MonoBehaviour
             }
 
             // Read off the render frame like the slots above.
-      var rail = LevelSelectorViewModel.RailAfter(level, RenderState.highestUnlockedLevel);
-            if (rail == RailLook.Hidden)
+      var rail = LevelSelectorViewModel.RailAfter(level);
+            if (rail == RailLook.None)
             {
                 ReleaseRail(level);
             }

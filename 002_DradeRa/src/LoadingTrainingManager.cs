@@ -54,7 +54,7 @@ public class LoadingTrainingManager : MonoBehaviour
         Debug.Log($">>>Loading: Has to play tutorial? -> {currentTrainingData.hasToPlayTutorial}");
         // No level data is needed when it is already present or the exercise has no levels;
         // otherwise LoadLevel clears the flag when done.
-        if (currentTrainingData.levelSO != null || currentTrainingData.trainingTitle.Leveling == TrainingTitle.LevelType.None)
+        if (currentTrainingData.levelSO != null || currentTrainingData.trainingTitle.Leveling == LevelingType.None)
             _levelIsNotLoaded = false;
         else
             LoadLevel();

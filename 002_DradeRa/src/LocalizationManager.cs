@@ -101,7 +101,7 @@ public class LocalizationManager
         // stays only in PlayerPrefs.
         if (PlayerDB.userData != null)
         {
-            PlayerDB.UpdateUserDataField("Language", languageSufix);
+            PlayerDB.UpdateUserDataField("language", languageSufix);
         }
 
         _localizedData = new Dictionary<string, string>();

@@ -10,7 +10,8 @@ public class MicrogameEnvironmentSetter : MonoBehaviour
     {
         FULL_MAP,
         MID_CIRCLE,
-        MID_SQUARE
+        MID_SQUARE,
+        NONE
     }
 
     public static MicrogameEnvironmentSetter Instance;

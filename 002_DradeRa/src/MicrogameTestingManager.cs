@@ -170,7 +170,7 @@ public class MicrogameTestingManager : MobaTrainingParent
         // int.MaxValue, together with the empty UpdateTrainingState, means this mode never ends by
         // itself.
         _timer.StartTimer( int.MaxValue);
-        _trainingState = TrainingState.Training;
+        cvv = TrainingState.Training;
 
         for (int i = 0; i < _enemyDummySpawnPositions.childCount; i++)
         {

@@ -108,7 +108,7 @@ public class MousePrecisionManager : WarmupTrainingParent, ITargetSolver
     {
         ProgressionTimer.StartProgression();
 
-        CurrentState = TrainingState.Training;
+        cvv = TrainingState.Training;
 
         OnTrainingStart?.Invoke();
 
@@ -122,7 +122,7 @@ public class MousePrecisionManager : WarmupTrainingParent, ITargetSolver
     {
         if (TrainingEndHandler.CheckFinalTraining())
         {
-            CurrentState = TrainingState.End;
+            cvv = TrainingState.End;
             return;
         }
 
@@ -137,7 +137,7 @@ public class MousePrecisionManager : WarmupTrainingParent, ITargetSolver
     {
         // The state is set to None first so the end work runs only once.
         enabled = false;
-        CurrentState = TrainingState.None;
+        cvv = TrainingState.None;
         basicSpawner.StopSpawner();
         basicSpawner.ClearEntites();
         _resultData.resultsGeneral.averageTime = AverageReactionTime();

@@ -108,14 +108,14 @@ public class OFFENSIVE_KITTINGWarmupManager : WarmupTrainingParent, ITargetSolve
         ProgressionTimer.StartProgression();
         _timer.StartTimer(_trainingDuration);
         OnTrainingStart?.Invoke();
-        TrainingState = TrainingState.Training;
+        cvv = TrainingState.Training;
     }
 
     protected override void UpdateTrainingState()
     {
         if (TrainingEndHandler.CheckFinalTraining())
         {
-            TrainingState = TrainingState.End;
+            cvv = TrainingState.End;
             return;
         }
 
@@ -134,7 +134,7 @@ public class OFFENSIVE_KITTINGWarmupManager : WarmupTrainingParent, ITargetSolve
 
     protected override void UpdateEndState()
     {
-        TrainingState = TrainingState.None;
+        cvv = TrainingState.None;
         enabled = false;
         _spawner.StopSpawner();
         _spawner.ClearEntites();

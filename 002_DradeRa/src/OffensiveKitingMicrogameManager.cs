@@ -115,7 +115,7 @@ public class OffensiveKitingMicrogameManager : MobaTrainingParent
     {
         if(!_triggeredFirstInputEvent)
         {
-            if (_championPlayer.GetState() != ActorStates.Idle ||
+            if (_championPlayer.GetState() != ActorStates.None ||
                 _championPlayer.GetMovementState() != ActorMovementStates.Idle)
             {
                 _spawnerEnemy.GetEnemy().GetComponent<FleeWhenPlayerInputAI>().onIdleToEvadeConditionEvent.Trigger();

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Timed offensive-kiting drill; targetLifeTime is an int here, so fractional lifetimes cannot be

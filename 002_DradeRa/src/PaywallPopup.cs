@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Threading.Tasks;
 using UnityEngine;
-using WeltaVia.Common;
 
 // Shared base for GetPremiumPopUp and FreeTrialPopUp: source/return metadata, the backend-owned
 // offer data, the plan refresh and the post-checkout processing state.

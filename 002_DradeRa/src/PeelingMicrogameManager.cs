@@ -128,7 +128,7 @@ public class PeelingMicrogameManager : MobaTrainingParent
         MistakeHandler.AddResponse(
             new LifeHudTextResponse(_hudController, (LivesTrainingEndHandler)TrainingEndHandler));
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse());
-        MistakeHandler.AddResponse(new AudioResponse(AudioFeedbackManager.MistakeType.TakeHit));
+        MistakeHandler.AddResponse(new AudioResponse(1));
     }
 
     /// <summary>
@@ -313,7 +313,7 @@ public class PeelingMicrogameManager : MobaTrainingParent
         _championPlayer.gameObject.AddComponent<HealthOverTimeModifier>()
             .SetParameters(_config.PlayerHealPerSecond.GetValue(), true, _config.HealingDelay);
         _championPlayer.gameObject.AddComponent<ChampionAutoReviver>()
-            .Initialize(CHAMPION_REVIVE_TIME);
+            .Initialize(CHAMPION_REVIVE_TIME, true);
     }
 
     private void SetupChampionMovement()

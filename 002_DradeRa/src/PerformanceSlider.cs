@@ -1,6 +1,4 @@
 using System.Collections;
-using Api.Providers;
-using EasyAuth;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -495,7 +495,7 @@ public static class PlayerDB
             if (snapshot.Exists)
             {
                 Dictionary<string, object> fs = snapshot.ToDictionary();
-                var raw = FSConverter.ToList("Favourites", fs, optional: true);
+                var raw = FSConverter.ToList("Favourites", fs, debugError: false);
                 foreach (var item in raw)
                 {
                     if (Enum.TryParse(item.ToString(), out TrainingKey key))
@@ -813,6 +813,7 @@ public static class PlayerDB
             await SubmitResult(trainingResult, fs);
             await SaveTrainingResultInDumpster(trainingResult, fs);
             await TrainingTracker.AddTraining(trainingResult);
+            await UpdateChallenges(ChallengeActivator.TrainingCompleted, trainingResult);
             Debug.Log($">>>Saved Result from training {trainingResult.trainingTitle.trainingKey} in database correctly.");
             result = true;
         }
@@ -1287,7 +1288,7 @@ public static class PlayerDB
     /// <param name="activator"></param>
     /// <param name="data"></param>
     /// <returns></returns>
-    public static async Task UpdateChallenges(ChallengeActivator activator, object data)
+    public static async Task UpdateChallenges(ChallengeActivator activator, object data = null)
     {
         bool control = false;
 

@@ -154,7 +154,7 @@ public class PlayerSphereWarmupAttack : MonoBehaviour
     {
         _attacking = newState;
         _autoAttackRangeRenderer.enabled = newState;
-        CursorController.instance.SetCursor(newState ? CursorSprite.AttackMove : CursorSprite.Normal);
+        CursorController.instance.SetCursor(newState ? CursorSprite.MoveAttack : CursorSprite.Default);
     }
 
     public void TargetDied(EnemySphereKitingWarmUp target)

@@ -172,7 +172,7 @@ public class PopupsManager : MonoBehaviour
     public BuildablePopUp OpenToastPopUp(string key, PopUpPriority popUpPriority = null)
         => OpenPopUp(PopUpFactory.CreatePopUp(PopUpsListSO.PopUpType.ToastPopUp, new PopUpContentData(key), popUpPriority)) as BuildablePopUp;
 
-    public BuildablePopUp OpenModalPopUp(string key, UnityEngine.Events.UnityAction[] unityActions)
+    public BuildablePopUp OpenModalPopUp(string key, params UnityEngine.Events.UnityAction[] unityActions)
     {
         // Modal uses default priority; actions map to its buttons by index.
         var popUp = OpenPopUp(PopUpFactory.CreatePopUp(PopUpsListSO.PopUpType.Modal, new PopUpContentData(key)));

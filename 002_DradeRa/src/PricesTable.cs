@@ -28,12 +28,12 @@ public class MonthlySubscriptionPriceData
         pricePerMonth = FSConverter.ToFloat(nameof(pricePerMonth), fs);
         interval = FSConverter.ToString(nameof(interval), fs);
         // Total price and discount are optional and read without logging when missing.
-        totalPrice = FSConverter.ToFloat(nameof(totalPrice), fs, log: false);
-        discount = FSConverter.ToFloat(nameof(discount), fs, log: false);
+        totalPrice = FSConverter.ToFloat(nameof(totalPrice), fs, debugError: false);
+        discount = FSConverter.ToFloat(nameof(discount), fs, debugError: false);
         url = FSConverter.ToString(nameof(url), fs);
         // A plan counts as enabled unless the field says otherwise; bestValue defaults to false.
-        enabled = FSConverter.ToBool(nameof(enabled), fs, true, log: false);
-        bestValue = FSConverter.ToBool(nameof(bestValue), fs, false, log: false);
+        enabled = FSConverter.ToBool(nameof(enabled), fs, true, debugError: false);
+        bestValue = FSConverter.ToBool(nameof(bestValue), fs, false, debugError: false);
         priceKey = FSConverter.ToString(nameof(priceKey), fs);
     }
 

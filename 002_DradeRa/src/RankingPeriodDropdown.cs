@@ -9,8 +9,8 @@ public class RankingPeriodDropdown : ButtonDropdown<LeaderBoardPeriod>
         base.Awake();
 
         // Each period is paired with the localization key of its label.
-        SetOptions((LeaderBoardPeriod.All, "COMMON.RANKING_PERIOD_ALL"),
+        SetOptions(new[] { (LeaderBoardPeriod.All, "COMMON.RANKING_PERIOD_ALL"),
                    (LeaderBoardPeriod.Month, "COMMON.RANKING_PERIOD_MONTH"),
-                   (LeaderBoardPeriod.Week, "COMMON.RANKING_PERIOD_WEEK"));
+                   (LeaderBoardPeriod.Week, "COMMON.RANKING_PERIOD_WEEK") });
     }
 }

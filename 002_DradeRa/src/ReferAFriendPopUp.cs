@@ -1,4 +1,3 @@
-using DATABASE_13.GameDataBase;
 using TMPro;
 using UnityEngine;
 

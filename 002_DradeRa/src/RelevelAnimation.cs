@@ -99,7 +99,7 @@ public class RelevelAnimation : MonoBehaviour
         _track.SetRenderState(before, this);
         // Following from the old top to itself over _startDelay holds the view still for the
         // pause; the glide starts only when this completes.
-        _tween = _track.Follow(_shownHighest, _shownHighest, _startDelay)
+        _tween = _track.Follow(_shownHighest, _shownHighest, _startDelay, Ease.Linear, null)
             .OnComplete(Glide);
     }
 

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using static AbilityData;
-using static TagInfo;
-using static UnitInfo;
-using static WebSocketManager;
 /// <summary>
 /// Results for the kiting mode: general, aim, dodge, attack and enemy champion figures, saved and
 /// loaded as one record.

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using static AbilityData;
-using static TagInfo;
-using static UnitInfo;
-using static WebSocketManager;
 /// <summary>
 /// Results for the last-hit mode: aim, dodge, last-hit and minion figures, saved and loaded as one
 /// record.

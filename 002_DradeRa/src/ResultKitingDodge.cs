@@ -1,4 +1,3 @@
-using MIDEVIK;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MIDEVIK;
 
 /// <summary>
 /// Result container for TrainingParent_LainingPhaseMicrogame.

@@ -1,4 +1,3 @@
-using resultsStatistics;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -334,7 +334,7 @@ public class ResultsCanvas : MonoBehaviour
         }
         TrainingProgressionOutcome outcome = _progressionOutcome.Value;
         AnalyticsUg.TaskAfterwardsDecision(
-            outcome.LeveledDown ? TaskFinishedState.LevelDownSelected : TaskFinishedState.LevelUpSelected,
+            outcome.LeveledDown ? TaskFinishedState.levelDown : TaskFinishedState.levelUp,
             _resultData.score, CanChangeLevels());
         // A deferred level down is applied here, only once the player picks it; other changes were
         // applied already.

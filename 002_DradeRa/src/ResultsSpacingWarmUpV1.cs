@@ -1,4 +1,3 @@
-using FirstSimFeedback.Results.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine.UI;
 using UnityEngine;
-using EnviroPitcher;
 
 public class ResultsXpDisplayer : MonoBehaviour
 {

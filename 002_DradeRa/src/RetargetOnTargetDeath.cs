@@ -67,7 +67,7 @@ public class RetargetOnTargetDeath : MonoBehaviour
 
         // A projectile that is no longer in flight, or whose target was already struck, keeps its
         // course and is not redirected.
-        if (_projectile.ProjectileState != ProjectileState.Launched ||
+        if (_projectile.ProjectileState != ProjectileState.Travelling ||
             _projectile.HasActorBeenHit(deadTarget))
         {
             return;

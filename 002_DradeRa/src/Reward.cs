@@ -9,7 +9,7 @@ public class Reward
   public readonly RewardType type;
   public string value;
 
-  public Reward(RewardType type, object value)
+  public Reward(RewardType type, object value = null)
   {
     this.type = type;
     if (value != null)
@@ -27,7 +27,7 @@ public class Reward
     {
       switch (type)
       {
-        case RewardType.Champion_Random:
+        case RewardType.Champion:
         case RewardType.Champion_Selectable:
           {
             availableValues = AvailableChampionsValues();
@@ -96,7 +96,7 @@ public class Reward
           PlayerDB.AddXp(int.Parse(value));
         }
         break;
-      case RewardType.Champion_Random:
+      case RewardType.Champion:
       case RewardType.Champion_Selectable:
         {
           ChampionManager.UnlockChampion(value);

@@ -88,8 +88,8 @@ public class RewardItem : MonoBehaviour
             // whatever the panel already showed.
             switch (reward.type)
             {
-                case RewardType.CHAMPION:
-                case RewardType.LEGENDARY_CHAMPION:
+                case RewardType.Champion:
+                case RewardType.Champion_Selectable:
                     int championKey = (int)ChampionManager.GetChampionKey(reward.value);
                     _rewardImage.sprite = _championSpriteList.GetSprite(championKey);
                     _rewardValueText.text = LocalizationManager.instance.GetLocalizedValue("CHAMPION." + reward.value.ToUpper()).ToUpper();
@@ -158,8 +158,8 @@ public class RewardItem : MonoBehaviour
 
             switch (reward.type)
             {
-                case RewardType.CHAMPION:
-                case RewardType.LEGENDARY_CHAMPION:
+                case RewardType.Champion:
+                case RewardType.Champion_Selectable:
                         _rewardValueText.text = LocalizationManager.instance.GetLocalizedValue("CHAMPION." + reward.value.ToUpper());
                     break;
             }

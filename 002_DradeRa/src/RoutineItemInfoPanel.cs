@@ -1,8 +1,5 @@
 using System;
-using LightSide;
-using NaughtyAttributes;
 using TMPro;
-using UI.Menus;
 using UnityEngine;
 using UnityEngine.UI;
 

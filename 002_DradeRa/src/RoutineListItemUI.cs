@@ -1,5 +1,4 @@
 using System;
-using UI.Menus;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;

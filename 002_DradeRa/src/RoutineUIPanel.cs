@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UI.Menus;
 
 /// <summary>
 /// Builds the list for one day: pending items first, then an optional separator, then resolved

@@ -85,7 +85,7 @@ public class ShapeVisualFitter : MonoBehaviour {
         foreach ((LocalAxis axis, ShapeAxisFit fit) in governed) {
             float measurement = GetMeasurement(shape, fit.Follows);
 
-            if (fit.Mode == AxisFitMode.Size) {
+            if (fit.Mode == AxisFitMode.Scale) {
                 ScaleEveryPart((int)axis, measurement);
             }
             else {
@@ -109,7 +109,7 @@ public class ShapeVisualFitter : MonoBehaviour {
     /// Axes that are not governed are dropped here, so their scale and position are never touched.
     /// </summary>
     private List<(LocalAxis axis, ShapeAxisFit fit)> GetGovernedAxes() {
-        return new List<(LocalAxis, ShapeAxisFit)> {
+        return new List<(LocalAxis axis, ShapeAxisFit fit)> {
             (LocalAxis.X, _x),
             (LocalAxis.Y, _y),
             (LocalAxis.Z, _z)

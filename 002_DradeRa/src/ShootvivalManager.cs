@@ -201,7 +201,7 @@ public class ShootvivalManager : MobaTrainingParent
         _minionSpawner.StartSpawner(float.MaxValue);
 
         TrainingParent.OnTrainingStart?.Invoke();
-        _state = TrainingParent.TrainingState.Training;
+        cvv = TrainingParent.TrainingState.Training;
     }
 
     protected override void UpdateTrainingState()
@@ -209,7 +209,7 @@ public class ShootvivalManager : MobaTrainingParent
         // Survival never ends here; it ends from the champion's death event.
         if ((TrainingEndHandler.CheckFinalTraining() && !_isSurvival))
         {
-            _state = TrainingParent.TrainingState.End;
+            cvv = TrainingParent.TrainingState.End;
         }
     }
 
@@ -217,7 +217,7 @@ public class ShootvivalManager : MobaTrainingParent
     {
         // Disabling the manager stops further state updates, so EndTraining runs once in each
         // path.
-        _state = TrainingParent.TrainingState.None;
+        cvv = TrainingParent.TrainingState.None;
         enabled = false;
         
         DisableChampionInput();

@@ -298,7 +298,7 @@ public class SmiteMicrogameManager : MobaTrainingParent
         _combo++;
         _resultData.resultsGeneral.hits++;
         if (_combo > _resultData.resultsGeneral.maxCombo) _resultData.resultsGeneral.maxCombo = _combo;
-        AudioManager.instance.PlayEffectUp(Sounds.SpellSlots.SmiteIcon);
+        AudioManager.instance.PlayEffectUp(0);
         UpdateHUD();
     }
 
@@ -306,7 +306,7 @@ public class SmiteMicrogameManager : MobaTrainingParent
     {
         _combo = 0;
         _resultData.resultsGeneral.failures++;
-        AudioManager.instance.PlayEffectUp(Sounds.Drag.Failure);
+        AudioManager.instance.PlayEffectUp(1);
         TriggerMistakeEvent();
         UpdateHUD();
         // The target is made immune and the round advances after a delay. This only happens if the

@@ -51,7 +51,7 @@ public class SmiteMicrogameTarget : Actor
     public override void ToDie()
     {
         base.ToDie();
-        AudioManager.instance.PlayEffectUp(Sounds.SpellCast.SmiteCast);
+        AudioManager.instance.PlayEffectUp(0);
     }
     
     #endregion

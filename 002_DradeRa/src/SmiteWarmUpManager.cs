@@ -153,7 +153,7 @@ public class SmiteWarmUpManager : WarmupTrainingParent, ITargetSolver
     public void OnFailure()
     {
         _resultData.resultsGeneral.failures++;
-        AudioManager.instance.PlayEffectUp(Sounds.Drag.Failure);
+        AudioManager.instance.PlayEffectUp(1);
         _hudController.UpdateParameter(ScoreType.Error, _resultData.resultsGeneral.failures.ToString());
         TriggerMistakeEvent();
         // In survival a failed round is not counted, so the round counter reflects successes only.
@@ -164,7 +164,7 @@ public class SmiteWarmUpManager : WarmupTrainingParent, ITargetSolver
     public void OnSuccess()
     {
         _resultData.resultsGeneral.hits++;
-        AudioManager.instance.PlayEffectUp(Sounds.SpellSlots.SmiteIcon);
+        AudioManager.instance.PlayEffectUp(0);
         _hudController.UpdateParameter(ScoreType.Hit, _resultData.resultsGeneral.hits.ToString());
         
         NextRound();

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using FullSerializer;
 
 /// <summary>
 /// Smite drill; unlike the others its fields carry defaults (5-second duration, 10000 enemy health,

@@ -181,7 +181,7 @@ public static class SoftwareURLs
         {
             return defaultUrl;
         }
-        return FSConverter.ToString(field, doc.ToDictionary(), defaultUrl, log: false);
+        return FSConverter.ToString(field, doc.ToDictionary(), defaultUrl, debugError: false);
     }
 
     

@@ -71,8 +71,8 @@ public class SpacingTopAIDefinition : IFSSerializable
 /// </summary>
 public class SpacingTopProgressionAIDefinition : IFSSerializable
 {
-    public IntLogaritmic distanceToCastAbility = new IntLogaritmic(180, 0.5f);
-    public FloatLogaritmic enemyAbilityCooldown = new FloatLogaritmic(6, -0.5f);
+    public IntLogaritmic distanceToCastAbility = new IntLogaritmic(180, 0.5f, 0);
+    public FloatLogaritmic enemyAbilityCooldown = new FloatLogaritmic(6, -0.5f, 0);
     public IntLogaritmic enemyMovementSpeed = new IntLogaritmic(360, 10, 1);
     public FloatLogaritmic skillshotOffsetArea = new FloatLogaritmic(0.1f);
 

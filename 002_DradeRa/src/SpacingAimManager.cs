@@ -153,7 +153,7 @@ public class SpacingAimManager : MobaTrainingParent
         // lowers player health through the lives handler.
         MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, livesHandler));
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse());
-        MistakeHandler.AddResponse(new AudioResponse(AudioType.DamageReceived));
+        MistakeHandler.AddResponse(new AudioResponse(1));
         MistakeHandler.AddResponse(new PlayerHealthPointsResponse(livesHandler));
 
         TrainingEndHandler = livesHandler;
@@ -486,7 +486,7 @@ public class SpacingAimManager : MobaTrainingParent
             
             OnTrainingStart?.Invoke();
             
-            _state = TrainingState.Training;
+            cvv = TrainingState.Training;
         }
     }
 
@@ -495,7 +495,7 @@ public class SpacingAimManager : MobaTrainingParent
         // In survival this never ends the round; it ends through the player's OnActorDead instead.
         if (TrainingEndHandler.CheckFinalTraining() && !_isSurvival)
         {
-            _state = TrainingState.End;
+            cvv = TrainingState.End;
             return;
         }
     }
@@ -504,10 +504,10 @@ public class SpacingAimManager : MobaTrainingParent
     {
         // The guard makes EndTraining run only once, even though both the death event and the end
         // state can call it.
-        if (_state == TrainingState.None)
+        if (cvv == TrainingState.None)
             return;
 
-        _state = TrainingState.None;
+        cvv = TrainingState.None;
         
         // Turning the component off stops the per-frame state updates.
         enabled = false;
@@ -658,7 +658,7 @@ public class SpacingAimManager : MobaTrainingParent
 
         // Input comes back only if the countdown is over and the round is in progress, so resuming
         // during the countdown or after the end keeps the player frozen.
-        if (_hudController.GetCurrentCountdownSeconds() <= 0 && _state == TrainingState.Training)
+        if (_hudController.GetCurrentCountdownSeconds() <= 0 && cvv == TrainingState.Training)
             EnableChampionInput();
     }
 

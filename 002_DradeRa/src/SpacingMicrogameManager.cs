@@ -121,7 +121,7 @@ public class SpacingMicrogameManager : MobaTrainingParent
         MistakeHandler = new MistakeHandler(this);
         MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, livesTrainingEndHandler));
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse());
-        MistakeHandler.AddResponse(new AudioResponse(AudioManager.SFXSound.CadenceWhenPlayerLifeDown));
+        MistakeHandler.AddResponse(new AudioResponse(1));
         MistakeHandler.AddResponse(new PlayerHealthPointsResponse(livesTrainingEndHandler));
 
         TrainingEndHandler = livesTrainingEndHandler;
@@ -395,7 +395,7 @@ public class SpacingMicrogameManager : MobaTrainingParent
         if (_hudController.GetCurrentCountdownSeconds() <= 0)
         {
             TrainingParent.OnTrainingStart?.Invoke();
-            _state = TrainingState.Training;
+            cvv = TrainingState.Training;
         }
     }
 
@@ -404,7 +404,7 @@ public class SpacingMicrogameManager : MobaTrainingParent
         // Survival never ends here; it ends through the champion's death.
         if (TrainingEndHandler.CheckFinalTraining() && !_isSurvival)
         {
-            _state = TrainingState.End;
+            cvv = TrainingState.End;
         }
     }
 
@@ -412,11 +412,11 @@ public class SpacingMicrogameManager : MobaTrainingParent
     {
         // The guard stops a second call, such as death followed by the end state, from destroying
         // the enemy twice.
-        if(_state == TrainingState.None)
+        if(cvv == TrainingState.None)
         {
             return;
         }
-        _state = TrainingState.None;
+        cvv = TrainingState.None;
         enabled = false;
         DisableChampionInput();
         _timer.StopTimer();
@@ -478,7 +478,7 @@ public class SpacingMicrogameManager : MobaTrainingParent
         Time.timeScale = 1;
         // Input returns only during active training, so resuming a pause during the countdown
         // cannot move the player early.
-        if (_hudController.GetCurrentCountdownSeconds() <= 0 && _state == TrainingState.Training)
+        if (_hudController.GetCurrentCountdownSeconds() <= 0 && cvv == TrainingState.Training)
         {
             EnableChampionInput();
         }

@@ -34,7 +34,7 @@ public class SpacingSurvivalSO : TrainingParentSO
 
     public IntLogaritmic playerSpeed = new IntLogaritmic(370);
 
-    public FloatLogaritmic walkableDistance = new FloatLogaritmic(500, -0.1f);
+    public FloatLogaritmic walkableDistance = new FloatLogaritmic(500, -0.1f, 0);
     /// <summary>
     /// Each key is added once with Dictionary.Add, so a nested definition writing the same key as
     /// another would throw here.

@@ -116,7 +116,7 @@ public class SpacingTopMicrogameManager : MobaTrainingParent
         // screen edge and plays audio before health is applied.
         MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, (LivesTrainingEndHandler)TrainingEndHandler));
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse());
-        MistakeHandler.AddResponse(new AudioResponse(MistakeSoundsTypes.DealingDamagePlayer));
+        MistakeHandler.AddResponse(new AudioResponse(1));
         MistakeHandler.AddResponse(new PlayerHealthPointsResponse((LivesTrainingEndHandler)TrainingEndHandler));
 
         _playerSpeed = spacingTopSo.playerSpeed;
@@ -338,7 +338,7 @@ public class SpacingTopMicrogameManager : MobaTrainingParent
     
     protected override void InitializeObstacles()
     {
-        MobaMapObstaclesManager.InstantiateObstacle(Lane.Top);
+        MobaMapObstaclesManager.InstantiateObstacle(Lane.Top, MapSide.None);
 
         // Obstacles are placed one _distanceFromObstacleToCenter back from each side's tier-one
         // turret position, facing along that side's lane direction.
@@ -357,7 +357,7 @@ public class SpacingTopMicrogameManager : MobaTrainingParent
                 _side.Opposite()));
         
         MobaMapObstaclesManager.InstantiateObstacle(
-            ObstacleType.Obstacle,
+            "Obstacle",
             postPositionLeft,
             postRotationLeft);
 
@@ -377,7 +377,7 @@ public class SpacingTopMicrogameManager : MobaTrainingParent
         );
 
         MobaMapObstaclesManager.InstantiateObstacle(
-            ObstacleType.Obstacle,
+            "Obstacle",
             postPositionRight,
             postRotationRight);
     }

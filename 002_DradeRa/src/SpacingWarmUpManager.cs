@@ -65,7 +65,7 @@ public class SpacingWarmUpManager : WarmupTrainingParent
         this.TrainingEndHandler = new TimerTrainingEndHandler(this._timer, this);
         this.MistakeHandler = new MistakeHandler(this);
         this.MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse());
-        this.MistakeHandler.AddResponse(new AudioResponse(JarvisVoice.Incorrecto));
+        this.MistakeHandler.AddResponse(new AudioResponse(1));
     }
 
     protected override void SetSurvivalProperties(TrainingParentSO trainingParentSo)
@@ -94,7 +94,7 @@ public class SpacingWarmUpManager : WarmupTrainingParent
         // above.
         this.MistakeHandler.AddResponse(new LifeHudTextResponse(this._hudController,(LivesTrainingEndHandler) this.TrainingEndHandler));
         this.MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse());
-        this.MistakeHandler.AddResponse(new AudioResponse(JarvisVoice.Incorrecto));
+        this.MistakeHandler.AddResponse(new AudioResponse(1));
     }
 
     protected override void UpdateStartState()
@@ -111,7 +111,7 @@ public class SpacingWarmUpManager : WarmupTrainingParent
             this._hudController.StopCountdown();
             this._player.EnableInput();
             this._spacingWarmUpEnemy.EnableMovement();
-            this.CurrentTrainingState = TrainingState.Training;
+            this.cvv = TrainingState.Training;
             OnTrainingStart?.Invoke();
         }
     }
@@ -121,7 +121,7 @@ public class SpacingWarmUpManager : WarmupTrainingParent
         // The distance check and the success timer still run on the frame that switches to End.
         if (this.TrainingEndHandler.CheckFinalTraining())
         {
-            this.CurrentTrainingState = TrainingState.End;
+            this.cvv = TrainingState.End;
         }
 
         CheckDistanceEnemyFromPlayer();
@@ -133,7 +133,7 @@ public class SpacingWarmUpManager : WarmupTrainingParent
     /// </summary>
     protected override void UpdateEndState()
     {
-        this.CurrentTrainingState = TrainingState.None;
+        this.cvv = TrainingState.None;
         this.enabled = false;
         SetResults(this._resultData);
         this._player.enabled = false;
@@ -248,7 +248,7 @@ public class SpacingWarmUpManager : WarmupTrainingParent
         Time.timeScale = 1;
         // Input comes back only if training had already begun, so a resume during the countdown
         // does not free the player early.
-        if (this._hudController.GetCurrentCountdownSeconds() <= 0 && CurrentTrainingState == TrainingState.Training)
+        if (this._hudController.GetCurrentCountdownSeconds() <= 0 && cvv == TrainingState.Training)
         {
             this._player.EnableInput();
         }

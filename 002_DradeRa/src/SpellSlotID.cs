@@ -1,8 +1,12 @@
 /// <summary>
-/// The two summoner spell slots.
+/// The two summoner spell slots, then the four ability slots.
 /// </summary>
 public enum SpellSlotID
 {
     SpellSlotD,
-    SpellSlotF
+    SpellSlotF,
+    Spell1,
+    Spell2,
+    Spell3,
+    Spell4
 }

@@ -50,7 +50,7 @@ public class SphereQuad : BaseClickTarget, IClickableTarget
         // and removed, so each sphere yields exactly one outcome.
         if(transform.position.y < -4.9f)
         {
-            ddu.AddFailure(ETargetTypes.Key, EFailureType.Disappear);
+            _targetSolver.AddFailure(ETargetTypes.Key, EFailureType.Disappear);
             Remove();
             return; 
         }
@@ -90,7 +90,7 @@ public class SphereQuad : BaseClickTarget, IClickableTarget
             InitializeSphere((WU0SphereProgressionDefinition)sphereProperties);
         }
 
-        ddu = warmUpManager;
+        _targetSolver = warmUpManager;
         _background.color = sphereInfo.color;
         _frame.color = sphereInfo.color;
         _glow.color = sphereInfo.color;
@@ -185,9 +185,9 @@ public class SphereQuad : BaseClickTarget, IClickableTarget
     {
         // Any key press ends the sphere, whether or not it was correct.
         if (keyAction == key && GetInCollectionSpace())
-			ddu.AddSuccess(ETargetTypes.Key);
+			_targetSolver.AddSuccess(ETargetTypes.Key);
         else
-            ddu.AddFailure(ETargetTypes.Key, EFailureType.Missclick);
+            _targetSolver.AddFailure(ETargetTypes.Key, EFailureType.Missclick);
         Remove();
     }
 

@@ -15,7 +15,7 @@ public class StateChasingLocation : AMovementState {
     private readonly ActorMovementHandler _actorMovementHandler;
     
     public StateChasingLocation(Actor owner, Vector3 targetPosition, AState stateAfterReaching, float distance)
-        : base(owner, excludeStates: new() { ActorMovementStates.MAX }) {
+        : base(owner, statesTo: new() { ActorMovementStates.MAX }) {
         _targetPosition = targetPosition;
         _stateAfterReaching = stateAfterReaching;
         // Stored squared so the range check can compare against sqrMagnitude without a square
@@ -37,7 +37,7 @@ public class StateChasingLocation : AMovementState {
         {
             // Movement is stopped without switching to idle so the follow-up state set next is not
             // overwritten.
-            _owner.ToStopMovement(setIdleState: false);
+            _owner.ToStopMovement();
             _owner.SetState(_stateAfterReaching);
             return;
         }

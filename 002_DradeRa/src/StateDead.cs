@@ -14,7 +14,7 @@ public class StateDead : AState
     {
         // Buffs are cleared first so no buff keeps acting on the actor after death.
         _owner.BuffManager.RemoveAllBuffs();
-        _owner.ToStopMovement(setIdleState: false);
+        _owner.ToStopMovement();
         _pathfinder.DeactivatePathfinder();
         _owner.AnimatorController?.OnDeath();
         

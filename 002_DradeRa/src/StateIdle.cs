@@ -12,7 +12,7 @@ public class StateIdle : AMovementState {
     /// </summary>
     private bool _shouldResetPath;
     
-    public StateIdle(Actor owner, bool shouldResetPath = true) : base(owner, excludeStates: new() { ActorMovementStates.MAX }) {
+    public StateIdle(Actor owner, bool shouldResetPath = true) : base(owner, statesTo: new() { ActorMovementStates.MAX }) {
         _shouldResetPath = shouldResetPath;
         _pathfinder = _owner.Pathfinder;
         _actorMovementHandler = new ActorMovementHandler(_owner, _pathfinder);

@@ -7,7 +7,7 @@ public class StateNone : AState
 {
     public override ActorStates State => ActorStates.None;
     
-    public StateNone(Actor owner) : base(owner, excludeStates: new() { ActorStates.MAX }) { }
+    public StateNone(Actor owner) : base(owner, statesTo: new() { ActorStates.MAX }) { }
 
     public override void OnEnterState() {
         _owner.AnimatorController?.OnActorStateChanged(ActorStates.None);

@@ -45,7 +45,7 @@ public class StateWalking : AMovementState, IMovingState {
 
     private void NextState() {
         // Stops without forcing idle, leaving the next state to ToStopMovement.
-        _owner.ToStopMovement(setIdleState: false);
+        _owner.ToStopMovement();
     }
 
     public void UpdateDestination(Vector3 destination) {

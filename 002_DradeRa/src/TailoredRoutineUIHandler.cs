@@ -1,6 +1,3 @@
-using Coffee.UIExtensions;
-using LightSide;
-using UI.Menus;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,7 +30,7 @@ public class TailoredRoutineUIHandler : MonoBehaviour
         _evaluateMeButton.onClick.AddListener(OpenEvaluationConfirmPanel);
         // Every configuration button shares one confirm handler and the same tooltip.
         _configurationButtons.ForEach(x => x.onClick.AddListener(OpenConfigurationConfirmPanel));
-        _configurationButtons.ForEach(x => TooltipFactory.CreateTooltip(x, new TooltipConfiguration(30,400), ROUTINE_CONFIG_TOOLTIP_TITLE_KEY, ROUTINE_CONFIG_TOOLTIP_DESCRIPTION_KEY));
+        _configurationButtons.ForEach(x => TooltipFactory.CreateTooltip(x, new TooltipConfiguration { offset = new Vector2(0, 30), textWidth = 400 }, ROUTINE_CONFIG_TOOLTIP_TITLE_KEY, ROUTINE_CONFIG_TOOLTIP_DESCRIPTION_KEY));
         TooltipFactory.CreateTooltip(_evaluateMeButton, new TooltipConfiguration(), PERFORM_EVALUATION_TOOLTIP_TITLE_KEY, PERFORM_EVALUATION_TOOLTIP_DESCRIPTION_KEY);
     }
 

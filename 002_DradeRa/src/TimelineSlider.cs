@@ -1,10 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Api.Environment;
-using Api.Providers;
-using Api.Runtime.Environment;
-using EasyAuth;
 using UnityEngine;
 using UnityEngine.UI;
 

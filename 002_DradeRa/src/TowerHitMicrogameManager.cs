@@ -41,7 +41,7 @@ public class TowerHitMicrogameManager : LastHitMicrogameManager
         // it was set just above.
         MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, TrainingEndHandler as LivesTrainingEndHandler));
         MistakeHandler.AddResponse(new RedScreenEdgeFeedbackResponse());
-        MistakeHandler.AddResponse(new AudioResponse((int)ESkillResponses.Mistake));
+        MistakeHandler.AddResponse(new AudioResponse(1));
         MistakeHandler.AddResponse(new PlayerHealthPointsResponse(TrainingEndHandler as LivesTrainingEndHandler));
 
         InstantiateLastTowerOfLane(trainingSO.towerDefinition.GetTowerSO());
@@ -59,7 +59,7 @@ public class TowerHitMicrogameManager : LastHitMicrogameManager
         _waveController.AllySpawner.VoidAttackResultDelegate = OnActorLastHit;
 
         Vector3[] path = LanePathUtils.GetPathCompleteTerrain(_lane);
-        path = LanePathUtils.GetPathRangeArroundCenter(path);
+        path = LanePathUtils.GetPathRangeArroundCenter(path, 10);
         if (_side == MapSide.Red)
         {
             path = path.Reverse().ToArray();

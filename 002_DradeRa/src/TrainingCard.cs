@@ -69,7 +69,7 @@ public class TrainingCard : MonoBehaviour, ITrainingCard
         _baseCard?.SetTrainingCard(this);
 
         TrainingDefinitionSO def = TrainingDatabase.GetTraining(training);
-        TrainingTaskV2 task = def != null ? def.TaskV2 : TrainingTaskV2.TRAINING;
+        TrainingTaskV2 task = def != null ? def.TaskV2 : TrainingTaskV2._MAX;
         _cardColor = ColorPalette.GetTaskColor(task);
         _baseCard?.SetColor(_cardColor);
 

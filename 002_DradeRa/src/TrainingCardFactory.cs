@@ -151,7 +151,7 @@ public class TrainingCardFactory : MonoBehaviour
         bool trainingIsNew = TrainingStatus.IsTrainingNew(key) && !TutorialManager.IsTrainingTutorialDone(key);
         bool beta = TrainingStatus.IsTrainingBeta(key);
         bool trainingIsFeatured = TrainingStatus.IsTrainingFeatured(key);
-        bool hasCustomMode = EasingUtil.GetTaskMode(key) == TaskMode.Smooth &&
+        bool hasCustomMode = EasingUtil.GetTaskMode(key) == TaskModes.TRAINING &&
                              TrainingDatabase.HasCustomMode(key);
 
         if (hasCustomMode)
@@ -229,7 +229,7 @@ public class TrainingCardFactory : MonoBehaviour
         bool trainingIsNew = TrainingStatus.IsTrainingNew(trainingKey) && !TutorialManager.IsTrainingTutorialDone(trainingKey);
         bool beta = TrainingStatus.IsTrainingBeta(trainingKey);
         bool trainingIsFeatured = TrainingStatus.IsTrainingFeatured(trainingKey);
-        bool hasCustomMode = EasingUtil.GetTaskMode(trainingKey) == TaskMode.Smooth && 
+        bool hasCustomMode = EasingUtil.GetTaskMode(trainingKey) == TaskModes.TRAINING && 
                              TrainingDatabase.HasCustomMode(trainingKey);
 
         // Locks every paid card for non-subscribers. Free cards are never locked.

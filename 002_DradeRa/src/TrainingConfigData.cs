@@ -58,7 +58,7 @@ public class TrainingConfigData
             return GetLevelFromRank(userData.weeklyRoutineUserConfig.Rank);
         }
         LeagueRank currentLolRank = (LeagueRank)userData.lolRank;
-        if (currentLolRank != LeagueRank.NONE)
+        if (currentLolRank != LeagueRank.Unranked)
         {
             return GetLevelFromRank(currentLolRank);
         }
@@ -215,7 +215,7 @@ public class TrainingConfigData
     private void SetDefaultChampion()
     {
         TrainingTaskV2 trainingTask = trainingTitle.trainingTaskV2;
-        if (trainingTask == TrainingTaskV2.NONE || trainingTask == TrainingTaskV2._MAX)
+        if (trainingTask == TrainingTaskV2._MAX)
         {
             championSO = null;
             return;

@@ -29,7 +29,7 @@ public class TrainingConfigurationFactory : MonoBehaviour
         
         switch (EasingUtil.GetTaskMode(trainingConfig.trainingTitle.trainingKey))
         {
-            case TaskModes.TASK:
+            case TaskModes.TRAINING:
                 if (trainingConfig.trainingTitle.HasLevels)
                 {
                     // Weekly routine trainings get the locked level item in place of the editable

@@ -52,7 +52,7 @@ public class TrainingConfigurationPanel : MonoBehaviour
     {
         ConfigurationType configurationType = ConfigurationType.Standard;
         // Only GK0 gets the warm-up layout; every other task uses the standard one.
-        if(trainingData.trainingTitle.trainingTask == TrainingTask.GK0)
+        if(trainingData.trainingTitle.trainingTask == TrainingTask.Warmup)
             configurationType = ConfigurationType.WarmUp;
         
         ActivateCurrentConfigurationPanel(configurationType);

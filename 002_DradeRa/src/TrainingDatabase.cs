@@ -44,7 +44,7 @@ public static class TrainingDatabase
 
         // 4. Create Instance for Current State
         TrainingDefinitionSO instanceSO = Object.Instantiate(baseSO);
-        instanceSO.SetCurrentMode(isSurvival ? TaskModes.SURVIVAL : TaskModes.NORMAL);
+        instanceSO.SetCurrentMode(isSurvival ? TaskModes.SURVIVAL : TaskModes.TRAINING);
 
         return instanceSO;
     }

@@ -48,7 +48,7 @@ public class TrainingDefinitionSO : ScriptableObject
     [Tooltip("Define settings for specific modes here.")]
     private List<TrainingModes> _trainingModes = new List<TrainingModes>();
     // Hidden runtime state
-    private TaskModes _currentMode = TaskModes.NORMAL;
+    private TaskModes _currentMode = TaskModes.TRAINING;
 
     // Properties
     public string Key => _key;

@@ -294,7 +294,7 @@ public class TrainingDetailPanel : MonoBehaviour
         // mode. It is then forced to TRAINING when survival is unavailable, so a stored SURVIVAL
         // choice cannot leak into a training without it.
         _currentTaskMode = TrainingTypeSelector.GetLastPlayedMode(
-            baseKey.ToString(), defaultMode: TrainingTypeSelector.CurrentMode);
+            baseKey.ToString(), fallback: TrainingTypeSelector.CurrentMode);
         if (!hasSurvival) _currentTaskMode = TaskModes.TRAINING;
 
         ShowView(DetailView.Normal);

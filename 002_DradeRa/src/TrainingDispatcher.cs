@@ -76,7 +76,7 @@ public static class TrainingDispatcher
 
             // Survival queries fall back to Passive_Shootvival, and other queries to
             // Active_Landmines.
-            TrainingKey key = queryParameters.Survival ? TrainingKey.Passive_Shootvival : TrainingKey.Active_Landmines;
+            TrainingKey key = queryParameters.Survival ? TrainingKey.SHOOTVIVAL_V2_SURVIVAL : TrainingKey.SHOOTVIVAL_V2;
             filteredTrainings.Add(key);
             Debug.LogWarning(">>>TrainingDispatcher: Adding Shootvival as default training");
         }

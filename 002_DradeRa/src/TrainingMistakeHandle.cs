@@ -63,8 +63,7 @@ public class AudioResponse : ITrainingMistakeResponse
 
     public void ExecuteResponse()
     {
-        // The clip id passed to the constructor is not used; this sound always plays.
-        AudioManager.instance.PlayEffectUp(AudioID.eff_fx_ana_28);
+        AudioManager.instance.PlayEffectUp(_audioClipId);
     }
 }
 

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Collections.Concurrent;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using UnityEngine.Rendering;
 
 

@@ -1,4 +1,3 @@
-using EasyAuth;
 using UnityEngine;
 
 public class WeeklyRoutineTimelineSliderInitializer : MonoBehaviour, ITimelineSliderElementInitializer

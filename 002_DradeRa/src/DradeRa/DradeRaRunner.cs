@@ -166,7 +166,7 @@ namespace DradeRa
                         {
                             Debug.LogError($">>> DradeRaRunner: Value mapping error for '{capturedKey}': {ex.Message}");
                         }
-                    }, fireImmediately: true);
+                    }, invokeIfExists: true);
                 }
             }
 

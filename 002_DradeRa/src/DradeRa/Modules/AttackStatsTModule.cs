@@ -106,7 +106,7 @@ namespace DradeRa.Modules
             _attackHandler = null;
         }
 
-        public override IEnumerable<(string key, string value)> GetDebugInfo()
+        public override IEnumerable<(string, string)> GetDebugInfo()
         {
             int     total           = _attacksOptimized + _attacksCancelled;
             // Each average guards against dividing by zero. For example, a total optimization of

@@ -138,7 +138,7 @@ namespace DradeRa.Modules
             return base.GetTemplateOptionName(cfg, index);
         }
 
-        public override void PopulateExtraControls(DradeRa.Runtime.SettingsControlContext ctx)
+        public override void PopulateExtraControls(global::DradeRa.Runtime.SettingsControlContext ctx)
         {
             base.PopulateExtraControls(ctx);
 
@@ -154,7 +154,7 @@ namespace DradeRa.Modules
                 System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             if (fi == null) return;
             ctx.AddGroupHeader("Champion");
-            var fieldInfo = new DradeRa.Runtime.UserEditableFieldScanner.UserEditableFieldInfo
+            var fieldInfo = new global::DradeRa.Runtime.UserEditableFieldScanner.UserEditableFieldInfo
             {
                 field        = fi,
                 fieldPath    = "t.championKey",

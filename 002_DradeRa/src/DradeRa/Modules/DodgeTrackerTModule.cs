@@ -89,7 +89,7 @@ namespace DradeRa.Modules
             Publish("_currentCombo", _currentCombo);
         }
 
-        public override System.Collections.Generic.IEnumerable<(string key, string value)> GetDebugInfo()
+        public override System.Collections.Generic.IEnumerable<(string, string)> GetDebugInfo()
         {
             yield return ("Combo",           _currentCombo.ToString());
             yield return ("Max Combo",        _maxCombo.ToString());

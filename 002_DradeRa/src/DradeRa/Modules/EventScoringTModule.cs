@@ -87,7 +87,7 @@ namespace DradeRa.Modules
         /// <summary>
         /// Rules without an event name get no entry, since nothing could trigger them.
         /// </summary>
-        public override IEnumerable<(string eventName, bool isOverridable)> GetDynamicEvents()
+        public override IEnumerable<(string, bool)> GetDynamicEvents()
         {
             foreach (var rule in scoreRules)
             {

@@ -97,7 +97,7 @@ namespace DradeRa.Modules
             base.OnTrainingEnd();
         }
 
-        public override System.Collections.Generic.IEnumerable<(string key, string value)> GetDebugInfo()
+        public override System.Collections.Generic.IEnumerable<(string, string)> GetDebugInfo()
         {
             yield return ("Idle", $"{_idleSeconds:F1}s");
             yield return ("Kills On Expire", killPlayerOnExpire.ToString());

@@ -40,11 +40,11 @@ namespace DradeRa.Modules
             // difference.
             if (allied)
             {
-                controller = ChampionFactory.CreateAlly(championData);
+                controller = ChampionFactory.CreateAlly(championData, null);
             }
             else
             {
-                controller = ChampionFactory.CreateEnemy(championData);
+                controller = ChampionFactory.CreateEnemy(championData, null);
             }
 
             // The factory result is not null-checked; a null controller throws here.

@@ -69,7 +69,7 @@ namespace DradeRa.Modules
 
         }
 
-        public override IEnumerable<(string name, string value)> GetDebugInfo()
+        public override IEnumerable<(string, string)> GetDebugInfo()
         {
             // Throws when no monster has spawned yet, because instanceActor is still null.
             yield return ("HP", instanceActor.GetHealth().ToString());

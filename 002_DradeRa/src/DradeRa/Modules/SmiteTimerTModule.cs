@@ -270,7 +270,7 @@ namespace DradeRa.Modules
 
         }
 
-        public override IEnumerable<(string name, string value)> GetDebugInfo()
+        public override IEnumerable<(string, string)> GetDebugInfo()
         {
             yield return ("Timer", timer.ToString());
         }

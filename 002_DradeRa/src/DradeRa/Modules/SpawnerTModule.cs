@@ -719,7 +719,7 @@ namespace DradeRa.Modules
         protected virtual void OnAfterEntitySpawned(EntityTModule instance) { }
 
         // ── Debug panel ──────────────────────────────────────
-        public override IEnumerable<(string Label, string Value)> GetDebugInfo()
+        public override IEnumerable<(string, string)> GetDebugInfo()
         {
             yield return ("Active", _activeModules?.Count.ToString() ?? "0");
 

@@ -7,17 +7,11 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Firebase.Firestore;
-using Game;
-using Game.EntityComponent;
-using Game.Events;
-using Game.Player.Preference;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Sirenix.Utilities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UIElements;
-using View.Level;
 
 namespace DradeRa.Runtime
 {
@@ -28,7 +22,7 @@ namespace DradeRa.Runtime
         /// collection data, then writes them in one batch. Local history is recorded before and
         /// after the commit. Returns early while another load or upload is running.
         /// </summary>
-        async void UploadToFirestoreAsync(List<UploadEntry> entries, string note = null)
+        async System.Threading.Tasks.Task UploadToFirestoreAsync(List<UploadEntry> entries, string note = null)
         {
             if (_isLoading)
                 return;
@@ -429,7 +423,7 @@ namespace DradeRa.Runtime
                 // The match is a case-insensitive substring test. An empty or whitespace filter
                 // shows every name.
                 filtered.AddRange(names.Where(n =>
-                    filter.IsNullOrWhitespace() || n.ToLower().Contains(filter.ToLower())));
+                    string.IsNullOrWhiteSpace(filter) || n.ToLower().Contains(filter.ToLower())));
                 highlighted = 0;
 
                 for (int i = 0; i < filtered.Count; i++)

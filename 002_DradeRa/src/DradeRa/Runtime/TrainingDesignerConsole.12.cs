@@ -499,7 +499,7 @@ namespace DradeRa.Runtime
             {
                 isConstant = true,
                 constantValue = value ?? "",
-                kind = numeric ? ValueKind.Numeric : ValueKind.Timeline,
+                kind = numeric ? ValueKind.Numeric : ValueKind.Text,
                 isIntField = IsIntType(fieldType)
             };
             // All ten levels start with the constant, so a new config reads the same at every

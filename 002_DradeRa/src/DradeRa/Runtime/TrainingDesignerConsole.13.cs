@@ -67,7 +67,7 @@ namespace DradeRa.Runtime
             if (cfg == null) return "—";
             // Only a non-constant log curve is summarised as a range; every other kind shows its
             // constant value.
-            if (cfg.isConstant || cfg.kind != CurveKind.Log)
+            if (cfg.isConstant || cfg.kind != ValueKind.Numeric)
                 return NormalizeNumber(cfg.constantValue);
             // The summary spans the first and last snapshot times, so _snapshotTimes must be
             // non-empty.

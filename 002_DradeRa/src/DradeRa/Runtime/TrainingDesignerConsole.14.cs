@@ -53,7 +53,7 @@ namespace DradeRa.Runtime
                     choice.confidence = MatchConfidence.Manual;
                     // Changing the source collection invalidates the per-field picks, so they are
                     // re-guessed before the view is rebuilt from scratch.
-                    AutoMapCollectionFields(session, info, choice);
+                    AutoMapCollectionFields(session, info, choice, null);
                     // The whole modal is rebuilt so the entry preview, field rows and leftover
                     // list all reflect the new source.
                     ShowImportMappingView(session);
@@ -200,6 +200,30 @@ namespace DradeRa.Runtime
             rebuild();
         }
 
+        /// <summary>Redraws the review rows under the current filters and hands back the items shown.</summary>
+        void RebuildImportReview(ImportSession session, ScrollView body, Label countLbl, Button applyBtn, List<ImportItem> shown,
+            bool onlyChanged, bool onlyMissing, string groupFilter)
+        {
+            var preview = new ImportPreview
+            {
+                owner = this, session = session, body = body, countLbl = countLbl, applyBtn = applyBtn,
+                onlyChanged = onlyChanged, onlyMissing = onlyMissing, groupFilter = groupFilter
+            };
+            shown.Clear();
+            shown.AddRange(session.items.Where(preview.Matches));
+            preview.Rebuild();
+        }
+
+        /// <summary>Items with nothing to apply never count as selected, whatever a bulk selection did.</summary>
+        void RebuildApplyList(ImportSession session)
+        {
+            foreach (var item in session.items)
+                if (item.apply == null) item.selected = false;
+        }
+
+        void ApplyImport(ImportSession session) =>
+            new ImportPreview { owner = this, session = session, backdrop = _root.Q("import-modal") }.Apply();
+
         void CaptureRowBaseline()
         {
             // Deserialising the stored baseline JSON gives a separate copy, so later edits to live
@@ -228,12 +252,12 @@ namespace DradeRa.Runtime
             return dot;
         }
 
-        void AttachRowTools(VisualElement row, string configKey, string label, string field, Type fieldType, string coll = null, string entry = null)
+        void AttachRowTools(VisualElement row, string configKey, string label, string field, Type fieldType, string coll = null, string entry = null, Label valueLabel = null)
         {
             var target = new RowTarget
             {
                 configKey = configKey, label = label, field = field, coll = coll, entry = entry,
-                fieldType = fieldType, row = row,
+                fieldType = fieldType, row = row, valueLabel = valueLabel,
                 dot = BuildChangeDot(),
                 revert = EntryBtn("Revert", P.TextSecondary, P.BgRow)
             };

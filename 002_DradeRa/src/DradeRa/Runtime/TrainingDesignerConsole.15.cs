@@ -85,14 +85,14 @@ namespace DradeRa.Runtime
                 // maps to Constant or its seed text parses as an invariant-culture float. A null
                 // type is treated as string.
                 bool constIsNumeric = !(fieldType?.IsEnum ?? false)
-                                      && (GetValueKind(fieldType ?? typeof(string)) == ValueKind.Constant
+                                      && (GetValueKind(fieldType ?? typeof(string)) == ValueKind.Numeric
                                           || float.TryParse(seed, NumberStyles.Float,
                                                             CultureInfo.InvariantCulture, out _));
                 var cfg = new FieldDesignConfig
                 {
                     isConstant    = true,
                     constantValue = seed,
-                    kind          = constIsNumeric ? ValueKind.Constant : ValueKind.Enum,
+                    kind          = constIsNumeric ? ValueKind.Numeric : ValueKind.Dropdown,
                     isIntField    = IsIntType(fieldType),
                 };
                 // Every one of the 10 level slots starts at the seed value.
@@ -320,7 +320,7 @@ namespace DradeRa.Runtime
 
             var copyBtn = EntryBtn("Copy from…", P.TextSecondary, P.BgRow);
             copyBtn.tooltip = "Overwrite this entry's values with another entry's.";
-            copyBtn.clicked += () => ShowCopyFromDropdown(coll, entryKey);
+            copyBtn.clicked += () => ShowCopyFromPicker(coll, entryKey);
             row.Add(copyBtn);
 
             var duplicate = EntryBtn("Duplicate", P.TextSecondary, P.BgRow);

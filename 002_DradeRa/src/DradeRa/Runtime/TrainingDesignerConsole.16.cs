@@ -13,7 +13,7 @@ namespace DradeRa.Runtime
             = new Dictionary<int, Dictionary<string, object>>();
         private Dictionary<string, object> _survivalData = new Dictionary<string, object>();
         private readonly Dictionary<string, KeyScope> _scopeMap = new Dictionary<string, KeyScope>();
-        private readonly List<(string, ValueOverride)> _syntheticSurvivalFields = new List<(string, ValueOverride)>();
+        private readonly List<(string moduleName, ValueOverride ov)> _syntheticSurvivalFields = new List<(string, ValueOverride)>();
         private string _activeVersionTag = "26.11.2";
 
         // Per-field design: constant override or log curve, with a level picker.
@@ -94,6 +94,7 @@ namespace DradeRa.Runtime
             public Type fieldType;
             public VisualElement row, dot;
             public Button revert;
+            public Label valueLabel;
         }
 
         private class EntryMarker
@@ -144,7 +145,6 @@ namespace DradeRa.Runtime
         private readonly Dictionary<string, string> _collectionEntryFilters
             = new Dictionary<string, string>();
 
-        private const float EnumPickerListHeight = 260f;
         /// <summary>
         /// The three name suffixes for a log curve's initial value, scaling factor and constant.
         /// </summary>
@@ -215,7 +215,7 @@ namespace DradeRa.Runtime
             public string collectionKey;
             public int moduleIndex;
             public string moduleName;
-            public List<(string field, string leaf, Type type)> templateFields = new List<(string, string, Type)>();
+            public List<(string key, string defaultValue, Type fieldType)> templateFields = new List<(string, string, Type)>();
         }
         private class HistoryEntry
         {
@@ -264,6 +264,7 @@ namespace DradeRa.Runtime
             public static readonly Color BgRowAlt    = new Color(0.10f, 0.11f, 0.14f);
             public static readonly Color BgToolbar   = new Color(0.06f, 0.06f, 0.08f);
             public static readonly Color BgInput     = new Color(0.09f, 0.10f, 0.12f);
+            public static readonly Color BgHover     = new Color(0.17f, 0.19f, 0.24f);
 
             public static readonly Color Accent        = new Color(0.30f, 0.58f, 1.00f);
             public static readonly Color AccentDim     = new Color(0.18f, 0.38f, 0.72f);
@@ -273,8 +274,10 @@ namespace DradeRa.Runtime
             public static readonly Color TextPrimary   = new Color(0.90f, 0.92f, 0.96f);
             public static readonly Color TextSecondary = new Color(0.55f, 0.60f, 0.70f);
             public static readonly Color TextDim       = new Color(0.35f, 0.38f, 0.45f);
+            public static readonly Color TextMuted     = new Color(0.45f, 0.49f, 0.57f);
             public static readonly Color Border        = new Color(0.20f, 0.22f, 0.28f);
             public static readonly Color BorderStrong  = new Color(0.30f, 0.34f, 0.42f);
+            public static readonly Color BorderSub     = new Color(0.16f, 0.17f, 0.21f);
 
             private static readonly Color[] ModuleAccents = {
                 new Color(0.30f, 0.58f, 1.00f),

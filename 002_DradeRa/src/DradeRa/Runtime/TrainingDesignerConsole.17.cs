@@ -14,6 +14,31 @@ namespace DradeRa.Runtime
         // Searchable dropdown: a text field filters a suggestion list under it; Escape closes it.
         private sealed partial class adb
         {
+            public Button anchor;
+            public List<string> names;
+            public List<string> filtered = new List<string>();
+            public ScrollView list;
+            public TextField search;
+            public VisualElement backdrop;
+            public Action<string> onPicked;
+            public int highlighted;
+
+            // Highlights the current row and scrolls it into view.
+            internal void evf()
+            {
+                if (filtered.Count == 0 || highlighted >= list.contentContainer.childCount) return;
+                for (int i = 0; i < list.contentContainer.childCount; i++)
+                    list.contentContainer[i].style.backgroundColor = new StyleColor(i == highlighted ? P.BgHover : P.BgSurface);
+                list.ScrollTo(list.contentContainer[highlighted]);
+            }
+
+            // Picks a value and closes the dropdown.
+            internal void eve(string value)
+            {
+                onPicked?.Invoke(value);
+                backdrop.RemoveFromHierarchy();
+            }
+
             internal void Relayout(string query)
             {
                 query = (query ?? "").Trim();

@@ -13,7 +13,7 @@ namespace DradeRa.Runtime
             /// </summary>
             internal void faz(ChangeEvent<string> evt)
             {
-                fay(evt.newValue);
+                ApplyFilter(evt.newValue);
             }
         }
 

@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.UIElements;
 using BehaviorDesigner.Runtime;
 using DradeRa.Runtime;
-using DradeRa.Runtime.BehaviourData;
 
 namespace DradeRa.Runtime
 {

@@ -9,7 +9,6 @@ namespace DradeRa.Runtime
     using System.Linq;
     using System.Reflection;
     using JetBrains.Annotations;
-    using UnityEditor;
     using UnityEngine;
     using UnityEngine.UIElements;
     using Object = UnityEngine.Object;
@@ -207,13 +206,13 @@ namespace DradeRa.Runtime
             // they are always Fixed.
             if (kind == ValueKind.Numeric)
             {
-                var fixedToggle = new Toggle(ToggleLabel(config.isConstant));
+                var fixedToggle = new Toggle(ModeLabel(config.isConstant));
                 fixedToggle.value               = config.isConstant;
                 fixedToggle.style.width         = 52;
                 fixedToggle.style.flexShrink    = 0;
                 fixedToggle.style.marginRight   = 10;
                 fixedToggle.style.fontSize      = 10;
-                fixedToggle.style.color         = new StyleColor(ToggleAccentColor(config.isConstant));
+                fixedToggle.style.color         = new StyleColor(ModeColor(config.isConstant));
 
                 fixedToggle.RegisterValueChangedCallback(evt =>
                 {
@@ -237,8 +236,8 @@ namespace DradeRa.Runtime
                             config.logConstant = Mathf.Log10(10f); // steady state: M = log10(10) = 1
                         }
                     }
-                    fixedToggle.label           = ToggleLabel(evt.newValue);
-                    fixedToggle.style.color     = new StyleColor(ToggleAccentColor(evt.newValue));
+                    fixedToggle.label           = ModeLabel(evt.newValue);
+                    fixedToggle.style.color     = new StyleColor(ModeColor(evt.newValue));
                     // The null-conditional call is only a guard, since rebuildEditor is always
                     // assigned before the toggle can fire.
                     rebuildEditor?.Invoke();    // rebuild editor with correct sub-mode; updatePreview runs inside
@@ -267,7 +266,7 @@ namespace DradeRa.Runtime
 
             // The bucket-qualified path, for example "Bucket.key", is used only when the config
             // has a bucket; otherwise the bare Firestore key is used.
-            AttachRowTools(row, key, string.IsNullOrEmpty(config.firestoreBucket) ? ov.firestoreKey : config.firestoreBucket + "." + ov.firestoreKey, ov.firestoreKey, fieldType);
+            AttachRowTools(row, key, string.IsNullOrEmpty(config.firestoreBucket) ? ov.firestoreKey : config.firestoreBucket + "." + ov.firestoreKey, ov.firestoreKey, fieldType, valueLabel: previewLbl);
 
             return row;
         }

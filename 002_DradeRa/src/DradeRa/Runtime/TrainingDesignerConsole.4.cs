@@ -19,7 +19,7 @@ namespace DradeRa.Runtime
 
             _scopeMap.TryGetValue(firestoreKey, out var keyScope);
 
-            if (kind == ValueKind.Math)
+            if (kind == ValueKind.Numeric)
             {
                 Dictionary<string, object> survivalMap = null;
                 if (keyScope == KeyScope.SurvivalOnly)
@@ -100,7 +100,7 @@ namespace DradeRa.Runtime
                         if (i == 0 && config.firestoreBucket == null) config.firestoreBucket = bucket;
                         // Both-scope keys missing at the level's top scope are retried in the
                         // Training sub-map of that level.
-                        if (string.IsNullOrEmpty(snaps[i]) && keyScope == KeyScope.Both)
+                        if (string.IsNullOrEmpty(snaps[i]) && keyScope == KeyScope.Shared)
                         {
                             var tMap = GetTrainingSubMap(i + 1, "Training");
                             if (tMap != null)
@@ -150,7 +150,7 @@ namespace DradeRa.Runtime
                     config.constantValue = FindValueInData(firestoreKey, trainingLv1, out var lv1Bucket) ?? "";
                     config.firestoreBucket = lv1Bucket;
                     // Same Training sub-map retry as for numeric keys, limited to level 1.
-                    if (string.IsNullOrEmpty(config.constantValue) && keyScope == KeyScope.Both)
+                    if (string.IsNullOrEmpty(config.constantValue) && keyScope == KeyScope.Shared)
                     {
                         var tMap = GetTrainingSubMap(1, "Training");
                         if (tMap != null) { config.constantValue = FindValueInData(firestoreKey, tMap, out var tBucket) ?? ""; if (!string.IsNullOrEmpty(config.constantValue)) config.firestoreBucket = tBucket; }
@@ -226,7 +226,7 @@ namespace DradeRa.Runtime
         {
             // Only numeric non-constant fields get the three-parameter curve editor. Everything
             // else is edited as a single value.
-            if (!config.isConstant && kind == ValueKind.Math)
+            if (!config.isConstant && kind == ValueKind.Numeric)
                 return BuildLogEditor(config, onChanged);
             return BuildConstantEditor(config, fieldType, kind, onChanged);
         }

@@ -314,7 +314,7 @@ namespace DradeRa.Runtime
                 return !string.IsNullOrEmpty(config.constantValue) ? config.constantValue : "—";
 
             // Linear fields are computed from the log-time formula instead of a snapshot level.
-            if (kind == ValueKind.Linear)
+            if (kind == ValueKind.Numeric)
             {
                 // Time is clamped to at least 1 s. With the +9 offset, the log argument is then at
                 // least 10, so Log10 is at least 1.
@@ -382,7 +382,7 @@ namespace DradeRa.Runtime
             {
                 // Constant fields and every non-linear kind upload the parsed constantValue in all
                 // ten slots. If parsing fails, TryParse leaves the slot at 0.
-                if (config.isConstant || config.kind != ValueKind.Linear)
+                if (config.isConstant || config.kind != ValueKind.Numeric)
                 {
                     float.TryParse(config.constantValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out cv[i]);
                 }

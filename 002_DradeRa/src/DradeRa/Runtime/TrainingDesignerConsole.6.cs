@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using DradeRa.Utils;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UIElements;

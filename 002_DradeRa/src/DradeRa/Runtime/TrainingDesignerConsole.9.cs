@@ -340,11 +340,11 @@ namespace DradeRa.Runtime
             {
                 // The toggle label and color reflect the current mode and are updated on every
                 // change.
-                Toggle fixedToggle = new Toggle(FixLabel(config.isConstant));
+                Toggle fixedToggle = new Toggle(ModeLabel(config.isConstant));
                 fixedToggle.value = config.isConstant;
                 fixedToggle.style.width = 52f; fixedToggle.style.flexShrink = 0f;
                 fixedToggle.style.marginRight = 10f; fixedToggle.style.fontSize = 10f;
-                fixedToggle.style.color = new StyleColor(FixColor(config.isConstant));
+                fixedToggle.style.color = new StyleColor(ModeColor(config.isConstant));
                 fixedToggle.RegisterValueChangedCallback(evt =>
                 {
                     config.isConstant = evt.newValue;
@@ -371,8 +371,8 @@ namespace DradeRa.Runtime
                             config.logConstant = Mathf.Log10(10f);
                         }
                     }
-                    fixedToggle.label = FixLabel(evt.newValue);
-                    fixedToggle.style.color = new StyleColor(FixColor(evt.newValue));
+                    fixedToggle.label = ModeLabel(evt.newValue);
+                    fixedToggle.style.color = new StyleColor(ModeColor(evt.newValue));
                     // The editor is rebuilt because fixed and growth modes use different inputs.
                     RebuildValueArea();
                 });
@@ -393,7 +393,7 @@ namespace DradeRa.Runtime
             // Row tools get the config key, a readable path and the field identity, so actions
             // like reset or copy act on this one field.
             AttachRowTools(row, configKey, collectionKey + " › " + entryKey + " › " + ov.firestoreKey,
-                ov.firestoreKey, fieldType, collectionKey, entryKey);
+                ov.firestoreKey, fieldType, collectionKey, entryKey, previewLbl);
 
             return row;
         }

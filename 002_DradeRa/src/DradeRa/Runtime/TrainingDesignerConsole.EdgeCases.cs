@@ -126,7 +126,7 @@ namespace DradeRa.Runtime
         {
             if (targets.Count == 0) { SetStatus("Nothing to bulk edit — no rows are shown", P.Warning); return; }
 
-            VisualElement backdrop = BuildImportModal("BULK EDIT", $"{targets.Count} rows  ·  {scope}", out VisualElement header, out VisualElement body, out VisualElement foot);
+            VisualElement backdrop = BuildImportModal("BULK EDIT", $"{targets.Count} rows  ·  {scope}", out VisualElement header, out ScrollView body, out VisualElement foot);
 
             // Rows start included. The dictionary keys are the RowTarget instances from the list,
             // so lookups depend on those same instances.
@@ -252,7 +252,7 @@ namespace DradeRa.Runtime
                     var fld = new Label(t.field);
                     fld.style.width = 180; fld.style.flexShrink = 0;
                     fld.style.unityFontStyleAndWeight = FontStyle.Bold;
-                    fld.style.fontSize = 10; fld.style.color = new StyleColor(FieldColors.Label);
+                    fld.style.fontSize = 10; fld.style.color = new StyleColor(P.TextPrimary);
                     fld.style.overflow = Overflow.Hidden; fld.style.textOverflow = TextOverflow.Ellipsis; fld.style.whiteSpace = WhiteSpace.NoWrap;
                     fld.style.marginRight = 6;
                     row.Add(fld);
@@ -617,6 +617,42 @@ namespace DradeRa.Runtime
 
         /// <summary>Every per-entry design key lives under "{collection}.{entry}.".</summary>
         private static string EntryConfigPrefix(string coll, string entry) => coll + "." + entry + ".";
+
+        private static string FieldConfigKey(string coll, string entry, string field) => EntryConfigPrefix(coll, entry) + field;
+
+        /// <summary>The type of a collection's template field; null when it is not known.</summary>
+        private Type FindFieldType(string coll, string field) =>
+            GetCollectionInfos().FirstOrDefault(i => i.collectionKey == coll)?.templateFields
+                .FirstOrDefault(f => f.key == field).fieldType;
+
+        /// <summary>The entry field's design; one made from the entry's stored value when it has none yet.</summary>
+        private FieldDesignConfig GetFieldConfig(string coll, string entry, string field, Type fieldType)
+        {
+            if (_fieldConfigs.TryGetValue(FieldConfigKey(coll, entry, field), out var cfg)) return cfg;
+            string value = _collectionData.TryGetValue(coll, out var entries) && entries.TryGetValue(entry, out var row)
+                && row.TryGetValue(field, out var stored) ? stored : "";
+            return NewConfigFor(fieldType, GetValueKind(fieldType ?? typeof(string)) == ValueKind.Numeric, value);
+        }
+
+        /// <summary>Keeps the design and writes its value into the entry's row, as an import does.</summary>
+        private void SaveFieldConfig(string coll, string entry, string field, FieldDesignConfig cfg)
+        {
+            _fieldConfigs[FieldConfigKey(coll, entry, field)] = cfg;
+            if (_collectionData.TryGetValue(coll, out var entries) && entries.TryGetValue(entry, out var row))
+                row[field] = cfg.isConstant ? cfg.constantValue : cfg.logConstant.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>What the bulk op would make of the row's field, or null with the reason it is skipped.</summary>
+        private string Describe(RowTarget t, int op, string raw, out string why)
+        {
+            why = null;
+            if (IsPendingDelete(t.coll, t.entry)) { why = "entry is being deleted"; return null; }
+            if (string.IsNullOrWhiteSpace(raw)) { why = "enter a value"; return null; }
+            Type fieldType = FindFieldType(t.coll, t.field);
+            // A copy, so the preview never changes the live design.
+            FieldDesignConfig trial = GetFieldConfig(t.coll, t.entry, t.field, fieldType).Clone();
+            return ApplyBulkOp(trial, op, raw, fieldType, out why) ? ConfigSummary(trial) : null;
+        }
 
         private List<string> EntryConfigKeys(string coll, string entry)
         {

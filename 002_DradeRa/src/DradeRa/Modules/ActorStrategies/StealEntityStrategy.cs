@@ -1,5 +1,4 @@
 using UnityEngine;
-using DradeRa.Modules.Shared;
 
 namespace DradeRa.Modules.ActorStrategies
 {

@@ -1,0 +1,177 @@
+// Stand-in for Unity's Color and Color32: real colour math (HSV, lerp, gamma) and conversions.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Color : IEquatable<Color>, IFormattable
+    {
+        public float r, g, b, a;
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+
+        public static Color red => new Color(1f, 0f, 0f, 1f);
+        public static Color green => new Color(0f, 1f, 0f, 1f);
+        public static Color blue => new Color(0f, 0f, 1f, 1f);
+        public static Color white => new Color(1f, 1f, 1f, 1f);
+        public static Color black => new Color(0f, 0f, 0f, 1f);
+        public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
+        public static Color cyan => new Color(0f, 1f, 1f, 1f);
+        public static Color magenta => new Color(1f, 0f, 1f, 1f);
+        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static Color clear => new Color(0f, 0f, 0f, 0f);
+
+        public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
+        public Color linear => new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a);
+        public Color gamma => new Color(Mathf.LinearToGammaSpace(r), Mathf.LinearToGammaSpace(g), Mathf.LinearToGammaSpace(b), a);
+        public float maxColorComponent => Math.Max(Math.Max(r, g), b);
+
+        public float this[int index]
+        {
+            get { switch (index) { case 0: return r; case 1: return g; case 2: return b; case 3: return a; default: throw new IndexOutOfRangeException("Invalid Color index!"); } }
+            set { switch (index) { case 0: r = value; break; case 1: g = value; break; case 2: b = value; break; case 3: a = value; break; default: throw new IndexOutOfRangeException("Invalid Color index!"); } }
+        }
+
+        public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
+        public static Color LerpUnclamped(Color a, Color b, float t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+
+        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
+        {
+            float max = rgbColor.maxColorComponent, min = Math.Min(Math.Min(rgbColor.r, rgbColor.g), rgbColor.b);
+            V = max;
+            float d = max - min;
+            if (max <= 0f || d <= 0f) { H = 0f; S = 0f; return; }
+            S = d / max;
+            float h;
+            if (rgbColor.r >= max) h = (rgbColor.g - rgbColor.b) / d;
+            else if (rgbColor.g >= max) h = 2f + (rgbColor.b - rgbColor.r) / d;
+            else h = 4f + (rgbColor.r - rgbColor.g) / d;
+            h /= 6f;
+            if (h < 0f) h += 1f;
+            H = h;
+        }
+        public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
+        public static Color HSVToRGB(float H, float S, float V, bool hdr)
+        {
+            if (S == 0f) return new Color(V, V, V, 1f);
+            if (V == 0f) return new Color(0f, 0f, 0f, 1f);
+            float h = H * 6f;
+            int i = (int)Math.Floor(h);
+            float f = h - i, p = V * (1f - S), q = V * (1f - S * f), t = V * (1f - S * (1f - f));
+            Color c;
+            switch (((i % 6) + 6) % 6)
+            {
+                case 0: c = new Color(V, t, p); break;
+                case 1: c = new Color(q, V, p); break;
+                case 2: c = new Color(p, V, t); break;
+                case 3: c = new Color(p, q, V); break;
+                case 4: c = new Color(t, p, V); break;
+                default: c = new Color(V, p, q); break;
+            }
+            if (!hdr) { c.r = Mathf.Clamp01(c.r); c.g = Mathf.Clamp01(c.g); c.b = Mathf.Clamp01(c.b); }
+            return c;
+        }
+
+        public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
+        public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
+        public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
+        public static Color operator *(Color a, float b) => new Color(a.r * b, a.g * b, a.b * b, a.a * b);
+        public static Color operator *(float b, Color a) => a * b;
+        public static Color operator /(Color a, float b) => new Color(a.r / b, a.g / b, a.b / b, a.a / b);
+        public static bool operator ==(Color lhs, Color rhs) => (Vector4)lhs == (Vector4)rhs;
+        public static bool operator !=(Color lhs, Color rhs) => !(lhs == rhs);
+        public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
+        public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
+
+        public bool Equals(Color other) => r == other.r && g == other.g && b == other.b && a == other.a;
+        public override bool Equals(object other) => other is Color c && Equals(c);
+        public override int GetHashCode() => ((Vector4)this).GetHashCode();
+        public override string ToString() => ToString(null, null);
+        public string ToString(string format) => ToString(format, null);
+        public string ToString(string format, IFormatProvider formatProvider)
+        {
+            if (string.IsNullOrEmpty(format)) format = "F3";
+            formatProvider = formatProvider ?? CultureInfo.InvariantCulture.NumberFormat;
+            return $"RGBA({r.ToString(format, formatProvider)}, {g.ToString(format, formatProvider)}, {b.ToString(format, formatProvider)}, {a.ToString(format, formatProvider)})";
+        }
+    }
+
+    [Serializable]
+    public struct Color32 : IFormattable
+    {
+        public byte r, g, b, a;
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+        public byte this[int index]
+        {
+            get { switch (index) { case 0: return r; case 1: return g; case 2: return b; case 3: return a; default: throw new IndexOutOfRangeException("Invalid Color32 index!"); } }
+            set { switch (index) { case 0: r = value; break; case 1: g = value; break; case 2: b = value; break; case 3: a = value; break; default: throw new IndexOutOfRangeException("Invalid Color32 index!"); } }
+        }
+
+        static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
+        public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+
+        public static Color32 Lerp(Color32 a, Color32 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
+        public static Color32 LerpUnclamped(Color32 a, Color32 b, float t) => new Color32(
+            (byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t));
+
+        public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
+        public string ToString(string format) => ToString();
+        public string ToString(string format, IFormatProvider formatProvider) => ToString();
+    }
+
+    /// <summary>Colour helpers for HTML-style strings.</summary>
+    public static class ColorUtility
+    {
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color(0f, 0f, 0f, 1f);
+            if (string.IsNullOrEmpty(htmlString)) return false;
+            var s = htmlString.Trim();
+            if (s[0] != '#')
+            {
+                switch (s.ToLowerInvariant())
+                {
+                    case "red": color = Color.red; return true;
+                    case "cyan": color = Color.cyan; return true;
+                    case "blue": color = Color.blue; return true;
+                    case "darkblue": color = new Color(0f, 0f, 160f / 255f); return true;
+                    case "lightblue": color = new Color(173f / 255f, 216f / 255f, 230f / 255f); return true;
+                    case "purple": color = new Color(128f / 255f, 0f, 128f / 255f); return true;
+                    case "yellow": color = new Color(1f, 1f, 0f); return true;
+                    case "lime": color = new Color(0f, 1f, 0f); return true;
+                    case "fuchsia": case "magenta": color = Color.magenta; return true;
+                    case "white": color = Color.white; return true;
+                    case "silver": color = new Color(192f / 255f, 192f / 255f, 192f / 255f); return true;
+                    case "grey": case "gray": color = new Color(128f / 255f, 128f / 255f, 128f / 255f); return true;
+                    case "black": color = Color.black; return true;
+                    case "orange": color = new Color(1f, 165f / 255f, 0f); return true;
+                    case "brown": color = new Color(165f / 255f, 42f / 255f, 42f / 255f); return true;
+                    case "maroon": color = new Color(128f / 255f, 0f, 0f); return true;
+                    case "green": color = new Color(0f, 128f / 255f, 0f); return true;
+                    case "olive": color = new Color(128f / 255f, 128f / 255f, 0f); return true;
+                    case "navy": color = new Color(0f, 0f, 128f / 255f); return true;
+                    case "teal": color = new Color(0f, 128f / 255f, 128f / 255f); return true;
+                    case "aqua": color = Color.cyan; return true;
+                    default: return false;
+                }
+            }
+            s = s.Substring(1);
+            foreach (char ch in s) if (!Uri.IsHexDigit(ch)) return false;
+            byte H(int i, int len) => len == 1 ? (byte)(Convert.ToByte(s.Substring(i, 1), 16) * 17) : Convert.ToByte(s.Substring(i, 2), 16);
+            switch (s.Length)
+            {
+                case 3: color = new Color32(H(0, 1), H(1, 1), H(2, 1), 255); return true;
+                case 4: color = new Color32(H(0, 1), H(1, 1), H(2, 1), H(3, 1)); return true;
+                case 6: color = new Color32(H(0, 2), H(2, 2), H(4, 2), 255); return true;
+                case 8: color = new Color32(H(0, 2), H(2, 2), H(4, 2), H(6, 2)); return true;
+                default: return false;
+            }
+        }
+        public static string ToHtmlStringRGB(Color color) { Color32 c = color; return $"{c.r:X2}{c.g:X2}{c.b:X2}"; }
+        public static string ToHtmlStringRGBA(Color color) { Color32 c = color; return $"{c.r:X2}{c.g:X2}{c.b:X2}{c.a:X2}"; }
+    }
+}
