@@ -12,7 +12,7 @@ public static class CloudFunctionsBackend
     public const string EMULATOR_BASE_URL = "http://127.0.0.1:5001/your-project-id/europe-west1";
 
     /// <summary>
-    /// Emulator routing is off for every service, so Url and Resolve always yield production
+    /// Emulator routing is off for every service, so Url and Resolve never yield emulator
     /// addresses and TargetName always reports "production".
     /// </summary>
     public static bool UsesEmulator(BackendService service)
@@ -29,7 +29,8 @@ public static class CloudFunctionsBackend
 
     public static string Url(BackendService service, string functionName)
     {
-        return (UsesEmulator(service) ? EMULATOR_BASE_URL : PRODUCTION_BASE_URL) + "/" + functionName;
+        // CLOUD_FUNCTIONS_URL, when set, points the functions at another server (e.g. one on this machine).
+        return (UsesEmulator(service) ? EMULATOR_BASE_URL : Environment.GetEnvironmentVariable("CLOUD_FUNCTIONS_URL") ?? PRODUCTION_BASE_URL) + "/" + functionName;
     }
 
     public static string ProductionUrl(string functionName)

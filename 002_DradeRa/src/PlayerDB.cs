@@ -76,6 +76,7 @@ public static class PlayerDB
         userData = null;
         achievements.Clear();
         dailyMissions.Clear();
+        DailyMission.currentDays = -1;
         ugRewards.Clear();
         CustomDB.UseBackend(new LocalCustomSaveStateBackend());
         BillingService.ResetSessionState();

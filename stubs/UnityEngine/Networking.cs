@@ -206,6 +206,11 @@ namespace UnityEngine.Networking
         {
             try
             {
+                // Unity reads file:// addresses from the local disk; HttpClient has no handler for them.
+                if (Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.IsFile)
+                    return File.Exists(uri.LocalPath)
+                        ? (200L, await Task.Run(() => File.ReadAllBytes(uri.LocalPath), token).ConfigureAwait(false), new Dictionary<string, string>(), (string)null, false)
+                        : (0L, (byte[])null, (Dictionary<string, string>)null, "Cannot connect to destination host", true);
                 using (var msg = new HttpRequestMessage(new HttpMethod(method), url))
                 {
                     if (uploadHandler?.m_Data != null)

@@ -157,7 +157,7 @@ namespace UnityEngine.SceneManagement
         static void Unload(int handle)
         {
             foreach (var go in FrameLoop.AllGameObjects())
-                if (!go.m_Destroyed && go.transform.parent == null && !go.m_DontDestroyOnLoad && go.m_SceneHandle == handle) go.DestroyNow();
+                if (!go.m_Destroyed && !go.IsAsset && go.transform.parent == null && !go.m_DontDestroyOnLoad && go.m_SceneHandle == handle) go.DestroyNow();
             var scene = new Scene(handle);
             if (s_Scenes.TryGetValue(handle, out var info)) info.loaded = false;
             sceneUnloaded?.Invoke(scene);

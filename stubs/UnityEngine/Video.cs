@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Video: a VideoPlayer that prepares and plays on the frame loop without decoding anything.
-// A url that names a missing local file raises errorReceived on Prepare/Play; any other url or clip prepares on the next
-// frame. The playhead advances with the frame loop at playbackSpeed; a clip's length ends it (loopPointReached).
+// Prepare/Play finish on the next frame: a url that names a missing local file then raises errorReceived; any other url
+// or clip is prepared. The playhead advances with the frame loop at playbackSpeed; a clip's length ends it (loopPointReached).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -95,8 +95,6 @@ namespace UnityEngine.Video
         public void Prepare()
         {
             if (isPrepared || m_Preparing) return;
-            var p = Problem();
-            if (p != null) { errorReceived?.Invoke(this, p); return; }
             m_Preparing = true;
             Hook();
         }
@@ -141,6 +139,8 @@ namespace UnityEngine.Video
             if (m_Preparing)
             {
                 m_Preparing = false;
+                var p = Problem();
+                if (p != null) { m_PlayWhenPrepared = false; errorReceived?.Invoke(this, p); return; }
                 isPrepared = true;
                 prepareCompleted?.Invoke(this);
                 if (m_PlayWhenPrepared) { m_PlayWhenPrepared = false; Play(); }

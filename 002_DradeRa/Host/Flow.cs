@@ -1,0 +1,218 @@
+// Part of the host example: the scripted input of the game's main flow, given as a player would: clicks on the game's
+// own buttons, text typed into its fields, key presses and mouse movement. Each step prints what the game shows.
+// First run: the login panels, a new local account through the register panel, a username, the main menu's training
+// section (a premium-locked training stays locked: billing answers unpaid), a free training played to its results.
+// A second run with the same data folder signs in automatically and shows the saved XP.
+using System;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+using static DradeRaHost.HostAssets;
+
+namespace DradeRaHost
+{
+    public static class Flow
+    {
+        public const string DefaultTraining = "AIM_WARM_UP";
+        const string Email = "player@example.com";
+        const string Password = "Warmup2Start";
+        const string Username = "Player One";
+
+        public static bool Run(string training)
+        {
+            if (!Enum.TryParse(training, out TrainingKey key)) return Fail("no training key " + training);
+
+            Step("1. StartupScene: managers, Firebase, software status, then sign-in");
+            SceneManager.LoadScene("StartupScene");
+            if (!Player.Until(() => Active("MainScene") || LoginPanelShown(), 30f)) return Fail("neither the login panels nor the main menu");
+            Console.WriteLine($"[host] software status: {SoftwareStatusManager.CurrentStatus}");
+
+            if (!Active("MainScene"))
+            {
+                Step("2. No remembered account: register a local account, choose a username");
+                if (!Register() || !ChooseUsername()) return false;
+            }
+            else
+            {
+                Step("2. Remembered account: signed in automatically");
+            }
+            // The launch waits for the profile, settings and status loads (and up to 2 s for the billing plans).
+            if (!Player.Until(() => Active("MainScene") && MainManager.instance != null, 120f)) return Fail("MainScene did not open");
+            ShowProfile();
+
+            Step("3. Main menu: the training section");
+            Click(Child(MainManager.instance.header, "TrainingsButton"));
+            // The cards are built over a few frames.
+            if (!Player.Until(() => Object.FindObjectOfType<TrainingBodyManager>() is TrainingBodyManager b && (bool)Get(b, "_buildComplete"), 10f))
+                return Fail("no training cards");
+            foreach (TrainingCard card in Cards())
+                Console.WriteLine($"[host] card {card.training}{(TrainingStatus.IsTrainingFree(card.training) ? " (free)" : "")}");
+
+            TrainingCard locked = Cards().FirstOrDefault(c => !TrainingStatus.IsTrainingFree(c.training));
+            if (locked != null)
+            {
+                Select(locked);
+                var detail = Object.FindObjectOfType<TrainingDetailPanel>();
+                Console.WriteLine($"[host] {locked.training}: premium-locked {Get(detail, "_isPremiumLocked")} (subscription valid: {SubscriptionHandler.HasValidSubscription()})");
+                Click(PlayButton());
+                Player.Wait(1f);
+                Console.WriteLine($"[host] {locked.training}: Play keeps the main menu open: {Active("MainScene") && !Active("LoadingTrainingScene")}, " +
+                                  $"popup shown: {(PopupsManager.instance.currentPopup != null ? PopupsManager.instance.currentPopup.name : "none")}");
+                if (PopupsManager.instance.currentPopup != null) PopupsManager.instance.Close();
+            }
+
+            TrainingCard chosen = Cards().FirstOrDefault(c => c.training == key);
+            if (chosen == null) return Fail($"no card for {key}");
+            Select(chosen);
+            Click(PlayButton());
+
+            Step($"4. LoadingTrainingScene: {key}");
+            if (!Player.Until(() => Active("LoadingTrainingScene"), 10f)) return Fail("the training did not start (premium-locked?)");
+            if (!Player.Until(() => Object.FindObjectOfType<TrainingSceneLoader>() is TrainingSceneLoader l && (bool)Get(l, "_readyToChange"), 60f))
+                return Fail("the training scene did not load");
+            Press(KeyCode.Space);
+
+            Step($"5. {key}: played with scripted input");
+            if (!Player.Until(() => Object.FindObjectOfType<TrainingParent>() != null, 10f)) return Fail("no training manager");
+            if (!Player.Until(() => { Play(key); return Object.FindObjectOfType<ResultsCanvas>() != null; }, 600f)) return Fail("the training did not end");
+
+            ResultsCanvas results = Object.FindObjectOfType<ResultsCanvas>();
+            Player.Wait(2f);
+            // What the results screen shows: the score, and the XP gained with the player's XP towards the next level.
+            TrainingResultsDisplayer shown = results.trainingResultsDisplayer;
+            Console.WriteLine($"[host] results screen: {shown.trainingTitleText.text} {shown.trainingLevelText.text}, " +
+                              $"score {((TMP_Text)Get(shown.resultsScoreDisplayer, "_scoreValueText")).text}, " +
+                              $"xp {((TMP_Text)Get(shown.resultsXpDisplayer, "_xpGainedText")).text} ({((TMP_Text)Get(shown.resultsXpDisplayer, "_xpText")).text})");
+
+            Step("6. Back to the main menu");
+            // The footer buttons take input once the level progression has been presented.
+            if (!Player.Until(() => results.exitButton.GetComponent<CanvasGroup>() is CanvasGroup g && g.interactable, 20f))
+                return Fail("the results screen's buttons stayed locked");
+            Click(results.exitButton.gameObject);
+            if (!Player.Until(() => Active("MainScene") && MainManager.instance != null, 30f)) return Fail("MainScene did not open");
+            ShowProfile();
+            return true;
+        }
+
+        // ---------- sign-in ----------
+
+        static bool LoginPanelShown() => LoginPanelsController.Instance != null && LoginPanelsController.Instance.IsShown();
+
+        static bool Register()
+        {
+            var signIn = Object.FindObjectOfType<SignInEmailAndPasswordPanel>();
+            if (signIn == null) return Fail("no sign-in panel");
+            Click(Child(signIn.gameObject, "RegisterButton"));
+            var register = Object.FindObjectOfType<RegisterUserPanel>();
+            if (register == null) return Fail("no register panel");
+            Type((TMP_InputField)Get(register, "_emailField"), Email);
+            Type((TMP_InputField)Get(register, "_passwordField"), Password);
+            Click(((Toggle)Get(register, "_termsToggle")).gameObject);
+            Click(((Button)Get(register, "_submitButton")).gameObject);
+            Console.WriteLine($"[host] registered {Email}");
+            return Player.Until(() => Object.FindObjectOfType<SelectUsernamePanel>() != null, 30f) || Fail("no username panel");
+        }
+
+        static bool ChooseUsername()
+        {
+            var panel = Object.FindObjectOfType<SelectUsernamePanel>();
+            Type((TMP_InputField)Get(panel, "_usernameInputField"), Username);
+            var submit = (Button)Get(panel, "_submitButton");
+            // The panel checks the name's availability after a pause in typing.
+            if (!Player.Until(() => submit.interactable, 30f)) return Fail("the username was not accepted");
+            Click(submit.gameObject);
+            Console.WriteLine($"[host] username {Username}");
+            return true;
+        }
+
+        static void ShowProfile()
+        {
+            Player.Wait(0.5f);
+            UserData user = PlayerDB.userData;
+            var header = Object.FindObjectOfType<HeaderProfileDisplay>();
+            Console.WriteLine($"[host] signed in: {user?.username}, level {user?.level}, xp {user?.xp}" +
+                              $" (header shows level {((TMP_Text)Get(header, "_playerLevelText")).text})");
+        }
+
+        // ---------- main menu ----------
+
+        static TrainingCard[] Cards() => Object.FindObjectsOfType<TrainingCard>().Where(c => c.gameObject.activeInHierarchy).ToArray();
+
+        static void Select(TrainingCard card) => Click(((Button)Get(card.GetComponentInChildren<BaseCard>(), "_cardButton")).gameObject);
+
+        static GameObject PlayButton() => ((Button)Get(Object.FindObjectOfType<TrainingDetailPanel>(), "_playButton")).gameObject;
+
+        // ---------- the trainings' scripted players ----------
+
+        /// <summary>One frame of input for the training being played.</summary>
+        static void Play(TrainingKey key)
+        {
+            switch (EasingUtil.GetBaseTrainingKey(key))
+            {
+                case TrainingKey.AIM_WARM_UP:
+                    // Point at the oldest target and press the key it shows.
+                    AimWarmUpTarget target = Object.FindObjectsOfType<AimWarmUpTarget>().FirstOrDefault(t => !t.clicked);
+                    if (target != null) PointAndPress(target.transform.position, (KeyAction)Get(target, "_interactKeyAction"));
+                    break;
+                // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
+            }
+            Player.Frame();
+        }
+
+        /// <summary>Moves the game's cursor onto a world position (by mouse movement, as the game reads it) and presses the
+        /// key bound to an action.</summary>
+        static void PointAndPress(Vector3 world, KeyAction action)
+        {
+            Vector2 screen = Camera.main.WorldToScreenPoint(world);
+            // The game's cursor moves by the raw mouse axes times its sensitivity.
+            Vector2 delta = (screen - CursorController.instance.position) / (float)Get(CursorController.instance, "mouseSpeedMultiplier");
+            FrameLoop.SetAxis("Mouse X", delta.x);
+            FrameLoop.SetAxis("Mouse Y", delta.y);
+            Player.Frame();
+            FrameLoop.SetAxis("Mouse X", 0f);
+            FrameLoop.SetAxis("Mouse Y", 0f);
+            Press(InputManager.GetKeyCastByAction(action).firstKeyBind.mainKey);
+        }
+
+        // ---------- input ----------
+
+        static void Click(GameObject target)
+        {
+            Console.WriteLine($"[host] click {target.name}");
+            HostPointer.Click(target);
+            Player.Frame();
+        }
+
+        static void Type(TMP_InputField field, string text)
+        {
+            field.text = text;
+            Player.Frame();
+        }
+
+        static void Press(KeyCode key)
+        {
+            FrameLoop.KeyDown(key);
+            Player.Frame();
+            FrameLoop.KeyUp(key);
+            Player.Frame();
+        }
+
+        // ---------- helpers ----------
+
+        static bool Active(string scene) => Enumerable.Range(0, SceneManager.sceneCount).Any(i => SceneManager.GetSceneAt(i).name == scene);
+
+        static GameObject Child(GameObject parent, string name) => parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+
+        static void Step(string text) => Console.WriteLine($"\n[host] ===== {text}");
+
+        static bool Fail(string why)
+        {
+            Console.WriteLine($"[host] FAILED: {why}");
+            return false;
+        }
+    }
+}

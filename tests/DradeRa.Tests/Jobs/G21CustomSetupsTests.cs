@@ -1,0 +1,55 @@
+using Xunit;
+using DradeRa;
+
+namespace DradeRa.Tests.Jobs
+{
+    /// <summary>G21: custom setups saved to the player's store, edited live in a custom training, flushed at its end, and shared.</summary>
+    [Collection("Game")]
+    public class G21CustomSetupsTests
+    {
+        static T Run<T>(Task<T> task) { Assert.True(Scene.TickUntil(() => task.IsCompleted)); return task.Result; }
+
+        [Fact]
+        public void A_setup_is_saved_edited_in_training_flushed_and_published_through_the_players_store()
+        {
+            Scene.Fresh();
+            PlayerDB.PLAYER_KEY = "g21-" + Guid.NewGuid().ToString("N");
+            PlayerDB.userData = new UserData { username = "Maker" };
+            try
+            {
+                // LoginHandler.LaunchTool joins the Firestore backends.
+                CustomDB.UseBackend(FirestoreCustomSaveStateBackend.Personal());
+                CustomDB.UseCommunityBackend(FirestoreCustomSaveStateBackend.Community());
+
+                var overrides = new List<ValueOverride> { new ValueOverride { moduleIndex = 2, fieldName = "speed", mode = ValueOverride.Mode.Constant, constantValue = "4.5" } };
+                CustomSaveState saved = Run(CustomDB.CreateSaveState("AIM_WARMUP", "Fast", overrides, null, TaskModes.SURVIVAL));
+
+                // In the custom training the HUD edits the values and marks the setup; the results screen flushes it.
+                overrides[0].constantValue = "6";
+                CustomSaveSession.MarkDirty(saved.id, overrides, null);
+                CustomSaveSession.Push();
+                Assert.False(CustomSaveSession.HasPending);
+
+                // A later session reads the player's store afresh.
+                var nextSession = FirestoreCustomSaveStateBackend.Personal();
+                Assert.True(Scene.TickUntil(() => Run(nextSession.Get(saved.id))?.GetOverrides().FirstOrDefault()?.constantValue == "6"));
+                CustomSaveState stored = Run(nextSession.Get(saved.id));
+                Assert.Equal(("Fast", "AIM_WARMUP", TaskModes.SURVIVAL), (stored.name, stored.trainingKey, stored.taskMode));
+                Assert.Equal("2_speed", stored.GetOverrides().Single().UniqueKey);
+                Assert.Single(Run(nextSession.GetAll("AIM_WARMUP")));
+                Assert.Empty(Run(nextSession.GetAll("OTHER")));
+
+                // Publishing copies it to the community under the author's name; deleting the original leaves the copy.
+                CustomSaveState shared = Run(CustomDB.PublishToCommunity(stored));
+                Run(Task.Run(async () => { await CustomDB.DeleteSaveState(saved.id); return true; }));
+                Assert.Null(Run(FirestoreCustomSaveStateBackend.Personal().Get(saved.id)));
+                CustomSaveState community = Run(FirestoreCustomSaveStateBackend.Community().Get(shared.id));
+                Assert.Equal(("Maker", "6"), (community.authorName, community.GetOverrides().Single().constantValue));
+            }
+            finally
+            {
+                PlayerDB.userData = null;
+            }
+        }
+    }
+}
