@@ -81,6 +81,8 @@ namespace DradeRaHost
             if (!Player.Until(() => { Play(key); return Object.FindObjectOfType<ResultsCanvas>() != null; }, 600f)) return Fail("the training did not end");
 
             ResultsCanvas results = Object.FindObjectOfType<ResultsCanvas>();
+            Console.WriteLine("[host] HUD at the end: " + string.Join(", ", Object.FindObjectsOfType<HUDElement>().Where(e => e.gameObject.activeInHierarchy)
+                .Select(e => $"{e.scoreType} {((TMP_Text)Get(e, "elementText")).text}")));
             Player.Wait(2f);
             // What the results screen shows: the score, and the XP gained with the player's XP towards the next level.
             TrainingResultsDisplayer shown = results.trainingResultsDisplayer;
@@ -157,6 +159,16 @@ namespace DradeRaHost
                     // Point at the oldest target and press the key it shows.
                     AimWarmUpTarget target = Object.FindObjectsOfType<AimWarmUpTarget>().FirstOrDefault(t => !t.clicked);
                     if (target != null) PointAndPress(target.transform.position, (KeyAction)Get(target, "_interactKeyAction"));
+                    break;
+                case TrainingKey.WU0:
+                    // When the oldest falling sphere (the only one the manager checks) is inside the catch zone, press the
+                    // key it shows. The spawner stretches the zone's height to the level's line distance.
+                    var keyRain = Object.FindObjectOfType<KeyRainManager>();
+                    var spheres = (System.Collections.Generic.List<BaseTarget>)Get(keyRain, "targetsAlive");
+                    Transform zone = keyRain.collectionSpace;
+                    if (spheres.Count > 0 && spheres[0] is SphereQuad sphere &&
+                        sphere.transform.position.y >= zone.position.y && sphere.transform.position.y <= zone.position.y + zone.localScale.y)
+                        Press(InputManager.GetKeyCastByAction(sphere.keyAction).firstKeyBind.mainKey);
                     break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }

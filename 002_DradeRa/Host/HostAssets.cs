@@ -52,6 +52,9 @@ namespace DradeRaHost
             ["RankToLevelSO"] = typeof(RankToLevelConverterSO),
             ["TrainingProgressionRanks"] = typeof(TrainingProgressionRankSO),
             ["SpellIcons"] = typeof(SpellSlotIcons),
+            ["SkillsByRole"] = typeof(SkillsByRoleSO),
+            ["TasksForSkillEvaluation"] = typeof(TasksForSkillEvaluation),
+            ["Tools/TrainingToolsHubPanel"] = typeof(UnityEngine.UIElements.PanelSettings),
         };
 
         /// <summary>A ScriptableObject with its serialized fields read from JSON as Unity would: public and [SerializeField]
@@ -156,9 +159,6 @@ namespace DradeRaHost
                 Fill(root);
                 return root;
             });
-            // TODO(UnityEngine stand-in): unloading a scene destroys the assets made while it was active; a prefab is no
-            // scene's object, so it is kept apart until SceneManager leaves assets alone.
-            Object.DontDestroyOnLoad(prefab);
             Prefabs[name] = prefab;
             return prefab;
         }

@@ -176,6 +176,7 @@ namespace DradeRaHost
         public static void DefinePrefabs()
         {
             ComponentPrefab = Manager;
+            Microgame.DefinePrefabs();
             DefinePrefab("MainCamera", () =>
             {
                 GameObject camera = Node("MainCamera", null, typeof(Camera), typeof(DontDestroyOnLoad));
@@ -284,6 +285,28 @@ namespace DradeRaHost
             });
             DefinePrefab("MousePrecisionHit", () => Node("MousePrecisionHit", null, typeof(SpriteRenderer), typeof(MousePrecisionHit)));
             DefinePrefab("StatisticRow", () => Node("StatisticRow", null, typeof(ItemResultStatistic)));
+            DefinePrefab("KeyRainManager", () =>
+            {
+                GameObject root = Manager(typeof(KeyRainManager));
+                var manager = root.GetComponent<KeyRainManager>();
+                // The catch zone near the bottom of the screen; the spawner finds it by name and stretches it.
+                manager.collectionSpace = Node("CollectionSpace", root.transform, typeof(BoxCollider), typeof(CollectionSpace)).transform;
+                manager.collectionSpace.GetComponent<BoxCollider>().isTrigger = true;
+                manager.collectionSpace.position = new Vector3(0f, -3.5f, 0f);
+                manager._spawner = Node<KeyCoordinationSpawner>("Spawner", root.transform);
+                Set(manager._spawner, "_sphereQuadPrefab", Prefab("SphereQuad"));
+                Set(manager._spawner, "_groupActions", LoadScriptableObject(typeof(KeyRainKeyActionGroupsSO), KeyRainGroups));
+                return root;
+            });
+            DefinePrefab("SphereQuad", () =>
+            {
+                var sphere = Node<SphereQuad>("SphereQuad", null, typeof(Rigidbody), typeof(SphereCollider));
+                foreach (string image in new[] { "_background", "_frame", "_glow" })
+                    Set(sphere, image, Node<Image>(image.TrimStart('_'), sphere.transform));
+                Set(sphere, "_canvasGroup", Node<CanvasGroup>("Canvas", sphere.transform));
+                Set(sphere, "_text", Node<TextMeshProUGUI>("Key", sphere.transform));
+                return sphere.gameObject;
+            });
             // TODO: the other managers' prefabs (their spawners, targets and scene objects), one for each definition.
         }
 
@@ -314,6 +337,14 @@ namespace DradeRaHost
 #pragma warning restore CS0618
             return list;
         }
+
+        /// <summary>The key rain's action groups asset: which actions each group of keys holds.</summary>
+        const string KeyRainGroups = @"{ ""_keyRainActionGroups"": [
+            { ""_keyRainActionGroup"": ""MainAbilitiesAndClick"", ""_keyAction"": [ ""evtPlayerMoveClick"", ""evtCastSpell1"", ""evtCastSpell2"", ""evtCastSpell3"" ] },
+            { ""_keyRainActionGroup"": ""UltimateAbilitiesAndSpells"", ""_keyAction"": [ ""evtPlayerSelectClick"", ""evtCastSpell4"", ""evtCastAvatarSpell1"", ""evtCastAvatarSpell2"" ] },
+            { ""_keyRainActionGroup"": ""CameraControl"", ""_keyAction"": [ ""evtCameraSnap"", ""evtSelectSelf"", ""evtSelectAlly1"", ""evtSelectAlly2"", ""evtSelectAlly3"", ""evtSelectAlly4"" ] },
+            { ""_keyRainActionGroup"": ""Items"", ""_keyAction"": [ ""evtUseItem1"", ""evtUseItem2"", ""evtUseItem3"", ""evtUseVisionItem"" ] },
+            { ""_keyRainActionGroup"": ""Others"", ""_keyAction"": [ ""evtPlayerStopPosition"", ""evtPlayerAttackMove"", ""evtHoldShowScoreBoard"" ] } ] }";
 
         static Sprite BlankSprite() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 

@@ -6,7 +6,5 @@ namespace UnityEngine.TextCore
     {
         public float pointSize { get; set; }
         public float lineHeight { get; set; }
-        public float ascentLine { get; set; }
-        public float descentLine { get; set; }
     }
 }

@@ -27,7 +27,7 @@ namespace TMPro
     {
         public UnityEngine.TextCore.FaceInfo faceInfo { get; set; } = new UnityEngine.TextCore.FaceInfo
         {
-            pointSize = 1f, lineHeight = TMP_TextInfo.LineHeight, ascentLine = 1f, descentLine = TMP_TextInfo.LineHeight - 1f
+            pointSize = 1f, lineHeight = TMP_TextInfo.LineHeight
         };
     }
 

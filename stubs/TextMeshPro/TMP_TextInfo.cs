@@ -9,9 +9,6 @@ namespace TMPro
 {
     public struct TMP_CharacterInfo
     {
-        public char character;
-        public int index;
-        public int lineNumber;
         public int materialReferenceIndex;
         public int vertexIndex;
         public bool isVisible;
@@ -20,9 +17,6 @@ namespace TMPro
 
     public struct TMP_LineInfo
     {
-        public int characterCount;
-        public int firstCharacterIndex;
-        public int lastCharacterIndex;
         public float ascender;
         public float descender;
     }
@@ -39,7 +33,6 @@ namespace TMPro
     {
         public Vector3[] vertices;
         public Color32[] colors32;
-        public int vertexCount;
     }
 
     public class TMP_TextInfo
@@ -73,7 +66,6 @@ namespace TMPro
                 float top = -line * lineHeight;
                 lines.Add(new TMP_LineInfo
                 {
-                    firstCharacterIndex = lineStart, lastCharacterIndex = chars.Count - 1, characterCount = chars.Count - lineStart,
                     ascender = top, descender = top - lineHeight
                 });
             }
@@ -99,7 +91,7 @@ namespace TMPro
                 float x = column * advance, y = -line * lineHeight;
                 var ci = new TMP_CharacterInfo
                 {
-                    character = c, index = i, lineNumber = line, isVisible = !char.IsWhiteSpace(c),
+                    isVisible = !char.IsWhiteSpace(c),
                     bottomLeft = new Vector3(x, y - lineHeight), topLeft = new Vector3(x, y),
                     topRight = new Vector3(x + advance, y), bottomRight = new Vector3(x + advance, y - lineHeight)
                 };
@@ -131,7 +123,7 @@ namespace TMPro
             info.lineCount = text.Length == 0 ? 0 : lines.Count;
             info.linkInfo = links.ToArray();
             info.linkCount = links.Count;
-            info.meshInfo = new[] { new TMP_MeshInfo { vertices = vertices.ToArray(), colors32 = colors, vertexCount = vertices.Count } };
+            info.meshInfo = new[] { new TMP_MeshInfo { vertices = vertices.ToArray(), colors32 = colors } };
             return info;
         }
     }

@@ -17,7 +17,6 @@ namespace UnityEngine.AI
     }
 
     public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
-    public enum ObstacleAvoidanceType { NoObstacleAvoidance = 0, LowQualityObstacleAvoidance = 1, MedQualityObstacleAvoidance = 2, GoodQualityObstacleAvoidance = 3, HighQualityObstacleAvoidance = 4 }
     public enum NavMeshObstacleShape { Capsule = 0, Box = 1 }
 
     public sealed class NavMeshPath
@@ -25,21 +24,17 @@ namespace UnityEngine.AI
         internal Vector3[] m_Corners = new Vector3[0];
         public Vector3[] corners => (Vector3[])m_Corners.Clone();
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public int GetCornersNonAlloc(Vector3[] results) { int n = Math.Min(results.Length, m_Corners.Length); Array.Copy(m_Corners, results, n); return n; }
         public void ClearCorners() { m_Corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
     }
 
     public struct NavMeshQueryFilter
     {
         public int areaMask { get; set; }
-        public int agentTypeID { get; set; }
     }
 
     public static class NavMesh
     {
         public const int AllAreas = -1;
-        public static float avoidancePredictionTime { get; set; } = 2f;
-        public static int pathfindingIterationsPerFrame { get; set; } = 100;
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
@@ -53,18 +48,6 @@ namespace UnityEngine.AI
             hit = new NavMeshHit { position = targetPosition, normal = Vector3.zero, distance = Vector3.Distance(sourcePosition, targetPosition), mask = areaMask, hit = false };
             return false;
         }
-        public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
-        {
-            path.m_Corners = new[] { sourcePosition, targetPosition };
-            path.status = NavMeshPathStatus.PathComplete;
-            return true;
-        }
-        public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int areaMask)
-        {
-            hit = new NavMeshHit { position = sourcePosition, distance = float.PositiveInfinity, mask = areaMask, hit = false };
-            return false;
-        }
-        public static int GetAreaFromName(string areaName) => areaName == "Walkable" ? 0 : areaName == "Not Walkable" ? 1 : areaName == "Jump" ? 2 : -1;
     }
 
     public sealed class NavMeshAgent : Behaviour
@@ -80,35 +63,19 @@ namespace UnityEngine.AI
 
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
-        public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
-        public bool autoBraking { get; set; } = true;
-        public bool autoRepath { get; set; } = true;
-        public bool autoTraverseOffMeshLink { get; set; } = true;
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public float baseOffset { get; set; }
         public int areaMask { get; set; } = NavMesh.AllAreas;
-        public int agentTypeID { get; set; }
-        public int avoidancePriority { get; set; } = 50;
-        public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
-        public bool updateUpAxis { get; set; } = true;
         public bool isStopped { get; set; }
         public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
-        public bool isOnOffMeshLink => false;
-        public bool isPathStale => false;
         public bool pathPending => false;
         public bool hasPath => m_HasPath;
-        public NavMeshPathStatus pathStatus => m_Path.status;
         public Vector3 velocity { get; set; }
-        public Vector3 desiredVelocity => m_HasPath && !isStopped ? (m_Destination - nextPosition).normalized * speed : Vector3.zero;
         public Vector3 nextPosition { get; set; }
-        public Vector3 steeringTarget => m_HasPath ? m_Destination : transform.position;
-        public Vector3 pathEndPosition => m_HasPath ? m_Destination : transform.position;
         public Vector3 destination { get => m_HasPath ? m_Destination : transform.position; set => SetDestination(value); }
-        public float remainingDistance => m_HasPath ? Vector3.Distance(Flat(transform.position), Flat(m_Destination)) : 0f;
         public NavMeshPath path { get { m_Path.m_Corners = m_HasPath ? new[] { transform.position, m_Destination } : new Vector3[0]; return m_Path; } set { if (value != null && value.m_Corners.Length > 0) SetDestination(value.m_Corners[value.m_Corners.Length - 1]); } }
 
         static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
@@ -122,17 +89,9 @@ namespace UnityEngine.AI
             m_Path.status = NavMeshPathStatus.PathComplete;
             return true;
         }
-        public bool SetPath(NavMeshPath path) { this.path = path; return m_HasPath; }
-        public bool CalculatePath(Vector3 targetPosition, NavMeshPath path) => NavMesh.CalculatePath(transform.position, targetPosition, areaMask, path);
         public void ResetPath() { m_HasPath = false; velocity = Vector3.zero; m_Path.ClearCorners(); }
-        [Obsolete] public void Stop() { isStopped = true; velocity = Vector3.zero; }
-        [Obsolete] public void Resume() { isStopped = false; }
         public bool Warp(Vector3 newPosition) { transform.position = newPosition; nextPosition = newPosition; ResetPath(); return true; }
-        public void Move(Vector3 offset) { transform.position += offset; nextPosition = transform.position; }
-        public bool SamplePathPosition(int areaMask, float maxDistance, out NavMeshHit hit) { hit = new NavMeshHit { position = transform.position }; return false; }
         public bool Raycast(Vector3 targetPosition, out NavMeshHit hit) => NavMesh.Raycast(transform.position, targetPosition, out hit, areaMask);
-        public void CompleteOffMeshLink() { }
-        public void ActivateCurrentOffMeshLink(bool activated) { }
 
         static void TickAll(float dt)
         {
@@ -170,10 +129,5 @@ namespace UnityEngine.AI
         public Vector3 size { get; set; } = Vector3.one;
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 1f;
-        public bool carving { get; set; }
-        public bool carveOnlyStationary { get; set; } = true;
-        public float carvingMoveThreshold { get; set; } = 0.1f;
-        public float carvingTimeToStationary { get; set; } = 0.5f;
-        public Vector3 velocity { get; set; }
     }
 }

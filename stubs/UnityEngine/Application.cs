@@ -1,7 +1,7 @@
 // Stand-in for Unity's Debug, Application, PlayerPrefs and UnityException.
 // Debug writes to the console. Application's paths lie under the folder named by the environment variable
 // UNITY_STANDIN_DATA (default: <temp>/unity-standin): persistentDataPath = <folder>/persistent, dataPath = <folder>/data,
-// streamingAssetsPath = <folder>/data/StreamingAssets, temporaryCachePath = <folder>/cache.
+// streamingAssetsPath = <folder>/data/StreamingAssets.
 // PlayerPrefs are kept in <persistentDataPath>/playerprefs.json, written on Save() and on quit.
 using System;
 using System.Collections.Generic;
@@ -29,7 +29,6 @@ namespace UnityEngine
 
     public interface ILogger : ILogHandler
     {
-        ILogHandler logHandler { get; set; }
         bool logEnabled { get; set; }
         LogType filterLogType { get; set; }
         bool IsLogTypeAllowed(LogType logType);
@@ -41,7 +40,6 @@ namespace UnityEngine
 
     sealed class ConsoleLogger : ILogger
     {
-        public ILogHandler logHandler { get; set; }
         public bool logEnabled { get; set; } = true;
         public LogType filterLogType { get; set; } = LogType.Log;
         public bool IsLogTypeAllowed(LogType logType) => logEnabled && (logType == LogType.Exception || logType <= filterLogType);
@@ -57,8 +55,6 @@ namespace UnityEngine
     {
         static readonly object s_Lock = new object();
         public static ILogger unityLogger { get; } = new ConsoleLogger();
-        public static bool isDebugBuild => true;
-        public static bool developerConsoleVisible { get; set; }
 
         internal static void Write(LogType type, object message, Object context)
         {
@@ -74,37 +70,23 @@ namespace UnityEngine
 
         public static void Log(object message) => unityLogger.Log(LogType.Log, message);
         public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Log, null, format, args);
-        public static void LogFormat(Object context, string format, params object[] args) => unityLogger.LogFormat(LogType.Log, context, format, args);
         public static void LogWarning(object message) => unityLogger.Log(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Warning, null, format, args);
-        public static void LogWarningFormat(Object context, string format, params object[] args) => unityLogger.LogFormat(LogType.Warning, context, format, args);
         public static void LogError(object message) => unityLogger.Log(LogType.Error, message);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Error, null, format, args);
-        public static void LogErrorFormat(Object context, string format, params object[] args) => unityLogger.LogFormat(LogType.Error, context, format, args);
         public static void LogException(Exception exception) => unityLogger.LogException(exception, null);
         public static void LogException(Exception exception, Object context) => unityLogger.LogException(exception, context);
-        public static void LogAssertion(object message) => unityLogger.Log(LogType.Assert, message);
 
         public static void Assert(bool condition) { if (!condition) unityLogger.Log(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) unityLogger.Log(LogType.Assert, message); }
         public static void Assert(bool condition, string message) { if (!condition) unityLogger.Log(LogType.Assert, message); }
         public static void Assert(bool condition, object message, Object context) { if (!condition) unityLogger.Log(LogType.Assert, message); }
         public static void Assert(bool condition, Object context) { if (!condition) unityLogger.Log(LogType.Assert, "Assertion failed"); }
-        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) unityLogger.LogFormat(LogType.Assert, null, format, args); }
 
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
-        public static void Break() { }
-        public static void ClearDeveloperConsole() { }
     }
 
     public enum RuntimePlatform
@@ -153,26 +135,12 @@ namespace UnityEngine
         public static string persistentDataPath => Dir("persistent");
         public static string dataPath => Dir("data");
         public static string streamingAssetsPath => Dir(Path.Combine("data", "StreamingAssets"));
-        public static string temporaryCachePath => Dir("cache");
-        public static string consoleLogPath => Path.Combine(Dir("logs"), "Player.log");
-        public static string absoluteURL => "";
 
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static bool isBatchMode => true;
         public static bool isFocused { get; internal set; } = true;
-        public static bool isMobilePlatform => false;
-        public static bool isConsolePlatform => false;
-        public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
         public static string version { get; set; } = Environment.GetEnvironmentVariable("UNITY_STANDIN_VERSION") ?? "1.0.0";
         public static string productName { get; set; } = Environment.GetEnvironmentVariable("UNITY_STANDIN_PRODUCT") ?? "Game";
-        public static string companyName { get; set; } = "Company";
-        public static string identifier { get; set; } = "com.company.game";
-        public static string unityVersion => "2022.3.0f1";
-        public static string buildGUID => "";
-        public static bool genuine => true;
-        public static bool genuineCheckAvailable => false;
         public static RuntimePlatform platform
         {
             get

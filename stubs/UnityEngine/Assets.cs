@@ -53,7 +53,6 @@ namespace UnityEngine
             CallOwn("OnDestroy");
             base.DestroyNow();
         }
-        public void SetDirty() { }
     }
 
     public enum TextureFormat
@@ -73,22 +72,13 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public TextureWrapMode wrapMode { get; set; }
-        public TextureWrapMode wrapModeU { get => wrapMode; set => wrapMode = value; }
-        public TextureWrapMode wrapModeV { get => wrapMode; set => wrapMode = value; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public int mipmapCount => 1;
-        public bool isReadable => true;
-        public Vector2 texelSize => new Vector2(width > 0 ? 1f / width : 0f, height > 0 ? 1f / height : 0f);
-        public IntPtr GetNativeTexturePtr() => IntPtr.Zero;
     }
 
     public sealed class Texture2D : Texture
     {
         Color32[] m_Pixels;
         public TextureFormat format { get; private set; }
-        public bool alphaIsTransparency { get; set; }
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
@@ -108,15 +98,9 @@ namespace UnityEngine
         public override int width { get => base.width; set { } }
         public override int height { get => base.height; set { } }
 
-        static Texture2D s_White, s_Black, s_Gray;
+        static Texture2D s_White;
         static Texture2D Solid(Color c, string n) { var t = new Texture2D(4, 4) { name = n }; t.SetPixels(Enumerable.Repeat(c, 16).ToArray()); return t; }
         public static Texture2D whiteTexture => s_White ?? (s_White = Solid(Color.white, "UnityWhite"));
-        public static Texture2D blackTexture => s_Black ?? (s_Black = Solid(Color.black, "UnityBlack"));
-        public static Texture2D grayTexture => s_Gray ?? (s_Gray = Solid(Color.gray, "UnityGrey"));
-
-        public bool Reinitialize(int width, int height) { Resize(width, height); return true; }
-        public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap) { Resize(width, height); this.format = format; return true; }
-        [Obsolete] public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) => Reinitialize(width, height, format, hasMipMap);
 
         public Color GetPixel(int x, int y)
         {
@@ -124,16 +108,7 @@ namespace UnityEngine
             x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1);
             return m_Pixels[y * width + x];
         }
-        public Color GetPixelBilinear(float u, float v) => GetPixel((int)(u * width), (int)(v * height));
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color; }
-        public Color[] GetPixels() => m_Pixels.Select(p => (Color)p).ToArray();
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            var r = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
-            return r;
-        }
-        public Color32[] GetPixels32() => (Color32[])m_Pixels.Clone();
         public void SetPixels(Color[] colors) { for (int i = 0; i < m_Pixels.Length && i < colors.Length; i++) m_Pixels[i] = colors[i]; }
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
@@ -148,7 +123,6 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public byte[] GetRawTextureData() { var b = new byte[m_Pixels.Length * 4]; for (int i = 0; i < m_Pixels.Length; i++) { b[i * 4] = m_Pixels[i].r; b[i * 4 + 1] = m_Pixels[i].g; b[i * 4 + 2] = m_Pixels[i].b; b[i * 4 + 3] = m_Pixels[i].a; } return b; }
-        public void LoadRawTextureData(byte[] data) { for (int i = 0; i < m_Pixels.Length && i * 4 + 3 < data.Length; i++) m_Pixels[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]); }
 
         /// <summary>Reads the picture's size (PNG header); the pixels stay blank.</summary>
         public bool LoadImage(byte[] data) => LoadImage(data, false);
@@ -208,8 +182,6 @@ namespace UnityEngine
             Chunk(png, "IEND", new byte[0]);
             return png.ToArray();
         }
-        public byte[] EncodeToJPG() => EncodeToPNG();
-        public byte[] EncodeToJPG(int quality) => EncodeToPNG();
 
         static uint[] s_Crc;
         static void Chunk(Stream s, string type, byte[] data)
@@ -234,13 +206,6 @@ namespace UnityEngine
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
     }
 
-    public static class ImageConversion
-    {
-        public static byte[] EncodeToPNG(Texture2D tex) => tex.EncodeToPNG();
-        public static bool LoadImage(Texture2D tex, byte[] data) => tex.LoadImage(data);
-        public static bool LoadImage(Texture2D tex, byte[] data, bool markNonReadable) => tex.LoadImage(data, markNonReadable);
-    }
-
     public struct RenderTextureDescriptor
     {
         public int width { get; set; }
@@ -259,22 +224,14 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; }
-        public bool enableRandomWrite { get; set; }
-        public bool sRGB { get; set; }
         public RenderTextureDescriptor descriptor { get => new RenderTextureDescriptor(width, height, format, depth); set { width = value.width; height = value.height; format = value.colorFormat; depth = value.depthBufferBits; } }
-        bool m_Created;
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
         public RenderTexture(RenderTextureDescriptor desc) { descriptor = desc; }
         public RenderTexture(RenderTexture textureToCopy) { descriptor = textureToCopy.descriptor; }
-        public bool Create() { m_Created = true; return true; }
-        public bool IsCreated() => m_Created;
-        public void Release() { m_Created = false; }
-        public void DiscardContents() { }
+        public bool Create() { return true; }
+        public void Release() { }
         public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => new RenderTexture(width, height, depthBuffer);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height, depthBuffer, format);
@@ -288,15 +245,10 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
-        public Vector2 textureRectOffset => Vector2.zero;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Vector4 border { get; private set; }
-        public bool packed => false;
         public Bounds bounds => new Bounds(new Vector3((rect.width / 2f - pivot.x) / pixelsPerUnit, (rect.height / 2f - pivot.y) / pixelsPerUnit, 0f), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0.2f));
-        public Vector2[] vertices => new[] { new Vector2(0, 0), new Vector2(0, rect.height), new Vector2(rect.width, rect.height), new Vector2(rect.width, 0) };
-        public ushort[] triangles => new ushort[] { 0, 1, 2, 2, 3, 0 };
-        public Vector2[] uv => new[] { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0) };
 
         internal Sprite() { }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero);
@@ -313,10 +265,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
         static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-        public int renderQueue { get; set; } = 2000;
-        public bool isSupported => true;
-        public int maximumLOD { get; set; } = -1;
-        public static int globalMaximumLOD { get; set; } = int.MaxValue;
         internal Shader() { }
         public static int PropertyToID(string name)
         {
@@ -330,15 +278,6 @@ namespace UnityEngine
             if (!s_Shaders.TryGetValue(name, out var s)) s_Shaders[name] = s = new Shader { name = name };
             return s;
         }
-        static readonly Dictionary<int, object> s_Globals = new Dictionary<int, object>();
-        public static void SetGlobalFloat(string name, float value) => s_Globals[PropertyToID(name)] = value;
-        public static void SetGlobalFloat(int nameID, float value) => s_Globals[nameID] = value;
-        public static void SetGlobalColor(string name, Color value) => s_Globals[PropertyToID(name)] = value;
-        public static void SetGlobalVector(string name, Vector4 value) => s_Globals[PropertyToID(name)] = value;
-        public static void SetGlobalTexture(string name, Texture value) => s_Globals[PropertyToID(name)] = value;
-        public static float GetGlobalFloat(string name) => s_Globals.TryGetValue(PropertyToID(name), out var v) && v is float f ? f : 0f;
-        public static void EnableKeyword(string keyword) { }
-        public static void DisableKeyword(string keyword) { }
     }
 
     public class Material : Object
@@ -346,10 +285,6 @@ namespace UnityEngine
         readonly Dictionary<int, object> m_Props = new Dictionary<int, object>();
         readonly HashSet<string> m_Keywords = new HashSet<string>();
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = -1;
-        public bool enableInstancing { get; set; }
-        public string[] shaderKeywords { get => m_Keywords.ToArray(); set { m_Keywords.Clear(); foreach (var k in value ?? new string[0]) m_Keywords.Add(k); } }
-        public int passCount => 1;
 
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source) { shader = source.shader; name = source.name; CopyPropertiesFromMaterial(source); }
@@ -357,25 +292,16 @@ namespace UnityEngine
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
         T Get<T>(int id, T def) => m_Props.TryGetValue(id, out var v) && v is T t ? t : def;
         public bool HasProperty(string name) => true;
         public bool HasProperty(int nameID) => true;
-        public bool HasFloat(string name) => m_Props.TryGetValue(Shader.PropertyToID(name), out var v) && v is float;
-        public bool HasColor(string name) => m_Props.TryGetValue(Shader.PropertyToID(name), out var v) && v is Color;
-        public bool HasTexture(string name) => m_Props.TryGetValue(Shader.PropertyToID(name), out var v) && v is Texture;
         public void SetFloat(string name, float value) => m_Props[Shader.PropertyToID(name)] = value;
         public void SetFloat(int nameID, float value) => m_Props[nameID] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => m_Props.TryGetValue(nameID, out var v) ? v is float f ? f : v is int i ? i : 0f : 0f;
         public void SetInt(string name, int value) => SetFloat(name, value);
         public void SetInt(int nameID, int value) => SetFloat(nameID, value);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
-        public void SetInteger(string name, int value) => SetFloat(name, value);
-        public int GetInteger(string name) => (int)GetFloat(name);
         public void SetColor(string name, Color value) => m_Props[Shader.PropertyToID(name)] = value;
         public void SetColor(int nameID, Color value) => m_Props[nameID] = value;
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
@@ -388,42 +314,20 @@ namespace UnityEngine
         public void SetTexture(int nameID, Texture value) => m_Props[nameID] = value;
         public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name), null);
         public Texture GetTexture(int nameID) => Get<Texture>(nameID, null);
-        public void SetTextureOffset(string name, Vector2 value) => m_Props[Shader.PropertyToID(name + "_ST_offset")] = value;
-        public Vector2 GetTextureOffset(string name) => Get(Shader.PropertyToID(name + "_ST_offset"), Vector2.zero);
-        public void SetTextureScale(string name, Vector2 value) => m_Props[Shader.PropertyToID(name + "_ST_scale")] = value;
-        public Vector2 GetTextureScale(string name) => Get(Shader.PropertyToID(name + "_ST_scale"), Vector2.one);
-        public void SetFloatArray(string name, float[] values) => m_Props[Shader.PropertyToID(name)] = values;
-        public void SetVectorArray(string name, Vector4[] values) => m_Props[Shader.PropertyToID(name)] = values;
-        public void SetMatrix(string name, Matrix4x4 value) => m_Props[Shader.PropertyToID(name)] = value;
         public string[] GetTexturePropertyNames() => m_Props.Where(kv => kv.Value is Texture).Select(kv => Shader.NameOf(kv.Key)).ToArray();
-        public int[] GetTexturePropertyNameIDs() => m_Props.Where(kv => kv.Value is Texture).Select(kv => kv.Key).ToArray();
-        public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
         public void CopyPropertiesFromMaterial(Material mat) { foreach (var kv in mat.m_Props) m_Props[kv.Key] = kv.Value; foreach (var k in mat.m_Keywords) m_Keywords.Add(k); }
-        public void SetPass(int pass) { }
-        public void SetOverrideTag(string tag, string val) { }
     }
 
     public sealed class MaterialPropertyBlock
     {
         readonly Dictionary<int, object> m_Props = new Dictionary<int, object>();
-        public bool isEmpty => m_Props.Count == 0;
         public void Clear() => m_Props.Clear();
         public void SetFloat(string name, float value) => m_Props[Shader.PropertyToID(name)] = value;
         public void SetFloat(int nameID, float value) => m_Props[nameID] = value;
-        public float GetFloat(string name) => m_Props.TryGetValue(Shader.PropertyToID(name), out var v) && v is float f ? f : 0f;
-        public float GetFloat(int nameID) => m_Props.TryGetValue(nameID, out var v) && v is float f ? f : 0f;
-        public void SetInt(string name, int value) => SetFloat(name, value);
         public void SetColor(string name, Color value) => m_Props[Shader.PropertyToID(name)] = value;
         public void SetColor(int nameID, Color value) => m_Props[nameID] = value;
-        public Color GetColor(string name) => m_Props.TryGetValue(Shader.PropertyToID(name), out var v) && v is Color c ? c : Color.clear;
-        public Color GetColor(int nameID) => m_Props.TryGetValue(nameID, out var v) && v is Color c ? c : Color.clear;
         public void SetVector(string name, Vector4 value) => m_Props[Shader.PropertyToID(name)] = value;
         public void SetVector(int nameID, Vector4 value) => m_Props[nameID] = value;
-        public Vector4 GetVector(string name) => m_Props.TryGetValue(Shader.PropertyToID(name), out var v) && v is Vector4 c ? c : Vector4.zero;
-        public void SetTexture(string name, Texture value) => m_Props[Shader.PropertyToID(name)] = value;
-        public void SetTexture(int nameID, Texture value) => m_Props[nameID] = value;
         internal void CopyTo(MaterialPropertyBlock other) { other.m_Props.Clear(); foreach (var kv in m_Props) other.m_Props[kv.Key] = kv.Value; }
     }
 
@@ -442,7 +346,6 @@ namespace UnityEngine
             }
         }
         public byte[] bytes => (byte[])m_Bytes.Clone();
-        public long dataSize => m_Bytes.Length;
         public override string ToString() => text;
     }
 
@@ -450,23 +353,9 @@ namespace UnityEngine
 
     public sealed class Font : Object
     {
-        public Material material { get; set; }
-        public string[] fontNames { get; set; } = new string[0];
-        public int fontSize { get; set; } = 16;
-        public bool dynamic => true;
-        public int lineHeight => fontSize;
         public Font() { }
         public Font(string name) { this.name = name; }
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname) { fontSize = size };
-        public static Font CreateDynamicFontFromOSFont(string[] fontnames, int size) => new Font(fontnames.FirstOrDefault() ?? "") { fontSize = size, fontNames = fontnames };
-        public static string[] GetOSInstalledFontNames() => new string[0];
-        public bool HasCharacter(char c) => true;
-        public void RequestCharactersInTexture(string characters) { }
-        public void RequestCharactersInTexture(string characters, int size) { }
-        public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
     }
-
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
 
     public sealed class Mesh : Object
     {
@@ -474,29 +363,13 @@ namespace UnityEngine
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Vector4[] tangents { get; set; } = new Vector4[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector2[] uv2 { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
-        public Color32[] colors32 { get => colors.Select(c => (Color32)c).ToArray(); set => colors = value.Select(c => (Color)c).ToArray(); }
         public int[] triangles { get; set; } = new int[0];
         public int vertexCount => vertices.Length;
-        public int subMeshCount { get; set; } = 1;
         public Bounds bounds { get; set; }
-        public bool isReadable => true;
         public Mesh() { }
         public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; tangents = new Vector4[0]; }
         public void Clear(bool keepVertexLayout) => Clear();
-        public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
-        public void SetVertices(Vector3[] inVertices) => vertices = (Vector3[])inVertices.Clone();
-        public void SetNormals(List<Vector3> inNormals) => normals = inNormals.ToArray();
-        public void SetColors(List<Color> inColors) => colors = inColors.ToArray();
-        public void SetColors(List<Color32> inColors) => colors32 = inColors.ToArray();
-        public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) uv = uvs.ToArray(); else if (channel == 1) uv2 = uvs.ToArray(); }
-        public void SetUVs(int channel, List<Vector4> uvs) => SetUVs(channel, uvs.Select(v => (Vector2)v).ToList());
-        public void SetTriangles(List<int> tris, int submesh) => triangles = tris.ToArray();
-        public void SetTriangles(int[] tris, int submesh) => triangles = (int[])tris.Clone();
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) => triangles = (int[])indices.Clone();
-        public int[] GetTriangles(int submesh) => (int[])triangles.Clone();
-        public void GetVertices(List<Vector3> result) { result.Clear(); result.AddRange(vertices); }
         public void RecalculateBounds()
         {
             if (vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -505,9 +378,6 @@ namespace UnityEngine
             bounds = b;
         }
         public void RecalculateNormals() => normals = Enumerable.Repeat(Vector3.back, vertices.Length).ToArray();
-        public void RecalculateTangents() => tangents = Enumerable.Repeat(new Vector4(1, 0, 0, -1), vertices.Length).ToArray();
         public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
-        public void Optimize() { }
     }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
 
         public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
         public Color linear => new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a);
-        public Color gamma => new Color(Mathf.LinearToGammaSpace(r), Mathf.LinearToGammaSpace(g), Mathf.LinearToGammaSpace(b), a);
         public float maxColorComponent => Math.Max(Math.Max(r, g), b);
 
         public float this[int index]
@@ -121,57 +120,5 @@ namespace UnityEngine
         public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
         public string ToString(string format) => ToString();
         public string ToString(string format, IFormatProvider formatProvider) => ToString();
-    }
-
-    /// <summary>Colour helpers for HTML-style strings.</summary>
-    public static class ColorUtility
-    {
-        public static bool TryParseHtmlString(string htmlString, out Color color)
-        {
-            color = new Color(0f, 0f, 0f, 1f);
-            if (string.IsNullOrEmpty(htmlString)) return false;
-            var s = htmlString.Trim();
-            if (s[0] != '#')
-            {
-                switch (s.ToLowerInvariant())
-                {
-                    case "red": color = Color.red; return true;
-                    case "cyan": color = Color.cyan; return true;
-                    case "blue": color = Color.blue; return true;
-                    case "darkblue": color = new Color(0f, 0f, 160f / 255f); return true;
-                    case "lightblue": color = new Color(173f / 255f, 216f / 255f, 230f / 255f); return true;
-                    case "purple": color = new Color(128f / 255f, 0f, 128f / 255f); return true;
-                    case "yellow": color = new Color(1f, 1f, 0f); return true;
-                    case "lime": color = new Color(0f, 1f, 0f); return true;
-                    case "fuchsia": case "magenta": color = Color.magenta; return true;
-                    case "white": color = Color.white; return true;
-                    case "silver": color = new Color(192f / 255f, 192f / 255f, 192f / 255f); return true;
-                    case "grey": case "gray": color = new Color(128f / 255f, 128f / 255f, 128f / 255f); return true;
-                    case "black": color = Color.black; return true;
-                    case "orange": color = new Color(1f, 165f / 255f, 0f); return true;
-                    case "brown": color = new Color(165f / 255f, 42f / 255f, 42f / 255f); return true;
-                    case "maroon": color = new Color(128f / 255f, 0f, 0f); return true;
-                    case "green": color = new Color(0f, 128f / 255f, 0f); return true;
-                    case "olive": color = new Color(128f / 255f, 128f / 255f, 0f); return true;
-                    case "navy": color = new Color(0f, 0f, 128f / 255f); return true;
-                    case "teal": color = new Color(0f, 128f / 255f, 128f / 255f); return true;
-                    case "aqua": color = Color.cyan; return true;
-                    default: return false;
-                }
-            }
-            s = s.Substring(1);
-            foreach (char ch in s) if (!Uri.IsHexDigit(ch)) return false;
-            byte H(int i, int len) => len == 1 ? (byte)(Convert.ToByte(s.Substring(i, 1), 16) * 17) : Convert.ToByte(s.Substring(i, 2), 16);
-            switch (s.Length)
-            {
-                case 3: color = new Color32(H(0, 1), H(1, 1), H(2, 1), 255); return true;
-                case 4: color = new Color32(H(0, 1), H(1, 1), H(2, 1), H(3, 1)); return true;
-                case 6: color = new Color32(H(0, 2), H(2, 2), H(4, 2), 255); return true;
-                case 8: color = new Color32(H(0, 2), H(2, 2), H(4, 2), H(6, 2)); return true;
-                default: return false;
-            }
-        }
-        public static string ToHtmlStringRGB(Color color) { Color32 c = color; return $"{c.r:X2}{c.g:X2}{c.b:X2}"; }
-        public static string ToHtmlStringRGBA(Color color) { Color32 c = color; return $"{c.r:X2}{c.g:X2}{c.b:X2}{c.a:X2}"; }
     }
 }

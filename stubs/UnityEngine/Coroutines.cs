@@ -85,13 +85,7 @@ namespace UnityEngine
         internal Func<bool> m_Poll;    // work finished elsewhere (a web request) is taken in when asked
         public bool isDone { get { if (!m_IsDone && m_Poll != null && m_Poll()) SetDone(); return m_IsDone; } }
         public float progress => isDone ? 1f : m_Progress;
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { if (m_IsDone) value?.Invoke(this); else m_Completed += value; }
-            remove { m_Completed -= value; }
-        }
 
         internal void SetDone()
         {
@@ -100,12 +94,6 @@ namespace UnityEngine
             var c = m_Completed; m_Completed = null;
             try { c?.Invoke(this); } catch (Exception e) { Debug.LogException(e); }
         }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        internal Object m_Asset;
-        public Object asset => m_Asset;
     }
 
     public static class Time
@@ -117,29 +105,15 @@ namespace UnityEngine
         static float s_TimeScale = 1f;
 
         public static float time => s_InFixedStep ? s_FixedTime : s_Time;
-        public static double timeAsDouble => time;
         public static float deltaTime => s_InFixedStep ? fixedDeltaTime : s_DeltaTime;
         public static float unscaledTime => s_UnscaledTime;
-        public static double unscaledTimeAsDouble => s_UnscaledTime;
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
-        public static float smoothDeltaTime => s_DeltaTime;
-        public static float fixedTime => s_FixedTime;
-        public static double fixedTimeAsDouble => s_FixedTime;
-        public static float fixedUnscaledTime => s_FixedUnscaledTime;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float maximumParticleDeltaTime { get; set; } = 0.03f;
-        public static float timeSinceLevelLoad => s_Time - s_LevelLoadTime;
-        public static double timeSinceLevelLoadAsDouble => timeSinceLevelLoad;
         public static float timeScale { get => s_TimeScale; set => s_TimeScale = Math.Max(0f, value); }
         public static int frameCount => s_FrameCount;
-        public static int renderedFrameCount => s_FrameCount;
         /// <summary>Real time as the host's ticks report it (the sum of the deltas given to FrameLoop.Tick).</summary>
         public static float realtimeSinceStartup => (float)s_Realtime;
         public static double realtimeSinceStartupAsDouble => s_Realtime;
-        public static bool inFixedTimeStep => s_InFixedStep;
-        public static int captureFramerate { get; set; }
-        public static float captureDeltaTime { get; set; }
     }
 }

@@ -28,21 +28,7 @@ namespace UnityEngine
 
         public AnimationCurve() { m_Keys = new Keyframe[0]; }
         public AnimationCurve(params Keyframe[] keys) { m_Keys = (keys ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
-
-        public Keyframe[] keys { get => (Keyframe[])m_Keys.Clone(); set => m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
         public Keyframe this[int index] => m_Keys[index];
-        public int length => m_Keys.Length;
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe key)
-        {
-            if (m_Keys.Any(k => k.time == key.time)) return -1;
-            m_Keys = m_Keys.Append(key).OrderBy(k => k.time).ToArray();
-            return Array.FindIndex(m_Keys, k => k.time == key.time);
-        }
-        public int MoveKey(int index, Keyframe key) { RemoveKey(index); return AddKey(key); }
-        public void RemoveKey(int index) => m_Keys = m_Keys.Where((k, i) => i != index).ToArray();
-        public void SmoothTangents(int index, float weight) { }
 
         public float Evaluate(float time)
         {

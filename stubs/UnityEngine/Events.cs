@@ -13,9 +13,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    public enum PersistentListenerMode { EventDefined = 0, Void = 1, Object = 2, Int = 3, Float = 4, String = 5, Bool = 6 }
-    public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
-
     [Serializable]
     public abstract class UnityEventBase
     {
@@ -35,14 +32,8 @@ namespace UnityEngine.Events
             int i = m_Runtime.FindLastIndex(x => x.Equals(d));
             if (i >= 0) m_Runtime.RemoveAt(i);
         }
-        /// <summary>Stands for a listener set in the inspector (kept by Instantiate).</summary>
-        public void AddPersistentListenerDelegate(Delegate d) { if (d != null) m_Persistent.Add(d); }
 
         public void RemoveAllListeners() => m_Runtime.Clear();
-        public int GetPersistentEventCount() => m_Persistent.Count;
-        public Object GetPersistentTarget(int index) => m_Persistent[index].Target as Object;
-        public string GetPersistentMethodName(int index) => m_Persistent[index].Method.Name;
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 
         public override string ToString() => base.ToString() + " " + GetType().FullName;
     }
@@ -83,8 +74,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public UnityEvent() { }
-        public void AddListener(UnityAction<T0, T1> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (var d in m_Persistent.Concat(m_Runtime).ToArray())
@@ -99,8 +88,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public UnityEvent() { }
-        public void AddListener(UnityAction<T0, T1, T2> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
             foreach (var d in m_Persistent.Concat(m_Runtime).ToArray())
@@ -115,8 +102,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
     {
         public UnityEvent() { }
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
         {
             foreach (var d in m_Persistent.Concat(m_Runtime).ToArray())

@@ -1,7 +1,7 @@
 // Stand-in for Unity's player loop. The host program (which takes the place of the Unity player) drives it:
 //
 //   FrameLoop.Tick(deltaSeconds)          one frame: Time advances; FixedUpdate (in fixed steps of Time.fixedDeltaTime),
-//                                         Start (before a behaviour's first Update), Update, Invoke/InvokeRepeating,
+//                                         Start (before a behaviour's first Update), Update, Invoke,
 //                                         coroutines (null, WaitForSeconds, CustomYieldInstruction such as WaitUntil/WaitWhile/
 //                                         WaitForSecondsRealtime, nested IEnumerator, Coroutine, AsyncOperation), the engine's own
 //                                         components (NavMeshAgent, Animator, ...), LateUpdate, WaitForEndOfFrame, then the

@@ -44,8 +44,6 @@ namespace UnityEngine
         public bool isStatic { get; set; }
         public int layer { get; set; }
         public string tag { get => m_Tag; set => m_Tag = value; }
-        public Scene scene => new Scene(m_DontDestroyOnLoad ? SceneManager.DontDestroyHandle : m_SceneHandle);
-        public ulong sceneCullingMask => ulong.MaxValue;
         internal bool IsAsset
         {
             get { var t = transform; while (t.parent != null) t = t.parent; return t.gameObject.m_IsAsset; }
@@ -146,8 +144,6 @@ namespace UnityEngine
             foreach (var g in SelfAndAncestors(false)) { var c = g.GetComponent(type); if (c != null) return c; }
             return null;
         }
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive) => SelfAndAncestors(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
 
         // ---- messages ----
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -165,11 +161,6 @@ namespace UnityEngine
             }
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError($"SendMessage {methodName} has no receiver!");
-        }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null);
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            foreach (var g in SelfAndDescendants(false).ToArray()) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
 
         // ---- finding ----
@@ -190,23 +181,8 @@ namespace UnityEngine
             }
             return FrameLoop.LiveGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => FrameLoop.LiveGameObjects().FirstOrDefault(g => g.m_Tag == tag && g.activeInHierarchy);
         public static GameObject[] FindGameObjectsWithTag(string tag) => FrameLoop.LiveGameObjects().Where(g => g.m_Tag == tag && g.activeInHierarchy).ToArray();
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            switch (type)
-            {
-                case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
-                case PrimitiveType.Capsule: go.AddComponent<CapsuleCollider>(); break;
-                default: go.AddComponent<BoxCollider>(); break;
-            }
-            return go;
-        }
 
         internal override void DestroyNow()
         {
@@ -225,6 +201,4 @@ namespace UnityEngine
             FrameLoop.Unregister(this);
         }
     }
-
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
 }

@@ -12,13 +12,10 @@ namespace UnityEngine.Rendering
         internal bool m_Error, m_Done;
         public bool hasError => m_Error;
         public bool done => m_Done;
-        public int layerCount => 1;
         public int depth => 1;
         public int width { get; internal set; }
         public int height { get; internal set; }
-        public int layerDataSize => m_Data?.Length ?? 0;
         public void Update() { }
-        public void WaitForCompletion() { }
         public NativeArray<T> GetData<T>(int layer = 0) where T : struct
         {
             if (typeof(T) != typeof(byte)) throw new NotSupportedException("GetData<" + typeof(T).Name + "> (only bytes here)");
@@ -44,7 +41,6 @@ namespace UnityEngine.Rendering
             byte[] data = src is Texture2D t ? t.GetRawTextureData() : new byte[Math.Max(0, src.width * src.height * 4)];
             return new AsyncGPUReadbackRequest { m_Data = data, m_Done = true, width = src.width, height = src.height };
         }
-        public static void WaitAllRequests() { }
     }
 }
 
@@ -59,11 +55,8 @@ namespace Unity.Collections
         public NativeArray(T[] array, Allocator allocator) { m_Array = (T[])array.Clone(); }
         public NativeArray(int length, Allocator allocator, NativeArrayOptions options = NativeArrayOptions.ClearMemory) { m_Array = new T[length]; }
         public int Length => m_Array?.Length ?? 0;
-        public bool IsCreated => m_Array != null;
         public T this[int index] { get => m_Array[index]; set => m_Array[index] = value; }
         public void CopyTo(T[] array) => Array.Copy(m_Array, array, Math.Min(m_Array.Length, array.Length));
-        public void CopyFrom(T[] array) => Array.Copy(array, m_Array, Math.Min(m_Array.Length, array.Length));
-        public T[] ToArray() => (T[])m_Array.Clone();
         public void Dispose() { m_Array = null; }
         public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)m_Array).GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();

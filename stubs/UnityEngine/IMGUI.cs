@@ -7,8 +7,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
-    public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
-    public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
     public enum TextClipping { Overflow = 0, Clip = 1, Ellipsis = 2 }
     public enum ImagePosition { ImageLeft = 0, ImageAbove = 1, ImageOnly = 2, TextOnly = 3 }
     public enum ScaleMode { StretchToFill = 0, ScaleAndCrop = 1, ScaleToFit = 2 }
@@ -58,29 +56,6 @@ namespace UnityEngine
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
             => ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
-        public static Ray ScreenPointToRay(Camera cam, Vector2 screenPos)
-            => cam != null ? cam.ScreenPointToRay(screenPos) : new Ray(new Vector3(screenPos.x, screenPos.y, -100f), Vector3.forward);
-        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) => rectTransform.rect;
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) => point;
-        public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
-        {
-            var corners = new Vector3[4];
-            var b = new Bounds();
-            bool first = true;
-            foreach (var rt in child.GetComponentsInChildren<RectTransform>())
-            {
-                rt.GetWorldCorners(corners);
-                foreach (var c in corners)
-                {
-                    var p = root.InverseTransformPoint(c);
-                    if (first) { b = new Bounds(p, Vector3.zero); first = false; } else b.Encapsulate(p);
-                }
-            }
-            return b;
-        }
-        public static Bounds CalculateRelativeRectTransformBounds(Transform trans) => CalculateRelativeRectTransformBounds(trans, trans);
-        public static void FlipLayoutOnAxis(RectTransform rect, int axis, bool keepPositioning, bool recursive) { }
-        public static void FlipLayoutAxes(RectTransform rect, bool keepPositioning, bool recursive) { }
     }
 
     [Serializable]
@@ -88,7 +63,6 @@ namespace UnityEngine
     {
         public Texture2D background { get; set; }
         public Color textColor { get; set; } = Color.black;
-        public Texture2D[] scaledBackgrounds { get; set; } = new Texture2D[0];
     }
 
     [Serializable]
@@ -132,28 +106,17 @@ namespace UnityEngine
             richText = other.richText; clipping = other.clipping; imagePosition = other.imagePosition; contentOffset = other.contentOffset;
             fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight; stretchWidth = other.stretchWidth; stretchHeight = other.stretchHeight;
         }
-        public static GUIStyle none => new GUIStyle();
         public Vector2 CalcSize(GUIContent content) => new Vector2((content?.text?.Length ?? 0) * (fontSize > 0 ? fontSize : 12) * 0.6f, lineHeight);
-        public float CalcHeight(GUIContent content, float width) => lineHeight;
         public static implicit operator GUIStyle(string str) => new GUIStyle { name = str };
     }
 
     public class GUISkin : ScriptableObject
     {
-        public Font font { get; set; }
         public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
         public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
-        public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
-        public GUIStyle textArea { get; set; } = new GUIStyle { name = "textarea" };
         public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
         public GUIStyle toggle { get; set; } = new GUIStyle { name = "toggle" };
         public GUIStyle window { get; set; } = new GUIStyle { name = "window" };
-        public GUIStyle horizontalSlider { get; set; } = new GUIStyle();
-        public GUIStyle horizontalSliderThumb { get; set; } = new GUIStyle();
-        public GUIStyle verticalScrollbar { get; set; } = new GUIStyle();
-        public GUIStyle horizontalScrollbar { get; set; } = new GUIStyle();
-        public GUIStyle scrollView { get; set; } = new GUIStyle();
-        public GUIStyle GetStyle(string styleName) => new GUIStyle { name = styleName };
     }
 
     public class GUIContent
@@ -182,13 +145,8 @@ namespace UnityEngine
         static GUISkin s_Skin;
         public static GUISkin skin { get => s_Skin ?? (s_Skin = ScriptableObject.CreateInstance<GUISkin>()); set => s_Skin = value; }
         public static Color color { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static bool enabled { get; set; } = true;
-        public static bool changed { get; set; }
-        public static int depth { get; set; }
-        public static string tooltip { get; set; } = "";
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void Label(Rect position, GUIContent content) { }
@@ -198,13 +156,6 @@ namespace UnityEngine
         public static void Box(Rect position, string text, GUIStyle style) { }
         public static void Box(Rect position, GUIContent content) { }
         public static void Box(Rect position, GUIContent content, GUIStyle style) { }
-        public static bool Button(Rect position, string text) => false;
-        public static bool Button(Rect position, string text, GUIStyle style) => false;
-        public static bool Button(Rect position, GUIContent content) => false;
-        public static bool Toggle(Rect position, bool value, string text) => value;
-        public static string TextField(Rect position, string text) => text;
-        public static string TextField(Rect position, string text, GUIStyle style) => text;
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) => value;
         public static void DrawTexture(Rect position, Texture image) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
@@ -215,10 +166,6 @@ namespace UnityEngine
         public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent title, GUIStyle style) => clientRect;
         public static void DragWindow() { }
         public static void DragWindow(Rect position) { }
-        public static void BeginGroup(Rect position) { }
-        public static void EndGroup() { }
-        public static void FocusControl(string name) { }
-        public static void SetNextControlName(string name) { }
     }
 
     public static class GUILayout
@@ -236,19 +183,14 @@ namespace UnityEngine
         public static void Label(GUIContent content, params GUILayoutOption[] options) { }
         public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { }
         public static void Label(Texture image, params GUILayoutOption[] options) { }
-        public static void Box(string text, params GUILayoutOption[] options) { }
-        public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static bool Button(string text, params GUILayoutOption[] options) => false;
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => false;
         public static bool Button(GUIContent content, params GUILayoutOption[] options) => false;
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => value;
         public static string TextField(string text, params GUILayoutOption[] options) => text;
         public static string TextField(string text, int maxLength, params GUILayoutOption[] options) => text;
         public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => text;
-        public static string TextArea(string text, params GUILayoutOption[] options) => text;
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
         public static void Space(float pixels) { }
-        public static void FlexibleSpace() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
         public static void BeginHorizontal(string style, params GUILayoutOption[] options) { }
@@ -257,9 +199,6 @@ namespace UnityEngine
         public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
         public static void BeginVertical(string style, params GUILayoutOption[] options) { }
         public static void EndVertical() { }
-        public static void BeginArea(Rect screenRect) { }
-        public static void BeginArea(Rect screenRect, GUIStyle style) { }
-        public static void EndArea() { }
         public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) => scrollPosition;
         public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) => scrollPosition;
         public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) => scrollPosition;
@@ -272,18 +211,12 @@ namespace UnityEngine
         public static Rect GetRect(float width, float height, params GUILayoutOption[] options) => new Rect(0f, 0f, width, height);
         public static Rect GetRect(float width, float height, GUIStyle style, params GUILayoutOption[] options) => new Rect(0f, 0f, width, height);
         public static Rect GetRect(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { var s = style.CalcSize(content); return new Rect(0f, 0f, s.x, s.y); }
-        public static Rect GetLastRect() => new Rect();
     }
 
     public static class GUIUtility
     {
         /// <summary>The clipboard, kept in memory.</summary>
         public static string systemCopyBuffer { get; set; } = "";
-        public static int hotControl { get; set; }
-        public static int keyboardControl { get; set; }
-        public static Vector2 GUIToScreenPoint(Vector2 guiPoint) => guiPoint;
-        public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) => screenPoint;
-        public static void ExitGUI() { }
     }
 
     /// <summary>Gizmos draw nothing here; they keep the colour and matrix that are set.</summary>
@@ -292,16 +225,12 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawRay(Ray r) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Vector3 scale) { }
         public static void DrawIcon(Vector3 center, string name) { }
         public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
         public static void DrawIcon(Vector3 center, string name, bool allowScaling, Color tint) { }
-        public static void DrawFrustum(Vector3 center, float fov, float maxRange, float minRange, float aspect) { }
     }
 }

@@ -7,17 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-    public enum IMECompositionMode { Auto = 0, On = 1, Off = 2 }
-
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-    }
-
     public static class Input
     {
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
@@ -84,22 +73,10 @@ namespace UnityEngine
         public static bool GetKeyUp(string name) => GetKeyUp(Parse(name));
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool anyKey => s_Held.Count > 0;
         public static bool anyKeyDown => s_Down.Count > 0;
         public static string inputString => s_InputString;
         public static Vector3 mousePosition => s_MousePosition;
         public static Vector2 mouseScrollDelta => s_Scroll;
-        public static bool mousePresent => true;
-        public static bool touchSupported => false;
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static Touch[] touches => new Touch[0];
-        public static bool multiTouchEnabled { get; set; }
-        public static string compositionString => "";
-        public static IMECompositionMode imeCompositionMode { get; set; }
-        public static Vector2 compositionCursorPos { get; set; }
-        public static bool simulateMouseWithTouches { get; set; }
 
         public static float GetAxisRaw(string axisName)
         {
@@ -114,33 +91,13 @@ namespace UnityEngine
                 default: return 0f;
             }
         }
-        public static float GetAxis(string axisName) => GetAxisRaw(axisName);
-        public static bool GetButton(string buttonName) => ButtonKey(buttonName).Any(GetKey);
-        public static bool GetButtonDown(string buttonName) => ButtonKey(buttonName).Any(GetKeyDown);
-        public static bool GetButtonUp(string buttonName) => ButtonKey(buttonName).Any(GetKeyUp);
-        static KeyCode[] ButtonKey(string name)
-        {
-            switch (name)
-            {
-                case "Fire1": return new[] { KeyCode.Mouse0, KeyCode.LeftControl };
-                case "Fire2": return new[] { KeyCode.Mouse1, KeyCode.LeftAlt };
-                case "Fire3": return new[] { KeyCode.Mouse2, KeyCode.LeftShift };
-                case "Jump": return new[] { KeyCode.Space };
-                case "Submit": return new[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Space };
-                case "Cancel": return new[] { KeyCode.Escape };
-                default: throw new ArgumentException($"Input Button {name} is not setup.");
-            }
-        }
-        public static void ResetInputAxes() { s_Axes.Clear(); }
     }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
-    public enum CursorMode { Auto = 0, ForceSoftware = 1 }
 
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 }

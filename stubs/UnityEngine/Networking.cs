@@ -40,13 +40,11 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
         public DownloadHandlerBuffer() { }
-        public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
     }
 
     public sealed class DownloadHandlerFile : DownloadHandler
     {
         readonly string m_Path;
-        public bool removeFileOnAbort { get; set; }
         public DownloadHandlerFile(string path) { m_Path = path; }
         public DownloadHandlerFile(string path, bool append) { m_Path = path; }
         internal override void Receive(byte[] bytes)
@@ -81,7 +79,6 @@ namespace UnityEngine.Networking
         internal byte[] m_Data;
         public byte[] data => m_Data;
         public string contentType { get; set; }
-        public float progress => 1f;
         public virtual void Dispose() { }
     }
 
@@ -90,17 +87,10 @@ namespace UnityEngine.Networking
         public UploadHandlerRaw(byte[] data) { m_Data = data; }
     }
 
-    public class CertificateHandler : IDisposable
-    {
-        protected virtual bool ValidateCertificate(byte[] certificateData) => true;
-        public void Dispose() { }
-    }
-
     public class WWWForm
     {
         readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
         public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
         public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", m_Fields.Select(f => UnityWebRequest.EscapeURL(f.Key) + "=" + UnityWebRequest.EscapeURL(f.Value))));
     }
@@ -120,29 +110,17 @@ namespace UnityEngine.Networking
         bool m_Finished;
 
         public string url { get; set; }
-        public Uri uri { get => new Uri(url); set => url = value.ToString(); }
         public string method { get; set; } = kHttpVerbGET;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public CertificateHandler certificateHandler { get; set; }
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool useHttpContinue { get; set; } = true;
-        public bool chunkedTransfer { get; set; }
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool disposeCertificateHandlerOnDispose { get; set; } = true;
         public long responseCode { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
         public bool isDone { get { Poll(); return m_Finished; } }
-        public bool isModifiable => m_Task == null;
-        [Obsolete] public bool isNetworkError => result == Result.ConnectionError;
-        [Obsolete] public bool isHttpError => result == Result.ProtocolError;
         public float downloadProgress => isDone ? 1f : 0f;
-        public float uploadProgress => m_Task == null ? 0f : 1f;
-        public ulong downloadedBytes => (ulong)(downloadHandler?.m_Data?.Length ?? 0);
-        public ulong uploadedBytes => (ulong)(uploadHandler?.m_Data?.Length ?? 0);
 
         public UnityWebRequest() { }
         public UnityWebRequest(string url) { this.url = url; }
@@ -155,14 +133,10 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         public static UnityWebRequest Get(Uri uri) => Get(uri.ToString());
         public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-        public static UnityWebRequest Put(string uri, byte[] bodyData) => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData) { contentType = "application/octet-stream" });
-        public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData ?? ""));
         public static UnityWebRequest Post(string uri, string postData)
             => new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(EscapeForm(postData))) { contentType = "application/x-www-form-urlencoded" });
         public static UnityWebRequest Post(string uri, string postData, string contentType)
             => new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = contentType });
-        public static UnityWebRequest PostWwwForm(string uri, string form) => Post(uri, form);
         public static UnityWebRequest Post(string uri, WWWForm formData)
             => new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data) { contentType = "application/x-www-form-urlencoded" });
         public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
@@ -175,17 +149,13 @@ namespace UnityEngine.Networking
 
         public static string EscapeURL(string s) => s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+");
         public static string EscapeURL(string s, Encoding e) => EscapeURL(s);
-        public static string UnEscapeURL(string s) => s == null ? null : Uri.UnescapeDataString(s.Replace("+", " "));
-        public static string UnEscapeURL(string s, Encoding e) => UnEscapeURL(s);
 
         public void SetRequestHeader(string name, string value)
         {
             if (m_Task != null) throw new InvalidOperationException("UnityWebRequest has already been sent and its request headers cannot be altered");
             m_Headers[name] = value;
         }
-        public string GetRequestHeader(string name) => m_Headers.TryGetValue(name, out var v) ? v : null;
         public string GetResponseHeader(string name) => m_ResponseHeaders != null && m_ResponseHeaders.TryGetValue(name, out var v) ? v : null;
-        public Dictionary<string, string> GetResponseHeaders() => m_ResponseHeaders;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -198,7 +168,6 @@ namespace UnityEngine.Networking
             FrameLoop.EngineUpdate += PollFromLoop;
             return m_Op;
         }
-        [Obsolete] public UnityWebRequestAsyncOperation Send() => SendWebRequest();
 
         void PollFromLoop(float dt) { if (isDone) FrameLoop.EngineUpdate -= PollFromLoop; }
 

@@ -13,8 +13,6 @@ namespace UnityEngine
         None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
         DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
     }
-
-    public enum FindObjectsSortMode { None = 0, InstanceID = 1 }
     public enum FindObjectsInactive { Exclude = 0, Include = 1 }
 
     public class Object
@@ -91,10 +89,6 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type, bool includeInactive) => FrameLoop.FindObjects(type, includeInactive).ToArray();
         public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
         public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object => FindObjectOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T FindAnyObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object => FindObjectOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => FindObjectsOfType<T>();
-        public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object => FindObjectsOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
     }
 
     public class Component : Object
@@ -127,14 +121,10 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
         public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
         public Component GetComponentInParent(Type t) => m_GameObject.GetComponentInParent(t);
-        public T[] GetComponentsInParent<T>() => m_GameObject.GetComponentsInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive) => m_GameObject.GetComponentsInParent<T>(includeInactive);
 
         public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
-        public void BroadcastMessage(string methodName) => m_GameObject.BroadcastMessage(methodName);
-        public void BroadcastMessage(string methodName, object value) => m_GameObject.BroadcastMessage(methodName, value);
 
         internal override void DestroyNow()
         {
@@ -169,11 +159,6 @@ namespace UnityEngine
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
         internal readonly List<FrameLoop.InvokeEntry> m_Invokes = new List<FrameLoop.InvokeEntry>();
 
-        public bool useGUILayout { get; set; } = true;
-        public bool runInEditMode { get; set; }
-
-        public static void print(object message) => Debug.Log(message);
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -204,11 +189,6 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (var c in m_Coroutines.ToArray()) c.Stop(); }
 
         public void Invoke(string methodName, float time) => FrameLoop.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => FrameLoop.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => m_Invokes.Clear();
-        public void CancelInvoke(string methodName) => m_Invokes.RemoveAll(i => i.method == methodName);
-        public bool IsInvoking() => m_Invokes.Count > 0;
-        public bool IsInvoking(string methodName) => m_Invokes.Any(i => i.method == methodName);
 
         internal override void DestroyNow()
         {

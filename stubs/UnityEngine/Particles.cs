@@ -11,19 +11,11 @@ namespace UnityEngine
     public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Mesh = 6, ConeVolume = 8, Circle = 10, SingleSidedEdge = 12, MeshRenderer = 13, SkinnedMeshRenderer = 14, BoxShell = 15, BoxEdge = 16, Donut = 17, Rectangle = 18, Sprite = 19, SpriteRenderer = 20 }
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
     public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
-    public enum ParticleSystemRenderMode { Billboard = 0, Stretch = 1, HorizontalBillboard = 2, VerticalBillboard = 3, Mesh = 4, None = 5 }
     public enum ParticleSystemScalingMode { Hierarchy = 0, Local = 1, Shape = 2 }
     public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
 
     public sealed class ParticleSystemRenderer : Renderer
     {
-        public ParticleSystemRenderMode renderMode { get; set; }
-        public float maxParticleSize { get; set; } = 0.5f;
-        public float minParticleSize { get; set; }
-        public Material trailMaterial { get; set; }
-        public Mesh mesh { get; set; }
-        public float lengthScale { get; set; } = 2f;
-        public float velocityScale { get; set; }
     }
 
     public struct ParticleCollisionEvent
@@ -31,7 +23,6 @@ namespace UnityEngine
         public Vector3 intersection { get; internal set; }
         public Vector3 normal { get; internal set; }
         public Vector3 velocity { get; internal set; }
-        public Component colliderComponent { get; internal set; }
     }
 
     public sealed class ParticleSystem : Component
@@ -62,17 +53,6 @@ namespace UnityEngine
             public MinMaxCurve(float min, float max) : this() { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; }
             public MinMaxCurve(float multiplier, AnimationCurve curve) : this() { mode = ParticleSystemCurveMode.Curve; curveMultiplier = multiplier; curveMax = curve; }
             public MinMaxCurve(float multiplier, AnimationCurve min, AnimationCurve max) : this() { mode = ParticleSystemCurveMode.TwoCurves; curveMultiplier = multiplier; curveMin = min; curveMax = max; }
-            public float Evaluate(float time) => Evaluate(time, 1f);
-            public float Evaluate(float time, float lerpFactor)
-            {
-                switch (mode)
-                {
-                    case ParticleSystemCurveMode.Constant: return constantMax;
-                    case ParticleSystemCurveMode.TwoConstants: return Mathf.Lerp(constantMin, constantMax, lerpFactor);
-                    case ParticleSystemCurveMode.Curve: return (curveMax?.Evaluate(time) ?? 0f) * curveMultiplier;
-                    default: return Mathf.Lerp(curveMin?.Evaluate(time) ?? 0f, curveMax?.Evaluate(time) ?? 0f, lerpFactor) * curveMultiplier;
-                }
-            }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
@@ -90,17 +70,6 @@ namespace UnityEngine
             public MinMaxGradient(Color min, Color max) : this() { mode = ParticleSystemGradientMode.TwoColors; colorMin = min; colorMax = max; }
             public MinMaxGradient(Gradient gradient) : this() { mode = ParticleSystemGradientMode.Gradient; gradientMax = gradient; }
             public MinMaxGradient(Gradient min, Gradient max) : this() { mode = ParticleSystemGradientMode.TwoGradients; gradientMin = min; gradientMax = max; }
-            public Color Evaluate(float time) => Evaluate(time, 1f);
-            public Color Evaluate(float time, float lerpFactor)
-            {
-                switch (mode)
-                {
-                    case ParticleSystemGradientMode.Color: return colorMax;
-                    case ParticleSystemGradientMode.TwoColors: return Color.Lerp(colorMin, colorMax, lerpFactor);
-                    case ParticleSystemGradientMode.Gradient: return gradientMax?.Evaluate(time) ?? Color.white;
-                    default: return Color.Lerp(gradientMin?.Evaluate(time) ?? Color.white, gradientMax?.Evaluate(time) ?? Color.white, lerpFactor);
-                }
-            }
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
             public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
         }
@@ -139,7 +108,6 @@ namespace UnityEngine
             public bool enabled { get => s.Get("emission.enabled", true); set => s.Set("emission.enabled", value); }
             public MinMaxCurve rateOverTime { get => s.Get("emission.rateOverTime", new MinMaxCurve(10f)); set => s.Set("emission.rateOverTime", value); }
             public MinMaxCurve rateOverDistance { get => s.Get("emission.rateOverDistance", new MinMaxCurve(0f)); set => s.Set("emission.rateOverDistance", value); }
-            public float rateOverTimeMultiplier { get => rateOverTime.constantMax; set => rateOverTime = value; }
         }
 
         public struct ShapeModule
@@ -202,8 +170,6 @@ namespace UnityEngine
             public Color32 startColor { get; set; }
             public float rotation { get; set; }
             public bool applyShapeToPosition { get; set; }
-            public void ResetPosition() => position = Vector3.zero;
-            public void ResetVelocity() => velocity = Vector3.zero;
         }
 
         public MainModule main => new MainModule(this);
@@ -213,15 +179,7 @@ namespace UnityEngine
         public VelocityOverLifetimeModule velocityOverLifetime => new VelocityOverLifetimeModule(this);
         public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(this);
         public SizeOverLifetimeModule sizeOverLifetime => new SizeOverLifetimeModule(this);
-
-        public bool isPlaying => m_Playing && !m_Paused;
-        public bool isEmitting => m_Emitting && isPlaying;
-        public bool isStopped => !m_Playing && !m_Paused;
-        public bool isPaused => m_Paused;
-        public int particleCount => m_Count;
         public float time { get; set; }
-        public bool useAutoRandomSeed { get; set; } = true;
-        public uint randomSeed { get; set; }
 
         IEnumerable<ParticleSystem> Family(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 
@@ -237,12 +195,8 @@ namespace UnityEngine
                 if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) p.m_Count = 0;
             }
         }
-        public void Pause() => Pause(true);
-        public void Pause(bool withChildren) { foreach (var p in Family(withChildren)) if (p.m_Playing) p.m_Paused = true; }
         public void Clear() => Clear(true);
         public void Clear(bool withChildren) { foreach (var p in Family(withChildren)) p.m_Count = 0; }
-        public bool IsAlive() => IsAlive(true);
-        public bool IsAlive(bool withChildren) { foreach (var p in Family(withChildren)) if (p.m_Playing || p.m_Count > 0) return true; return false; }
         public void Emit(int count) => m_Count = Math.Min(main.maxParticles, m_Count + Math.Max(0, count));
         public void Emit(EmitParams emitParams, int count) => Emit(count);
         public void Simulate(float t) => Simulate(t, true, true, true);
@@ -252,8 +206,6 @@ namespace UnityEngine
         {
             foreach (var p in Family(withChildren)) { if (restart) p.time = 0f; p.Advance(t); p.m_Paused = true; }
         }
-        public int GetCollisionEvents(GameObject go, List<ParticleCollisionEvent> collisionEvents) { collisionEvents.Clear(); return 0; }
-        public void TriggerSubEmitter(int subEmitterIndex) { }
 
         void Advance(float dt)
         {

@@ -12,13 +12,9 @@ namespace UnityEngine
         bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get; set; }
-        public float contactOffset { get; set; } = 0.01f;
-        public PhysicMaterial sharedMaterial { get; set; }
-        public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public virtual Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
-        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
         public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
@@ -26,13 +22,6 @@ namespace UnityEngine
             hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, normal = -ray.direction, m_Collider = this };
             return true;
         }
-    }
-
-    public class PhysicMaterial : Object
-    {
-        public float bounciness { get; set; }
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
     }
 
     public class BoxCollider : Collider
@@ -101,7 +90,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
         public override Bounds bounds
         {
             get
@@ -116,34 +104,19 @@ namespace UnityEngine
 
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
     public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
     [Flags]
     public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public Vector3 linearVelocity { get => velocity; set => velocity = value; }
-        public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
-        public bool detectCollisions { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
-        public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public Vector3 centerOfMass { get; set; }
-        public float maxAngularVelocity { get; set; } = 7f;
-        public bool IsSleeping() => velocity == Vector3.zero;
-        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
-        public void MovePosition(Vector3 position) => transform.position = position;
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
         public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
         public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z));
         public void AddForce(Vector3 force, ForceMode mode)
@@ -157,13 +130,6 @@ namespace UnityEngine
                 default: velocity += force; break;
             }
         }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
-        {
-            var d = position - explosionPosition;
-            if (d.magnitude <= explosionRadius) AddForce(d.normalized * explosionForce * (1f - d.magnitude / Math.Max(explosionRadius, 1e-5f)), ForceMode.Impulse);
-        }
     }
 
     public struct RaycastHit
@@ -172,47 +138,24 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Vector3 barycentricCoordinate { get; set; }
-        public int triangleIndex => -1;
-        public Vector2 textureCoord => Vector2.zero;
         public Collider collider => m_Collider;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
-    }
-
-    public class ContactPoint
-    {
-        public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
-        public float separation => 0f;
     }
 
     public class Collision
     {
         internal Collider m_Collider, m_Own;
         public Collider collider => m_Collider;
-        public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
-        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
         public Vector3 relativeVelocity { get; internal set; }
-        public Vector3 impulse => Vector3.zero;
-        public ContactPoint[] contacts { get; internal set; } = new ContactPoint[0];
-        public int contactCount => contacts.Length;
-        public ContactPoint GetContact(int index) => contacts[index];
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
         public const int AllLayers = ~0;
-        public const int IgnoreRaycastLayer = 4;
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers { get; set; } = true;
-        public static bool autoSimulation { get; set; } = true;
-        public static bool autoSyncTransforms { get; set; }
-        public static float defaultContactOffset { get; set; } = 0.01f;
         static readonly HashSet<(Collider, Collider)> s_Ignored = new HashSet<(Collider, Collider)>();
         static readonly HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
 
@@ -244,8 +187,6 @@ namespace UnityEngine
                 if (c.Raycast(ray, out var h, maxDistance)) list.Add(h);
             return list.OrderBy(h => h.distance).ToArray();
         }
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Fill(RaycastAll(ray, maxDistance, layerMask, queryTriggerInteraction), results);
         static int Fill(RaycastHit[] hits, RaycastHit[] results) { int n = Math.Min(hits.Length, results.Length); Array.Copy(hits, results, n); return n; }
 
         /// <summary>A sphere swept along the ray: colliders whose bounds, grown by the radius, the ray meets.</summary>
@@ -287,13 +228,6 @@ namespace UnityEngine
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Colliders(layerMask, queryTriggerInteraction).Where(c => (c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
-        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var hits = OverlapSphere(position, radius, layerMask, queryTriggerInteraction);
-            int n = Math.Min(hits.Length, results.Length); Array.Copy(hits, results, n); return n;
-        }
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => OverlapSphere(position, radius, layerMask, queryTriggerInteraction).Length > 0;
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             if (orientation == default(Quaternion)) orientation = Quaternion.identity;
@@ -306,18 +240,6 @@ namespace UnityEngine
                 return c.bounds.Intersects(new Bounds(center, halfExtents * 2f)) && orientation == Quaternion.identity;
             }).ToArray();
         }
-        public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation = default, int mask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var hits = OverlapBox(center, halfExtents, orientation, mask, queryTriggerInteraction);
-            int n = Math.Min(hits.Length, results.Length); Array.Copy(hits, results, n); return n;
-        }
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            if (ignore) { s_Ignored.Add((collider1, collider2)); s_Ignored.Add((collider2, collider1)); }
-            else { s_Ignored.Remove((collider1, collider2)); s_Ignored.Remove((collider2, collider1)); }
-        }
-        public static void SyncTransforms() { }
-        public static void Simulate(float step) => Step(step);
 
         internal static void Step(float dt)
         {

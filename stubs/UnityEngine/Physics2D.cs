@@ -10,15 +10,12 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public bool usedByEffector { get; set; }
-        public float density { get; set; } = 1f;
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
         internal Vector2 WorldCenter => transform.TransformPoint(offset);
         internal virtual Vector2 WorldHalfSize => Vector2.zero;
         public Bounds bounds { get { var h = WorldHalfSize; var c = WorldCenter; return new Bounds(new Vector3(c.x, c.y, transform.position.z), new Vector3(h.x * 2f, h.y * 2f, 0f)); } }
         public virtual bool OverlapPoint(Vector2 point) { var c = WorldCenter; var h = WorldHalfSize; return Math.Abs(point.x - c.x) <= h.x && Math.Abs(point.y - c.y) <= h.y; }
         public virtual Vector2 ClosestPoint(Vector2 position) { var c = WorldCenter; var h = WorldHalfSize; return new Vector2(Mathf.Clamp(position.x, c.x - h.x, c.x + h.x), Mathf.Clamp(position.y, c.y - h.y, c.y + h.y)); }
-        public bool IsTouching(Collider2D collider) => collider != null && Physics2D.Overlaps(this, collider);
         internal virtual bool RayHit(Vector2 origin, Vector2 dir, float max, out float dist, out Vector2 normal)
         {
             var b = bounds;
@@ -31,8 +28,6 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
-        public float edgeRadius { get; set; }
-        public bool autoTiling { get; set; }
         internal override Vector2 WorldHalfSize { get { var s = transform.lossyScale; return new Vector2(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y)) * 0.5f; } }
     }
 
@@ -59,42 +54,24 @@ namespace UnityEngine
 
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
     public enum ForceMode2D { Force = 0, Impulse = 1 }
-    public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum CollisionDetectionMode2D { Discrete = 0, Continuous = 1 }
     [Flags] public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
 
     public sealed class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
-        public Vector2 linearVelocity { get => velocity; set => velocity = value; }
-        public float angularVelocity { get; set; }
         public RigidbodyType2D bodyType { get; set; }
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public bool simulated { get; set; } = true;
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float linearDamping { get => drag; set => drag = value; }
-        public float angularDrag { get; set; } = 0.05f;
-        public float gravityScale { get; set; } = 1f;
-        public bool freezeRotation { get; set; }
         public RigidbodyConstraints2D constraints { get; set; }
-        public RigidbodyInterpolation2D interpolation { get; set; }
-        public CollisionDetectionMode2D collisionDetectionMode { get; set; }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0f, 0f, value); }
-        public void MovePosition(Vector2 position) => this.position = position;
-        public void MoveRotation(float angle) => rotation = angle;
         public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
             if (bodyType != RigidbodyType2D.Dynamic) return;
             velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
         }
-        public void AddRelativeForce(Vector2 relativeForce, ForceMode2D mode = ForceMode2D.Force) => AddForce(transform.TransformDirection(relativeForce), mode);
-        public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { }
-        public bool IsSleeping() => velocity == Vector2.zero;
-        public void Sleep() { velocity = Vector2.zero; }
-        public void WakeUp() { }
     }
 
     public struct RaycastHit2D
@@ -125,21 +102,17 @@ namespace UnityEngine
         public Collider2D collider => m_Collider;
         public Collider2D otherCollider => m_OtherCollider;
         public Rigidbody2D rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
-        public Rigidbody2D otherRigidbody => m_OtherCollider != null ? m_OtherCollider.attachedRigidbody : null;
         public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
         public Vector2 relativeVelocity { get; internal set; }
         public bool enabled => true;
         public ContactPoint2D[] contacts { get; internal set; } = new ContactPoint2D[0];
-        public int contactCount => contacts.Length;
-        public ContactPoint2D GetContact(int index) => contacts[index];
     }
 
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~4;
         public const int AllLayers = ~0;
-        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesStartInColliders { get; set; } = true;
         static readonly HashSet<(Collider2D, Collider2D)> s_Touching = new HashSet<(Collider2D, Collider2D)>();
@@ -170,41 +143,10 @@ namespace UnityEngine
         }
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
             => RaycastAll(origin, direction, distance, layerMask, minDepth, maxDepth).FirstOrDefault();
-        public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            var hits = RaycastAll(origin, direction, distance, layerMask);
-            int n = Math.Min(hits.Length, results.Length); Array.Copy(hits, results, n); return n;
-        }
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers)
-            => Raycast(start, end - start, (end - start).magnitude, layerMask);
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
             => Colliders(layerMask, minDepth, maxDepth).Where(c => (c.ClosestPoint(point) - point).sqrMagnitude <= radius * radius).ToArray();
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
             => OverlapCircleAll(point, radius, layerMask, minDepth, maxDepth).FirstOrDefault();
-        public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers)
-        {
-            var hits = OverlapCircleAll(point, radius, layerMask);
-            int n = Math.Min(hits.Length, results.Length); Array.Copy(hits, results, n); return n;
-        }
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
-            => Colliders(layerMask, float.NegativeInfinity, float.PositiveInfinity).Where(c => c.OverlapPoint(point)).ToArray();
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => OverlapPointAll(point, layerMask).FirstOrDefault();
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
-        {
-            var box = new Bounds(point, new Vector3(size.x, size.y, 0f));
-            return Colliders(layerMask, float.NegativeInfinity, float.PositiveInfinity).Where(c =>
-            {
-                var b = c.bounds;
-                return Math.Abs(b.center.x - box.center.x) <= b.extents.x + box.extents.x && Math.Abs(b.center.y - box.center.y) <= b.extents.y + box.extents.y;
-            }).ToArray();
-        }
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => OverlapBoxAll(point, size, angle, layerMask).FirstOrDefault();
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
-        {
-            if (ignore) { s_Ignored.Add((collider1, collider2)); s_Ignored.Add((collider2, collider1)); }
-            else { s_Ignored.Remove((collider1, collider2)); s_Ignored.Remove((collider2, collider1)); }
-        }
-        public static void SyncTransforms() { }
 
         internal static void Step(float dt)
         {

@@ -19,18 +19,9 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public float planeDistance { get; set; } = 100f;
         public float scaleFactor { get; set; } = 1f;
-        public float referencePixelsPerUnit { get; set; } = 100f;
-        public bool pixelPerfect { get; set; }
-        public int targetDisplay { get; set; }
         public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
-        public float normalizedSortingGridSize { get; set; } = 0.1f;
-        public int renderOrder => 0;
-        public bool isRootCanvas => rootCanvas == this;
         public Canvas rootCanvas
         {
             get
@@ -40,11 +31,7 @@ namespace UnityEngine
                 return root;
             }
         }
-        public Rect pixelRect => new Rect(0f, 0f, Screen.width, Screen.height);
-        public Camera cachedCamera => worldCamera;
         public static void ForceUpdateCanvases() { preWillRenderCanvases?.Invoke(); willRenderCanvases?.Invoke(); }
-        public static Material GetDefaultCanvasMaterial() => new Material(Shader.Find("UI/Default"));
-        public static Material GetETC1SupportedCanvasMaterial() => GetDefaultCanvasMaterial();
     }
 
     public sealed class CanvasGroup : Behaviour, ICanvasRaycastFilter
@@ -52,7 +39,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
         public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => blocksRaycasts;
     }
 
@@ -63,50 +49,11 @@ namespace UnityEngine
 
     public sealed class CanvasRenderer : Component
     {
-        Color m_Color = Color.white;
-        float m_Alpha = 1f;
         Material m_Material;
-        Texture m_Texture;
-        Mesh m_Mesh;
-        public bool cull { get; set; }
-        public bool cullTransparentMesh { get; set; }
-        public bool hasPopInstruction { get; set; }
         public int materialCount { get; set; } = 1;
-        public int popMaterialCount { get; set; }
-        public int absoluteDepth => 0;
-        public bool hasMoved => false;
-        public bool hasRectClipping { get; private set; }
-        public Rect clippingRect { get; private set; }
-        public void SetColor(Color color) => m_Color = color;
-        public Color GetColor() => m_Color;
-        public void SetAlpha(float alpha) => m_Alpha = alpha;
-        public float GetAlpha() => m_Alpha;
-        public float GetInheritedAlpha()
-        {
-            float a = m_Alpha;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled) { a *= g.alpha; if (g.ignoreParentGroups) break; }
-            }
-            return a;
-        }
-        public void SetMaterial(Material material, int index) => m_Material = material;
-        public void SetMaterial(Material material, Texture texture) { m_Material = material; m_Texture = texture; }
         public Material GetMaterial() => m_Material;
         public Material GetMaterial(int index) => m_Material;
-        public void SetPopMaterial(Material material, int index) { }
-        public void SetTexture(Texture texture) => m_Texture = texture;
-        public void SetAlphaTexture(Texture texture) { }
-        public void SetMesh(Mesh mesh) => m_Mesh = mesh;
-        public Mesh GetMesh() => m_Mesh;
-        public void Clear() { m_Mesh = null; }
-        public void EnableRectClipping(Rect rect) { hasRectClipping = true; clippingRect = rect; }
-        public void DisableRectClipping() { hasRectClipping = false; }
-        public void SetClippingSoftness(Vector2 clippingSoftness) { }
     }
-
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
@@ -114,32 +61,19 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
         public RenderTexture targetTexture { get; set; }
-        public int targetDisplay { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public DepthTextureMode depthTextureMode { get; set; }
-        public bool useOcclusionCulling { get; set; } = true;
         public int pixelWidth => targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width);
         public int pixelHeight => targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height);
         public Rect pixelRect { get => new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight); set => rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
         public float aspect { get => m_Aspect > 0f ? m_Aspect : (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); set => m_Aspect = value; }
         float m_Aspect = -1f;
-        public void ResetAspect() => m_Aspect = -1f;
 
         public static Camera main => FrameLoop.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
-        public static Camera current => main;
-        public static Camera[] allCameras => FrameLoop.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         public void Render() { }
-        public void RenderWithShader(Shader shader, string replacementTag) { }
 
         float HalfHeightAt(float z) => orthographic ? orthographicSize : z * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
 
@@ -171,17 +105,7 @@ namespace UnityEngine
             return new Ray(near, near - transform.position);
         }
         public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(ScreenToViewportPoint(position));
-        public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
-        public Matrix4x4 projectionMatrix
-        {
-            get => orthographic ? Matrix4x4.Ortho(-orthographicSize * aspect, orthographicSize * aspect, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane)
-                                : Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-            set { }
-        }
     }
-
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
 
     public class Renderer : Component
     {
@@ -189,7 +113,6 @@ namespace UnityEngine
         MaterialPropertyBlock m_Block;
         bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
         public Material sharedMaterial { get => m_Materials.Length > 0 ? m_Materials[0] : null; set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; } }
         public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = (Material[])(value ?? new Material[0]).Clone(); }
         /// <summary>As in Unity, reading material gives this renderer its own copy of the shared material.</summary>
@@ -205,36 +128,23 @@ namespace UnityEngine
             set => sharedMaterial = value;
         }
         readonly HashSet<Material> m_Owned = new HashSet<Material>();
-        public Material[] materials { get { for (int i = 0; i < m_Materials.Length; i++) if (m_Materials[i] != null && !m_Owned.Contains(m_Materials[i])) { m_Materials[i] = new Material(m_Materials[i]); m_Owned.Add(m_Materials[i]); } return (Material[])m_Materials.Clone(); } set => m_Materials = (Material[])value.Clone(); }
         public Bounds localBounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
         public Bounds bounds { get => new Bounds(transform.TransformPoint(localBounds.center), Vector3.Scale(localBounds.size, transform.lossyScale)); set => localBounds = new Bounds(transform.InverseTransformPoint(value.center), value.size); }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
-        public bool forceRenderingOff { get; set; }
-        public uint renderingLayerMask { get; set; } = 1;
         public void GetPropertyBlock(MaterialPropertyBlock properties) { if (m_Block != null) m_Block.CopyTo(properties); else properties.Clear(); }
         public void GetPropertyBlock(MaterialPropertyBlock properties, int materialIndex) => GetPropertyBlock(properties);
         public void SetPropertyBlock(MaterialPropertyBlock properties) { if (properties == null) { m_Block = null; return; } m_Block = new MaterialPropertyBlock(); properties.CopyTo(m_Block); }
         public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex) => SetPropertyBlock(properties);
-        public bool HasPropertyBlock() => m_Block != null && !m_Block.isEmpty;
-        public void GetSharedMaterials(List<Material> m) { m.Clear(); m.AddRange(m_Materials); }
-        public void GetMaterials(List<Material> m) { m.Clear(); m.AddRange(materials); }
     }
 
     public class MeshRenderer : Renderer
     {
-        public Mesh additionalVertexStreams { get; set; }
     }
 
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
-        public Transform rootBone { get; set; }
-        public bool updateWhenOffscreen { get; set; }
         public void BakeMesh(Mesh mesh) => BakeMesh(mesh, false);
         public void BakeMesh(Mesh mesh, bool useScale)
         {
@@ -248,13 +158,10 @@ namespace UnityEngine
             mesh.triangles = (int[])src.triangles.Clone();
             mesh.RecalculateBounds();
         }
-        public float GetBlendShapeWeight(int index) => m_Weights.TryGetValue(index, out var w) ? w : 0f;
-        public void SetBlendShapeWeight(int index, float value) => m_Weights[index] = value;
         readonly Dictionary<int, float> m_Weights = new Dictionary<int, float>();
     }
 
     public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
-    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
 
     public sealed class SpriteRenderer : Renderer
     {
@@ -262,17 +169,10 @@ namespace UnityEngine
         Vector2 m_Size = Vector2.one;
         public Sprite sprite { get => m_Sprite; set { m_Sprite = value; if (value != null && drawMode == SpriteDrawMode.Simple) m_Size = new Vector2(value.rect.width / value.pixelsPerUnit, value.rect.height / value.pixelsPerUnit); UpdateBounds(); } }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public SpriteDrawMode drawMode { get; set; }
         public Vector2 size { get => m_Size; set { m_Size = value; UpdateBounds(); } }
-        public SpriteMaskInteraction maskInteraction { get; set; }
-        public float adaptiveModeThreshold { get; set; } = 0.5f;
         void UpdateBounds() => localBounds = m_Sprite != null && drawMode == SpriteDrawMode.Simple ? m_Sprite.bounds : new Bounds(Vector3.zero, new Vector3(m_Size.x, m_Size.y, 0.2f));
     }
-
-    public enum LineAlignment { View = 0, TransformZ = 1 }
-    public enum LineTextureMode { Stretch = 0, Tile = 1, DistributePerSegment = 2, RepeatPerSegment = 3 }
 
     public sealed class LineRenderer : Renderer
     {
@@ -280,37 +180,16 @@ namespace UnityEngine
         public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, Math.Max(0, value)); }
         public bool useWorldSpace { get; set; } = true;
         public bool loop { get; set; }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
         public float widthMultiplier { get; set; } = 1f;
-        public AnimationCurve widthCurve { get; set; } = AnimationCurve.Constant(0f, 1f, 1f);
         public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public Gradient colorGradient { get; set; } = new Gradient();
-        public int numCornerVertices { get; set; }
-        public int numCapVertices { get; set; }
-        public LineAlignment alignment { get; set; }
-        public LineTextureMode textureMode { get; set; }
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
-        public void SetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(positions, m_Positions, n); }
-        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(m_Positions, positions, n); return n; }
-        public void Simplify(float tolerance) { }
     }
 
     public sealed class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
         public bool emitting { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public Gradient colorGradient { get; set; } = new Gradient();
-        public float minVertexDistance { get; set; } = 0.1f;
-        public bool autodestruct { get; set; }
-        public int positionCount => 0;
         public void Clear() { }
     }
 
@@ -332,34 +211,18 @@ namespace UnityEngine
     }
 
     public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
-    public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
 
     public sealed class Light : Behaviour
     {
         public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
-        public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
-        public int cullingMask { get; set; } = -1;
-        public float bounceIntensity { get; set; } = 1f;
     }
 
     public static class RenderSettings
     {
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static Color ambientSkyColor { get => ambientLight; set => ambientLight = value; }
-        public static Color ambientEquatorColor { get; set; } = new Color(0.11f, 0.13f, 0.13f, 1f);
-        public static Color ambientGroundColor { get; set; } = new Color(0.05f, 0.04f, 0.04f, 1f);
-        public static float ambientIntensity { get; set; } = 1f;
         public static Rendering.AmbientMode ambientMode { get; set; }
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.gray;
-        public static float fogDensity { get; set; } = 0.01f;
-        public static Material skybox { get; set; }
-        public static Light sun { get; set; }
     }
 
     public static class Graphics
@@ -370,17 +233,9 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
         public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset) { }
         public static void Blit(Texture source, Material mat) { }
-        public static void CopyTexture(Texture src, Texture dst)
-        {
-            if (src is Texture2D s && dst is Texture2D d) d.SetPixels32(s.GetPixels32());
-        }
-        public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
-        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
-        public static void DrawTexture(Rect screenRect, Texture texture) { }
     }
 
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
     public struct Resolution
     {
@@ -423,15 +278,8 @@ namespace UnityEngine
         };
         public static int width => s_Width;
         public static int height => s_Height;
-        public static float dpi => 96f;
         public static bool fullScreen { get; set; } = true;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout { get; set; }
-        public static float brightness { get; set; } = 1f;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static Rect safeArea => new Rect(0f, 0f, s_Width, s_Height);
         public static Resolution currentResolution => new Resolution { width = s_Width, height = s_Height, refreshRateRatio = s_Display.refreshRate };
         public static Resolution[] resolutions => new[]
         {
@@ -454,26 +302,11 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate) => SetResolution(width, height, fullscreenMode);
     }
 
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
-
     public static class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
         public static string deviceName => Environment.MachineName;
-        public static string deviceModel => "PC";
-        public static string deviceUniqueIdentifier => Environment.MachineName.GetHashCode().ToString("x8");
-        public static DeviceType deviceType => DeviceType.Desktop;
-        public static string operatingSystem => System.Runtime.InteropServices.RuntimeInformation.OSDescription;
         public static string graphicsDeviceName => "Stand-in renderer";
         public static string graphicsDeviceVendor => "None";
-        public static string graphicsDeviceVersion => "0";
-        public static int graphicsMemorySize => 0;
-        public static int systemMemorySize => 8192;
-        public static int processorCount => Environment.ProcessorCount;
-        public static string processorType => System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString();
-        public static bool supportsAsyncGPUReadback => true;
-        public static bool SupportsTextureFormat(TextureFormat format) => true;
-        public static bool SupportsRenderTextureFormat(RenderTextureFormat format) => true;
     }
 }
 

@@ -66,14 +66,6 @@ namespace UnityEngine
             }
             return FromFolder(path, systemTypeInstance);
         }
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var r = new ResourceRequest { m_Asset = Load(path, type) };
-            r.SetDone();
-            return r;
-        }
 
         public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
@@ -114,10 +106,6 @@ namespace UnityEngine
             o.name = Path.GetFileNameWithoutExtension(path);
             return o;
         }
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.SetDone(); return op; }
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => FrameLoop.FindObjects(typeof(T), true).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfTypeAll(Type type) => FrameLoop.FindObjects(type, true).ToArray();
     }
 
     public static class JsonUtility

@@ -29,15 +29,7 @@ namespace UnityEngine.SceneManagement
         public string path => SceneManager.Info(m_Handle) is SceneManager.SceneInfo i ? "Assets/Scenes/" + i.name + ".unity" : null;
         public int buildIndex => SceneManager.Info(m_Handle)?.buildIndex ?? -1;
         public bool isLoaded => SceneManager.Info(m_Handle)?.loaded ?? false;
-        public bool isDirty => false;
         public bool IsValid() => SceneManager.Info(m_Handle) != null;
-        public int rootCount => GetRootGameObjects().Length;
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = m_Handle;
-            return FrameLoop.LiveGameObjects().Where(g => g.transform.parent == null && g.scene.m_Handle == h).ToArray();
-        }
-        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
 
         public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
         public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
@@ -79,8 +71,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => s_Scenes.Count(s => s.Key != DontDestroyHandle && s.Value.loaded);
-        public static int sceneCountInBuildSettings => s_Registered.Count;
-        public static int loadedSceneCount => sceneCount;
 
         public static Scene GetActiveScene() => new Scene(s_ActiveHandle);
         public static bool SetActiveScene(Scene scene)
@@ -94,7 +84,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneAt(int index) => new Scene(s_Scenes.Where(s => s.Key != DontDestroyHandle && s.Value.loaded).ElementAt(index).Key);
         public static Scene GetSceneByName(string name) => new Scene(s_Scenes.FirstOrDefault(s => s.Key != DontDestroyHandle && s.Value.loaded && s.Value.name == name).Key);
         public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(s_Scenes.FirstOrDefault(s => s.Key != DontDestroyHandle && s.Value.loaded && s.Value.buildIndex == buildIndex).Key);
-        public static Scene GetSceneByPath(string scenePath) => new Scene(s_Scenes.FirstOrDefault(s => s.Key != DontDestroyHandle && s.Value.loaded && scenePath.EndsWith("/" + s.Value.name + ".unity")).Key);
 
         static string NameOf(int buildIndex) => buildIndex >= 0 && buildIndex < s_Registered.Count ? s_Registered[buildIndex].name : null;
 
@@ -138,20 +127,6 @@ namespace UnityEngine.SceneManagement
             var op = new AsyncOperation();
             FrameLoop.s_AfterTick.Add(() => { Unload(scene.Handle); op.SetDone(); });
             return op;
-        }
-        [Obsolete] public static bool UnloadScene(string sceneName) { var s = GetSceneByName(sceneName); if (!s.IsValid()) return false; Unload(s.Handle); return true; }
-
-        public static Scene CreateScene(string sceneName)
-        {
-            int h = s_NextHandle++;
-            s_Scenes[h] = new SceneInfo { name = sceneName, buildIndex = -1, loaded = true };
-            return new Scene(h);
-        }
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go.transform.parent != null) throw new ArgumentException("Gameobject is not a root in a scene");
-            go.m_DontDestroyOnLoad = false;
-            foreach (var g in go.SelfAndDescendants(true)) g.m_SceneHandle = scene.Handle;
         }
 
         static void Unload(int handle)

@@ -21,7 +21,6 @@ namespace UnityEngine
         internal Transform() { }
 
         public bool hasChanged { get; set; }
-        public int hierarchyCapacity { get; set; }
         public int hierarchyCount => 1 + m_Children.Sum(c => c.hierarchyCount);
 
         internal virtual Vector3 GetLocalPosition() => m_LocalPosition;
@@ -60,8 +59,6 @@ namespace UnityEngine
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
-        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation) { this.localPosition = localPosition; this.localRotation = localRotation; }
-        public void GetPositionAndRotation(out Vector3 position, out Quaternion rotation) { position = this.position; rotation = this.rotation; }
 
         public Vector3 TransformPoint(Vector3 position) => localToWorldMatrix.MultiplyPoint3x4(position);
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
@@ -69,10 +66,7 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
         public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-        public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
         public Vector3 TransformVector(Vector3 vector) => localToWorldMatrix.MultiplyVector(vector);
-        public Vector3 InverseTransformVector(Vector3 vector) => worldToLocalMatrix.MultiplyVector(vector);
 
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
         public void Translate(Vector3 translation, Space relativeTo)
@@ -164,7 +158,6 @@ namespace UnityEngine
             }
             return t;
         }
-        [Obsolete] public Transform FindChild(string n) => Find(n);
         public bool IsChildOf(Transform parent)
         {
             for (var t = this; t != null; t = t.m_Parent) if (t == parent) return true;
@@ -180,7 +173,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() { if (m_Parent != null) SetSiblingIndex(m_Parent.m_Children.Count); }
-        public void DetachChildren() { foreach (var c in m_Children.ToArray()) c.SetParent(null, true); }
 
         public IEnumerator GetEnumerator() => m_Children.ToList().GetEnumerator();
 
@@ -196,10 +188,7 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public delegate void ReapplyDrivenProperties(RectTransform driven);
-        public static event ReapplyDrivenProperties reapplyDrivenProperties;
 
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
         Vector2 m_AnchoredPosition = Vector2.zero, m_SizeDelta = new Vector2(100f, 100f), m_Pivot = new Vector2(0.5f, 0.5f);
@@ -247,7 +236,6 @@ namespace UnityEngine
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
         public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
         public Vector2 anchoredPosition { get => m_AnchoredPosition; set => m_AnchoredPosition = value; }
-        public Vector3 anchoredPosition3D { get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_Z); set { m_AnchoredPosition = new Vector2(value.x, value.y); m_Z = value.z; } }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
         public Vector2 offsetMin
@@ -275,7 +263,6 @@ namespace UnityEngine
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
         }
-        public Object drivenByObject { get; set; }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
@@ -283,18 +270,6 @@ namespace UnityEngine
             var sd = m_SizeDelta;
             sd[i] = size - ParentSize[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
             m_SizeDelta = sd;
-        }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float anchor = end ? 1f : 0f;
-            var a = m_AnchorMin; a[axis] = anchor; m_AnchorMin = a;
-            a = m_AnchorMax; a[axis] = anchor; m_AnchorMax = a;
-            var sd = m_SizeDelta; sd[axis] = size; m_SizeDelta = sd;
-            var ap = m_AnchoredPosition;
-            ap[axis] = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
-            m_AnchoredPosition = ap;
         }
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
@@ -310,7 +285,6 @@ namespace UnityEngine
             var m = localToWorldMatrix;
             for (int i = 0; i < 4; i++) fourCornersArray[i] = m.MultiplyPoint3x4(fourCornersArray[i]);
         }
-        public void ForceUpdateRectTransforms() { }
 
         internal override void CopyFrom(Transform other)
         {

@@ -10,9 +10,6 @@ namespace UnityEngine.Video
 {
     public enum VideoRenderMode { CameraFarPlane = 0, CameraNearPlane = 1, RenderTexture = 2, MaterialOverride = 3, APIOnly = 4 }
     public enum VideoSource { VideoClip = 0, Url = 1 }
-    public enum VideoAudioOutputMode { None = 0, AudioSource = 1, Direct = 2, APIOnly = 3 }
-    public enum VideoAspectRatio { NoScaling = 0, FitVertically = 1, FitHorizontally = 2, FitInside = 3, FitOutside = 4, Stretch = 5 }
-    public enum VideoTimeReference { Freerun = 0, InternalTime = 1, ExternalTime = 2 }
 
     public sealed class VideoClip : Object
     {
@@ -21,7 +18,6 @@ namespace UnityEngine.Video
         public double frameRate { get; set; } = 30.0;
         public uint width { get; set; } = 1920;
         public uint height { get; set; } = 1080;
-        public string originalPath { get; set; } = "";
     }
 
     public sealed class VideoPlayer : Behaviour
@@ -29,19 +25,17 @@ namespace UnityEngine.Video
         public delegate void EventHandler(VideoPlayer source);
         public delegate void ErrorEventHandler(VideoPlayer source, string message);
         public delegate void FrameReadyEventHandler(VideoPlayer source, long frameIdx);
-        public delegate void TimeEventHandler(VideoPlayer source, double seconds);
 
         public event EventHandler prepareCompleted, started, loopPointReached, seekCompleted, frameDropped;
         public event ErrorEventHandler errorReceived;
         public event FrameReadyEventHandler frameReady;
-        public event TimeEventHandler clockResyncOccurred;
 
         static readonly List<VideoPlayer> s_Players = new List<VideoPlayer>();
         static bool s_Hooked;
 
         string m_Url = "";
         VideoClip m_Clip;
-        bool m_Preparing, m_PlayWhenPrepared, m_Paused, m_Started;
+        bool m_Preparing, m_PlayWhenPrepared, m_Started;
         readonly Dictionary<ushort, float> m_Volumes = new Dictionary<ushort, float>();
         readonly Dictionary<ushort, bool> m_Mutes = new Dictionary<ushort, bool>();
 
@@ -49,29 +43,13 @@ namespace UnityEngine.Video
         public string url { get => m_Url; set { m_Url = value ?? ""; source = VideoSource.Url; Reset(); } }
         public VideoClip clip { get => m_Clip; set { m_Clip = value; source = VideoSource.VideoClip; Reset(); } }
         public bool playOnAwake { get; set; } = true;
-        public bool waitForFirstFrame { get; set; } = true;
         public bool isLooping { get; set; }
-        public bool skipOnDrop { get; set; } = true;
         public bool sendFrameReadyEvents { get; set; }
         public float playbackSpeed { get; set; } = 1f;
         public VideoRenderMode renderMode { get; set; } = VideoRenderMode.MaterialOverride;
         public RenderTexture targetTexture { get; set; }
-        public Camera targetCamera { get; set; }
-        public Renderer targetMaterialRenderer { get; set; }
-        public string targetMaterialProperty { get; set; } = "_MainTex";
-        public float targetCameraAlpha { get; set; } = 1f;
-        public VideoAspectRatio aspectRatio { get; set; } = VideoAspectRatio.FitHorizontally;
-        public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.Direct;
-        public VideoTimeReference timeReference { get; set; }
-        public ushort controlledAudioTrackCount { get; set; } = 1;
-        public ushort audioTrackCount => 1;
-        public Texture texture => targetTexture;
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
-        public bool isPaused => m_Paused;
-        public bool canSetTime => true;
-        public bool canStep => true;
-        public bool canSetPlaybackSpeed => true;
         public double time { get; set; }
         public long frame { get => (long)(time * frameRate); set => time = value / Math.Max(frameRate, 1e-6f); }
         public ulong frameCount => m_Clip != null ? (m_Clip.frameCount > 0 ? m_Clip.frameCount : (ulong)(m_Clip.length * m_Clip.frameRate)) : 0;
@@ -79,9 +57,8 @@ namespace UnityEngine.Video
         public double length => m_Clip != null ? (m_Clip.length > 0 ? m_Clip.length : frameCount / Math.Max(frameRate, 1e-6f)) : 0;
         public uint width => m_Clip?.width ?? 0;
         public uint height => m_Clip?.height ?? 0;
-        public double clockTime => time;
 
-        void Reset() { isPrepared = false; m_Preparing = false; isPlaying = false; m_Paused = false; time = 0; m_Started = false; }
+        void Reset() { isPrepared = false; m_Preparing = false; isPlaying = false; time = 0; m_Started = false; }
 
         string Problem()
         {
@@ -102,19 +79,13 @@ namespace UnityEngine.Video
         {
             if (!isPrepared) { m_PlayWhenPrepared = true; Prepare(); if (!m_Preparing) m_PlayWhenPrepared = false; return; }
             isPlaying = true;
-            m_Paused = false;
             Hook();
             if (!m_Started) { m_Started = true; started?.Invoke(this); }
         }
-        public void Pause() { if (!isPrepared) return; isPlaying = false; m_Paused = true; }
-        public void Stop() { isPlaying = false; m_Paused = false; m_PlayWhenPrepared = false; isPrepared = false; m_Preparing = false; time = 0; m_Started = false; }
-        public void StepForward() { if (isPrepared) { time += 1.0 / Math.Max(frameRate, 1e-6f); m_Paused = true; isPlaying = false; frameReady?.Invoke(this, frame); } }
+        public void Pause() { if (!isPrepared) return; isPlaying = false; }
+        public void Stop() { isPlaying = false; m_PlayWhenPrepared = false; isPrepared = false; m_Preparing = false; time = 0; m_Started = false; }
+        public void StepForward() { if (isPrepared) { time += 1.0 / Math.Max(frameRate, 1e-6f); isPlaying = false; frameReady?.Invoke(this, frame); } }
         public void SetDirectAudioVolume(ushort trackIndex, float volume) => m_Volumes[trackIndex] = volume;
-        public float GetDirectAudioVolume(ushort trackIndex) => m_Volumes.TryGetValue(trackIndex, out var v) ? v : 1f;
-        public void SetDirectAudioMute(ushort trackIndex, bool mute) => m_Mutes[trackIndex] = mute;
-        public bool GetDirectAudioMute(ushort trackIndex) => m_Mutes.TryGetValue(trackIndex, out var m) && m;
-        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
-        public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
 
         void Hook()
         {

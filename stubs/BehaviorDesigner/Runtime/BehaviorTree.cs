@@ -40,9 +40,6 @@ namespace BehaviorDesigner.Runtime
             }
         }
 
-        /// <summary>The status of the last tick (Inactive before the first).</summary>
-        public TaskStatus ExecutionStatus => _runner?.Status ?? TaskStatus.Inactive;
-
         public SharedVariable GetVariable(string name)
         {
             return _variables.FirstOrDefault(v => v.Name == name);

@@ -51,12 +51,6 @@ namespace Firebase.Auth
             }
         }
 
-        /// <summary>Host and test helper: a custom token that signs in (and creates if needed) the account with this user id.</summary>
-        public static string CreateCustomToken(string userId)
-        {
-            return LocalAccounts.WriteToken(new JObject { ["uid"] = userId });
-        }
-
         public Task<IEnumerable<string>> FetchProvidersForEmailAsync(string email)
         {
             LocalAccount account = _accounts.FindByEmail(email);
@@ -173,7 +167,6 @@ namespace Firebase.Auth
 
         internal FirebaseUser SignIn(LocalAccount account)
         {
-            account.lastSignInTimestamp = LocalAccounts.NowMilliseconds;
             _accounts.Save();
             _currentUser = new FirebaseUser(this, account);
             _accounts.SaveSession(account.uid);

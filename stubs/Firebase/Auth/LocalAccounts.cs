@@ -21,7 +21,6 @@ namespace Firebase.Auth
         public bool emailVerified;
         public List<string> providers = new List<string>();
         public ulong creationTimestamp;
-        public ulong lastSignInTimestamp;
     }
 
     internal sealed class LocalAccounts

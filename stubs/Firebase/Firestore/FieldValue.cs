@@ -1,5 +1,4 @@
-// Stand-in for the Firestore SDK's FieldValue sentinels: delete a field, the store's current time, add to a number, add to an array.
-using System.Collections.Generic;
+// Stand-in for the Firestore SDK's FieldValue sentinels: delete a field, add to a number.
 
 namespace Firebase.Firestore
 {
@@ -8,9 +7,7 @@ namespace Firebase.Firestore
         internal enum Kind
         {
             Delete,
-            ServerTimestamp,
-            Increment,
-            ArrayUnion
+            Increment
         }
 
         private FieldValue(Kind kind, object operand)
@@ -23,7 +20,6 @@ namespace Firebase.Firestore
         internal object Operand { get; }
 
         public static FieldValue Delete { get; } = new FieldValue(Kind.Delete, null);
-        public static FieldValue ServerTimestamp { get; } = new FieldValue(Kind.ServerTimestamp, null);
 
         public static FieldValue Increment(long operand)
         {
@@ -33,11 +29,6 @@ namespace Firebase.Firestore
         public static FieldValue Increment(double operand)
         {
             return new FieldValue(Kind.Increment, operand);
-        }
-
-        public static FieldValue ArrayUnion(params object[] values)
-        {
-            return new FieldValue(Kind.ArrayUnion, new List<object>(values));
         }
     }
 }

@@ -38,13 +38,7 @@ namespace Firebase.Firestore
             return new Timestamp(seconds, (int)(rest * 100));
         }
 
-        internal static Timestamp FromUnix(long seconds, int nanoseconds)
-        {
-            return new Timestamp(seconds, nanoseconds);
-        }
-
         internal long Seconds => _seconds;
-        internal int Nanoseconds => _nanoseconds;
 
         internal DateTime ToDateTime()
         {

@@ -155,9 +155,6 @@ namespace Firebase.Firestore
                 case FieldValue.Kind.Delete:
                     map.Remove(key);
                     break;
-                case FieldValue.Kind.ServerTimestamp:
-                    map[key] = Timestamp.GetCurrentTimestamp();
-                    break;
                 case FieldValue.Kind.Increment:
                     if (old is long oldLong && sentinel.Operand is long addLong)
                     {
@@ -171,17 +168,6 @@ namespace Firebase.Firestore
                     {
                         map[key] = sentinel.Operand;
                     }
-                    break;
-                case FieldValue.Kind.ArrayUnion:
-                    var list = old is List<object> oldList ? oldList.ToList() : new List<object>();
-                    foreach (object item in (List<object>)ToStored(sentinel.Operand, false))
-                    {
-                        if (!list.Any(existing => Compare(existing, item) == 0))
-                        {
-                            list.Add(item);
-                        }
-                    }
-                    map[key] = list;
                     break;
             }
         }

@@ -4,8 +4,7 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentEventSystem = eventSystem; }
-        public EventSystem currentEventSystem { get; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
@@ -18,7 +17,6 @@ namespace UnityEngine.EventSystems
         public Vector2 delta { get; set; }
         public Vector2 scrollDelta { get; set; }
         public InputButton button { get; set; }
-        public int clickCount { get; set; }
         public bool dragging { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public Camera enterEventCamera => pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null;

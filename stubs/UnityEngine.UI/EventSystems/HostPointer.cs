@@ -38,7 +38,6 @@ namespace UnityEngine.EventSystems
             GameObject pressed = ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown((PointerEventData)d));
             GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
             ExecuteEvents.Execute<IPointerUpHandler>(pressed ?? clickHandler, data, (h, d) => h.OnPointerUp((PointerEventData)d));
-            data.clickCount = 1;
             ExecuteEvents.Execute<IPointerClickHandler>(clickHandler, data, (h, d) => h.OnPointerClick((PointerEventData)d));
         }
 

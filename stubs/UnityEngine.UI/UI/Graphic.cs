@@ -36,13 +36,8 @@ namespace UnityEngine.UI
 
         public virtual Material materialForRendering => material;
 
-        // The last mesh that UpdateGeometry built; the host can read it.
-        public VertexHelper lastVertices { get; private set; }
-
-        public bool verticesDirty { get; private set; } = true;
-
         public virtual void SetAllDirty() { SetVerticesDirty(); SetMaterialDirty(); }
-        public virtual void SetVerticesDirty() => verticesDirty = true;
+        public virtual void SetVerticesDirty() { }
         public virtual void SetMaterialDirty() { }
 
         // Builds the mesh as Unity's canvas update does: OnPopulateMesh, then each IMeshModifier.
@@ -53,8 +48,6 @@ namespace UnityEngine.UI
             foreach (IMeshModifier modifier in GetComponents<IMeshModifier>())
                 if (!(modifier is Behaviour behaviour) || behaviour.isActiveAndEnabled)
                     modifier.ModifyMesh(vh);
-            lastVertices = vh;
-            verticesDirty = false;
         }
 
         // A quad over the rect in the graphic's colour.

@@ -23,7 +23,6 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public RectTransform fillRect { get => m_FillRect; set { m_FillRect = value; UpdateVisuals(); } }
         public RectTransform handleRect { get => m_HandleRect; set { m_HandleRect = value; UpdateVisuals(); } }
         public Direction direction { get => m_Direction; set { m_Direction = value; UpdateVisuals(); } }
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }

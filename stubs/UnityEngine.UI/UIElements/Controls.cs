@@ -253,13 +253,9 @@ namespace UnityEngine.UIElements
 
         public TwoPaneSplitView(int fixedPaneIndex, float fixedPaneStartDimension, TwoPaneSplitViewOrientation orientation)
         {
-            this.fixedPaneIndex = fixedPaneIndex;
-            this.fixedPaneInitialDimension = fixedPaneStartDimension;
             this.orientation = orientation;
         }
 
-        public int fixedPaneIndex { get; set; }
-        public float fixedPaneInitialDimension { get; set; }
         public TwoPaneSplitViewOrientation orientation { get; set; }
     }
 }

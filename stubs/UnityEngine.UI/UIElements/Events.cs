@@ -35,7 +35,6 @@ namespace UnityEngine.UIElements
     public abstract class PointerEventBase<T> : EventBase<T> where T : PointerEventBase<T>, new()
     {
         public int button { get; set; }
-        public int clickCount { get; set; }
         public Vector3 position { get; set; }
         public Vector3 localPosition { get; set; }
         public bool shiftKey { get; set; }

@@ -19,7 +19,7 @@ namespace UnityEngine.UIElements
         {
             Send<PointerDownEvent>(target);
             Send<PointerUpEvent>(target);
-            Send<ClickEvent>(target, e => e.clickCount = 1);
+            Send<ClickEvent>(target);
         }
 
         // Enter on the element and each of its ancestors, as the pointer moves onto it.

@@ -241,7 +241,6 @@ namespace UnityEngine.UIElements
         }
 
         public Vector2 WorldToLocal(Vector2 p) => p - worldBound.position;
-        public Vector2 LocalToWorld(Vector2 p) => p + worldBound.position;
 
         // ---- focus ----
         public override void Focus()

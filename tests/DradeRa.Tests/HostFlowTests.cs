@@ -1,0 +1,144 @@
+// The game's start as the host example runs it (002_DradeRa/Host): a first run registers a local account, chooses a
+// username, finds a premium-locked training locked and plays AIM_WARM_UP to its results screen; a second run with the
+// same data folder signs in automatically with the saved XP. Each run is the host's own entry in a load context of its
+// own, so that it starts as a new process would (the game's and the stand-ins' statics are fresh) and leaves the other
+// tests' stand-in state alone.
+using System.Reflection;
+using System.Runtime.Loader;
+using Xunit;
+
+namespace DradeRa.Tests
+{
+    public class HostFlowTests
+    {
+        [Fact]
+        public void FirstRunPlaysAimWarmUpAndSecondRunSignsInWithItsXp()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                HostRun first = HostRun.Start("--training", "AIM_WARM_UP", "--data", data);
+                Assert.Equal(0, first.ExitCode);
+                Assert.True(first.RegisterPanelShown, "no register panel on the first run");
+                Assert.Equal("Player One", first.User("username"));
+                int xp = (int)first.User("xp");
+                Assert.True(xp > 0, "no XP saved");
+                // The results screen showed a score and the XP gained.
+                Assert.True(int.TryParse(first.ResultsScore, out int score) && score > 0, "no score on the results screen: " + first.ResultsScore);
+                Assert.Equal($"+{xp}xp", first.ResultsXpGained);
+                // The premium-locked training (billing answers unpaid) stayed locked: its Play showed the premium popup and
+                // the only training that ran was AIM_WARM_UP.
+                Assert.True(first.PremiumPopupShown, "no premium popup");
+                Assert.Equal(new[] { "AimWarmUpManager" }, first.TrainingsStarted);
+
+                HostRun second = HostRun.Start("--data", data);
+                Assert.Equal(0, second.ExitCode);
+                Assert.False(second.RegisterPanelShown, "the second run asked to register again");
+                Assert.Equal("Player One", second.User("username"));
+                Assert.Equal(xp, second.XpAtMainMenu);
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
+        /// <summary>One run of the host's Program.Main, and what the game held during and after it.</summary>
+        sealed class HostRun : AssemblyLoadContext
+        {
+            public int ExitCode;
+            public string ResultsScore, ResultsXpGained;
+            public bool RegisterPanelShown, PremiumPopupShown;
+            public int? XpAtMainMenu;
+            public readonly List<string> TrainingsStarted = new List<string>();
+            Assembly _game, _engine;
+
+            HostRun() : base("host run") { }
+
+            // The host and the game with its stand-ins are loaded anew from the test's folder; the framework is shared.
+            protected override Assembly Load(AssemblyName name)
+            {
+                string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+                return File.Exists(path) && name.Name != typeof(HostRun).Assembly.GetName().Name ? LoadFromAssemblyPath(path) : null;
+            }
+
+            public static HostRun Start(params string[] args)
+            {
+                var run = new HostRun();
+                Assembly host = run.LoadFromAssemblyName(new AssemblyName("Host"));
+                run._game = run.LoadFromAssemblyName(new AssemblyName("DradeRa"));
+                run._engine = run.LoadFromAssemblyName(new AssemblyName("UnityEngine"));
+                // The host points the stand-ins at its data folder through the environment: the other tests' folders
+                // are put back afterwards.
+                string[] variables = { "FIREBASE_STANDIN_DATA", "UNITY_STANDIN_DATA" };
+                string[] saved = variables.Select(Environment.GetEnvironmentVariable).ToArray();
+                SynchronizationContext context = SynchronizationContext.Current;
+                EventInfo engineUpdate = run._engine.GetType("UnityEngine.FrameLoop").GetEvent("EngineUpdate");
+                Action<float> watch = run.Watch;
+                engineUpdate.AddEventHandler(null, watch);
+                try
+                {
+                    run.ExitCode = (int)host.GetType("DradeRaHost.Program").GetMethod("Main").Invoke(null, new object[] { args });
+                }
+                finally
+                {
+                    engineUpdate.RemoveEventHandler(null, watch);
+                    SynchronizationContext.SetSynchronizationContext(context);
+                    for (int i = 0; i < variables.Length; i++) Environment.SetEnvironmentVariable(variables[i], saved[i]);
+                }
+                return run;
+            }
+
+            /// <summary>A field of the signed-in player's profile (PlayerDB.userData).</summary>
+            public object User(string field)
+            {
+                object user = _game.GetType("PlayerDB").GetField("userData").GetValue(null);
+                Assert.NotNull(user);
+                return user.GetType().GetField(field).GetValue(user);
+            }
+
+            /// <summary>Each frame: the register panel, the premium popup, the training that runs, the player's XP when the
+            /// main menu first opens, the results screen's texts.</summary>
+            void Watch(float deltaTime)
+            {
+                RegisterPanelShown |= Find("RegisterUserPanel") != null;
+                object popups = Find("PopupsManager");
+                object popup = popups == null ? null : Field(popups, "currentPopup");
+                PremiumPopupShown |= popup != null && !popup.Equals(null) && Field(popup, "name") as string == "GetPremiumPopUp";
+                object training = Find("TrainingParent");
+                if (training != null && !TrainingsStarted.Contains(training.GetType().Name)) TrainingsStarted.Add(training.GetType().Name);
+                if (XpAtMainMenu == null && Find("MainManager") != null && _game.GetType("PlayerDB").GetField("userData").GetValue(null) != null)
+                    XpAtMainMenu = (int)User("xp");
+                object results = Find("ResultsCanvas");
+                if (results == null) return;
+                object shown = Field(results, "trainingResultsDisplayer");
+                ResultsScore = Text(Field(Field(shown, "resultsScoreDisplayer"), "_scoreValueText"));
+                ResultsXpGained = Text(Field(Field(shown, "resultsXpDisplayer"), "_xpGainedText"));
+            }
+
+            object Find(string type)
+            {
+                Type t = _game.GetType(type);
+                MethodInfo find = _engine.GetType("UnityEngine.Object").GetMethods()
+                    .First(m => m.Name == "FindObjectOfType" && !m.IsGenericMethod && m.GetParameters().Length == 1);
+                object found = find.Invoke(null, new object[] { t });
+                // A destroyed object compares equal to null in Unity's sense.
+                return found != null && !found.Equals(null) ? found : null;
+            }
+
+            static object Field(object target, string name)
+            {
+                for (Type t = target.GetType(); t != null; t = t.BaseType)
+                {
+                    FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                    if (f != null) return f.GetValue(target);
+                    PropertyInfo p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                    if (p != null) return p.GetValue(target);
+                }
+                throw new MissingFieldException(target.GetType().Name, name);
+            }
+
+            static string Text(object tmp) => (string)tmp.GetType().GetProperty("text").GetValue(tmp);
+        }
+    }
+}
