@@ -25,10 +25,11 @@ namespace DradeRaHost
             // The champion the player plays: its abilities are prefabs, each with its data (missing art: no model).
             DefinePrefab("EzrealQ", () =>
             {
-                GameObject q = Node("EzrealQ", null, typeof(EzrealQ));
+                GameObject q = Node("EzrealQ", null, typeof(CasteablePawnSpawner), typeof(EzrealQ));
                 var data = ScriptableObject.CreateInstance<AbilityDataSO>();
                 data.abilityType = AbilityType.AbilityQ;
                 data.cooldownAimMicrogame = 0.5f;
+                data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
                 Set(q.GetComponent<EzrealQ>(), "_casteableData", data);
                 return q;
             });
@@ -42,7 +43,7 @@ namespace DradeRaHost
                 champion.SetActive(false);
                 Node("Actor", champion.transform);
                 champion.AddComponent<CapsuleCollider>();
-                champion.AddComponent<NavMeshAgent>();
+                Node("Pathfinder", champion.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
                 Set(champion.AddComponent<ChampionController>(), "_actorDataSo", data);
                 champion.AddComponent<SpellCasterManager>();
                 champion.SetActive(true);
@@ -50,7 +51,16 @@ namespace DradeRaHost
             });
             // ChampionManager.LoadChampion loads a champion's prefab from Resources/Champions.
             FrameLoop.RegisterResource("Champions/Ezreal", Prefab("Ezreal"));
-            DefinePrefab("RoamingDummy", () => Node("RoamingDummy", null, typeof(CapsuleCollider), typeof(NavMeshAgent), typeof(Actor)));
+            DefinePrefab("RoamingDummy", () =>
+            {
+                GameObject dummy = new GameObject("RoamingDummy");
+                dummy.SetActive(false);
+                dummy.AddComponent<CapsuleCollider>();
+                Node("Pathfinder", dummy.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
+                dummy.AddComponent<Actor>();
+                dummy.SetActive(true);
+                return dummy;
+            });
         }
     }
 }

@@ -165,6 +165,7 @@ namespace DradeRaHost
                 Set(element, "elementText", Node<TextMeshProUGUI>("Value", element.transform));
             }
             // TODO(MicrogameScene): the MOBA map, NavMesh surface, towers and the MOBA HUD.
+            if (name == "MicrogameScene") Node("UIElementsCanvas", hud.transform, typeof(CanvasUIElementsSpawner));
             // Made last, so the scene's objects exist when it spawns the training's manager.
             var load = Node<LoadManager>("LoadManager", null);
             return new[] { hud, load.gameObject };
