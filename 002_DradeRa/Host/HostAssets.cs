@@ -54,6 +54,8 @@ namespace DradeRaHost
             ["SpellIcons"] = typeof(SpellSlotIcons),
             ["SkillsByRole"] = typeof(SkillsByRoleSO),
             ["TasksForSkillEvaluation"] = typeof(TasksForSkillEvaluation),
+            ["AttackRangeDisplayConfig"] = typeof(AttackRangeDisplayConfig),
+            ["MovementRestrictionConfig"] = typeof(MovementRestrictionConfig),
             ["Tools/TrainingToolsHubPanel"] = typeof(UnityEngine.UIElements.PanelSettings),
         };
 

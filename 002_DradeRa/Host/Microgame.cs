@@ -1,4 +1,5 @@
 // Part of the host example: the prefabs of the MOBA microgames, made as the game's prefab files make them.
+using TMPro;
 using UnityEngine;
 using UnityEngine.AI;
 using static DradeRaHost.HostAssets;
@@ -7,6 +8,28 @@ namespace DradeRaHost
 {
     public static class Microgame
     {
+        /// <summary>The MicrogameScene's objects besides the score HUD: the MOBA HUD's parts, the settings handler, the
+        /// camera rig, the ground the mouse ray hits and the playable areas.</summary>
+        public static GameObject[] SceneObjects(GameObject hud)
+        {
+            Node("UIElementsCanvas", hud.transform, typeof(CanvasUIElementsSpawner));
+            var controller = hud.GetComponent<HUDController>();
+            controller.smiteIndicator = Node("SmiteIndicator", hud.transform);
+            Node("Amount", controller.smiteIndicator.transform, typeof(TextMeshProUGUI));
+            Node("IdleCounter", hud.transform, typeof(IdleCounter));
+            Set(hud.AddComponent<SettingsPopUpHandler>(), "_settingsMode", SettingsPopUp.SettingsMode.MOBA);
+            GameObject camera = Node("CameraController", null, typeof(CameraController));
+            // The map's floor: the mouse ray (layer 11) finds the point under the cursor on the "Terrain" tag.
+            GameObject ground = Node("Terrain", null);
+            ground.tag = "Terrain";
+            ground.layer = 11;
+            var floor = ground.AddComponent<BoxCollider>();
+            floor.center = new Vector3(0f, -0.5f, 0f);
+            floor.size = new Vector3(200f, 1f, 200f);
+            GameObject environment = Node("Environment", null, typeof(MicrogameEnvironmentSetter));
+            return new[] { camera, ground, environment };
+        }
+
         public static void DefinePrefabs()
         {
             // The skill shooter: its manager spawns roaming dummies in a ring around itself.
@@ -25,13 +48,36 @@ namespace DradeRaHost
             // The champion the player plays: its abilities are prefabs, each with its data (missing art: no model).
             DefinePrefab("EzrealQ", () =>
             {
-                GameObject q = Node("EzrealQ", null, typeof(CasteablePawnSpawner), typeof(EzrealQ));
+                GameObject q = Node("EzrealQ", null, typeof(DirectionalCasteablePawnSpawner), typeof(EzrealQ));
                 var data = ScriptableObject.CreateInstance<AbilityDataSO>();
                 data.abilityType = AbilityType.AbilityQ;
                 data.cooldownAimMicrogame = 0.5f;
                 data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
+                // A projectile along the aimed direction (range, speed and width in game units).
+                var pawn = ScriptableObject.CreateInstance<ProjectilePawnSO>();
+                pawn.PawnTargetType = PawnTargetEnum.Direction;
+                pawn.PawnPrefab = Prefab("EzrealQProjectile");
+                pawn.ProjectileProperties = new ProjectileProperties();
+                Set(pawn.ProjectileProperties, "_range", 1200f);
+                Set(pawn.ProjectileProperties, "_projectileSpeedOutgoing", 2000f);
+                Set(pawn.ProjectileProperties, "_projectileWidth", 120f);
+                data.castingData.casteablePawnData = pawn;
                 Set(q.GetComponent<EzrealQ>(), "_casteableData", data);
                 return q;
+            });
+            DefinePrefab("EzrealQProjectile", () =>
+            {
+                GameObject projectile = new GameObject("EzrealQProjectile");
+                projectile.SetActive(false);
+                projectile.AddComponent<SphereCollider>().isTrigger = true;
+                projectile.AddComponent<Rigidbody>().isKinematic = true;
+                projectile.AddComponent<Projectile>();
+                projectile.AddComponent<ProjectileMovementDispatcher>();
+                projectile.AddComponent<DirectionalProjectileMovementController>();
+                projectile.AddComponent<ProjectileCollisionDetection>();
+                projectile.AddComponent<ProjectileDestroyOnReachedDestination>();
+                projectile.SetActive(true);
+                return projectile;
             });
             DefinePrefab("Ezreal", () =>
             {
@@ -49,6 +95,10 @@ namespace DradeRaHost
                 champion.SetActive(true);
                 return champion;
             });
+            // The champions' range display (ResourcesFactory): its ground circle and texture (missing art).
+            DefinePrefab("AttackArea", () => Node("AttackArea", null, typeof(MeshRenderer)));
+            FrameLoop.RegisterResource("AttackArea", Prefab("AttackArea"));
+            FrameLoop.RegisterResource("RangedRangeDisplay", new Texture2D(1, 1));
             // ChampionManager.LoadChampion loads a champion's prefab from Resources/Champions.
             FrameLoop.RegisterResource("Champions/Ezreal", Prefab("Ezreal"));
             DefinePrefab("RoamingDummy", () =>

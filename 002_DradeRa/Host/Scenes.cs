@@ -154,7 +154,7 @@ namespace DradeRaHost
         /// definitions; the HUD shows the scores.</summary>
         static GameObject[] TrainingScene(string name)
         {
-            GameObject hud = Node("HUD", null, typeof(Canvas), typeof(HUDWarmUp));
+            GameObject hud = Node("HUD", null, typeof(Canvas), name == "MicrogameScene" ? typeof(HUDController) : typeof(HUDWarmUp));
             // The red screen edge that mistakes flash.
             Node("ScreenEdge", hud.transform, typeof(Image), typeof(ScreenEdgeDamageFeedbackController));
             foreach (ScoreType score in Enum.GetValues(typeof(ScoreType)))
@@ -164,11 +164,11 @@ namespace DradeRaHost
                 element.scoreType = score;
                 Set(element, "elementText", Node<TextMeshProUGUI>("Value", element.transform));
             }
-            // TODO(MicrogameScene): the MOBA map, NavMesh surface, towers and the MOBA HUD.
-            if (name == "MicrogameScene") Node("UIElementsCanvas", hud.transform, typeof(CanvasUIElementsSpawner));
+            // The MOBA microgames' map, camera and HUD parts.
+            GameObject[] moba = name == "MicrogameScene" ? Microgame.SceneObjects(hud) : new GameObject[0];
             // Made last, so the scene's objects exist when it spawns the training's manager.
             var load = Node<LoadManager>("LoadManager", null);
-            return new[] { hud, load.gameObject };
+            return new[] { hud }.Concat(moba).Append(load.gameObject).ToArray();
         }
 
         // ---------------- prefabs ----------------

@@ -135,8 +135,8 @@ public class MobaTrainingParent : TrainingParent
     }
 
     /// <summary>
-    /// Expects ChampionFactory.CreatePlayer to set _championPlayer, because the field is read right
-    /// after the call.
+    /// Sets _championPlayer from ChampionFactory.CreatePlayer, because the field is read right after
+    /// the call.
     /// </summary>
     protected virtual void InstantiateChampion()
     {
@@ -145,7 +145,7 @@ public class MobaTrainingParent : TrainingParent
         
         TrainingConfigData configData = TrainingConfig.GetCurrentTrainingData();
         
-        ChampionFactory.CreatePlayer(transform);
+        _championPlayer = ChampionFactory.CreatePlayer(transform);
 
         _championPlayer.SpellCasterManager.SetSummonerSpells(configData.trainingTitle.summonerSpellsFlags);
         // Raising the event runs ConfigureIfChampion, which binds the swap button to this
