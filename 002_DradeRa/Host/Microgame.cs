@@ -87,6 +87,9 @@ namespace DradeRaHost
                 data.AbilitySlots[0] = new AbilitySlot { baseCasteablePrefab = Prefab("EzrealQ").GetComponent<EzrealQ>() };
                 GameObject champion = new GameObject("Ezreal");
                 champion.SetActive(false);
+                // The champion prefabs are tagged Player: the player's actor registers itself as the champion player
+                // when it is initialised (ChampionFactory re-tags enemies and allies before that).
+                champion.tag = "Player";
                 Node("Actor", champion.transform);
                 champion.AddComponent<CapsuleCollider>();
                 Node("Pathfinder", champion.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));

@@ -135,8 +135,8 @@ public class MobaTrainingParent : TrainingParent
     }
 
     /// <summary>
-    /// Sets _championPlayer from ChampionFactory.CreatePlayer, because the field is read right after
-    /// the call.
+    /// Expects ChampionFactory.CreatePlayer to set _championPlayer, because the field is read right
+    /// after the call.
     /// </summary>
     protected virtual void InstantiateChampion()
     {
@@ -145,7 +145,7 @@ public class MobaTrainingParent : TrainingParent
         
         TrainingConfigData configData = TrainingConfig.GetCurrentTrainingData();
         
-        _championPlayer = ChampionFactory.CreatePlayer(transform);
+        ChampionFactory.CreatePlayer(transform);
 
         _championPlayer.SpellCasterManager.SetSummonerSpells(configData.trainingTitle.summonerSpellsFlags);
         // Raising the event runs ConfigureIfChampion, which binds the swap button to this
