@@ -170,6 +170,8 @@ namespace DradeRaHost
                         sphere.transform.position.y >= zone.position.y && sphere.transform.position.y <= zone.position.y + zone.localScale.y)
                         Press(InputManager.GetKeyCastByAction(sphere.keyAction).firstKeyBind.mainKey);
                     break;
+                case TrainingKey.AIM_SIMULATOR: Warmups.PlayAimSimulator(); break;
+                case TrainingKey.VISUAL_PRECISION: Warmups.PlayVisualPrecision(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();
@@ -177,7 +179,7 @@ namespace DradeRaHost
 
         /// <summary>Moves the game's cursor onto a world position (by mouse movement, as the game reads it) and presses the
         /// key bound to an action.</summary>
-        static void PointAndPress(Vector3 world, KeyAction action)
+        internal static void PointAndPress(Vector3 world, KeyAction action)
         {
             Vector2 screen = Camera.main.WorldToScreenPoint(world);
             // The game's cursor moves by the raw mouse axes times its sensitivity.
@@ -205,7 +207,7 @@ namespace DradeRaHost
             Player.Frame();
         }
 
-        static void Press(KeyCode key)
+        internal static void Press(KeyCode key)
         {
             FrameLoop.KeyDown(key);
             Player.Frame();
