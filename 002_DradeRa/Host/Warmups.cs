@@ -66,6 +66,57 @@ namespace DradeRaHost
                 return target.gameObject;
             });
             DefinePrefab("PrecisionSprite", () => Node("PrecisionSprite", null, typeof(SpriteRenderer)));
+            // AIM_BOOSTER: click targets in the middle, moving targets for the ability keys, and a side panel (in screen
+            // pixels, as its overlay canvas lays it out) where the player's marker steps left or right to dodge falling
+            // obstacles.
+            DefinePrefab("AimMapWarmUpManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(AimMapWarmUpManager));
+                var manager = root.GetComponent<AimMapWarmUpManager>();
+                manager.targetSpawner = Node<AimMapSpawner>("Spawner", root.transform);
+                manager.targetSpawner._sphereTargetPrefab = Prefab("AimMapTarget").GetComponent<AimMapTarget>();
+                // The ability targets' colour, then the click targets'.
+                manager.targetSpawner.sphereColors = new[] { Color.cyan, Color.yellow };
+                manager.mouseHit = Prefab("MousePrecisionHit").GetComponent<MousePrecisionHit>();
+                var minigame = manager.minigameManager = Node<AimMapMinigame>("Minigame", root.transform);
+                minigame.aimMapWarmUpManager = manager;
+                minigame.minigameBackground = Node<Image>("Background", root.transform);
+                foreach (string side in new[] { "_leftPanelPlaceHolder", "_rightPanelPlaceHolder" })
+                {
+                    var holder = (RectTransform)Node(side.TrimStart('_'), root.transform).transform;
+                    holder.sizeDelta = new Vector2(300f, 400f);
+                    holder.position = new Vector3(side.Contains("left") ? 200f : 1720f, 300f, 0f);
+                    Set(minigame, side, holder);
+                }
+                minigame.leftKeyText = Node<TextMeshProUGUI>("LeftKey", minigame.minigameBackground.transform);
+                minigame.leftKeyText.transform.localPosition = new Vector3(-75f, -180f, 0f);
+                minigame.rightKeyText = Node<TextMeshProUGUI>("RightKey", minigame.minigameBackground.transform);
+                minigame.rightKeyText.transform.localPosition = new Vector3(75f, -180f, 0f);
+                minigame.minigameCollider = Node<BoxCollider2D>("MinigameArea", root.transform);
+                minigame.mainUIPrefab = Prefab("AimMapCharacter");
+                minigame.obstacleUIPrefab = Prefab("AimMapObstacle");
+                return root;
+            });
+            DefinePrefab("AimMapTarget", () =>
+            {
+                var target = Node<AimMapTarget>("AimMapTarget", null, typeof(Rigidbody2D), typeof(CircleCollider2D));
+                Set(target, "_canvasGroup", Node<CanvasGroup>("Canvas", target.transform));
+                Set(target, "_background", Node<Image>("Background", target.transform));
+                Set(target, "_text", Node<TextMeshProUGUI>("Key", target.transform));
+                return target.gameObject;
+            });
+            DefinePrefab("AimMapCharacter", () =>
+            {
+                GameObject character = Node("AimMapCharacter", null, typeof(BoxCollider2D));
+                character.GetComponent<BoxCollider2D>().size = new Vector2(60f, 60f);
+                return character;
+            });
+            DefinePrefab("AimMapObstacle", () =>
+            {
+                var obstacle = Node<AimMapObstacle>("AimMapObstacle", null, typeof(Rigidbody2D), typeof(CircleCollider2D));
+                obstacle.GetComponent<CircleCollider2D>().radius = 30f;
+                return obstacle.gameObject;
+            });
         }
 
         /// <summary>A spawner of a prefab in a circle around the middle of the screen.</summary>
@@ -110,6 +161,30 @@ namespace DradeRaHost
         {
             float along = Mathf.Clamp01(Vector2.Dot(point, aim) / aim.sqrMagnitude);
             return (point - aim * along).magnitude < 1.2f;
+        }
+
+        /// <summary>AIM_BOOSTER: point at the oldest target and press its key; in the side panel, hold the key of the
+        /// lane the obstacle is not in.</summary>
+        public static void PlayAimBooster()
+        {
+            var manager = Object.FindObjectOfType<AimMapWarmUpManager>();
+            if (manager == null) return;
+            var obstacle = Object.FindObjectOfType<AimMapObstacle>();
+            if (obstacle != null)
+            {
+                bool left = Mathf.Abs(obstacle.transform.position.x - manager.minigameManager.leftKeyText.transform.position.x) < 1f;
+                Hold(InputManager.GetKeyCastByAction(left ? KeyAction.evtCastAvatarSpell2 : KeyAction.evtCastAvatarSpell1).firstKeyBind.mainKey,
+                     InputManager.GetKeyCastByAction(left ? KeyAction.evtCastAvatarSpell1 : KeyAction.evtCastAvatarSpell2).firstKeyBind.mainKey);
+            }
+            var target = (AimMapTarget)manager.targetsAlive.FirstOrDefault(t => t != null);
+            if (target != null)
+                Flow.PointAndPress(target.transform.position + (Vector3)target.GetComponent<Rigidbody2D>().velocity * Player.FrameTime, target.keyAction);
+        }
+
+        static void Hold(KeyCode key, KeyCode other)
+        {
+            if (Input.GetKey(other)) FrameLoop.KeyUp(other);
+            if (!Input.GetKey(key)) FrameLoop.KeyDown(key);
         }
 
         /// <summary>VISUAL_PRECISION: click the middle of each target (never a trap) once it has grown.</summary>

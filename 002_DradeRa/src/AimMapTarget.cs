@@ -39,7 +39,7 @@ public class AimMapTarget : BaseClickTarget
 
     public void InitializeTarget(AimMapWarmUpManager newManager, Color color, KeyAction key, float newLifetime)
     {
-        _targetType = (key == KeyAction.evtPlayerMoveClick) ? ETargetTypes.Click : ETargetTypes.Ability;
+        _targetType = (key == KeyAction.evtPlayerMoveClick) ? ETargetTypes.Click : ETargetTypes.Key;
         base.InitializeTarget(newManager, newLifetime, key);
 
         _aimMapWarmUpManager = newManager;
