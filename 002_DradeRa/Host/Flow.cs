@@ -173,6 +173,7 @@ namespace DradeRaHost
                 case TrainingKey.AIM_SIMULATOR: Warmups.PlayAimSimulator(); break;
                 case TrainingKey.VISUAL_PRECISION: Warmups.PlayVisualPrecision(); break;
                 case TrainingKey.AIM_BOOSTER: Warmups.PlayAimBooster(); break;
+                case TrainingKey.DODGE_WARMUP: Warmups.PlayDodgeWarmUp(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

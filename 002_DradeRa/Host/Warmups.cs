@@ -117,6 +117,22 @@ namespace DradeRaHost
                 obstacle.GetComponent<CircleCollider2D>().radius = 30f;
                 return obstacle.gameObject;
             });
+            // DODGE_WARMUP: targets appear around the middle; a move-click on each, as fast as can be.
+            DefinePrefab("DodgeWarmUpManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(DodgeWarmUpManager));
+                var manager = root.GetComponent<DodgeWarmUpManager>();
+                manager.DodgeSpawner = Spawner(root, "ClickTarget", 4f);
+                manager.mouseHit = Prefab("MousePrecisionHit").GetComponent<MousePrecisionHit>();
+                return root;
+            });
+            DefinePrefab("ClickTarget", () =>
+            {
+                var target = Node<ClickTarget>("ClickTarget", null, typeof(CircleCollider2D));
+                Set(target, "_canvasGroup", Node<CanvasGroup>("Canvas", target.transform));
+                Set(target, "_text", Node<TextMeshProUGUI>("Key", target.transform));
+                return target.gameObject;
+            });
         }
 
         /// <summary>A spawner of a prefab in a circle around the middle of the screen.</summary>
@@ -185,6 +201,13 @@ namespace DradeRaHost
         {
             if (Input.GetKey(other)) FrameLoop.KeyUp(other);
             if (!Input.GetKey(key)) FrameLoop.KeyDown(key);
+        }
+
+        /// <summary>DODGE_WARMUP: move-click on the oldest target.</summary>
+        public static void PlayDodgeWarmUp()
+        {
+            ClickTarget target = Object.FindObjectsOfType<ClickTarget>().FirstOrDefault();
+            if (target != null) Flow.PointAndPress(target.transform.position, KeyAction.evtPlayerMoveClick);
         }
 
         /// <summary>VISUAL_PRECISION: click the middle of each target (never a trap) once it has grown.</summary>
