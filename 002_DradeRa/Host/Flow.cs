@@ -174,6 +174,7 @@ namespace DradeRaHost
                 case TrainingKey.VISUAL_PRECISION: Warmups.PlayVisualPrecision(); break;
                 case TrainingKey.AIM_BOOSTER: Warmups.PlayAimBooster(); break;
                 case TrainingKey.DODGE_WARMUP: Warmups.PlayDodgeWarmUp(); break;
+                case TrainingKey.SMITE_WARMUP: Warmups.PlaySmiteWarmUp(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

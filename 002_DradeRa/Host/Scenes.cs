@@ -206,9 +206,10 @@ namespace DradeRaHost
             {
                 GameObject audio = Node("Audio", null, typeof(AudioManager), typeof(AudioSource), typeof(AudioSource), typeof(AudioSource));
                 var manager = audio.GetComponent<AudioManager>();
-                // Missing art: blank clips, three of music (menu, warm-up, microgame) and two effects (hit, miss).
+                // Missing art: blank clips, three of music (menu, warm-up, microgame) and the effects the game plays by
+                // index (0 hit, 1 miss, up to 13).
                 manager.musicClips = Enumerable.Range(0, 3).Select(i => AudioClip.Create("Music" + i, 1, 1, 44100, false)).ToArray();
-                manager.effectClips = Enumerable.Range(0, 2).Select(i => AudioClip.Create("Effect" + i, 1, 1, 44100, false)).ToArray();
+                manager.effectClips = Enumerable.Range(0, 14).Select(i => AudioClip.Create("Effect" + i, 1, 1, 44100, false)).ToArray();
                 return audio;
             });
             DefinePrefab("EventSystem", () => Node("EventSystem", null, typeof(EventSystem), typeof(MyBaseInput), typeof(DontDestroyOnLoad)));

@@ -133,6 +133,46 @@ namespace DradeRaHost
                 Set(target, "_text", Node<TextMeshProUGUI>("Key", target.transform));
                 return target.gameObject;
             });
+            // SMITE_WARMUP: allies around a monster shoot it down; the smite key on the monster once its health is within
+            // smite damage. The scene's spell slots panel, the spells' info texts and the gold popups come with it.
+            DefinePrefab("SmiteWarmUpManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(SmiteWarmUpManager));
+                var target = Node<SmiteWarmUpTarget>("Monster", root.transform, typeof(CircleCollider2D));
+                Set(target, "_healthBarImage", Node<Image>("HealthBar", target.transform));
+                Set(target, "_healthNumber", Node<TextMeshProUGUI>("Health", target.transform));
+                Set(root.GetComponent<SmiteWarmUpManager>(), "_target", target);
+                var spawner = Node<SmiteWarmUpSpawner>("Allies", root.transform);
+                Set(spawner, "_allyPrefab", Prefab("SmiteWarmUpAlly").GetComponent<SmiteWarmUpAlly>());
+                Set(root.GetComponent<SmiteWarmUpManager>(), "_allySpawner", spawner);
+                Node("Spells", root.transform, typeof(ConfigurationItemSpells));
+                Node("SpellsInfo", root.transform, typeof(SummonerSpellsInfoText));
+                var popups = Node<CanvasUIElementsSpawner>("UIElementsCanvas", root.transform);
+                Set(popups, "_defaultCanvas", popups.transform);
+                Set(popups, "_attackGoldUI", Prefab("GoldText"));
+                return root;
+            });
+            DefinePrefab("SmiteWarmUpAlly", () =>
+            {
+                var ally = Node<SmiteWarmUpAlly>("SmiteWarmUpAlly", null);
+                Set(ally, "_projectilePrefab", Prefab("SmiteWarmUpProjectile").GetComponent<SmiteWarmUpProjectile>());
+                Set(ally, "_projectileColor", Color.cyan);
+                Set(ally, "_projectileSizeRange", new RangeValues(0.2f, 0.4f));
+                return ally.gameObject;
+            });
+            DefinePrefab("SmiteWarmUpProjectile", () =>
+            {
+                GameObject projectile = Node("SmiteWarmUpProjectile", null, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SmiteWarmUpProjectile));
+                projectile.GetComponent<CircleCollider2D>().isTrigger = true;
+                Node("Sprite", projectile.transform, typeof(SpriteRenderer));
+                return projectile;
+            });
+            DefinePrefab("GoldText", () =>
+            {
+                GameObject gold = Node("GoldText", null);
+                Node("Text", gold.transform, typeof(TextUIElement));
+                return gold;
+            });
         }
 
         /// <summary>A spawner of a prefab in a circle around the middle of the screen.</summary>
@@ -208,6 +248,14 @@ namespace DradeRaHost
         {
             ClickTarget target = Object.FindObjectsOfType<ClickTarget>().FirstOrDefault();
             if (target != null) Flow.PointAndPress(target.transform.position, KeyAction.evtPlayerMoveClick);
+        }
+
+        /// <summary>SMITE_WARMUP: the smite key on the monster once its health is within smite damage.</summary>
+        public static void PlaySmiteWarmUp()
+        {
+            var target = Object.FindObjectOfType<SmiteWarmUpTarget>();
+            if (target != null && target.IsAlive() && (bool)Get(target, "_inSmiteThreshold") && (bool)Get(target, "_canTakeSmite"))
+                Flow.PointAndPress(target.transform.position, target.GetInteractionKey());
         }
 
         /// <summary>VISUAL_PRECISION: click the middle of each target (never a trap) once it has grown.</summary>
