@@ -175,6 +175,7 @@ namespace DradeRaHost
                 case TrainingKey.AIM_BOOSTER: Warmups.PlayAimBooster(); break;
                 case TrainingKey.DODGE_WARMUP: Warmups.PlayDodgeWarmUp(); break;
                 case TrainingKey.SMITE_WARMUP: Warmups.PlaySmiteWarmUp(); break;
+                case TrainingKey.SPACING_WARMUP: Warmups.PlaySpacingWarmUp(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

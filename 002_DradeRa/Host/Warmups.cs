@@ -173,6 +173,22 @@ namespace DradeRaHost
                 Node("Text", gold.transform, typeof(TextUIElement));
                 return gold;
             });
+            // SPACING_WARMUP: the player's sphere, moved by the move-click, keeps between the enemy's two circles.
+            DefinePrefab("SpacingWarmUpManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(SpacingWarmUpManager));
+                var manager = root.GetComponent<SpacingWarmUpManager>();
+                var player = Node<PlayerSphereWarmupMovement>("Player", root.transform, typeof(SpriteRenderer));
+                Set(player, "mouseHitPrefab", Prefab("MousePrecisionHit").GetComponent<MousePrecisionHit>());
+                Set(manager, "_player", player);
+                Set(manager, "_playerSpriteRenderer", player.GetComponent<SpriteRenderer>());
+                GameObject enemy = Node("Enemy", root.transform, typeof(SpacingWarmUpEnemyMovement), typeof(SpacingWarmUpEnemyCircles));
+                Set(enemy.GetComponent<SpacingWarmUpEnemyCircles>(), "_interiorCircle", Node("InteriorCircle", enemy.transform, typeof(SpriteRenderer)));
+                Set(enemy.GetComponent<SpacingWarmUpEnemyCircles>(), "_exteriorCircle", Node("ExteriorCircle", enemy.transform, typeof(SpriteRenderer)));
+                Set(manager, "_spacingWarmUpEnemy", enemy.GetComponent<SpacingWarmUpEnemyMovement>());
+                Set(manager, "_enemyCircles", enemy.GetComponent<SpacingWarmUpEnemyCircles>());
+                return root;
+            });
         }
 
         /// <summary>A spawner of a prefab in a circle around the middle of the screen.</summary>
@@ -256,6 +272,37 @@ namespace DradeRaHost
             var target = Object.FindObjectOfType<SmiteWarmUpTarget>();
             if (target != null && target.IsAlive() && (bool)Get(target, "_inSmiteThreshold") && (bool)Get(target, "_canTakeSmite"))
                 Flow.PointAndPress(target.transform.position, target.GetInteractionKey());
+        }
+
+        /// <summary>SPACING_WARMUP: hold the move-click with the cursor midway between the enemy's circles, on the side
+        /// of the enemy towards the player (towards the middle of the screen near its edges).</summary>
+        public static void PlaySpacingWarmUp()
+        {
+            var manager = Object.FindObjectOfType<SpacingWarmUpManager>();
+            KeyCode move = InputManager.GetKeyCastByAction(KeyAction.evtPlayerMoveClick).firstKeyBind.mainKey;
+            if (manager == null || !manager.enabled)
+            {
+                if (Input.GetKey(move)) FrameLoop.KeyUp(move);
+                return;
+            }
+            var circles = (SpacingWarmUpEnemyCircles)Get(manager, "_enemyCircles");
+            Vector2 enemy = circles.transform.position, player = ((Component)Get(manager, "_player")).transform.position;
+            float distance = (circles.GetMinDistanceFromPlayer() + circles.GetMaxDistanceFromPlayer()) / 2f;
+            Vector2 aim = enemy + (player - enemy).normalized * distance;
+            if (Mathf.Abs(aim.x) > 8f || Mathf.Abs(aim.y) > 4.5f) aim = enemy - enemy.normalized * distance;
+            Point(aim);
+            if (!Input.GetKey(move)) FrameLoop.KeyDown(move);
+        }
+
+        /// <summary>Moves the game's cursor onto a world position by one frame's mouse movement.</summary>
+        static void Point(Vector3 world)
+        {
+            Vector2 delta = ((Vector2)Camera.main.WorldToScreenPoint(world) - CursorController.instance.position) / (float)Get(CursorController.instance, "mouseSpeedMultiplier");
+            FrameLoop.SetAxis("Mouse X", delta.x);
+            FrameLoop.SetAxis("Mouse Y", delta.y);
+            Player.Frame();
+            FrameLoop.SetAxis("Mouse X", 0f);
+            FrameLoop.SetAxis("Mouse Y", 0f);
         }
 
         /// <summary>VISUAL_PRECISION: click the middle of each target (never a trap) once it has grown.</summary>
