@@ -176,6 +176,7 @@ namespace DradeRaHost
                 case TrainingKey.DODGE_WARMUP: Warmups.PlayDodgeWarmUp(); break;
                 case TrainingKey.SMITE_WARMUP: Warmups.PlaySmiteWarmUp(); break;
                 case TrainingKey.SPACING_WARMUP: Warmups.PlaySpacingWarmUp(); break;
+                case TrainingKey.FARMING: Warmups.PlayFarming(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

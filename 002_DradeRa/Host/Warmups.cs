@@ -147,9 +147,7 @@ namespace DradeRaHost
                 Set(root.GetComponent<SmiteWarmUpManager>(), "_allySpawner", spawner);
                 Node("Spells", root.transform, typeof(ConfigurationItemSpells));
                 Node("SpellsInfo", root.transform, typeof(SummonerSpellsInfoText));
-                var popups = Node<CanvasUIElementsSpawner>("UIElementsCanvas", root.transform);
-                Set(popups, "_defaultCanvas", popups.transform);
-                Set(popups, "_attackGoldUI", Prefab("GoldText"));
+                GoldPopups(root);
                 return root;
             });
             DefinePrefab("SmiteWarmUpAlly", () =>
@@ -189,6 +187,31 @@ namespace DradeRaHost
                 Set(manager, "_enemyCircles", enemy.GetComponent<SpacingWarmUpEnemyCircles>());
                 return root;
             });
+            // FARMING: minions' health runs down; a move-click on each once its health is under the last-hit line.
+            DefinePrefab("LastHitWarmUpManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(LastHitWarmUpManager));
+                BasicSpawner spawner = Spawner(root, "LastHitWarmUpTarget", 4f);
+                spawner.GetComponent<SpawnCircleArea>().diameter = 1f;
+                Set(root.GetComponent<LastHitWarmUpManager>(), "_targetSpawner", spawner);
+                GoldPopups(root);
+                return root;
+            });
+            DefinePrefab("LastHitWarmUpTarget", () =>
+            {
+                var target = Node<LastHitWarmUpTarget>("LastHitWarmUpTarget", null, typeof(CircleCollider2D));
+                target.HealthBar = Node<Image>("HealthBar", target.transform);
+                target.ThresHold = Node<Image>("ThresHold", target.transform);
+                return target.gameObject;
+            });
+        }
+
+        /// <summary>The canvas that shows the gold a last hit gives.</summary>
+        static void GoldPopups(GameObject root)
+        {
+            var popups = Node<CanvasUIElementsSpawner>("UIElementsCanvas", root.transform);
+            Set(popups, "_defaultCanvas", popups.transform);
+            Set(popups, "_attackGoldUI", Prefab("GoldText"));
         }
 
         /// <summary>A spawner of a prefab in a circle around the middle of the screen.</summary>
@@ -303,6 +326,14 @@ namespace DradeRaHost
             Player.Frame();
             FrameLoop.SetAxis("Mouse X", 0f);
             FrameLoop.SetAxis("Mouse Y", 0f);
+        }
+
+        /// <summary>FARMING: move-click on a minion once its health is under the last-hit line.</summary>
+        public static void PlayFarming()
+        {
+            LastHitWarmUpTarget target = Object.FindObjectsOfType<LastHitWarmUpTarget>()
+                .FirstOrDefault(t => (float)Get(t, "_health") < (float)Get(t, "_thresHold") - 2f);
+            if (target != null) Flow.PointAndPress(target.transform.position, KeyAction.evtPlayerMoveClick);
         }
 
         /// <summary>VISUAL_PRECISION: click the middle of each target (never a trap) once it has grown.</summary>
