@@ -177,6 +177,7 @@ namespace DradeRaHost
                 case TrainingKey.SMITE_WARMUP: Warmups.PlaySmiteWarmUp(); break;
                 case TrainingKey.SPACING_WARMUP: Warmups.PlaySpacingWarmUp(); break;
                 case TrainingKey.FARMING: Warmups.PlayFarming(); break;
+                case TrainingKey.KITTING_WARMUP: Warmups.PlayKitingWarmUp(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

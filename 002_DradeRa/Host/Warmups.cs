@@ -204,6 +204,35 @@ namespace DradeRaHost
                 target.ThresHold = Node<Image>("ThresHold", target.transform);
                 return target.gameObject;
             });
+            // KITTING_WARMUP: a move-click on the player's orb in the middle brings an enemy orb near it; an attack on
+            // the enemy (attack-move and select-click, or a move-click on it) scores, before either orb's time runs out.
+            DefinePrefab("KitingWarmupManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(KitingWarmupManager));
+                var manager = root.GetComponent<KitingWarmupManager>();
+                manager.mouseHit = Prefab("MousePrecisionHit").GetComponent<MousePrecisionHit>();
+                manager.PlayerOrb = Node<KitingWarmupCentralOrb>("PlayerOrb", root.transform, typeof(CircleCollider2D));
+                manager.PlayerOrb.tag = "Player";
+                manager._spawner = Node<KitingWarmupSpawner>("Spawner", root.transform);
+                manager._spawner._sphereTargetPrefab = Prefab("KitingWarmupTarget").GetComponent<KitingWarmupTarget>();
+                // Eight spawn points around the player's orb.
+                manager._spawner._spawnPositions = Enumerable.Range(0, 8).Select(i =>
+                {
+                    GameObject point = Node("SpawnPoint" + i, manager._spawner.transform);
+                    point.transform.position = Quaternion.Euler(0f, 0f, i * 45f) * Vector3.right * 3f;
+                    return point;
+                }).ToArray();
+                GoldPopups(root);
+                return root;
+            });
+            DefinePrefab("KitingWarmupTarget", () =>
+            {
+                var target = Node<KitingWarmupTarget>("KitingWarmupTarget", null, typeof(Rigidbody2D), typeof(CircleCollider2D));
+                Set(target, "_canvasGroup", Node<CanvasGroup>("Canvas", target.transform));
+                Set(target, "_background", Node<Image>("Background", target.transform));
+                Set(target, "_keyText", Node<TextMeshProUGUI>("Key", target.transform));
+                return target.gameObject;
+            });
         }
 
         /// <summary>The canvas that shows the gold a last hit gives.</summary>
@@ -334,6 +363,15 @@ namespace DradeRaHost
             LastHitWarmUpTarget target = Object.FindObjectsOfType<LastHitWarmUpTarget>()
                 .FirstOrDefault(t => (float)Get(t, "_health") < (float)Get(t, "_thresHold") - 2f);
             if (target != null) Flow.PointAndPress(target.transform.position, KeyAction.evtPlayerMoveClick);
+        }
+
+        /// <summary>KITTING_WARMUP: move-click on the enemy orb when there is one, else on the player's orb.</summary>
+        public static void PlayKitingWarmUp()
+        {
+            var manager = Object.FindObjectOfType<KitingWarmupManager>();
+            if (manager == null || !manager.enabled || manager.PlayerOrb == null) return;
+            Vector3 target = manager.Enemies.Count > 0 ? manager.Enemies[0].transform.position : manager.PlayerOrb.transform.position;
+            Flow.PointAndPress(target, KeyAction.evtPlayerMoveClick);
         }
 
         /// <summary>VISUAL_PRECISION: click the middle of each target (never a trap) once it has grown.</summary>
