@@ -178,6 +178,7 @@ namespace DradeRaHost
                 case TrainingKey.SPACING_WARMUP: Warmups.PlaySpacingWarmUp(); break;
                 case TrainingKey.FARMING: Warmups.PlayFarming(); break;
                 case TrainingKey.KITTING_WARMUP: Warmups.PlayKitingWarmUp(); break;
+                case TrainingKey.DEFENSIVE_KITING_SIMULATOR: Warmups.PlayDefensiveKiting(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

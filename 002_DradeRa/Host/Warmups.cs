@@ -233,6 +233,36 @@ namespace DradeRaHost
                 Set(target, "_keyText", Node<TextMeshProUGUI>("Key", target.transform));
                 return target.gameObject;
             });
+            // DEFENSIVE_KITING_SIMULATOR: enemy spheres close in on the player's sphere; a move-click on one attacks it
+            // once in range, a move-click on the ground walks away.
+            DefinePrefab("DefensiveKitingWarmUpManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(DefensiveKitingWarmUpManager));
+                var manager = root.GetComponent<DefensiveKitingWarmUpManager>();
+                GameObject player = Node("Player", root.transform, typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(PlayerSphereWarmupMovement), typeof(PlayerSphereWarmupAttack));
+                player.tag = "Player";
+                Set(player.GetComponent<PlayerSphereWarmupMovement>(), "mouseHitPrefab", Prefab("MousePrecisionHit").GetComponent<MousePrecisionHit>());
+                var attack = manager.playerAttack = player.GetComponent<PlayerSphereWarmupAttack>();
+                Set(attack, "_attackRange", Node("AttackRange", player.transform).transform);
+                Set(attack, "_autoAttackRangeRenderer", Node<SpriteRenderer>("RangeSprite", player.transform));
+                Set(attack, "_autoAttackCooldownRenderer", Node<SpriteRenderer>("CooldownSprite", player.transform));
+                manager._playerMovement = player.GetComponent<PlayerSphereWarmupMovement>();
+                BasicSpawner spawner = Spawner(root, "EnemySphereKitingWarmUp", 4.5f);
+                spawner.GetComponent<SpawnCircleArea>().diameter = 1.5f;
+                Set(manager, "_targetSpawner", spawner);
+                Set(manager, "attackVisualizer", Node<AttackVisualizerWarmup>("AttackVisualizer", root.transform));
+                GoldPopups(root);
+                return root;
+            });
+            DefinePrefab("EnemySphereKitingWarmUp", () =>
+            {
+                var enemy = Node<EnemySphereKitingWarmUp>("EnemySphereKitingWarmUp", null, typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(CircleCollider2D));
+                enemy.GetComponent<CircleCollider2D>().isTrigger = true;
+                Set(enemy, "spriteRenderer", enemy.GetComponent<SpriteRenderer>());
+                Set(enemy, "initialColor", Color.red);
+                Set(enemy, "finalColor", Color.white);
+                return enemy.gameObject;
+            });
         }
 
         /// <summary>The canvas that shows the gold a last hit gives.</summary>
@@ -372,6 +402,28 @@ namespace DradeRaHost
             if (manager == null || !manager.enabled || manager.PlayerOrb == null) return;
             Vector3 target = manager.Enemies.Count > 0 ? manager.Enemies[0].transform.position : manager.PlayerOrb.transform.position;
             Flow.PointAndPress(target, KeyAction.evtPlayerMoveClick);
+        }
+
+        /// <summary>DEFENSIVE_KITING_SIMULATOR: walk away from an enemy that comes close; otherwise, between attacks,
+        /// a move-click on the nearest enemy.</summary>
+        public static void PlayDefensiveKiting()
+        {
+            var manager = Object.FindObjectOfType<DefensiveKitingWarmUpManager>();
+            if (manager == null || !manager.enabled) return;
+            Vector3 player = manager._playerMovement.transform.position;
+            EnemySphereKitingWarmUp enemy = Object.FindObjectsOfType<EnemySphereKitingWarmUp>().Where(e => e.IsAlive())
+                .OrderBy(e => (e.transform.position - player).sqrMagnitude).FirstOrDefault();
+            if (enemy == null) return;
+            Vector3 away = player - enemy.transform.position;
+            AttackHandlerWarmup attacks = manager.playerAttack.AttackHandler;
+            if (away.magnitude < 1.3f)
+            {
+                Vector3 to = player + away.normalized * 2f;
+                if (Mathf.Abs(to.x) > 7.5f || Mathf.Abs(to.y) > 4f) to = player - player.normalized * 2f;
+                Flow.PointAndPress(to, KeyAction.evtPlayerMoveClick);
+            }
+            else if (!attacks.IsAttacking() && !attacks.AttackOnCooldown() && (Object)Get(manager.playerAttack, "_target") != enemy)
+                Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
         }
 
         /// <summary>VISUAL_PRECISION: click the middle of each target (never a trap) once it has grown.</summary>
