@@ -179,6 +179,7 @@ namespace DradeRaHost
                 case TrainingKey.FARMING: Warmups.PlayFarming(); break;
                 case TrainingKey.KITTING_WARMUP: Warmups.PlayKitingWarmUp(); break;
                 case TrainingKey.DEFENSIVE_KITING_SIMULATOR: Warmups.PlayDefensiveKiting(); break;
+                case TrainingKey.FARMING_SIMULATOR: Warmups.PlayFarmingSimulator(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

@@ -263,6 +263,20 @@ namespace DradeRaHost
                 Set(enemy, "finalColor", Color.white);
                 return enemy.gameObject;
             });
+            // FARMING_SIMULATOR: move-click targets in the middle and, to one side, minions to last-hit.
+            DefinePrefab("LastHitWarmUp2Manager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(LastHitWarmUp2Manager));
+                var manager = root.GetComponent<LastHitWarmUp2Manager>();
+                manager._minionSpawner = Spawner(root, "LastHitWarmUpTarget", 2.5f);
+                manager._spawnZone = manager._minionSpawner.GetComponent<SpawnCircleArea>();
+                manager._spawnZone.diameter = 1f;
+                manager.TargetClickTargetSpawner = Node<ClickTargetSpawner>("ClickTargets", root.transform);
+                Set(manager.TargetClickTargetSpawner, "_sphereTargetPrefab", Prefab("ClickTarget").GetComponent<ClickTarget>());
+                manager.mouseHit = Prefab("MousePrecisionHit").GetComponent<MousePrecisionHit>();
+                GoldPopups(root);
+                return root;
+            });
         }
 
         /// <summary>The canvas that shows the gold a last hit gives.</summary>
@@ -424,6 +438,16 @@ namespace DradeRaHost
             }
             else if (!attacks.IsAttacking() && !attacks.AttackOnCooldown() && (Object)Get(manager.playerAttack, "_target") != enemy)
                 Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
+        }
+
+        /// <summary>FARMING_SIMULATOR: last-hit a minion under the line, else move-click the oldest target.</summary>
+        public static void PlayFarmingSimulator()
+        {
+            var manager = Object.FindObjectOfType<LastHitWarmUp2Manager>();
+            if (manager == null || !manager.enabled) return;
+            Component target = Object.FindObjectsOfType<LastHitWarmUpTarget>().FirstOrDefault(t => (float)Get(t, "_health") < (float)Get(t, "_thresHold") - 2f);
+            if (target == null) target = manager.targetsAlive.FirstOrDefault(t => t != null);
+            if (target != null) Flow.PointAndPress(target.transform.position, KeyAction.evtPlayerMoveClick);
         }
 
         /// <summary>VISUAL_PRECISION: click the middle of each target (never a trap) once it has grown.</summary>
