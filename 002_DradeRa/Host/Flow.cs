@@ -180,6 +180,7 @@ namespace DradeRaHost
                 case TrainingKey.KITTING_WARMUP: Warmups.PlayKitingWarmUp(); break;
                 case TrainingKey.DEFENSIVE_KITING_SIMULATOR: Warmups.PlayDefensiveKiting(); break;
                 case TrainingKey.FARMING_SIMULATOR: Warmups.PlayFarmingSimulator(); break;
+                case TrainingKey.DODGE_WARM: Warmups.PlayDodgeCooldown(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

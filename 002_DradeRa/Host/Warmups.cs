@@ -277,6 +277,32 @@ namespace DradeRaHost
                 GoldPopups(root);
                 return root;
             });
+            // DODGE_WARM: four kinds of enemy spheres cross the screen towards the player's sphere, moved by the
+            // move-click, while four abilities are cast as soon as each cooldown ends.
+            DefinePrefab("DodgeCooldownManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(DodgeCooldownManager));
+                var manager = root.GetComponent<DodgeCooldownManager>();
+                GameObject player = Node("Player", root.transform, typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(PlayerSphereWarmupMovement), typeof(DodgeCooldownPlayer));
+                player.GetComponent<CircleCollider2D>().isTrigger = true;
+                Set(player.GetComponent<PlayerSphereWarmupMovement>(), "mouseHitPrefab", Prefab("MousePrecisionHit").GetComponent<MousePrecisionHit>());
+                Set(player.GetComponent<DodgeCooldownPlayer>(), "_playerSpriteRenderer", player.GetComponent<SpriteRenderer>());
+                Set(manager, "_playerMovement", player.GetComponent<PlayerSphereWarmupMovement>());
+                Set(manager, "_dodgeCooldownPlayer", player.GetComponent<DodgeCooldownPlayer>());
+                Set(manager, "_abilities", Enumerable.Range(1, 4).Select(i => Node<DodgeCooldownAbilityController>("Ability" + i, root.transform)).ToArray());
+                Set(manager, "_spawners", Enumerable.Range(1, 4).Select(i => Node<DodgeCooldownSpawner>("Spawner" + i, root.transform)).ToArray());
+                Set(manager, "_enemiesPrefab", new[] { typeof(DodgeCooldownClassicEnemy), typeof(DodgeCooldownSinoidalEnemy), typeof(DodgeCooldownInvisEnemy), typeof(DodgeCooldownRandomEnemy) }
+                    .Select(type => Prefab(type.Name)).ToArray());
+                return root;
+            });
+            foreach (System.Type enemy in new[] { typeof(DodgeCooldownClassicEnemy), typeof(DodgeCooldownSinoidalEnemy), typeof(DodgeCooldownInvisEnemy), typeof(DodgeCooldownRandomEnemy) })
+                DefinePrefab(enemy.Name, () =>
+                {
+                    GameObject sphere = Node(enemy.Name, null, typeof(CircleCollider2D), enemy);
+                    sphere.tag = "Enemies";
+                    Node("Sprite", sphere.transform, typeof(SpriteRenderer));
+                    return sphere;
+                });
         }
 
         /// <summary>The canvas that shows the gold a last hit gives.</summary>
@@ -448,6 +474,36 @@ namespace DradeRaHost
             Component target = Object.FindObjectsOfType<LastHitWarmUpTarget>().FirstOrDefault(t => (float)Get(t, "_health") < (float)Get(t, "_thresHold") - 2f);
             if (target == null) target = manager.targetsAlive.FirstOrDefault(t => t != null);
             if (target != null) Flow.PointAndPress(target.transform.position, KeyAction.evtPlayerMoveClick);
+        }
+
+        static readonly Dictionary<Object, (Vector3, float)> Seen = new Dictionary<Object, (Vector3, float)>();
+
+        /// <summary>DODGE_WARM: cast each ability once its cooldown ends; step aside (by attack-move) from the spheres whose course
+        /// passes near the player's sphere within the next second, and keep near the middle.</summary>
+        public static void PlayDodgeCooldown()
+        {
+            var manager = Object.FindObjectOfType<DodgeCooldownManager>();
+            if (manager == null || !manager.enabled) return;
+            foreach (DodgeCooldownAbilityController ability in (DodgeCooldownAbilityController[])Get(manager, "_abilities"))
+                if (ability.enabled && !(bool)Get(ability, "_isCooldown"))
+                    Flow.Press(InputManager.GetKeyCastByAction((KeyAction)Get(ability, "_keyAction")).firstKeyBind.mainKey);
+            Transform player = ((Component)Get(manager, "_dodgeCooldownPlayer")).transform;
+            Vector2 p = player.position, push = Vector2.zero;
+            foreach (DodgeCooldownBasicEnemy enemy in Object.FindObjectsOfType<DodgeCooldownBasicEnemy>())
+            {
+                Vector2 e = enemy.transform.position;
+                bool known = Seen.TryGetValue(enemy, out var last);
+                Seen[enemy] = (e, Time.time);
+                if (!known || Time.time <= last.Item2) continue;
+                Vector2 v = (e - (Vector2)last.Item1) / (Time.time - last.Item2);
+                float t = v.sqrMagnitude > 0f ? Mathf.Clamp(Vector2.Dot(p - e, v) / v.sqrMagnitude, 0f, 1f) : 0f;
+                Vector2 closest = e + v * t;
+                float danger = 0.5f * (enemy.transform.lossyScale.x + player.lossyScale.x) + 0.6f - (closest - p).magnitude;
+                if (danger > 0f) push += ((p - closest).sqrMagnitude > 0.0001f ? (p - closest).normalized : new Vector2(-v.y, v.x).normalized) * danger / (t + 0.2f);
+            }
+            // Moves by attack-move: the move-click's button is also the third ability's second bind.
+            if (push != Vector2.zero) Flow.PointAndPress(p + push.normalized * 1.5f - p * 0.1f, KeyAction.evtPlayerAttackMoveClick);
+            else if (p.magnitude > 2.5f && Time.frameCount % 30 == 0) Flow.PointAndPress(Vector3.zero, KeyAction.evtPlayerAttackMoveClick);
         }
 
         /// <summary>VISUAL_PRECISION: click the middle of each target (never a trap) once it has grown.</summary>
