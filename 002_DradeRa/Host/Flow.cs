@@ -170,6 +170,17 @@ namespace DradeRaHost
                         sphere.transform.position.y >= zone.position.y && sphere.transform.position.y <= zone.position.y + zone.localScale.y)
                         Press(InputManager.GetKeyCastByAction(sphere.keyAction).firstKeyBind.mainKey);
                     break;
+                case TrainingKey.AIM_SIMULATOR: Warmups.PlayAimSimulator(); break;
+                case TrainingKey.VISUAL_PRECISION: Warmups.PlayVisualPrecision(); break;
+                case TrainingKey.AIM_BOOSTER: Warmups.PlayAimBooster(); break;
+                case TrainingKey.DODGE_WARMUP: Warmups.PlayDodgeWarmUp(); break;
+                case TrainingKey.SMITE_WARMUP: Warmups.PlaySmiteWarmUp(); break;
+                case TrainingKey.SPACING_WARMUP: Warmups.PlaySpacingWarmUp(); break;
+                case TrainingKey.FARMING: Warmups.PlayFarming(); break;
+                case TrainingKey.KITTING_WARMUP: Warmups.PlayKitingWarmUp(); break;
+                case TrainingKey.DEFENSIVE_KITING_SIMULATOR: Warmups.PlayDefensiveKiting(); break;
+                case TrainingKey.FARMING_SIMULATOR: Warmups.PlayFarmingSimulator(); break;
+                case TrainingKey.DODGE_WARM: Warmups.PlayDodgeCooldown(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();
@@ -177,7 +188,7 @@ namespace DradeRaHost
 
         /// <summary>Moves the game's cursor onto a world position (by mouse movement, as the game reads it) and presses the
         /// key bound to an action.</summary>
-        static void PointAndPress(Vector3 world, KeyAction action)
+        internal static void PointAndPress(Vector3 world, KeyAction action)
         {
             Vector2 screen = Camera.main.WorldToScreenPoint(world);
             // The game's cursor moves by the raw mouse axes times its sensitivity.
@@ -205,7 +216,7 @@ namespace DradeRaHost
             Player.Frame();
         }
 
-        static void Press(KeyCode key)
+        internal static void Press(KeyCode key)
         {
             FrameLoop.KeyDown(key);
             Player.Frame();
