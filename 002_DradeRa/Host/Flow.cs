@@ -91,8 +91,9 @@ namespace DradeRaHost
                               $"xp {((TMP_Text)Get(shown.resultsXpDisplayer, "_xpGainedText")).text} ({((TMP_Text)Get(shown.resultsXpDisplayer, "_xpText")).text})");
 
             Step("6. Back to the main menu");
-            // The footer buttons take input once the level progression has been presented.
-            if (!Player.Until(() => results.exitButton.GetComponent<CanvasGroup>() is CanvasGroup g && g.interactable, 20f))
+            // The footer buttons take input once the level progression has been presented (a test has none).
+            if (!Player.Until(() => !TrainingProgression.AppliesTo(TrainingConfig.GetCurrentTrainingData()) ||
+                                    results.exitButton.GetComponent<CanvasGroup>() is CanvasGroup g && g.interactable, 20f))
                 return Fail("the results screen's buttons stayed locked");
             Click(results.exitButton.gameObject);
             if (!Player.Until(() => Active("MainScene") && MainManager.instance != null, 30f)) return Fail("MainScene did not open");
@@ -181,6 +182,8 @@ namespace DradeRaHost
                 case TrainingKey.DEFENSIVE_KITING_SIMULATOR: Warmups.PlayDefensiveKiting(); break;
                 case TrainingKey.FARMING_SIMULATOR: Warmups.PlayFarmingSimulator(); break;
                 case TrainingKey.DODGE_WARM: Warmups.PlayDodgeCooldown(); break;
+                case TrainingKey.KEY_REACTION: case TrainingKey.VISUAL_REACTION: case TrainingKey.AUDIO_REACTION: Reaction.PlayReactionTime(); break;
+                case TrainingKey.COMPLEX_REACTION: Reaction.PlayComplexReaction(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

@@ -179,6 +179,7 @@ namespace DradeRaHost
             ComponentPrefab = Manager;
             Microgame.DefinePrefabs();
             Warmups.DefinePrefabs();
+            Reaction.DefinePrefabs();
             DefinePrefab("MainCamera", () =>
             {
                 GameObject camera = Node("MainCamera", null, typeof(Camera), typeof(DontDestroyOnLoad));

@@ -83,6 +83,7 @@ public class ComplexReactionManager : WarmupTrainingParent
 
     protected override void SetTrainingProperties(TrainingParentSO trainingParentSo)
     {
+        _trainingDuration = _levelSO.trainingDefinition.trainingDuration;
     }
 
     protected override void SetSurvivalProperties(TrainingParentSO trainingParentSo)
@@ -214,6 +215,7 @@ public class ComplexReactionManager : WarmupTrainingParent
         _countdownTimer = 0f;
         // Attempts include hits plus every error, so false starts and timeouts count as attempts.
         _resultData.resultsTests.totalAttempts = _resultData.resultsGeneral.hits + _resultData.resultsGeneral.failures;
+        _resultData.resultsTests.miliseconds = _secondsTimes.ConvertAll(seconds => (int)(1000.0f * seconds)).ToArray();
         EndGame();
     }
 
