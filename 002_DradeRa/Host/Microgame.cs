@@ -9,7 +9,7 @@ namespace DradeRaHost
     public static class Microgame
     {
         /// <summary>The MicrogameScene's objects besides the score HUD: the MOBA HUD's parts, the settings handler, the
-        /// camera rig, the ground the mouse ray hits and the playable areas.</summary>
+        /// ground the mouse ray hits and the playable areas.</summary>
         public static GameObject[] SceneObjects(GameObject hud)
         {
             Node("UIElementsCanvas", hud.transform, typeof(CanvasUIElementsSpawner));
@@ -18,7 +18,6 @@ namespace DradeRaHost
             Node("Amount", controller.smiteIndicator.transform, typeof(TextMeshProUGUI));
             Node("IdleCounter", hud.transform, typeof(IdleCounter));
             Set(hud.AddComponent<SettingsPopUpHandler>(), "_settingsMode", SettingsPopUp.SettingsMode.MOBA);
-            GameObject camera = Node("CameraController", null, typeof(CameraController));
             // The map's floor: the mouse ray (layer 11) finds the point under the cursor on the "Terrain" tag.
             GameObject ground = Node("Terrain", null);
             ground.tag = "Terrain";
@@ -27,7 +26,7 @@ namespace DradeRaHost
             floor.center = new Vector3(0f, -0.5f, 0f);
             floor.size = new Vector3(200f, 1f, 200f);
             GameObject environment = Node("Environment", null, typeof(MicrogameEnvironmentSetter));
-            return new[] { camera, ground, environment };
+            return new[] { ground, environment };
         }
 
         public static void DefinePrefabs()
@@ -87,7 +86,7 @@ namespace DradeRaHost
                 data.AbilitySlots[0] = new AbilitySlot { baseCasteablePrefab = Prefab("EzrealQ").GetComponent<EzrealQ>() };
                 GameObject champion = new GameObject("Ezreal");
                 champion.SetActive(false);
-                Node("Actor", champion.transform);
+                Node("Actor", champion.transform, typeof(Animator));
                 champion.AddComponent<CapsuleCollider>();
                 Node("Pathfinder", champion.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
                 Set(champion.AddComponent<ChampionController>(), "_actorDataSo", data);
