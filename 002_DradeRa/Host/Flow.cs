@@ -170,6 +170,14 @@ namespace DradeRaHost
                         sphere.transform.position.y >= zone.position.y && sphere.transform.position.y <= zone.position.y + zone.localScale.y)
                         Press(InputManager.GetKeyCastByAction(sphere.keyAction).firstKeyBind.mainKey);
                     break;
+                case TrainingKey.SKILLSHOOTER:
+                    // Point at the nearest live dummy and press the key of the champion's Q slot.
+                    ChampionController champion = MobaTrainingParent.GetChampionPlayer();
+                    Actor dummy = MobaTrainingParent.enemies?.Where(a => a && a.GetState() != ActorStates.Dead)
+                        .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
+                    if (dummy != null)
+                        PointAndPress(dummy.transform.position, champion.SpellCasterManager.castingSlots.First(s => s?.BaseCasteable is EzrealQ).keyAction);
+                    break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

@@ -82,6 +82,7 @@ namespace DradeRaHost
             {
                 var data = ScriptableObject.CreateInstance<ChampionDataSO>();
                 data.Keyname = "Ezreal";
+                data.ActorType = ActorType.Champion;
                 data.AimAbilities = AbilityType.AbilityQ;
                 data.AbilitySlots[0] = new AbilitySlot { baseCasteablePrefab = Prefab("EzrealQ").GetComponent<EzrealQ>() };
                 GameObject champion = new GameObject("Ezreal");
@@ -104,9 +105,13 @@ namespace DradeRaHost
             {
                 GameObject dummy = new GameObject("RoamingDummy");
                 dummy.SetActive(false);
+                dummy.tag = "Enemies";
                 dummy.AddComponent<CapsuleCollider>();
                 Node("Pathfinder", dummy.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
-                dummy.AddComponent<Actor>();
+                var data = ScriptableObject.CreateInstance<ActorDataSO>();
+                data.ActorType = ActorType.Dummy;
+                data.Keyname = "Dummy";
+                Set(dummy.AddComponent<Actor>(), "_actorDataSo", data);
                 dummy.SetActive(true);
                 return dummy;
             });
