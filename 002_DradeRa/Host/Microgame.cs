@@ -12,7 +12,10 @@ namespace DradeRaHost
         /// ground the mouse ray hits and the playable areas.</summary>
         public static GameObject[] SceneObjects(GameObject hud)
         {
-            Node("UIElementsCanvas", hud.transform, typeof(CanvasUIElementsSpawner));
+            // The actors' health bars and the damage numbers (missing art: no bar or text graphics).
+            var elements = Node<CanvasUIElementsSpawner>("UIElementsCanvas", hud.transform);
+            Set(elements, "_healthBarChampion", Prefab("HealthBar"));
+            Set(elements, "_attackDamageUI", Prefab("AttackDamageUI"));
             var controller = hud.GetComponent<HUDController>();
             controller.smiteIndicator = Node("SmiteIndicator", hud.transform);
             Node("Amount", controller.smiteIndicator.transform, typeof(TextMeshProUGUI));
@@ -62,6 +65,8 @@ namespace DradeRaHost
                 Set(pawn.ProjectileProperties, "_projectileWidth", 120f);
                 data.castingData.casteablePawnData = pawn;
                 Set(q.GetComponent<EzrealQ>(), "_casteableData", data);
+                // A hit's effect: damage enough to take down a dummy.
+                Set(q.AddComponent<DamageEffect>(), "_damage", 100f);
                 return q;
             });
             DefinePrefab("EzrealQProjectile", () =>
@@ -96,6 +101,13 @@ namespace DradeRaHost
                 return champion;
             });
             // The champions' range display (ResourcesFactory): its ground circle and texture (missing art).
+            DefinePrefab("HealthBar", () => Node("HealthBar", null, typeof(CanvasGroup), typeof(HealthBarUIElement)));
+            DefinePrefab("AttackDamageUI", () =>
+            {
+                GameObject damage = Node("AttackDamageUI", null);
+                Node("Text", damage.transform, typeof(CanvasGroup), typeof(TextUIElement));
+                return damage;
+            });
             DefinePrefab("AttackArea", () => Node("AttackArea", null, typeof(MeshRenderer)));
             FrameLoop.RegisterResource("AttackArea", Prefab("AttackArea"));
             FrameLoop.RegisterResource("RangedRangeDisplay", new Texture2D(1, 1));

@@ -83,7 +83,7 @@ namespace UnityEngine
             foreach (var c in src.m_Components)
             {
                 if (c is Transform || c.m_Destroyed) continue;
-                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                var copy = GameObject.NewComponent(c.GetType());
                 copy.m_GameObject = go;
                 go.m_Components.Add(copy);
                 map[c] = copy;

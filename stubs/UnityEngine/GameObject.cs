@@ -74,13 +74,25 @@ namespace UnityEngine
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (rt != null && GetComponent(rt) == null && !rt.IsAbstract) AddComponent(rt);
-            var c = (Component)Activator.CreateInstance(componentType, true);
+            var c = NewComponent(componentType);
             c.m_GameObject = this;
             m_Components.Add(c);
             FrameLoop.ComponentAdded(c);
             return c;
         }
         internal void RemoveComponent(Component c) => m_Components.Remove(c);
+        /// <summary>As Unity, a behaviour whose class has no parameterless constructor is made all the same (its fields come
+        /// from the object's data); the engine's base classes still set up their own fields.</summary>
+        internal static Component NewComponent(Type type)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (type.GetConstructor(all, null, Type.EmptyTypes, null) != null) return (Component)Activator.CreateInstance(type, true);
+            object c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            Type b = type.BaseType;
+            while (b.GetConstructor(all, null, Type.EmptyTypes, null) == null) b = b.BaseType;
+            b.GetConstructor(all, null, Type.EmptyTypes, null).Invoke(c, null);
+            return (Component)c;
+        }
 
         public T GetComponent<T>()
         {
