@@ -56,6 +56,8 @@ namespace DradeRaHost
             ["TasksForSkillEvaluation"] = typeof(TasksForSkillEvaluation),
             ["AttackRangeDisplayConfig"] = typeof(AttackRangeDisplayConfig),
             ["MovementRestrictionConfig"] = typeof(MovementRestrictionConfig),
+            ["RelevantPositionsContainer"] = typeof(RelevantPositionsContainerSO),
+            ["AimTargetConfig"] = typeof(AimTargetConfig),
             ["Tools/TrainingToolsHubPanel"] = typeof(UnityEngine.UIElements.PanelSettings),
         };
 

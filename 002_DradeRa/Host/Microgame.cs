@@ -16,6 +16,7 @@ namespace DradeRaHost
             var elements = Node<CanvasUIElementsSpawner>("UIElementsCanvas", hud.transform);
             Set(elements, "_healthBarChampion", Prefab("HealthBar"));
             Set(elements, "_attackDamageUI", Prefab("AttackDamageUI"));
+            Set(elements, "_minionAggro", Prefab("MinionAggro"));
             var controller = hud.GetComponent<HUDController>();
             controller.smiteIndicator = Node("SmiteIndicator", hud.transform);
             Node("Amount", controller.smiteIndicator.transform, typeof(TextMeshProUGUI));
@@ -29,6 +30,8 @@ namespace DradeRaHost
             floor.center = new Vector3(0f, -0.5f, 0f);
             floor.size = new Vector3(200f, 1f, 200f);
             GameObject environment = Node("Environment", null, typeof(MicrogameEnvironmentSetter));
+            // The marker shown where the player clicks to move (missing art).
+            Node("AimTarget", null, typeof(SpriteRenderer), typeof(Animator), typeof(AimTargetController));
             return new[] { ground, environment };
         }
 

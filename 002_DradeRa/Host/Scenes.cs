@@ -178,6 +178,7 @@ namespace DradeRaHost
         {
             ComponentPrefab = Manager;
             Microgame.DefinePrefabs();
+            Microgames2.DefinePrefabs();
             Warmups.DefinePrefabs();
             Reaction.DefinePrefabs();
             DefinePrefab("MainCamera", () =>

@@ -192,6 +192,17 @@ public static class TrainingConfigArguments
              { LANE, Lane.MaxLanes },
              { ENEMY_SELECTION, "Caitlyn" }
          });
+        // The lane drills read LANE and TEAM (their configuration tiles and the random picker set both).
+        _trainingDefaultArguments.Add(TrainingKey.LH, new Dictionary<string, object>
+         {
+             { LANE, Lane.MaxLanes },
+             { TEAM, MapSide.None }
+         });
+        _trainingDefaultArguments.Add(TrainingKey.TH, new Dictionary<string, object>
+         {
+             { LANE, Lane.MaxLanes },
+             { TEAM, MapSide.None }
+         });
     }
 
 }
