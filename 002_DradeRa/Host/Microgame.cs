@@ -17,6 +17,7 @@ namespace DradeRaHost
             Set(elements, "_healthBarChampion", Prefab("HealthBar"));
             Set(elements, "_attackDamageUI", Prefab("AttackDamageUI"));
             Set(elements, "_minionAggro", Prefab("MinionAggro"));
+            Set(elements, "_attackGoldUI", Prefab("AttackDamageUI"));
             var controller = hud.GetComponent<HUDController>();
             controller.smiteIndicator = Node("SmiteIndicator", hud.transform);
             Node("Amount", controller.smiteIndicator.transform, typeof(TextMeshProUGUI));
@@ -31,7 +32,7 @@ namespace DradeRaHost
             floor.size = new Vector3(200f, 1f, 200f);
             GameObject environment = Node("Environment", null, typeof(MicrogameEnvironmentSetter));
             // The marker shown where the player clicks to move (missing art).
-            Node("AimTarget", null, typeof(SpriteRenderer), typeof(Animator), typeof(AimTargetController));
+            Set(Node("AimTarget", null, typeof(SpriteRenderer), typeof(Animator), typeof(AimTargetController)).GetComponent<AimTargetController>(), "_sprites", new System.Collections.Generic.List<Sprite> { null, null });
             return new[] { ground, environment };
         }
 
