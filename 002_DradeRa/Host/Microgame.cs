@@ -101,6 +101,20 @@ namespace DradeRaHost
                 return champion;
             });
             // The champions' range display (ResourcesFactory): its ground circle and texture (missing art).
+            // The mid circle's walls, which the roaming dummies look for (MobaMapObstaclesManager loads Resources/Obstacles).
+            DefinePrefab("ObstacleCircle", () =>
+            {
+                GameObject circle = new GameObject("ObstacleCircle");
+                foreach (Vector3 side in new[] { Vector3.forward, Vector3.back, Vector3.left, Vector3.right })
+                {
+                    GameObject wall = Node("Wall", circle.transform);
+                    wall.layer = LayerMask.NameToLayer("MinionObstacle");
+                    wall.transform.position = side * 9f;
+                    wall.AddComponent<BoxCollider>().size = new Vector3(side.x == 0f ? 18f : 1f, 2f, side.z == 0f ? 18f : 1f);
+                }
+                return circle;
+            });
+            FrameLoop.RegisterResource("Obstacles/ObstacleCircle", Prefab("ObstacleCircle"));
             DefinePrefab("HealthBar", () => Node("HealthBar", null, typeof(CanvasGroup), typeof(HealthBarUIElement)));
             DefinePrefab("AttackDamageUI", () =>
             {
