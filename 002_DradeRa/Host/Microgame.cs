@@ -20,7 +20,9 @@ namespace DradeRaHost
             controller.smiteIndicator = Node("SmiteIndicator", hud.transform);
             Node("Amount", controller.smiteIndicator.transform, typeof(TextMeshProUGUI));
             Node("IdleCounter", hud.transform, typeof(IdleCounter));
-            Set(hud.AddComponent<SettingsPopUpHandler>(), "_settingsMode", SettingsPopUp.SettingsMode.MOBA);
+            // On an object of its own: the results screen hides it.
+            var settings = Node<SettingsPopUpHandler>("SettingsPopUpHandler", null);
+            Set(settings, "_settingsMode", SettingsPopUp.SettingsMode.MOBA);
             // The map's floor: the mouse ray (layer 11) finds the point under the cursor on the "Terrain" tag.
             GameObject ground = Node("Terrain", null);
             ground.tag = "Terrain";
@@ -29,7 +31,7 @@ namespace DradeRaHost
             floor.center = new Vector3(0f, -0.5f, 0f);
             floor.size = new Vector3(200f, 1f, 200f);
             GameObject environment = Node("Environment", null, typeof(MicrogameEnvironmentSetter));
-            return new[] { ground, environment };
+            return new[] { settings.gameObject, ground, environment };
         }
 
         public static void DefinePrefabs()
