@@ -105,7 +105,6 @@ namespace DradeRaHost
                 champion.SetActive(true);
                 return champion;
             });
-            // The champions' range display (ResourcesFactory): its ground circle and texture (missing art).
             // The mid circle's walls, which the roaming dummies look for (MobaMapObstaclesManager loads Resources/Obstacles).
             DefinePrefab("ObstacleCircle", () =>
             {
@@ -127,6 +126,7 @@ namespace DradeRaHost
                 Node("Text", damage.transform, typeof(CanvasGroup), typeof(TextUIElement));
                 return damage;
             });
+            // The champions' range display (ResourcesFactory): its ground circle and texture (missing art).
             DefinePrefab("AttackArea", () => Node("AttackArea", null, typeof(MeshRenderer)));
             FrameLoop.RegisterResource("AttackArea", Prefab("AttackArea"));
             FrameLoop.RegisterResource("RangedRangeDisplay", new Texture2D(1, 1));
