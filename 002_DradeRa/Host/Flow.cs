@@ -170,6 +170,10 @@ namespace DradeRaHost
                         sphere.transform.position.y >= zone.position.y && sphere.transform.position.y <= zone.position.y + zone.localScale.y)
                         Press(InputManager.GetKeyCastByAction(sphere.keyAction).firstKeyBind.mainKey);
                     break;
+                case TrainingKey.SKILL_DODGE:
+                    // Step aside (a move click) when an AI caster starts casting at the champion (AiMicrogame.cs).
+                    if (AiMicrogame.DodgePoint() is Vector3 aside) PointAndPress(aside, KeyAction.evtPlayerMoveClick);
+                    break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

@@ -31,6 +31,7 @@ namespace DradeRaHost
 
             SetUpOperatorDocuments();
             Scenes.DefinePrefabs();
+            AiMicrogame.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 

@@ -1,0 +1,42 @@
+// Part of the host example: the dodge microgame (SKILL_DODGE), whose opponents are the game's AI. Its manager's
+// ChasingCastersSpawner spawns enemy champions with CastAndDieAI: each chases the player on the NavMesh until the
+// player is in its skill shot's range, casts it at where the player will be, and dies.
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using static DradeRaHost.HostAssets;
+
+namespace DradeRaHost
+{
+    public static class AiMicrogame
+    {
+        public static void DefinePrefabs()
+        {
+            // The manager prefab: the spawner, and the ring around the manager that it spawns the casters in.
+            DefinePrefab("DodgeMicrogameManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(DodgeMicrogameManager));
+                Set(root.AddComponent<RandomPositionCircularArea>(), "_radiusRange", new RangeValues(9f, 13f));
+                root.AddComponent<ChasingCastersSpawner>();
+                return root;
+            });
+        }
+
+        static CastAndDieAI _dodged;
+
+        /// <summary>The scripted dodger: when a caster starts casting at the champion, a point to step aside to
+        /// (across the line from the caster); null while nothing new is coming.</summary>
+        public static Vector3? DodgePoint()
+        {
+            ChampionController player = MobaTrainingParent.GetChampionPlayer();
+            CastAndDieAI caster = Object.FindObjectsOfType<CastAndDieAI>()
+                .FirstOrDefault(ai => Get(ai, "_currentState") is SimpleState s && s.StateName != "Chasing");
+            if (player == null || caster == null || caster == _dodged) return null;
+            _dodged = caster;
+            Vector3 line = player.transform.position - caster.transform.position;
+            line.y = 0f;
+            Vector3 aside = Vector3.Cross(Vector3.up, line.normalized) * (Random.value < 0.5f ? 3f : -3f);
+            return player.transform.position + aside;
+        }
+    }
+}
