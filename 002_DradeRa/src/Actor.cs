@@ -428,7 +428,7 @@ public class Actor : MonoBehaviour
         _targetToAttack = null;
         _pathfinder.SetDestination(destination);
 
-        if (!_currentState.AllowsMovementStateChange()) return;
+        if (_currentState == null || !_currentState.AllowsMovementStateChange()) return;
 
         SetState(new StateNone(this));
         SetMovementState(new StateWalking(this, destination));
