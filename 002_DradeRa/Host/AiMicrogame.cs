@@ -48,19 +48,24 @@ namespace DradeRaHost
 
         static CastAndDieAI _dodged;
 
-        /// <summary>The scripted dodger: when a caster starts casting at the champion, a point to step aside to
-        /// (across the line from the caster); null while nothing new is coming.</summary>
-        public static Vector3? DodgePoint()
+        /// <summary>The scripted dodger, one frame: when a caster starts casting at the champion, a move click on a point
+        /// aside (across the line from the caster), the camera held on the champion (its snap key) so the point is on the
+        /// screen.</summary>
+        public static void PlayDodge()
         {
             ChampionController player = MobaTrainingParent.GetChampionPlayer();
             CastAndDieAI caster = Object.FindObjectsOfType<CastAndDieAI>()
                 .FirstOrDefault(ai => Get(ai, "_currentState") is SimpleState s && s.StateName != "Chasing");
-            if (player == null || caster == null || caster == _dodged) return null;
+            if (player == null || caster == null || caster == _dodged) return;
             _dodged = caster;
             Vector3 line = player.transform.position - caster.transform.position;
             line.y = 0f;
             Vector3 aside = Vector3.Cross(Vector3.up, line.normalized) * (Random.value < 0.5f ? 3f : -3f);
-            return player.transform.position + aside;
+            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
+            FrameLoop.KeyDown(snap);
+            Player.Frame();
+            Flow.PointAndPress(player.transform.position + aside, KeyAction.evtPlayerMoveClick);
+            FrameLoop.KeyUp(snap);
         }
     }
 }

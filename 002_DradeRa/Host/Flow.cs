@@ -91,8 +91,9 @@ namespace DradeRaHost
                               $"xp {((TMP_Text)Get(shown.resultsXpDisplayer, "_xpGainedText")).text} ({((TMP_Text)Get(shown.resultsXpDisplayer, "_xpText")).text})");
 
             Step("6. Back to the main menu");
-            // The footer buttons take input once the level progression has been presented.
-            if (!Player.Until(() => results.exitButton.GetComponent<CanvasGroup>() is CanvasGroup g && g.interactable, 20f))
+            // The footer buttons take input once the level progression has been presented (a test has none).
+            if (!Player.Until(() => !TrainingProgression.AppliesTo(TrainingConfig.GetCurrentTrainingData()) ||
+                                    results.exitButton.GetComponent<CanvasGroup>() is CanvasGroup g && g.interactable, 20f))
                 return Fail("the results screen's buttons stayed locked");
             Click(results.exitButton.gameObject);
             if (!Player.Until(() => Active("MainScene") && MainManager.instance != null, 30f)) return Fail("MainScene did not open");
@@ -170,9 +171,27 @@ namespace DradeRaHost
                         sphere.transform.position.y >= zone.position.y && sphere.transform.position.y <= zone.position.y + zone.localScale.y)
                         Press(InputManager.GetKeyCastByAction(sphere.keyAction).firstKeyBind.mainKey);
                     break;
-                case TrainingKey.SKILL_DODGE:
-                    // Step aside (a move click) when an AI caster starts casting at the champion (AiMicrogame.cs).
-                    if (AiMicrogame.DodgePoint() is Vector3 aside) PointAndPress(aside, KeyAction.evtPlayerMoveClick);
+                case TrainingKey.AIM_SIMULATOR: Warmups.PlayAimSimulator(); break;
+                case TrainingKey.VISUAL_PRECISION: Warmups.PlayVisualPrecision(); break;
+                case TrainingKey.AIM_BOOSTER: Warmups.PlayAimBooster(); break;
+                case TrainingKey.DODGE_WARMUP: Warmups.PlayDodgeWarmUp(); break;
+                case TrainingKey.SMITE_WARMUP: Warmups.PlaySmiteWarmUp(); break;
+                case TrainingKey.SPACING_WARMUP: Warmups.PlaySpacingWarmUp(); break;
+                case TrainingKey.FARMING: Warmups.PlayFarming(); break;
+                case TrainingKey.KITTING_WARMUP: Warmups.PlayKitingWarmUp(); break;
+                case TrainingKey.DEFENSIVE_KITING_SIMULATOR: Warmups.PlayDefensiveKiting(); break;
+                case TrainingKey.FARMING_SIMULATOR: Warmups.PlayFarmingSimulator(); break;
+                case TrainingKey.DODGE_WARM: Warmups.PlayDodgeCooldown(); break;
+                case TrainingKey.KEY_REACTION: case TrainingKey.VISUAL_REACTION: case TrainingKey.AUDIO_REACTION: Reaction.PlayReactionTime(); break;
+                case TrainingKey.COMPLEX_REACTION: Reaction.PlayComplexReaction(); break;
+                case TrainingKey.SKILL_DODGE: AiMicrogame.PlayDodge(); break;
+                case TrainingKey.SKILLSHOOTER:
+                    // Point at the nearest live dummy and press the key of the champion's Q slot.
+                    ChampionController champion = MobaTrainingParent.GetChampionPlayer();
+                    Actor dummy = MobaTrainingParent.enemies?.Where(a => a && a.GetState() != ActorStates.Dead)
+                        .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
+                    if (dummy != null)
+                        PointAndPress(dummy.transform.position, champion.SpellCasterManager.castingSlots.First(s => s?.BaseCasteable is EzrealQ).keyAction);
                     break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
@@ -181,7 +200,7 @@ namespace DradeRaHost
 
         /// <summary>Moves the game's cursor onto a world position (by mouse movement, as the game reads it) and presses the
         /// key bound to an action.</summary>
-        static void PointAndPress(Vector3 world, KeyAction action)
+        internal static void PointAndPress(Vector3 world, KeyAction action)
         {
             Vector2 screen = Camera.main.WorldToScreenPoint(world);
             // The game's cursor moves by the raw mouse axes times its sensitivity.
@@ -209,7 +228,7 @@ namespace DradeRaHost
             Player.Frame();
         }
 
-        static void Press(KeyCode key)
+        internal static void Press(KeyCode key)
         {
             FrameLoop.KeyDown(key);
             Player.Frame();
