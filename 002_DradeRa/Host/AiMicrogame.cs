@@ -27,8 +27,6 @@ namespace DradeRaHost
             var aimTarget = ScriptableObject.CreateInstance<AimTargetConfig>();
             aimTarget.coloronRangeWaterfall = new List<ColorInRange> { new ColorInRange(0, Color.white) };
             FrameLoop.RegisterResource("AimTargetConfig", aimTarget);
-            // The champions' model (missing art): a child Animator for their animator controller (Revive drives it).
-            Node("Model", Prefab("Ezreal").transform, typeof(Animator));
             // The summoner spells the training definitions name (here Flash), as SummonerSpellFactory loads them.
             DefinePrefab("SummonerSpellFlash", () =>
             {
