@@ -43,6 +43,25 @@ namespace DradeRa.Tests
             }
         }
 
+        [Fact]
+        public void MobaMicrogameAiCastersAreDodgedToTheResults()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // SKILL_DODGE's casters chase the champion on the NavMesh and cast their skill shot; the score is the share
+                // of shots the scripted player dodged, so it stays 0 unless the AI casts and the dodges are counted.
+                HostRun run = HostRun.Start("--training", "SKILL_DODGE", "--data", data);
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal(new[] { "DodgeMicrogameManager" }, run.TrainingsStarted);
+                Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no dodges scored: " + run.ResultsScore);
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
         /// <summary>One run of the host's Program.Main, and what the game held during and after it.</summary>
         sealed class HostRun : AssemblyLoadContext
         {
