@@ -116,7 +116,7 @@ namespace DradeRaHost
             {
                 JToken token = JToken.Load(reader);
                 if (token.Type == JTokenType.Null) return null;
-                if (token.Type == JTokenType.String) return Prefab((string)token);
+                if (token.Type == JTokenType.String) return typeof(ScriptableObject).IsAssignableFrom(objectType) ? Resources.Load((string)token, objectType) : Prefab((string)token);
                 var inline = (JObject)token;
                 string typeName = (string)inline["$type"];
                 inline.Remove("$type");

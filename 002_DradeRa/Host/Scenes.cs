@@ -178,6 +178,7 @@ namespace DradeRaHost
         {
             ComponentPrefab = Manager;
             Microgame.DefinePrefabs();
+            Brain.DefinePrefabs();
             DefinePrefab("MainCamera", () =>
             {
                 GameObject camera = Node("MainCamera", null, typeof(Camera), typeof(DontDestroyOnLoad));
