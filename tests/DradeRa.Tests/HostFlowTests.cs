@@ -43,6 +43,25 @@ namespace DradeRa.Tests
             }
         }
 
+        [Fact]
+        public void BrainTrainingRunsItsModulesToTheResults()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // SHOOTVIVAL_V2's training mode names a brain: the brain prefab runs instead of the Shootvival manager, and
+                // the brain's timer module ends the training with the brain's result on the results screen.
+                HostRun run = HostRun.Start("--training", "SHOOTVIVAL_V2", "--data", data);
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal(new[] { "MobaTrainingParent" }, run.TrainingsStarted);
+                Assert.NotNull(run.ResultsScore);
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
         /// <summary>One run of the host's Program.Main, and what the game held during and after it.</summary>
         sealed class HostRun : AssemblyLoadContext
         {
