@@ -35,17 +35,7 @@ namespace DradeRaHost
             Actor target = Object.FindObjectsOfType<Actor>().Where(a => a != champion && a.gameObject.activeInHierarchy)
                 .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
             if (target == null) return;
-            Vector2 screen = Camera.main.WorldToScreenPoint(target.transform.position);
-            Vector2 delta = (screen - CursorController.instance.position) / (float)Get(CursorController.instance, "mouseSpeedMultiplier");
-            FrameLoop.SetAxis("Mouse X", delta.x);
-            FrameLoop.SetAxis("Mouse Y", delta.y);
-            Player.Frame();
-            FrameLoop.SetAxis("Mouse X", 0f);
-            FrameLoop.SetAxis("Mouse Y", 0f);
-            KeyCode q = InputManager.GetKeyCastByAction(KeyAction.evtCastSpell1).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(q);
-            Player.Frame();
-            FrameLoop.KeyUp(q);
+            Flow.PointAndPress(target.transform.position, KeyAction.evtCastSpell1);
         }
     }
 }

@@ -91,8 +91,9 @@ namespace DradeRaHost
                               $"xp {((TMP_Text)Get(shown.resultsXpDisplayer, "_xpGainedText")).text} ({((TMP_Text)Get(shown.resultsXpDisplayer, "_xpText")).text})");
 
             Step("6. Back to the main menu");
-            // The footer buttons take input once the level progression has been presented.
-            if (!Player.Until(() => results.exitButton.GetComponent<CanvasGroup>() is CanvasGroup g && g.interactable, 20f))
+            // The footer buttons take input once the level progression has been presented (a test has none).
+            if (!Player.Until(() => !TrainingProgression.AppliesTo(TrainingConfig.GetCurrentTrainingData()) ||
+                                    results.exitButton.GetComponent<CanvasGroup>() is CanvasGroup g && g.interactable, 20f))
                 return Fail("the results screen's buttons stayed locked");
             Click(results.exitButton.gameObject);
             if (!Player.Until(() => Active("MainScene") && MainManager.instance != null, 30f)) return Fail("MainScene did not open");
@@ -173,6 +174,19 @@ namespace DradeRaHost
                 case TrainingKey.SHOOTVIVAL_V2:
                     Brain.Play();
                     break;
+                case TrainingKey.AIM_SIMULATOR: Warmups.PlayAimSimulator(); break;
+                case TrainingKey.VISUAL_PRECISION: Warmups.PlayVisualPrecision(); break;
+                case TrainingKey.AIM_BOOSTER: Warmups.PlayAimBooster(); break;
+                case TrainingKey.DODGE_WARMUP: Warmups.PlayDodgeWarmUp(); break;
+                case TrainingKey.SMITE_WARMUP: Warmups.PlaySmiteWarmUp(); break;
+                case TrainingKey.SPACING_WARMUP: Warmups.PlaySpacingWarmUp(); break;
+                case TrainingKey.FARMING: Warmups.PlayFarming(); break;
+                case TrainingKey.KITTING_WARMUP: Warmups.PlayKitingWarmUp(); break;
+                case TrainingKey.DEFENSIVE_KITING_SIMULATOR: Warmups.PlayDefensiveKiting(); break;
+                case TrainingKey.FARMING_SIMULATOR: Warmups.PlayFarmingSimulator(); break;
+                case TrainingKey.DODGE_WARM: Warmups.PlayDodgeCooldown(); break;
+                case TrainingKey.KEY_REACTION: case TrainingKey.VISUAL_REACTION: case TrainingKey.AUDIO_REACTION: Reaction.PlayReactionTime(); break;
+                case TrainingKey.COMPLEX_REACTION: Reaction.PlayComplexReaction(); break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();
@@ -180,7 +194,7 @@ namespace DradeRaHost
 
         /// <summary>Moves the game's cursor onto a world position (by mouse movement, as the game reads it) and presses the
         /// key bound to an action.</summary>
-        static void PointAndPress(Vector3 world, KeyAction action)
+        internal static void PointAndPress(Vector3 world, KeyAction action)
         {
             Vector2 screen = Camera.main.WorldToScreenPoint(world);
             // The game's cursor moves by the raw mouse axes times its sensitivity.
@@ -208,7 +222,7 @@ namespace DradeRaHost
             Player.Frame();
         }
 
-        static void Press(KeyCode key)
+        internal static void Press(KeyCode key)
         {
             FrameLoop.KeyDown(key);
             Player.Frame();
