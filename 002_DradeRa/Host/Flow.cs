@@ -187,6 +187,15 @@ namespace DradeRaHost
                 case TrainingKey.DODGE_WARM: Warmups.PlayDodgeCooldown(); break;
                 case TrainingKey.KEY_REACTION: case TrainingKey.VISUAL_REACTION: case TrainingKey.AUDIO_REACTION: Reaction.PlayReactionTime(); break;
                 case TrainingKey.COMPLEX_REACTION: Reaction.PlayComplexReaction(); break;
+                case TrainingKey.SKILL_DODGE: AiMicrogame.PlayDodge(); break;
+                case TrainingKey.SKILLSHOOTER:
+                    // Point at the nearest live dummy and press the key of the champion's Q slot.
+                    ChampionController champion = MobaTrainingParent.GetChampionPlayer();
+                    Actor dummy = MobaTrainingParent.enemies?.Where(a => a && a.GetState() != ActorStates.Dead)
+                        .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
+                    if (dummy != null)
+                        PointAndPress(dummy.transform.position, champion.SpellCasterManager.castingSlots.First(s => s?.BaseCasteable is EzrealQ).keyAction);
+                    break;
                 // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();

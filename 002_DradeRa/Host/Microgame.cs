@@ -9,16 +9,18 @@ namespace DradeRaHost
     public static class Microgame
     {
         /// <summary>The MicrogameScene's objects besides the score HUD: the MOBA HUD's parts, the settings handler, the
-        /// camera rig, the ground the mouse ray hits and the playable areas.</summary>
+        /// ground the mouse ray hits and the playable areas.</summary>
         public static GameObject[] SceneObjects(GameObject hud)
         {
-            Node("UIElementsCanvas", hud.transform, typeof(CanvasUIElementsSpawner));
+            // The actors' health bars and the damage numbers (missing art: no bar or text graphics).
+            var elements = Node<CanvasUIElementsSpawner>("UIElementsCanvas", hud.transform);
+            Set(elements, "_healthBarChampion", Prefab("HealthBar"));
+            Set(elements, "_attackDamageUI", Prefab("AttackDamageUI"));
             var controller = hud.GetComponent<HUDController>();
             controller.smiteIndicator = Node("SmiteIndicator", hud.transform);
             Node("Amount", controller.smiteIndicator.transform, typeof(TextMeshProUGUI));
             Node("IdleCounter", hud.transform, typeof(IdleCounter));
             Set(hud.AddComponent<SettingsPopUpHandler>(), "_settingsMode", SettingsPopUp.SettingsMode.MOBA);
-            GameObject camera = Node("CameraController", null, typeof(CameraController));
             // The map's floor: the mouse ray (layer 11) finds the point under the cursor on the "Terrain" tag.
             GameObject ground = Node("Terrain", null);
             ground.tag = "Terrain";
@@ -27,7 +29,7 @@ namespace DradeRaHost
             floor.center = new Vector3(0f, -0.5f, 0f);
             floor.size = new Vector3(200f, 1f, 200f);
             GameObject environment = Node("Environment", null, typeof(MicrogameEnvironmentSetter));
-            return new[] { camera, ground, environment };
+            return new[] { ground, environment };
         }
 
         public static void DefinePrefabs()
@@ -63,6 +65,8 @@ namespace DradeRaHost
                 Set(pawn.ProjectileProperties, "_projectileWidth", 120f);
                 data.castingData.casteablePawnData = pawn;
                 Set(q.GetComponent<EzrealQ>(), "_casteableData", data);
+                // A hit's effect: damage enough to take down a dummy.
+                Set(q.AddComponent<DamageEffect>(), "_damage", 100f);
                 return q;
             });
             DefinePrefab("EzrealQProjectile", () =>
@@ -83,6 +87,7 @@ namespace DradeRaHost
             {
                 var data = ScriptableObject.CreateInstance<ChampionDataSO>();
                 data.Keyname = "Ezreal";
+                data.ActorType = ActorType.Champion;
                 data.AimAbilities = AbilityType.AbilityQ;
                 data.AbilitySlots[0] = new AbilitySlot { baseCasteablePrefab = Prefab("EzrealQ").GetComponent<EzrealQ>() };
                 GameObject champion = new GameObject("Ezreal");
@@ -90,7 +95,7 @@ namespace DradeRaHost
                 // The champion prefabs are tagged Player: the player's actor registers itself as the champion player
                 // when it is initialised (ChampionFactory re-tags enemies and allies before that).
                 champion.tag = "Player";
-                Node("Actor", champion.transform);
+                Node("Actor", champion.transform, typeof(Animator));
                 champion.AddComponent<CapsuleCollider>();
                 Node("Pathfinder", champion.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
                 Set(champion.AddComponent<ChampionController>(), "_actorDataSo", data);
@@ -99,6 +104,13 @@ namespace DradeRaHost
                 return champion;
             });
             // The champions' range display (ResourcesFactory): its ground circle and texture (missing art).
+            DefinePrefab("HealthBar", () => Node("HealthBar", null, typeof(CanvasGroup), typeof(HealthBarUIElement)));
+            DefinePrefab("AttackDamageUI", () =>
+            {
+                GameObject damage = Node("AttackDamageUI", null);
+                Node("Text", damage.transform, typeof(CanvasGroup), typeof(TextUIElement));
+                return damage;
+            });
             DefinePrefab("AttackArea", () => Node("AttackArea", null, typeof(MeshRenderer)));
             FrameLoop.RegisterResource("AttackArea", Prefab("AttackArea"));
             FrameLoop.RegisterResource("RangedRangeDisplay", new Texture2D(1, 1));
@@ -108,9 +120,13 @@ namespace DradeRaHost
             {
                 GameObject dummy = new GameObject("RoamingDummy");
                 dummy.SetActive(false);
+                dummy.tag = "Enemies";
                 dummy.AddComponent<CapsuleCollider>();
                 Node("Pathfinder", dummy.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
-                dummy.AddComponent<Actor>();
+                var data = ScriptableObject.CreateInstance<ActorDataSO>();
+                data.ActorType = ActorType.Dummy;
+                data.Keyname = "Dummy";
+                Set(dummy.AddComponent<Actor>(), "_actorDataSo", data);
                 dummy.SetActive(true);
                 return dummy;
             });

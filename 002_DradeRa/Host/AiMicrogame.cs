@@ -1,0 +1,69 @@
+// Part of the host example: the dodge microgame (SKILL_DODGE), whose opponents are the game's AI. Its manager's
+// ChasingCastersSpawner spawns enemy champions with CastAndDieAI: each chases the player on the NavMesh until the
+// player is in its skill shot's range, casts it at where the player will be, and dies.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using static DradeRaHost.HostAssets;
+
+namespace DradeRaHost
+{
+    public static class AiMicrogame
+    {
+        public static void DefinePrefabs()
+        {
+            // The manager prefab: the spawner, and the ring around the manager that it spawns the casters in.
+            DefinePrefab("DodgeMicrogameManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(DodgeMicrogameManager));
+                Set(root.AddComponent<RandomPositionCircularArea>(), "_radiusRange", new RangeValues(9f, 13f));
+                root.AddComponent<ChasingCastersSpawner>();
+                // The move-click marker (in the manager until the MicrogameScene holds one; missing art: blank sprites).
+                var marker = Node("AimTarget", root.transform, typeof(SpriteRenderer), typeof(Animator), typeof(AimTargetController));
+                Set(marker.GetComponent<AimTargetController>(), "_sprites", new List<Sprite> { BlankSprite(), BlankSprite() });
+                return root;
+            });
+            var aimTarget = ScriptableObject.CreateInstance<AimTargetConfig>();
+            aimTarget.coloronRangeWaterfall = new List<ColorInRange> { new ColorInRange(0, Color.white) };
+            FrameLoop.RegisterResource("AimTargetConfig", aimTarget);
+            // The summoner spells the training definitions name (here Flash), as SummonerSpellFactory loads them.
+            DefinePrefab("SummonerSpellFlash", () =>
+            {
+                GameObject flash = Node("SummonerSpellFlash", null, typeof(SummonerSpellFlash));
+                var data = ScriptableObject.CreateInstance<SummonerSpellFlashDataSO>();
+                data.spellType = SpellType.Flash;
+                data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
+                Set(flash.GetComponent<SummonerSpellFlash>(), "_casteableData", data);
+                return flash;
+            });
+            var summoners = ScriptableObject.CreateInstance<SummonerSpellFactoryConfiguration>();
+            Set(summoners, "_summonersPrefabs", new[] { Prefab("SummonerSpellFlash").GetComponent<BaseSummonerSpell>() });
+            FrameLoop.RegisterResource("BuffsFactory/SummonersFactoryConfiguration", summoners);
+        }
+
+        static Sprite BlankSprite() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+
+        static CastAndDieAI _dodged;
+
+        /// <summary>The scripted dodger, one frame: when a caster starts casting at the champion, a move click on a point
+        /// aside (across the line from the caster), the camera held on the champion (its snap key) so the point is on the
+        /// screen.</summary>
+        public static void PlayDodge()
+        {
+            ChampionController player = MobaTrainingParent.GetChampionPlayer();
+            CastAndDieAI caster = Object.FindObjectsOfType<CastAndDieAI>()
+                .FirstOrDefault(ai => Get(ai, "_currentState") is SimpleState s && s.StateName != "Chasing");
+            if (player == null || caster == null || caster == _dodged) return;
+            _dodged = caster;
+            Vector3 line = player.transform.position - caster.transform.position;
+            line.y = 0f;
+            Vector3 aside = Vector3.Cross(Vector3.up, line.normalized) * (Random.value < 0.5f ? 3f : -3f);
+            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
+            FrameLoop.KeyDown(snap);
+            Player.Frame();
+            Flow.PointAndPress(player.transform.position + aside, KeyAction.evtPlayerMoveClick);
+            FrameLoop.KeyUp(snap);
+        }
+    }
+}
