@@ -20,7 +20,9 @@ namespace DradeRaHost
             controller.smiteIndicator = Node("SmiteIndicator", hud.transform);
             Node("Amount", controller.smiteIndicator.transform, typeof(TextMeshProUGUI));
             Node("IdleCounter", hud.transform, typeof(IdleCounter));
-            Set(hud.AddComponent<SettingsPopUpHandler>(), "_settingsMode", SettingsPopUp.SettingsMode.MOBA);
+            // On an object of its own: the results screen hides it.
+            var settings = Node<SettingsPopUpHandler>("SettingsPopUpHandler", null);
+            Set(settings, "_settingsMode", SettingsPopUp.SettingsMode.MOBA);
             // The map's floor: the mouse ray (layer 11) finds the point under the cursor on the "Terrain" tag.
             GameObject ground = Node("Terrain", null);
             ground.tag = "Terrain";
@@ -29,7 +31,7 @@ namespace DradeRaHost
             floor.center = new Vector3(0f, -0.5f, 0f);
             floor.size = new Vector3(200f, 1f, 200f);
             GameObject environment = Node("Environment", null, typeof(MicrogameEnvironmentSetter));
-            return new[] { ground, environment };
+            return new[] { settings.gameObject, ground, environment };
         }
 
         public static void DefinePrefabs()
@@ -103,7 +105,20 @@ namespace DradeRaHost
                 champion.SetActive(true);
                 return champion;
             });
-            // The champions' range display (ResourcesFactory): its ground circle and texture (missing art).
+            // The mid circle's walls, which the roaming dummies look for (MobaMapObstaclesManager loads Resources/Obstacles).
+            DefinePrefab("ObstacleCircle", () =>
+            {
+                GameObject circle = new GameObject("ObstacleCircle");
+                foreach (Vector3 side in new[] { Vector3.forward, Vector3.back, Vector3.left, Vector3.right })
+                {
+                    GameObject wall = Node("Wall", circle.transform);
+                    wall.layer = LayerMask.NameToLayer("MinionObstacle");
+                    wall.transform.position = side * 9f;
+                    wall.AddComponent<BoxCollider>().size = new Vector3(side.x == 0f ? 18f : 1f, 2f, side.z == 0f ? 18f : 1f);
+                }
+                return circle;
+            });
+            FrameLoop.RegisterResource("Obstacles/ObstacleCircle", Prefab("ObstacleCircle"));
             DefinePrefab("HealthBar", () => Node("HealthBar", null, typeof(CanvasGroup), typeof(HealthBarUIElement)));
             DefinePrefab("AttackDamageUI", () =>
             {
@@ -111,6 +126,7 @@ namespace DradeRaHost
                 Node("Text", damage.transform, typeof(CanvasGroup), typeof(TextUIElement));
                 return damage;
             });
+            // The champions' range display (ResourcesFactory): its ground circle and texture (missing art).
             DefinePrefab("AttackArea", () => Node("AttackArea", null, typeof(MeshRenderer)));
             FrameLoop.RegisterResource("AttackArea", Prefab("AttackArea"));
             FrameLoop.RegisterResource("RangedRangeDisplay", new Texture2D(1, 1));
