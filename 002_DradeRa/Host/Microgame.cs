@@ -55,6 +55,7 @@ namespace DradeRaHost
                 GameObject q = Node("EzrealQ", null, typeof(DirectionalCasteablePawnSpawner), typeof(EzrealQ));
                 var data = ScriptableObject.CreateInstance<AbilityDataSO>();
                 data.abilityType = AbilityType.AbilityQ;
+                data.coolDown = 1f;
                 data.cooldownAimMicrogame = 0.5f;
                 data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
                 // A projectile along the aimed direction (range, speed and width in game units).

@@ -1,10 +1,13 @@
 // The game's start as the host example runs it (002_DradeRa/Host): a first run registers a local account, chooses a
 // username, finds a premium-locked training locked and plays AIM_WARM_UP to its results screen; a second run with the
-// same data folder signs in automatically with the saved XP. Each run is the host's own entry in a load context of its
+// same data folder signs in automatically with the saved XP; a MOBA microgame's AI and a brain training are played to
+// their results. Each run is the host's own entry in a load context of its
 // own, so that it starts as a new process would (the game's and the stand-ins' statics are fresh) and leaves the other
 // tests' stand-in state alone.
+using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace DradeRa.Tests
@@ -68,12 +71,20 @@ namespace DradeRa.Tests
             string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
             try
             {
-                // SHOOTVIVAL_V2's training mode names a brain: the brain prefab runs instead of the Shootvival manager, and
-                // the brain's timer module ends the training with the brain's result on the results screen.
-                HostRun run = HostRun.Start("--training", "SHOOTVIVAL_V2", "--data", data);
-                Assert.Equal(0, run.ExitCode);
-                Assert.Equal(new[] { "MobaTrainingParent" }, run.TrainingsStarted);
-                Assert.NotNull(run.ResultsScore);
+                // SHOOTVIVAL_V2's training mode names a brain: the brain prefab runs instead of the Shootvival manager, its
+                // player module creates the champion, and the brain's result (scored by its score strategy) reaches the
+                // results screen. The runner finds its result classes by name among the loaded assemblies, so this run is
+                // the host's own process.
+                var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+                foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--training", "SHOOTVIVAL_V2", "--data", data })
+                    start.ArgumentList.Add(arg);
+                using Process host = Process.Start(start);
+                string output = host.StandardOutput.ReadToEnd();
+                host.WaitForExit();
+                Assert.Equal(0, host.ExitCode);
+                Assert.Contains("PlayerTModule: Player initialized", output);
+                Match results = Regex.Match(output, @"results screen: SHOOTVIVAL LVL 1, score (\d+)");
+                Assert.True(results.Success && int.Parse(results.Groups[1].Value) > 0, "no brain result scored");
             }
             finally
             {
