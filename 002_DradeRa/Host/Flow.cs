@@ -171,6 +171,9 @@ namespace DradeRaHost
                         sphere.transform.position.y >= zone.position.y && sphere.transform.position.y <= zone.position.y + zone.localScale.y)
                         Press(InputManager.GetKeyCastByAction(sphere.keyAction).firstKeyBind.mainKey);
                     break;
+                case TrainingKey.SHOOTVIVAL_V2:
+                    Brain.Play();
+                    break;
                 case TrainingKey.AIM_SIMULATOR: Warmups.PlayAimSimulator(); break;
                 case TrainingKey.VISUAL_PRECISION: Warmups.PlayVisualPrecision(); break;
                 case TrainingKey.AIM_BOOSTER: Warmups.PlayAimBooster(); break;
@@ -184,6 +187,7 @@ namespace DradeRaHost
                 case TrainingKey.DODGE_WARM: Warmups.PlayDodgeCooldown(); break;
                 case TrainingKey.KEY_REACTION: case TrainingKey.VISUAL_REACTION: case TrainingKey.AUDIO_REACTION: Reaction.PlayReactionTime(); break;
                 case TrainingKey.COMPLEX_REACTION: Reaction.PlayComplexReaction(); break;
+                case TrainingKey.SKILL_DODGE: AiMicrogame.PlayDodge(); break;
                 case TrainingKey.SKILLSHOOTER:
                     // Point at the nearest live dummy and press the key of the champion's Q slot.
                     ChampionController champion = MobaTrainingParent.GetChampionPlayer();

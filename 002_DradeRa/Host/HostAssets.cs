@@ -57,7 +57,6 @@ namespace DradeRaHost
             ["AttackRangeDisplayConfig"] = typeof(AttackRangeDisplayConfig),
             ["MovementRestrictionConfig"] = typeof(MovementRestrictionConfig),
             ["RelevantPositionsContainer"] = typeof(RelevantPositionsContainerSO),
-            ["AimTargetConfig"] = typeof(AimTargetConfig),
             ["Tools/TrainingToolsHubPanel"] = typeof(UnityEngine.UIElements.PanelSettings),
         };
 
@@ -120,7 +119,7 @@ namespace DradeRaHost
             {
                 JToken token = JToken.Load(reader);
                 if (token.Type == JTokenType.Null) return null;
-                if (token.Type == JTokenType.String) return Prefab((string)token);
+                if (token.Type == JTokenType.String) return typeof(ScriptableObject).IsAssignableFrom(objectType) ? Resources.Load((string)token, objectType) : Prefab((string)token);
                 var inline = (JObject)token;
                 string typeName = (string)inline["$type"];
                 inline.Remove("$type");

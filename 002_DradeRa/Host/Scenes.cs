@@ -179,6 +179,7 @@ namespace DradeRaHost
             ComponentPrefab = Manager;
             Microgame.DefinePrefabs();
             Microgames2.DefinePrefabs();
+            Brain.DefinePrefabs();
             Warmups.DefinePrefabs();
             Reaction.DefinePrefabs();
             DefinePrefab("MainCamera", () =>
