@@ -1,7 +1,6 @@
 // Part of the host example: the dodge microgame (SKILL_DODGE), whose opponents are the game's AI. Its manager's
 // ChasingCastersSpawner spawns enemy champions with CastAndDieAI: each chases the player on the NavMesh until the
 // player is in its skill shot's range, casts it at where the player will be, and dies.
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -19,14 +18,8 @@ namespace DradeRaHost
                 GameObject root = ComponentPrefab(typeof(DodgeMicrogameManager));
                 Set(root.AddComponent<RandomPositionCircularArea>(), "_radiusRange", new RangeValues(9f, 13f));
                 root.AddComponent<ChasingCastersSpawner>();
-                // The move-click marker (in the manager until the MicrogameScene holds one; missing art: blank sprites).
-                var marker = Node("AimTarget", root.transform, typeof(SpriteRenderer), typeof(Animator), typeof(AimTargetController));
-                Set(marker.GetComponent<AimTargetController>(), "_sprites", new List<Sprite> { BlankSprite(), BlankSprite() });
                 return root;
             });
-            var aimTarget = ScriptableObject.CreateInstance<AimTargetConfig>();
-            aimTarget.coloronRangeWaterfall = new List<ColorInRange> { new ColorInRange(0, Color.white) };
-            FrameLoop.RegisterResource("AimTargetConfig", aimTarget);
             // The summoner spells the training definitions name (here Flash), as SummonerSpellFactory loads them.
             DefinePrefab("SummonerSpellFlash", () =>
             {
@@ -41,8 +34,6 @@ namespace DradeRaHost
             Set(summoners, "_summonersPrefabs", new[] { Prefab("SummonerSpellFlash").GetComponent<BaseSummonerSpell>() });
             FrameLoop.RegisterResource("BuffsFactory/SummonersFactoryConfiguration", summoners);
         }
-
-        static Sprite BlankSprite() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 
         static CastAndDieAI _dodged;
 

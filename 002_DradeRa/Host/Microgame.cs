@@ -1,4 +1,5 @@
 // Part of the host example: the prefabs of the MOBA microgames, made as the game's prefab files make them.
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.AI;
@@ -31,7 +32,10 @@ namespace DradeRaHost
             floor.center = new Vector3(0f, -0.5f, 0f);
             floor.size = new Vector3(200f, 1f, 200f);
             GameObject environment = Node("Environment", null, typeof(MicrogameEnvironmentSetter));
-            return new[] { settings.gameObject, ground, environment };
+            // The move-click marker (missing art: blank sprites).
+            var marker = Node("AimTarget", null, typeof(SpriteRenderer), typeof(Animator), typeof(AimTargetController));
+            Set(marker.GetComponent<AimTargetController>(), "_sprites", new List<Sprite> { BlankSprite(), BlankSprite() });
+            return new[] { settings.gameObject, ground, environment, marker };
         }
 
         public static void DefinePrefabs()
@@ -105,20 +109,26 @@ namespace DradeRaHost
                 champion.SetActive(true);
                 return champion;
             });
-            // The mid circle's walls, which the roaming dummies look for (MobaMapObstaclesManager loads Resources/Obstacles).
-            DefinePrefab("ObstacleCircle", () =>
+            // The mid arenas' walls, which the roaming dummies look for (MobaMapObstaclesManager loads Resources/Obstacles).
+            foreach (string name in new[] { "ObstacleCircle", "ObstacleSquare" })
             {
-                GameObject circle = new GameObject("ObstacleCircle");
-                foreach (Vector3 side in new[] { Vector3.forward, Vector3.back, Vector3.left, Vector3.right })
+                DefinePrefab(name, () =>
                 {
-                    GameObject wall = Node("Wall", circle.transform);
-                    wall.layer = LayerMask.NameToLayer("MinionObstacle");
-                    wall.transform.position = side * 9f;
-                    wall.AddComponent<BoxCollider>().size = new Vector3(side.x == 0f ? 18f : 1f, 2f, side.z == 0f ? 18f : 1f);
-                }
-                return circle;
-            });
-            FrameLoop.RegisterResource("Obstacles/ObstacleCircle", Prefab("ObstacleCircle"));
+                    GameObject arena = new GameObject(name);
+                    foreach (Vector3 side in new[] { Vector3.forward, Vector3.back, Vector3.left, Vector3.right })
+                    {
+                        GameObject wall = Node("Wall", arena.transform);
+                        wall.layer = LayerMask.NameToLayer("MinionObstacle");
+                        wall.transform.position = side * 9f;
+                        wall.AddComponent<BoxCollider>().size = new Vector3(side.x == 0f ? 18f : 1f, 2f, side.z == 0f ? 18f : 1f);
+                    }
+                    return arena;
+                });
+                FrameLoop.RegisterResource("Obstacles/" + name, Prefab(name));
+            }
+            var aimTarget = ScriptableObject.CreateInstance<AimTargetConfig>();
+            aimTarget.coloronRangeWaterfall = new List<ColorInRange> { new ColorInRange(0, Color.white) };
+            FrameLoop.RegisterResource("AimTargetConfig", aimTarget);
             DefinePrefab("HealthBar", () => Node("HealthBar", null, typeof(CanvasGroup), typeof(HealthBarUIElement)));
             DefinePrefab("AttackDamageUI", () =>
             {
@@ -147,5 +157,7 @@ namespace DradeRaHost
                 return dummy;
             });
         }
+
+        static Sprite BlankSprite() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
     }
 }
