@@ -185,6 +185,7 @@ namespace DradeRaHost
                 case TrainingKey.KEY_REACTION: case TrainingKey.VISUAL_REACTION: case TrainingKey.AUDIO_REACTION: Reaction.PlayReactionTime(); break;
                 case TrainingKey.COMPLEX_REACTION: Reaction.PlayComplexReaction(); break;
                 case TrainingKey.SKILL_DODGE: AiMicrogame.PlayDodge(); break;
+                case TrainingKey.SHOOT_DODGE: Microgames3.PlayShootDodge(); break;
                 case TrainingKey.SKILLSHOOTER:
                     // Point at the nearest live dummy and press the key of the champion's Q slot.
                     ChampionController champion = MobaTrainingParent.GetChampionPlayer();

@@ -32,6 +32,7 @@ namespace DradeRaHost
             SetUpOperatorDocuments();
             Scenes.DefinePrefabs();
             AiMicrogame.DefinePrefabs();
+            Microgames3.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 
