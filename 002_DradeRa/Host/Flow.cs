@@ -171,6 +171,9 @@ namespace DradeRaHost
                         sphere.transform.position.y >= zone.position.y && sphere.transform.position.y <= zone.position.y + zone.localScale.y)
                         Press(InputManager.GetKeyCastByAction(sphere.keyAction).firstKeyBind.mainKey);
                     break;
+                case TrainingKey.SHOOTVIVAL_V2:
+                    Brain.Play();
+                    break;
                 case TrainingKey.AIM_SIMULATOR: Warmups.PlayAimSimulator(); break;
                 case TrainingKey.VISUAL_PRECISION: Warmups.PlayVisualPrecision(); break;
                 case TrainingKey.AIM_BOOSTER: Warmups.PlayAimBooster(); break;

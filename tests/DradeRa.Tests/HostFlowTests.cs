@@ -1,10 +1,13 @@
 // The game's start as the host example runs it (002_DradeRa/Host): a first run registers a local account, chooses a
 // username, finds a premium-locked training locked and plays AIM_WARM_UP to its results screen; a second run with the
-// same data folder signs in automatically with the saved XP. Each run is the host's own entry in a load context of its
+// same data folder signs in automatically with the saved XP; a MOBA microgame's AI and a brain training are played to
+// their results. Each run is the host's own entry in a load context of its
 // own, so that it starts as a new process would (the game's and the stand-ins' statics are fresh) and leaves the other
 // tests' stand-in state alone.
+using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace DradeRa.Tests
@@ -36,6 +39,52 @@ namespace DradeRa.Tests
                 Assert.False(second.RegisterPanelShown, "the second run asked to register again");
                 Assert.Equal("Player One", second.User("username"));
                 Assert.Equal(xp, second.XpAtMainMenu);
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
+        [Fact]
+        public void MobaMicrogameAiCastersAreDodgedToTheResults()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // SKILL_DODGE's casters chase the champion on the NavMesh and cast their skill shot; the score is the share
+                // of shots the scripted player dodged, so it stays 0 unless the AI casts and the dodges are counted.
+                HostRun run = HostRun.Start("--training", "SKILL_DODGE", "--data", data);
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal(new[] { "DodgeMicrogameManager" }, run.TrainingsStarted);
+                Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no dodges scored: " + run.ResultsScore);
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
+        [Fact]
+        public void BrainTrainingRunsItsModulesToTheResults()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // SHOOTVIVAL_V2's training mode names a brain: the brain prefab runs instead of the Shootvival manager, its
+                // player module creates the champion, and the brain's result (scored by its score strategy) reaches the
+                // results screen. The runner finds its result classes by name among the loaded assemblies, so this run is
+                // the host's own process.
+                var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+                foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--training", "SHOOTVIVAL_V2", "--data", data })
+                    start.ArgumentList.Add(arg);
+                using Process host = Process.Start(start);
+                string output = host.StandardOutput.ReadToEnd();
+                host.WaitForExit();
+                Assert.Equal(0, host.ExitCode);
+                Assert.Contains("PlayerTModule: Player initialized", output);
+                Match results = Regex.Match(output, @"results screen: SHOOTVIVAL LVL 1, score (\d+)");
+                Assert.True(results.Success && int.Parse(results.Groups[1].Value) > 0, "no brain result scored");
             }
             finally
             {
