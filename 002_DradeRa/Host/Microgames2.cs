@@ -17,6 +17,34 @@ namespace DradeRaHost
                 Waves(root);
                 return root;
             });
+            // The tower drill: the last-hit waves under the player's own lane tower, which the towers manager places.
+            DefinePrefab("TowerHitMicrogameManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(TowerHitMicrogameManager));
+                Waves(root);
+                root.AddComponent<MobaMapTowersManager>().defenderFriendPrefab = Prefab("TowerDefenderBlue");
+                return root;
+            });
+            // The lane tower (missing art: no model): its range circle and its aim line.
+            DefinePrefab("TowerDefenderBlue", () =>
+            {
+                GameObject tower = new GameObject("TowerDefenderBlue");
+                tower.SetActive(false);
+                tower.tag = "Allies";
+                Node("Actor", tower.transform, typeof(Animator));
+                Node("Outline", tower.transform, typeof(Outline));
+                tower.AddComponent<CapsuleCollider>();
+                Node("Pathfinder", tower.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
+                var data = ScriptableObject.CreateInstance<ActorDataSO>();
+                data.ActorType = ActorType.Tower;
+                data.Keyname = "TOWER";
+                var controller = tower.AddComponent<TowerController>();
+                Set(controller, "_actorDataSo", data);
+                controller.attackArea = Node<MeshRenderer>("AttackArea", tower.transform);
+                controller.line = Node<LineRenderer>("Line", tower.transform);
+                tower.SetActive(true);
+                return tower;
+            });
             // The lane minions of each side (names without '_': the spawner splits minion names on it): soldiers,
             // mages and, every third wave, a siege minion, as the results screen lists them.
             foreach (string side in new[] { "Blue", "Red" })

@@ -29,7 +29,7 @@ public class LastHitMicrogameManager : MobaTrainingParent
     protected FloatLogaritmic _extraAttackSpeedPercentage;
 
 
-    FloatProgression _idleCounterSeconds;
+    protected FloatProgression _idleCounterSeconds;
 
     protected override void Awake()
     {

@@ -17,10 +17,12 @@ public class TowerHitMicrogameManager : LastHitMicrogameManager
         TowerHitMicrogameSO trainingSO = trainingParentSo as TowerHitMicrogameSO;
 
         _extraAttackDamage = new IntLogaritmic(trainingSO.championDamage);
+        _extraAttackSpeedPercentage = 0f;
         _trainingDuration = trainingSO.trainingDefinition.trainingDuration;
         // The training ends through the wave counter, so its length is counted in waves rather
         // than only by time.
         TrainingEndHandler = new CounterTrainingEndHandler(_waveController.Counter, this);
+        _idleCounterSeconds = new FloatProgression(trainingSO.idleCounterDefinition.stopSeconds);
 
         // The tower must exist before the spawners, because InitializeSpawners hands
         // _towerController to the wave controller.
