@@ -198,7 +198,6 @@ namespace DradeRaHost
                         PointAndPress(dummy.transform.position, champion.SpellCasterManager.castingSlots.First(s => s?.BaseCasteable is EzrealQ).keyAction);
                     break;
                 case TrainingKey.LH: Microgames2.PlayLastHit(); break;
-                // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();
         }

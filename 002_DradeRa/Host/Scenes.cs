@@ -313,7 +313,8 @@ namespace DradeRaHost
                 Set(sphere, "_text", Node<TextMeshProUGUI>("Key", sphere.transform));
                 return sphere.gameObject;
             });
-            // TODO: the other managers' prefabs (their spawners, targets and scene objects), one for each definition.
+            // The other managers' prefabs: Warmups.cs, Reaction.cs, Microgame.cs, Microgames2.cs, Microgames3.cs,
+            // AiMicrogame.cs, Brain.cs.
         }
 
         static GameObject TrainingBody()
