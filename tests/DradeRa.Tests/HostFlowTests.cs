@@ -66,6 +66,24 @@ namespace DradeRa.Tests
         }
 
         [Fact]
+        public void ComplexReactionHandsItsReactionTimesToTheResults()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // The reaction test's score is its mean reaction time in milliseconds, read from the times the manager
+                // measured; without them the results screen can't be shown and the run doesn't get back to the menu.
+                HostRun run = HostRun.Start("--training", "COMPLEX_REACTION", "--data", data);
+                Assert.Equal(0, run.ExitCode);
+                Assert.True(int.TryParse(run.ResultsScore, out int milliseconds) && milliseconds > 0, "no reaction time: " + run.ResultsScore);
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
+        [Fact]
         public void BrainTrainingRunsItsModulesToTheResults()
         {
             string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
