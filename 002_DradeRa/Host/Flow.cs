@@ -199,7 +199,6 @@ namespace DradeRaHost
                     break;
                 case TrainingKey.LH: Microgames2.PlayLastHit(); break;
                 case TrainingKey.TH: Microgames2.PlayLastHit(); break;
-                // TODO: a player for each other training (warm-ups, MOBA microgames, brain trainings).
             }
             Player.Frame();
         }
