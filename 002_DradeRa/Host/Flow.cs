@@ -189,16 +189,8 @@ namespace DradeRaHost
                 case TrainingKey.COMPLEX_REACTION: Reaction.PlayComplexReaction(); break;
                 case TrainingKey.SKILL_DODGE: AiMicrogame.PlayDodge(); break;
                 case TrainingKey.SHOOT_DODGE: Microgames3.PlayShootDodge(); break;
-                case TrainingKey.SKILLSHOOTER:
-                    // Point at the nearest live dummy and press the key of the champion's Q slot.
-                    ChampionController champion = MobaTrainingParent.GetChampionPlayer();
-                    Actor dummy = MobaTrainingParent.enemies?.Where(a => a && a.GetState() != ActorStates.Dead)
-                        .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
-                    if (dummy != null)
-                        PointAndPress(dummy.transform.position, champion.SpellCasterManager.castingSlots.First(s => s?.BaseCasteable is EzrealQ).keyAction);
-                    break;
-                case TrainingKey.LH: Microgames2.PlayLastHit(); break;
-                case TrainingKey.TH: Microgames2.PlayLastHit(); break;
+                case TrainingKey.SKILLSHOOTER: ShootNearestEnemy(); break;
+                case TrainingKey.LH: case TrainingKey.TH: Microgames2.PlayLastHit(); break;
             }
             Player.Frame();
         }
@@ -206,6 +198,13 @@ namespace DradeRaHost
         /// <summary>Moves the game's cursor onto a world position (by mouse movement, as the game reads it) and presses the
         /// key bound to an action.</summary>
         internal static void PointAndPress(Vector3 world, KeyAction action)
+        {
+            Point(world);
+            Press(InputManager.GetKeyCastByAction(action).firstKeyBind.mainKey);
+        }
+
+        /// <summary>Moves the game's cursor onto a world position by one frame's mouse movement.</summary>
+        internal static void Point(Vector3 world)
         {
             Vector2 screen = Camera.main.WorldToScreenPoint(world);
             // The game's cursor moves by the raw mouse axes times its sensitivity.
@@ -215,7 +214,23 @@ namespace DradeRaHost
             Player.Frame();
             FrameLoop.SetAxis("Mouse X", 0f);
             FrameLoop.SetAxis("Mouse Y", 0f);
-            Press(InputManager.GetKeyCastByAction(action).firstKeyBind.mainKey);
+        }
+
+        /// <summary>The live enemy nearest to the player's champion (null when there is none).</summary>
+        internal static Actor NearestEnemy()
+        {
+            ChampionController champion = MobaTrainingParent.GetChampionPlayer();
+            return MobaTrainingParent.enemies?.Where(a => a && a.GetState() != ActorStates.Dead)
+                .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
+        }
+
+        /// <summary>Points at the nearest live enemy and presses the key of the champion's Q slot.</summary>
+        internal static void ShootNearestEnemy()
+        {
+            Actor enemy = NearestEnemy();
+            if (enemy != null)
+                PointAndPress(enemy.transform.position, MobaTrainingParent.GetChampionPlayer().SpellCasterManager.castingSlots
+                    .First(s => s?.BaseCasteable is EzrealQ).keyAction);
         }
 
         // ---------- input ----------

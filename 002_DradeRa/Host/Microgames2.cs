@@ -107,8 +107,7 @@ namespace DradeRaHost
         {
             ChampionController champion = MobaTrainingParent.GetChampionPlayer();
             if (champion == null || champion.GetState() == ActorStates.Dead) return;
-            Actor minion = MobaTrainingParent.enemies?.Where(a => a && a.GetState() != ActorStates.Dead)
-                .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
+            Actor minion = Flow.NearestEnemy();
             if (minion == null || Time.frameCount % 5 != 0) return;
             Flow.PointAndPress(minion.transform.position, KeyAction.evtPlayerMoveClick);
         }

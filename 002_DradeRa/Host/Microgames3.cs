@@ -1,5 +1,4 @@
 // Part of the host example: more MOBA microgames on the MicrogameScene, made as the game's prefab files make them.
-using System.Linq;
 using UnityEngine;
 using static DradeRaHost.HostAssets;
 
@@ -23,11 +22,7 @@ namespace DradeRaHost
         public static void PlayShootDodge()
         {
             AiMicrogame.PlayDodge();
-            ChampionController champion = MobaTrainingParent.GetChampionPlayer();
-            Actor enemy = MobaTrainingParent.enemies?.Where(a => a && a.GetState() != ActorStates.Dead)
-                .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
-            if (enemy != null)
-                Flow.PointAndPress(enemy.transform.position, champion.SpellCasterManager.castingSlots.First(s => s?.BaseCasteable is EzrealQ).keyAction);
+            Flow.ShootNearestEnemy();
         }
     }
 }

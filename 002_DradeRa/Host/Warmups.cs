@@ -412,19 +412,8 @@ namespace DradeRaHost
             float distance = (circles.GetMinDistanceFromPlayer() + circles.GetMaxDistanceFromPlayer()) / 2f;
             Vector2 aim = enemy + (player - enemy).normalized * distance;
             if (Mathf.Abs(aim.x) > 8f || Mathf.Abs(aim.y) > 4.5f) aim = enemy - enemy.normalized * distance;
-            Point(aim);
+            Flow.Point(aim);
             if (!Input.GetKey(move)) FrameLoop.KeyDown(move);
-        }
-
-        /// <summary>Moves the game's cursor onto a world position by one frame's mouse movement.</summary>
-        static void Point(Vector3 world)
-        {
-            Vector2 delta = ((Vector2)Camera.main.WorldToScreenPoint(world) - CursorController.instance.position) / (float)Get(CursorController.instance, "mouseSpeedMultiplier");
-            FrameLoop.SetAxis("Mouse X", delta.x);
-            FrameLoop.SetAxis("Mouse Y", delta.y);
-            Player.Frame();
-            FrameLoop.SetAxis("Mouse X", 0f);
-            FrameLoop.SetAxis("Mouse Y", 0f);
         }
 
         /// <summary>FARMING: move-click on a minion once its health is under the last-hit line.</summary>

@@ -17,8 +17,7 @@ namespace DradeRa.Tests
         [Fact]
         public void FirstRunPlaysAimWarmUpAndSecondRunSignsInWithItsXp()
         {
-            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
-            try
+            InDataFolder(data =>
             {
                 HostRun first = HostRun.Start("--training", "AIM_WARM_UP", "--data", data);
                 Assert.Equal(0, first.ExitCode);
@@ -39,18 +38,13 @@ namespace DradeRa.Tests
                 Assert.False(second.RegisterPanelShown, "the second run asked to register again");
                 Assert.Equal("Player One", second.User("username"));
                 Assert.Equal(xp, second.XpAtMainMenu);
-            }
-            finally
-            {
-                if (Directory.Exists(data)) Directory.Delete(data, true);
-            }
+            });
         }
 
         [Fact]
         public void MobaMicrogameAiCastersAreDodgedToTheResults()
         {
-            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
-            try
+            InDataFolder(data =>
             {
                 // SKILL_DODGE's casters chase the champion on the NavMesh and cast their skill shot; the score is the share
                 // of shots the scripted player dodged, so it stays 0 unless the AI casts and the dodges are counted.
@@ -58,36 +52,26 @@ namespace DradeRa.Tests
                 Assert.Equal(0, run.ExitCode);
                 Assert.Equal(new[] { "DodgeMicrogameManager" }, run.TrainingsStarted);
                 Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no dodges scored: " + run.ResultsScore);
-            }
-            finally
-            {
-                if (Directory.Exists(data)) Directory.Delete(data, true);
-            }
+            });
         }
 
         [Fact]
         public void ComplexReactionHandsItsReactionTimesToTheResults()
         {
-            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
-            try
+            InDataFolder(data =>
             {
                 // The reaction test's score is its mean reaction time in milliseconds, read from the times the manager
                 // measured; without them the results screen can't be shown and the run doesn't get back to the menu.
                 HostRun run = HostRun.Start("--training", "COMPLEX_REACTION", "--data", data);
                 Assert.Equal(0, run.ExitCode);
                 Assert.True(int.TryParse(run.ResultsScore, out int milliseconds) && milliseconds > 0, "no reaction time: " + run.ResultsScore);
-            }
-            finally
-            {
-                if (Directory.Exists(data)) Directory.Delete(data, true);
-            }
+            });
         }
 
         [Fact]
         public void BrainTrainingRunsItsModulesToTheResults()
         {
-            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
-            try
+            InDataFolder(data =>
             {
                 // SHOOTVIVAL_V2's training mode names a brain: the brain prefab runs instead of the Shootvival manager, its
                 // player module creates the champion, and the brain's result (scored by its score strategy) reaches the
@@ -103,6 +87,16 @@ namespace DradeRa.Tests
                 Assert.Contains("PlayerTModule: Player initialized", output);
                 Match results = Regex.Match(output, @"results screen: SHOOTVIVAL LVL 1, score (\d+)");
                 Assert.True(results.Success && int.Parse(results.Groups[1].Value) > 0, "no brain result scored");
+            });
+        }
+
+        /// <summary>Runs a test with a data folder of its own for the host's stand-ins, removed afterwards.</summary>
+        static void InDataFolder(Action<string> test)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                test(data);
             }
             finally
             {
