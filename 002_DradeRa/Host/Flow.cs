@@ -22,7 +22,12 @@ namespace DradeRaHost
         const string Password = "Warmup2Start";
         const string Username = "Player One";
 
-        public static bool Run(string training)
+        /// <summary>The main menu's sections that --visit names, each a scripted visit that clicks the game's own buttons and
+        /// prints what the section shows; the host's section files add theirs.</summary>
+        public static readonly System.Collections.Generic.Dictionary<string, Func<bool>> Visits =
+            new System.Collections.Generic.Dictionary<string, Func<bool>>();
+
+        public static bool Run(string training, string[] visits)
         {
             if (!Enum.TryParse(training, out TrainingKey key)) return Fail("no training key " + training);
 
@@ -98,6 +103,13 @@ namespace DradeRaHost
             Click(results.exitButton.gameObject);
             if (!Player.Until(() => Active("MainScene") && MainManager.instance != null, 30f)) return Fail("MainScene did not open");
             ShowProfile();
+
+            foreach (string section in visits)
+            {
+                if (!Visits.TryGetValue(section, out Func<bool> visit)) return Fail("no section " + section);
+                Step("Visit: " + section);
+                if (!visit()) return false;
+            }
             return true;
         }
 
@@ -132,7 +144,7 @@ namespace DradeRaHost
             return true;
         }
 
-        static void ShowProfile()
+        internal static void ShowProfile()
         {
             Player.Wait(0.5f);
             UserData user = PlayerDB.userData;
@@ -235,14 +247,14 @@ namespace DradeRaHost
 
         // ---------- input ----------
 
-        static void Click(GameObject target)
+        internal static void Click(GameObject target)
         {
             Console.WriteLine($"[host] click {target.name}");
             HostPointer.Click(target);
             Player.Frame();
         }
 
-        static void Type(TMP_InputField field, string text)
+        internal static void Type(TMP_InputField field, string text)
         {
             field.text = text;
             Player.Frame();
@@ -258,13 +270,13 @@ namespace DradeRaHost
 
         // ---------- helpers ----------
 
-        static bool Active(string scene) => Enumerable.Range(0, SceneManager.sceneCount).Any(i => SceneManager.GetSceneAt(i).name == scene);
+        internal static bool Active(string scene) => Enumerable.Range(0, SceneManager.sceneCount).Any(i => SceneManager.GetSceneAt(i).name == scene);
 
-        static GameObject Child(GameObject parent, string name) => parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+        internal static GameObject Child(GameObject parent, string name) => parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
 
-        static void Step(string text) => Console.WriteLine($"\n[host] ===== {text}");
+        internal static void Step(string text) => Console.WriteLine($"\n[host] ===== {text}");
 
-        static bool Fail(string why)
+        internal static bool Fail(string why)
         {
             Console.WriteLine($"[host] FAILED: {why}");
             return false;

@@ -3,7 +3,7 @@
 // status, live training status, level settings; never results), the game's data files as Resources, a builder for each
 // scene the game loads, then runs the frame loop and feeds scripted input through the game's main flow (Flow.cs).
 //
-//   dotnet run --project 002_DradeRa/Host -- [--training KEY] [--data FOLDER]
+//   dotnet run --project 002_DradeRa/Host -- [--training KEY] [--data FOLDER] [--operator FILE] [--visit SECTION,...]
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -29,14 +29,14 @@ namespace DradeRaHost
             Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", Path.Combine(data, "player"));
             SynchronizationContext.SetSynchronizationContext(Player.Context);
 
-            SetUpOperatorDocuments();
+            SetUpOperatorDocuments(Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json"));
             Scenes.DefinePrefabs();
             AiMicrogame.DefinePrefabs();
             Microgames3.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 
-            return Flow.Run(training) ? 0 : 1;
+            return Flow.Run(training, (Option(args, "--visit") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries)) ? 0 : 1;
         }
 
         static string Option(string[] args, string name)
@@ -45,11 +45,11 @@ namespace DradeRaHost
             return i >= 0 && i + 1 < args.Length ? args[i + 1] : null;
         }
 
-        /// <summary>What an operator sets up in Firestore (OperatorSetup.json); the software status names this build's
-        /// version.</summary>
-        static void SetUpOperatorDocuments()
+        /// <summary>What an operator sets up in Firestore (Host/OperatorSetup.json, or the operator's own copy given with
+        /// --operator); the software status names this build's version.</summary>
+        static void SetUpOperatorDocuments(string file)
         {
-            var documents = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json")));
+            var documents = JObject.Parse(File.ReadAllText(file));
             documents["SoftwareStatus/Live"]["version"] = Application.version;
             foreach (KeyValuePair<string, JToken> document in documents)
             {

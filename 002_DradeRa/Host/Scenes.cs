@@ -191,6 +191,20 @@ namespace DradeRaHost
             DefinePrefab("ScreenCanvas", () =>
             {
                 GameObject canvas = Node("ScreenCanvas", null, typeof(Canvas), typeof(CanvasScaler), typeof(ScreenManager), typeof(PopupsManager));
+                // The popups opened by type: the prefab named after each PopUpsListSO.PopUpType ("PremiumPopUpType"...).
+                var popUps = ScriptableObject.CreateInstance<PopUpsListSO>();
+                Type element = typeof(PopUpsListSO).GetNestedType("PopUpListElement", System.Reflection.BindingFlags.NonPublic);
+                var types = (PopUpsListSO.PopUpType[])Enum.GetValues(typeof(PopUpsListSO.PopUpType));
+                Array list = Array.CreateInstance(element, types.Length);
+                for (int i = 0; i < types.Length; i++)
+                {
+                    object entry = Activator.CreateInstance(element, true);
+                    Set(entry, "popUpType", types[i]);
+                    Set(entry, "popUpPrefab", Prefab(types[i] + "PopUpType"));
+                    list.SetValue(entry, i);
+                }
+                Set(popUps, "_popUpList", list);
+                Set(canvas.GetComponent<PopupsManager>(), "_popUpsListSo", popUps);
                 Node("PopUpBackground", canvas.transform, typeof(Image), typeof(Button));
                 var cursor = Node<CursorController>("Cursor", canvas.transform, typeof(Image));
                 Set(cursor, "_image", cursor.GetComponent<Image>());
@@ -231,6 +245,8 @@ namespace DradeRaHost
             DefinePrefab("GetPremiumPopUp", () => Node("GetPremiumPopUp", null, typeof(GetPremiumPopUp)));
             foreach (string popUp in Enum.GetNames(typeof(MainManager.PopUps)))
                 DefinePrefab(popUp + "PopUp", () => Node(popUp + "PopUp", null));
+            foreach (string popUp in Enum.GetNames(typeof(PopUpsListSO.PopUpType)))
+                DefinePrefab(popUp + "PopUpType", () => Node(popUp + "PopUpType", null, typeof(PopupParent))); // TODO: each type's popup.
 
             DefinePrefab("TrainingCard", () =>
             {

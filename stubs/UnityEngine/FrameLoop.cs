@@ -325,14 +325,20 @@ namespace UnityEngine
                     RefreshActive(go);
         }
 
+        /// <summary>Starts every enabled behaviour not started yet, and again those that a Start made, until none is left,
+        /// so that a behaviour made in another's Start has started before the frame's Update.</summary>
         static void RunStarts()
         {
-            foreach (var mb in Snapshot())
+            for (bool started = true; started;)
             {
-                if (mb.m_Started || mb.m_Destroyed || !mb.m_OnEnableCalled) continue;
-                mb.m_Started = true;
-                var r = Call(mb, M(mb).Start);
-                if (r is IEnumerator e && !mb.m_Destroyed) StartCoroutine(mb, e, "Start");
+                started = false;
+                foreach (var mb in Snapshot())
+                {
+                    if (mb.m_Started || mb.m_Destroyed || !mb.m_OnEnableCalled) continue;
+                    mb.m_Started = started = true;
+                    var r = Call(mb, M(mb).Start);
+                    if (r is IEnumerator e && !mb.m_Destroyed) StartCoroutine(mb, e, "Start");
+                }
             }
         }
 
