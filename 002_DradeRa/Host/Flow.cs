@@ -18,9 +18,9 @@ namespace DradeRaHost
     public static class Flow
     {
         public const string DefaultTraining = "AIM_WARM_UP";
-        const string Email = "player@example.com";
+        internal static string Email = "player@example.com";
         const string Password = "Warmup2Start";
-        const string Username = "Player One";
+        internal static string Username = "Player One";
 
         /// <summary>The main menu's sections that --visit names, each a scripted visit that clicks the game's own buttons and
         /// prints what the section shows; the host's section files add theirs.</summary>
@@ -94,6 +94,7 @@ namespace DradeRaHost
             Console.WriteLine($"[host] results screen: {shown.trainingTitleText.text} {shown.trainingLevelText.text}, " +
                               $"score {((TMP_Text)Get(shown.resultsScoreDisplayer, "_scoreValueText")).text}, " +
                               $"xp {((TMP_Text)Get(shown.resultsXpDisplayer, "_xpGainedText")).text} ({((TMP_Text)Get(shown.resultsXpDisplayer, "_xpText")).text})");
+            Rankings.ShowBoard(results);
 
             Step("6. Back to the main menu");
             // The footer buttons take input once the level progression has been presented (a test has none).

@@ -3,7 +3,7 @@
 // status, live training status, level settings; never results), the game's data files as Resources, a builder for each
 // scene the game loads, then runs the frame loop and feeds scripted input through the game's main flow (Flow.cs).
 //
-//   dotnet run --project 002_DradeRa/Host -- [--training KEY] [--data FOLDER] [--operator FILE] [--visit SECTION,...]
+//   dotnet run --project 002_DradeRa/Host -- [--training KEY] [--data FOLDER] [--operator FILE] [--visit SECTION,...] [--account NAME]
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -28,6 +28,7 @@ namespace DradeRaHost
             Environment.SetEnvironmentVariable(Firebase.StandInData.FolderVariable, Path.Combine(data, "firebase"));
             Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", Path.Combine(data, "player"));
             SynchronizationContext.SetSynchronizationContext(Player.Context);
+            using IDisposable results = Rankings.Start(data, Option(args, "--account"));
 
             SetUpOperatorDocuments(Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json"));
             Scenes.DefinePrefabs();

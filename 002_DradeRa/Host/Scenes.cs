@@ -282,6 +282,7 @@ namespace DradeRaHost
                 results.trainingResultsDisplayer.resultStatisticsDisplayer.statisticsElementTemplate = Prefab("StatisticRow");
                 // TODO: the level progression track (ResultsProgressionTrack with its LevelSelectorTrack and slot views): its
                 // presentation shows the footer buttons when it ends; a blank placeholder track throws and keeps them locked.
+                Rankings.AddToResults(results.trainingResultsDisplayer);
                 return results.gameObject;
             });
 
@@ -331,6 +332,7 @@ namespace DradeRaHost
             });
             // The other managers' prefabs: Warmups.cs, Reaction.cs, Microgame.cs, Microgames2.cs, Microgames3.cs,
             // AiMicrogame.cs, Brain.cs.
+            Rankings.DefinePrefabs();
         }
 
         static GameObject TrainingBody()

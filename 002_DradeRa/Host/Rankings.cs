@@ -1,0 +1,168 @@
+// Part of the host example: the rankings (G8) and the result submission (G7). The results backend stand-in
+// (stubs/ResultsBackend) runs in-process for the run, with its results in the data folder, and CLOUD_FUNCTIONS_URL points
+// the game's submitResult and getLeaderboard calls at it. The results screen holds the ranking parts as its prefab
+// would (the filters with their dropdowns, the board with its list, the player's pinned row and the row prefab), and so
+// does the TrainingInfo popup. --account NAME registers NAME@example.com with the username NAME instead of the default
+// player (a remembered other account is signed out first), so that two runs with one data folder rank two players.
+using System;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+using static DradeRaHost.HostAssets;
+
+namespace DradeRaHost
+{
+    public static class Rankings
+    {
+        const string FunctionsUrlSetting = "CLOUD_FUNCTIONS_URL";
+
+        /// <summary>Starts the backend stand-in for the run (disposed after it) and takes the --account option.</summary>
+        public static IDisposable Start(string data, string account)
+        {
+            var server = new ResultsBackend.ResultsServer(System.IO.Path.Combine(data, "results"));
+            string before = Environment.GetEnvironmentVariable(FunctionsUrlSetting);
+            Environment.SetEnvironmentVariable(FunctionsUrlSetting, server.Url);
+            Console.WriteLine($"[host] results backend stand-in: {server.Url}");
+            if (account != null)
+            {
+                Flow.Email = account.ToLowerInvariant() + "@example.com";
+                Flow.Username = account;
+                var auth = Firebase.Auth.FirebaseAuth.DefaultInstance;
+                if (auth.CurrentUser != null && auth.CurrentUser.Email != Flow.Email) auth.SignOut();
+            }
+            return new Stop(() =>
+            {
+                server.Dispose();
+                Environment.SetEnvironmentVariable(FunctionsUrlSetting, before);
+            });
+        }
+
+        sealed class Stop : IDisposable
+        {
+            readonly Action _stop;
+            public Stop(Action stop) => _stop = stop;
+            public void Dispose() => _stop();
+        }
+
+        public static void DefinePrefabs()
+        {
+            DefinePrefab("RankingItem", () => Row("RankingItem").gameObject);
+            DefinePrefab("DropdownOptionButton", () =>
+            {
+                var option = Node<DropdownOptionButton>("DropdownOptionButton", null);
+                Set(option, "toggle", Node<Toggle>("Toggle", option.transform, typeof(Image)));
+                Set(option, "label", Node<LocalizedTMP>("Label", option.transform, typeof(TextMeshProUGUI)));
+                return option.gameObject;
+            });
+            DefinePrefab("TrainingInfoPopUpType", TrainingInfoPopUp);
+        }
+
+        /// <summary>The results screen's ranking: the board and its filters (the hook in Scenes' ResultsCanvas).</summary>
+        public static void AddToResults(TrainingResultsDisplayer shown)
+        {
+            shown.rankingDisplayer = Board(shown.transform);
+            Set(shown, "_rankingFilters", Filters(shown.transform, shown.rankingDisplayer));
+        }
+
+        /// <summary>Waits for the results screen's board and prints its rows (the hook in Flow after the results).</summary>
+        public static void ShowBoard(ResultsCanvas results)
+        {
+            RankingDisplayer board = results.trainingResultsDisplayer.rankingDisplayer;
+            Player.Until(() => Get(board, "_page") != null && !(bool)Get(board, "_isLoadingPage"), 30f);
+            Console.WriteLine($"[host] ranking board{(Get(board, "_page") is LeaderBoardPage page ? $" {page.board?.boardId}" : "")}:");
+            foreach (RankingItem row in board.scrollContent.GetComponentsInChildren<RankingItem>().Append(board.myRanking).Where(r => r.gameObject.activeInHierarchy))
+                Console.WriteLine($"[host]   {row.orderTMP.text} {row.usernameTMP.text} {row.scoreTMP.text}" +
+                                  (((Image)Get(row, "_highlightedRankingBackground")).enabled ? "   <- highlighted (own row)" : ""));
+        }
+
+        // ---------- prefabs ----------
+
+        /// <summary>A board row: position, name, score, champion, highlight and the plates, off until the game sets them.</summary>
+        static RankingItem Row(string name, Transform parent = null)
+        {
+            var row = Node<RankingItem>(name, parent, typeof(CanvasGroup));
+            ((RectTransform)row.transform).sizeDelta = new Vector2(600f, 60f);
+            Set(row, "_podiumPlate", Node<Image>("Plate", row.transform));
+            Set(row, "_podiumAccent", Node<Image>("Accent", row.transform));
+            var highlight = Node<Image>("Highlight", row.transform);
+            highlight.enabled = false;
+            Set(row, "_highlightedRankingBackground", highlight);
+            row.orderTMP = Node<TextMeshProUGUI>("Position", row.transform);
+            row.iconImage = Node<Image>("Icon", row.transform);
+            row.usernameTMP = Node<TextMeshProUGUI>("Username", row.transform);
+            row.scoreTMP = Node<TextMeshProUGUI>("Score", row.transform);
+            row.championTMP = Node<TextMeshProUGUI>("Champion", row.transform);
+            GameObject frame = Node("ChampionFrame", row.transform, typeof(Image));
+            Set(row, "_championFrame", frame);
+            Set(row, "_championIcon", Node<Image>("ChampionIcon", frame.transform));
+            Set(row, "_skeleton", Node<SkeletonPulse>("Skeleton", row.transform, typeof(CanvasGroup)));
+            var shine = Node("Shine", row.transform, typeof(Image));
+            shine.SetActive(false);
+            Set(row, "_podiumShine", (RectTransform)shine.transform);
+            return row;
+        }
+
+        /// <summary>A board: its header, the list in a scroll view, the player's pinned row under it, Top and Me.</summary>
+        static RankingDisplayer Board(Transform parent)
+        {
+            var board = Node<RankingDisplayer>("Ranking", parent);
+            board.scoreTMP = Node<TextMeshProUGUI>("ScoreHeader", board.transform);
+            board.typeText = Node("TypeHeader", board.transform, typeof(TextMeshProUGUI));
+            board.championText = Node("ChampionHeader", board.transform, typeof(TextMeshProUGUI));
+            var scroll = Node<ScrollRect>("Scroll", board.transform);
+            scroll.viewport = (RectTransform)Node("Viewport", scroll.transform, typeof(Image)).transform;
+            scroll.viewport.sizeDelta = new Vector2(600f, 600f); // ten rows
+            board.scrollContent = Node("Content", scroll.viewport, typeof(VerticalLayoutGroup)).transform;
+            scroll.content = (RectTransform)board.scrollContent;
+            board.rankingItemPrefab = Prefab("RankingItem");
+            board.myRanking = Row("MyRanking", board.transform);
+            board.myRanking.gameObject.AddComponent<Button>();
+            Set(board, "_topButton", Node<Button>("TopButton", board.transform, typeof(Image)));
+            Set(board, "_calculatingPosition", Node("CalculatingPosition", board.transform, typeof(TextMeshProUGUI)));
+            Set(board, "_climbAnimation", Node<RankingClimbAnimation>("ClimbAnimation", board.transform));
+            return board;
+        }
+
+        /// <summary>The filters over a board: the period dropdown (all time, month, week) and the champion dropdown.</summary>
+        static RankingFilterController Filters(Transform parent, RankingDisplayer board)
+        {
+            var filters = Node<RankingFilterController>("RankingFilters", parent, typeof(CanvasGroup));
+            filters.canvasGroup = filters.GetComponent<CanvasGroup>();
+            filters.rankingDisplayer = board;
+            var period = Node<RankingPeriodDropdown>("PeriodDropdown", filters.transform);
+            Set(period, "headerButton", Node<Button>("Header", period.transform, typeof(Image)));
+            Set(period, "headerLabel", Node<LocalizedTMP>("Label", period.transform, typeof(TextMeshProUGUI)));
+            GameObject list = Node("List", period.transform);
+            Set(period, "listPanel", list);
+            Set(period, "content", Node("Content", list.transform).transform);
+            Set(period, "itemPrefab", Prefab("DropdownOptionButton").GetComponent<DropdownOptionButton>());
+            Set(period, "toggleGroup", Node<ToggleGroup>("Options", list.transform));
+            Set(period, "arrow", (RectTransform)Node("Arrow", period.transform, typeof(Image)).transform);
+            filters.periodDropdown = period;
+            filters.championDropdown = Node<TMP_Dropdown>("ChampionDropdown", filters.transform, typeof(Image));
+            return filters;
+        }
+
+        /// <summary>The TrainingInfo popup: the training's texts, Train / Premium, and the board of its survival mode.</summary>
+        static GameObject TrainingInfoPopUp()
+        {
+            var popUp = Node<TrainingInfoPopUp>("TrainingInfoPopUpType", null);
+            foreach (string text in new[] { "_title", "_infoText", "_buttonText" })
+                Set(popUp, text, Node<LocalizedTMP>(text.TrimStart('_'), popUp.transform, typeof(TextMeshProUGUI)));
+            var train = Node<Button>("TrainButton", popUp.transform, typeof(Image));
+            OnClick(train, popUp.OnStartTaskButton);
+            Set(popUp, "_trainButton", train.gameObject);
+            var premium = Node<Button>("PremiumButton", popUp.transform, typeof(Image));
+            OnClick(premium, popUp.OnPremiumButton);
+            Set(popUp, "_premiumButton", premium.gameObject);
+            OnClick(Node<Button>("ShowcaseButton", popUp.transform, typeof(Image)), popUp.OnShowcaseButtonClicked);
+            Set(popUp, "filterText", Node("FilterText", popUp.transform, typeof(TextMeshProUGUI)));
+            RankingDisplayer board = Board(popUp.transform);
+            Set(popUp, "rankingDisplayer", board);
+            Set(popUp, "rankingFilter", Filters(popUp.transform, board));
+            return popUp.gameObject;
+        }
+    }
+}
