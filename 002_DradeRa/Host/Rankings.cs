@@ -57,6 +57,7 @@ namespace DradeRaHost
                 return option.gameObject;
             });
             DefinePrefab("TrainingInfoPopUpType", TrainingInfoPopUp);
+            Flow.Visits["rankings"] = VisitRankings;
         }
 
         /// <summary>The results screen's ranking: the board and its filters (the hook in Scenes' ResultsCanvas).</summary>
@@ -67,9 +68,29 @@ namespace DradeRaHost
         }
 
         /// <summary>Waits for the results screen's board and prints its rows (the hook in Flow after the results).</summary>
-        public static void ShowBoard(ResultsCanvas results)
+        public static void ShowBoard(ResultsCanvas results) => ShowBoard(results.trainingResultsDisplayer.rankingDisplayer);
+
+        /// <summary>--visit rankings: the header's monthly competition button (the operator's URL) and the TrainingInfo
+        /// popup with the board of the default training, opened as a routine's info button opens it.</summary>
+        static bool VisitRankings()
         {
-            RankingDisplayer board = results.trainingResultsDisplayer.rankingDisplayer;
+            Transform monthly = MainManager.instance.header.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == "MonthlyCompetitionButton");
+            if (monthly == null) Console.WriteLine("[host] no monthly competition button in the header yet");
+            else
+            {
+                Flow.Click(monthly.gameObject);
+                Console.WriteLine($"[host] monthly competition opens {Application.OpenedUrls.LastOrDefault()}");
+            }
+            TrainingInfoPopUpGenerator.OpenInfoPopUp(new TrainingConfigData(Enum.Parse<TrainingKey>(Flow.DefaultTraining), TrainingSource.WeeklyRoutine));
+            Player.Frame();
+            if (!(PopupsManager.instance.currentPopup is TrainingInfoPopUp popUp)) return Flow.Fail("no TrainingInfo popup");
+            ShowBoard((RankingDisplayer)Get(popUp, "rankingDisplayer"));
+            PopupsManager.instance.Close();
+            return true;
+        }
+
+        static void ShowBoard(RankingDisplayer board)
+        {
             Player.Until(() => Get(board, "_page") != null && !(bool)Get(board, "_isLoadingPage"), 30f);
             Console.WriteLine($"[host] ranking board{(Get(board, "_page") is LeaderBoardPage page ? $" {page.board?.boardId}" : "")}:");
             foreach (RankingItem row in board.scrollContent.GetComponentsInChildren<RankingItem>().Append(board.myRanking).Where(r => r.gameObject.activeInHierarchy))
