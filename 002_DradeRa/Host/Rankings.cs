@@ -63,8 +63,9 @@ namespace DradeRaHost
         /// <summary>The results screen's ranking: the board and its filters (the hook in Scenes' ResultsCanvas).</summary>
         public static void AddToResults(TrainingResultsDisplayer shown)
         {
-            shown.rankingDisplayer = Board(shown.transform);
-            Set(shown, "_rankingFilters", Filters(shown.transform, shown.rankingDisplayer));
+            RankingFilterController filters = Panel(shown.transform);
+            shown.rankingDisplayer = filters.rankingDisplayer;
+            Set(shown, "_rankingFilters", filters);
         }
 
         /// <summary>Waits for the results screen's board and prints its rows (the hook in Flow after the results).</summary>
@@ -146,12 +147,13 @@ namespace DradeRaHost
             return board;
         }
 
-        /// <summary>The filters over a board: the period dropdown (all time, month, week) and the champion dropdown.</summary>
-        static RankingFilterController Filters(Transform parent, RankingDisplayer board)
+        /// <summary>A ranking panel: the filters (the period dropdown: all time, month, week; the champion dropdown) over
+        /// their board.</summary>
+        public static RankingFilterController Panel(Transform parent)
         {
-            var filters = Node<RankingFilterController>("RankingFilters", parent, typeof(CanvasGroup));
+            var filters = Node<RankingFilterController>("RankingPanel", parent, typeof(CanvasGroup));
             filters.canvasGroup = filters.GetComponent<CanvasGroup>();
-            filters.rankingDisplayer = board;
+            filters.rankingDisplayer = Board(filters.transform);
             var period = Node<RankingPeriodDropdown>("PeriodDropdown", filters.transform);
             Set(period, "headerButton", Node<Button>("Header", period.transform, typeof(Image)));
             Set(period, "headerLabel", Node<LocalizedTMP>("Label", period.transform, typeof(TextMeshProUGUI)));
@@ -180,9 +182,9 @@ namespace DradeRaHost
             Set(popUp, "_premiumButton", premium.gameObject);
             OnClick(Node<Button>("ShowcaseButton", popUp.transform, typeof(Image)), popUp.OnShowcaseButtonClicked);
             Set(popUp, "filterText", Node("FilterText", popUp.transform, typeof(TextMeshProUGUI)));
-            RankingDisplayer board = Board(popUp.transform);
-            Set(popUp, "rankingDisplayer", board);
-            Set(popUp, "rankingFilter", Filters(popUp.transform, board));
+            RankingFilterController filters = Panel(popUp.transform);
+            Set(popUp, "rankingFilter", filters);
+            Set(popUp, "rankingDisplayer", filters.rankingDisplayer);
             return popUp.gameObject;
         }
     }

@@ -1,9 +1,11 @@
-// G8 rankings and leaderboard: a training's board asked by the filter controller from the getLeaderboard function (a
-// local server on 127.0.0.1 that the functions' URL setting points at) with the player's token, drawn row by row with
-// the player's own row highlighted; without a signed-in player the board says it is not available.
-using TMPro;
+// G8 rankings and leaderboard: two runs of the host example with one data folder, each a new player playing the same
+// training; the second run's results screen shows the board that the results backend stand-in answers from both stored
+// results, ranked by score, with the second player's own row highlighted. Without a signed-in player the host's ranking
+// panel says the board is not available.
+using System.Diagnostics;
+using System.Text.RegularExpressions;
+using DradeRaHost;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static DradeRa.Tests.Jobs.G08to15Game;
 
@@ -12,65 +14,33 @@ namespace DradeRa.Tests.Jobs
     [Collection("Game")]
     public class G08RankingsTests
     {
-        const string Page = "{\"ok\":true,\"board\":{\"boardId\":\"b\",\"level\":3},\"entries\":[" +
-            "{\"position\":1,\"uid\":\"a\",\"username\":\"ana\",\"score\":900}," +
-            "{\"position\":2,\"uid\":\"me\",\"username\":\"me\",\"score\":800,\"isMe\":true,\"inPage\":true}]," +
-            "\"me\":{\"position\":2,\"uid\":\"me\",\"username\":\"me\",\"score\":800,\"isMe\":true,\"inPage\":true}}";
-
-        static RankingItem Row(string name, Transform parent = null)
+        static string Host(params string[] args)
         {
-            var item = Add<RankingItem>(name, parent);
-            item.orderTMP = Add<TextMeshProUGUI>("Order", item.transform);
-            item.usernameTMP = Add<TextMeshProUGUI>("Username", item.transform);
-            item.scoreTMP = Add<TextMeshProUGUI>("Score", item.transform);
-            Set(item, "_highlightedRankingBackground", Add<Image>("Highlight", item.transform));
-            return item;
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+            foreach (string arg in args) start.ArgumentList.Add(arg);
+            using Process host = Process.Start(start);
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            Assert.Equal(0, host.ExitCode);
+            return output;
         }
 
-        static (RankingFilterController filter, Transform content, RankingItem mine) Board()
-        {
-            RankingFilterController filter = null;
-            Transform content = null;
-            RankingItem mine = null;
-            var prefab = FrameLoop.BuildAsset(() => Row("RankingRow").gameObject);
-            FrameLoop.Build(() =>
-            {
-                filter = Add<RankingFilterController>("Leaderboard");
-                filter.rankingDisplayer = Add<RankingDisplayer>("Displayer", filter.transform);
-                content = new GameObject("Content").transform;
-                content.SetParent(filter.rankingDisplayer.transform);
-                mine = Row("MyRanking", filter.rankingDisplayer.transform);
-                filter.rankingDisplayer.scrollContent = content;
-                filter.rankingDisplayer.rankingItemPrefab = prefab;
-                filter.rankingDisplayer.myRanking = mine;
-            });
-            return (filter, content, mine);
-        }
+        static int Score(string output) => int.Parse(Regex.Match(output, @"results screen: .*, score (\d+),").Groups[1].Value);
 
         [Fact]
-        public void BoardIsFetchedWithThePlayersTokenAndDrawn()
+        public void SecondPlayersBoardRanksBothResultsByScore()
         {
-            var user = StartSignedIn();
-            using var functions = new LocalFunctions();
-            functions.Answers["/functions/getLeaderboard"] = (200, Page);
-            Environment.SetEnvironmentVariable("CLOUD_FUNCTIONS_URL", functions.Url + "/functions");
-            try
-            {
-                var (filter, content, mine) = Board();
-                Wait(filter.Show(new TrainingTitle(), 3));
+            string data = TempFolder("host");
+            int first = Score(Host("--training", "WU0", "--data", data));
+            string second = Host("--training", "WU0", "--data", data, "--account", "Player2");
 
-                var (asked, authorization, _) = Assert.Single(functions.Asked);
-                Assert.StartsWith("/functions/getLeaderboard?", asked);
-                Assert.Contains("level=3", asked);
-                Assert.Contains("period=all", asked);
-                Assert.Equal(user.UserId, (string)ResultSubmissionTests.TokenClaims(authorization)["user_id"]);
-                var rows = content.GetComponentsInChildren<RankingItem>();
-                Assert.Equal(new[] { "ana", "me" }, rows.Select(r => r.usernameTMP.text));
-                Assert.Equal(new[] { "1.", "2." }, rows.Select(r => r.orderTMP.text));
-                Assert.True(((Image)typeof(RankingItem).GetField("_highlightedRankingBackground", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(rows[1])).enabled);
-                Assert.False(mine.gameObject.activeSelf); // the player's entry is on the page
-            }
-            finally { Environment.SetEnvironmentVariable("CLOUD_FUNCTIONS_URL", null); }
+            var rows = Regex.Matches(second, @"^\[host\]   (\d+)\. (.+?) (\d+)(   <- highlighted.*)?\r?$", RegexOptions.Multiline)
+                .Select(m => (position: m.Groups[1].Value, name: m.Groups[2].Value, score: int.Parse(m.Groups[3].Value), mine: m.Groups[4].Success)).ToList();
+            // A tie keeps the earlier result first.
+            var expected = new[] { ("Player One", first, false), ("Player2", Score(second), true) }.OrderByDescending(r => r.Item2).ToList();
+            Assert.Equal(expected, rows.Select(r => (r.name, r.score, r.mine)));
+            Assert.Equal(new[] { "1", "2" }, rows.Select(r => r.position));
         }
 
         [Fact]
@@ -78,9 +48,11 @@ namespace DradeRa.Tests.Jobs
         {
             Start();
             Firebase.Auth.FirebaseAuth.DefaultInstance.SignOut();
-            var (filter, content, _) = Board();
-            Wait(filter.Show(new TrainingTitle(), 1));
-            var rows = content.GetComponentsInChildren<RankingItem>();
+            Rankings.DefinePrefabs();
+            RankingFilterController panel = null;
+            FrameLoop.Build(() => panel = Rankings.Panel(null));
+            Wait(panel.Show(new TrainingTitle(), 1));
+            var rows = panel.rankingDisplayer.scrollContent.GetComponentsInChildren<RankingItem>();
             Assert.Single(rows);
             Assert.Equal(LocalizationManager.instance.GetLocalizedValue("COMMON.RANKING_NOT_AVAILABLE"), rows[0].usernameTMP.text);
         }
