@@ -3,7 +3,7 @@
 // status, live training status, level settings; never results), the game's data files as Resources, a builder for each
 // scene the game loads, then runs the frame loop and feeds scripted input through the game's main flow (Flow.cs).
 //
-//   dotnet run --project 002_DradeRa/Host -- [--training KEY] [--data FOLDER] [--operator FILE] [--visit SECTION,...] [--account NAME]
+//   dotnet run --project 002_DradeRa/Host -- [--training KEY] [--data FOLDER] [--operator FILE] [--visit SECTION,...]
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
