@@ -50,7 +50,9 @@ namespace DradeRaHost
             ShowProfile();
 
             Step("3. Main menu: the training section");
+            DismissPopups();
             Click(Child(MainManager.instance.header, "TrainingsButton"));
+            DismissPopups();
             // The cards are built over a few frames.
             if (!Player.Until(() => Object.FindObjectOfType<TrainingBodyManager>() is TrainingBodyManager b && (bool)Get(b, "_buildComplete"), 10f))
                 return Fail("no training cards");
@@ -66,8 +68,9 @@ namespace DradeRaHost
                 Click(PlayButton());
                 Player.Wait(1f);
                 Console.WriteLine($"[host] {locked.training}: Play keeps the main menu open: {Active("MainScene") && !Active("LoadingTrainingScene")}, " +
-                                  $"popup shown: {(PopupsManager.instance.currentPopup != null ? PopupsManager.instance.currentPopup.name : "none")}");
-                if (PopupsManager.instance.currentPopup != null) PopupsManager.instance.Close();
+                                  $"paywall shown: {(PopupsManager.instance.currentPopup is PaywallPopup paywall ? paywall.name : "none")}");
+                if (PopupsManager.instance.currentPopup is PaywallPopup) PopupsManager.instance.Close();
+                DismissPopups();
             }
 
             TrainingCard chosen = Cards().FirstOrDefault(c => c.training == key);
@@ -154,6 +157,19 @@ namespace DradeRaHost
         }
 
         // ---------- main menu ----------
+
+        /// <summary>Closes the popups the main menu shows on its own (tutorials, notices) until none or the paywall is on
+        /// top; one that can't be skipped is clicked through.</summary>
+        internal static void DismissPopups()
+        {
+            for (int i = 0; i < 50 && PopupsManager.instance.currentPopup is PopupParent popUp && !(popUp is PaywallPopup); i++)
+            {
+                Console.WriteLine($"[host] popup {popUp.name} closed");
+                if (popUp.PopUpPriority.Skippable) PopupsManager.instance.Close();
+                else Press(KeyCode.Mouse0);
+                Player.Wait(0.2f);
+            }
+        }
 
         static TrainingCard[] Cards() => Object.FindObjectsOfType<TrainingCard>().Where(c => c.gameObject.activeInHierarchy).ToArray();
 

@@ -107,25 +107,18 @@ namespace DradeRaHost
             var main = canvas.AddComponent<MainManager>();
             main.background = Node<Image>("Background", canvas.transform);
 
-            GameObject header = Node("Header", canvas.transform);
-            var lobby = header.AddComponent<LobbyHeaderController>();
-            var profile = header.AddComponent<HeaderProfileDisplay>();
-            Set(profile, "_playerLevelText", Node<TextMeshProUGUI>("PlayerLevel", header.transform));
-            OnClick(Node<Button>("TrainingsButton", header.transform, typeof(Image)), lobby.OpenTrainingBody);
-            OnClick(Node<Button>("HomeButton", header.transform, typeof(Image)), lobby.OpenHomeBody);
-            main.header = header;
+            main.header = Frame.Header(canvas.transform);
 
             // The paywall that a premium-locked training's Play opens.
             var paywall = Node<GetPremiumPopUpGenerator>("GetPremiumPopUpGenerator", canvas.transform);
             Set(paywall, "_getPremiumPopUpPrefab", Prefab("GetPremiumPopUp"));
 
             main.bodyRect = Node("Body", canvas.transform).transform;
-            main.footer = Node<MainFooter>("Footer", canvas.transform);
-            main.footer.versionTMP = Node<TextMeshProUGUI>("Version", main.footer.transform);
+            main.footer = Frame.Footer(canvas.transform);
 
             // Indexed by MainManager.Bodies.
             main.bodiesPrefabs = Enum.GetNames(typeof(MainManager.Bodies)).Select(b => Prefab(b + "Body")).ToArray();
-            // Indexed by MainManager.PopUps. TODO: the popups that the flow opens (settings, profile, shop).
+            // Indexed by MainManager.PopUps (Frame.cs and the sections' files define them).
             main.popupsPrefabs = Enum.GetNames(typeof(MainManager.PopUps)).Select(p => Prefab(p + "PopUp")).ToArray();
             // The avatars: one blank sprite (missing art).
             main.spriteLibrary = ScriptableObject.CreateInstance<SpriteLibrarySO>();
@@ -331,6 +324,7 @@ namespace DradeRaHost
             });
             // The other managers' prefabs: Warmups.cs, Reaction.cs, Microgame.cs, Microgames2.cs, Microgames3.cs,
             // AiMicrogame.cs, Brain.cs.
+            Frame.DefinePrefabs();
         }
 
         static GameObject TrainingBody()
