@@ -191,8 +191,26 @@ namespace DradeRaHost
         public static object Get(object target, string field) =>
             SerializedFields(target.GetType()).Concat(AllFields(target.GetType())).First(x => x.Name == field).GetValue(target);
 
-        /// <summary>A persistent listener as the scene file holds it: the button calls the method when clicked.</summary>
-        public static void OnClick(Button button, UnityAction call) => button.onClick.AddListener(call);
+        /// <summary>A persistent listener as the scene or prefab file holds it: the button calls the method when clicked
+        /// (a call of a method of an object is kept as a <see cref="PersistentCall"/>, so that a prefab's copy calls the copy).</summary>
+        public static void OnClick(Button button, UnityAction call)
+        {
+            if (call.Target is Object target && !call.Method.Name.Contains('<')) Persist(button, target, call.Method.Name);
+            else button.onClick.AddListener(call);
+        }
+
+        /// <summary>A persistent listener of the selectable's event (Button, Toggle, Slider, TMP_Dropdown): the target's
+        /// method, called with the given argument, or else with the event's value; whenOn: only when a toggle turns on.</summary>
+        public static void Persist(Component owner, Object target, string method, Object argument = null, int? number = null, bool whenOn = false)
+        {
+            var call = owner.gameObject.AddComponent<PersistentCall>();
+            call.target = target;
+            call.method = method;
+            call.argument = argument;
+            call.number = number ?? 0;
+            call.hasNumber = number.HasValue;
+            call.whenOn = whenOn;
+        }
 
         /// <summary>Gives every serialized field of the game's components under root what Unity's deserialization
         /// gives: empty lists, arrays and strings, new serializable objects, and a blank placeholder for each object
@@ -302,5 +320,35 @@ namespace DradeRaHost
         static IEnumerable<FieldInfo> SerializedFields(Type type) =>
             AllFields(type).Where(f => !f.IsNotSerialized && !f.IsInitOnly && (f.DeclaringType.Assembly == Game || !typeof(Object).IsAssignableFrom(f.DeclaringType))
                                        && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))));
+    }
+
+    /// <summary>Unity's persistent call (a listener that a scene or prefab file holds): Instantiate copies it with its
+    /// target pointing at the copy; it joins its object's event when it wakes.</summary>
+    public sealed class PersistentCall : MonoBehaviour
+    {
+        public Object target;
+        public string method;
+        public Object argument;
+        public int number;
+        public bool hasNumber, whenOn;
+
+        void Awake()
+        {
+            if (TryGetComponent(out Button button)) button.onClick.AddListener(() => Call(null));
+            else if (TryGetComponent(out Toggle toggle)) toggle.onValueChanged.AddListener(on => { if (on || !whenOn) Call(on); });
+            else if (TryGetComponent(out Slider slider)) slider.onValueChanged.AddListener(v => Call(v));
+            else if (TryGetComponent(out TMPro.TMP_Dropdown dropdown)) dropdown.onValueChanged.AddListener(i => Call(i));
+        }
+
+        void Call(object value)
+        {
+            // The method that takes the argument, or else the one that takes none.
+            object arg = argument != null ? argument : hasNumber ? number : value;
+            MethodInfo m = target.GetType().GetMethods().Where(x => x.Name == method)
+                .OrderByDescending(x => x.GetParameters().Length)
+                .First(x => x.GetParameters().Length == 0 || x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(arg));
+            try { m.Invoke(target, m.GetParameters().Length == 0 ? new object[0] : new[] { arg }); }
+            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+        }
     }
 }

@@ -3,7 +3,7 @@
 // status, live training status, level settings; never results), the game's data files as Resources, a builder for each
 // scene the game loads, then runs the frame loop and feeds scripted input through the game's main flow (Flow.cs).
 //
-//   dotnet run --project 002_DradeRa/Host -- [--training KEY] [--data FOLDER] [--operator FILE] [--visit SECTION,...]
+//   dotnet run --project 002_DradeRa/Host -- [--training KEY] [--data FOLDER] [--operator FILE] [--visit SECTION,...] [--input-file FILE]
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -29,6 +29,8 @@ namespace DradeRaHost
             Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", Path.Combine(data, "player"));
             SynchronizationContext.SetSynchronizationContext(Player.Context);
 
+            // The file the game's file browser (settings: import an input file) answers.
+            SFB.StandaloneFileBrowser.Answer = Option(args, "--input-file") is string input ? new[] { Path.GetFullPath(input) } : new string[0];
             SetUpOperatorDocuments(Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json"));
             Scenes.DefinePrefabs();
             AiMicrogame.DefinePrefabs();

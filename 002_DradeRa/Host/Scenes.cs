@@ -198,7 +198,8 @@ namespace DradeRaHost
                 }
                 Set(popUps, "_popUpList", list);
                 Set(canvas.GetComponent<PopupsManager>(), "_popUpsListSo", popUps);
-                Node("PopUpBackground", canvas.transform, typeof(Image), typeof(Button));
+                // A click on the background closes the popup on top (while PopupsManager lets it).
+                OnClick(Node<Button>("PopUpBackground", canvas.transform, typeof(Image)), canvas.GetComponent<PopupsManager>().Close);
                 var cursor = Node<CursorController>("Cursor", canvas.transform, typeof(Image));
                 Set(cursor, "_image", cursor.GetComponent<Image>());
                 Set(cursor, "_outline", Node<Image>("Outline", cursor.transform));
