@@ -38,7 +38,10 @@ namespace DradeRaHost
             HostAssets.RegisterResources();
             Scenes.Register();
 
-            return Flow.Run(training, (Option(args, "--visit") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries)) ? 0 : 1;
+            bool done = Flow.Run(training, (Option(args, "--visit") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries));
+            // The player's window closes: Unity's quit (OnApplicationQuit, the PlayerPrefs written), unless the game quit itself.
+            Application.Quit();
+            return done ? 0 : 1;
         }
 
         static string Option(string[] args, string name)

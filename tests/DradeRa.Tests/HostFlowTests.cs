@@ -77,21 +77,33 @@ namespace DradeRa.Tests
                 // player module creates the champion, and the brain's result (scored by its score strategy) reaches the
                 // results screen. The runner finds its result classes by name among the loaded assemblies, so this run is
                 // the host's own process.
-                var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-                foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--training", "SHOOTVIVAL_V2", "--data", data })
-                    start.ArgumentList.Add(arg);
-                using Process host = Process.Start(start);
-                string output = host.StandardOutput.ReadToEnd();
-                host.WaitForExit();
-                Assert.Equal(0, host.ExitCode);
+                string output = RunHost("--training", "SHOOTVIVAL_V2", "--data", data);
                 Assert.Contains("PlayerTModule: Player initialized", output);
                 Match results = Regex.Match(output, @"results screen: SHOOTVIVAL LVL 1, score (\d+)");
                 Assert.True(results.Success && int.Parse(results.Groups[1].Value) > 0, "no brain result scored");
             });
         }
 
+        /// <summary>Runs the host as its own process (as the README's start command does) and gives its output; it must
+        /// end well.</summary>
+        internal static string RunHost(params string[] args)
+        {
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+            foreach (string arg in args) start.ArgumentList.Add(arg);
+            using Process host = Process.Start(start);
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            Assert.True(host.ExitCode == 0, "the host failed: " + string.Join("\n", output.Split('\n').Where(l => l.StartsWith("[host]")).TakeLast(5)));
+            return output;
+        }
+
+        /// <summary>The host's line that starts with the given text (after "[host] ").</summary>
+        internal static string HostLine(string output, string start) =>
+            output.Split('\n').Select(l => l.TrimEnd('\r')).LastOrDefault(l => l.StartsWith("[host] " + start)) ?? "";
+
         /// <summary>Runs a test with a data folder of its own for the host's stand-ins, removed afterwards.</summary>
-        static void InDataFolder(Action<string> test)
+        internal static void InDataFolder(Action<string> test)
         {
             string data = Path.Combine(Path.GetTempPath(), "dradera-host-test-" + Guid.NewGuid().ToString("N"));
             try

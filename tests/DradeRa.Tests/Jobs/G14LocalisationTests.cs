@@ -1,8 +1,8 @@
-// G14 localisation: the language chosen in the game reaches the texts on screen, the preferences and the player's
-// profile, and comes back from the profile on the next load.
-using TMPro;
+// G14 localisation: the language chosen in the host's settings relabels what they show, reaches the preferences and the
+// player's profile, and is the language of the next start.
 using UnityEngine;
 using Xunit;
+using static DradeRa.Tests.HostFlowTests;
 using static DradeRa.Tests.Jobs.G08to15Game;
 
 namespace DradeRa.Tests.Jobs
@@ -13,26 +13,13 @@ namespace DradeRa.Tests.Jobs
         [Fact]
         public void ChangingLanguageRelabelsTextsAndIsKeptInTheProfile()
         {
-            FrameLoop.RegisterResource("Localization/Translations/es", new TextAsset("{\"LANGUAGE_es\":\"Español\",\"LOGIN.LOG_IN\":\"Entrar\"}"));
-            StartSignedIn();
-            TextMeshProUGUI label = null;
-            FrameLoop.Build(() =>
+            InDataFolder(data =>
             {
-                label = Add<TextMeshProUGUI>("Label");
-                label.gameObject.AddComponent<LocalizedTMP>().key = "LOGIN.LOG_IN";
+                string first = RunHost("--data", data, "--visit", "language");
+                Assert.Contains("screen modes [Pantalla completa, Sin bordes, Ventana]", HostLine(first, "settings show"));
+                Assert.Equal("[host] language kept: PlayerPrefs es, profile es", HostLine(first, "language kept"));
+                Assert.Equal("[host] language at start: es (profile: 'es')", HostLine(RunHost("--data", data, "--visit", "language"), "language at start"));
             });
-            FrameLoop.Tick(0.02f);
-            Assert.Equal("Log in", label.text);
-
-            var languages = LocalizationManager.instance.GetAvailableLanguages();
-            LocalizationManager.instance.ChangeLanguage(languages.IndexOf("es"));
-            FrameLoop.Tick(0.02f);
-
-            Assert.Equal("Entrar", label.text);
-            Assert.Equal("es", PlayerPrefs.GetString("languageSufix"));
-            Assert.Equal("es", Doc("v3_Users/" + PlayerDB.PLAYER_KEY)["language"]);
-            Wait(PlayerDB.LoadUserData());
-            Assert.Equal("es", PlayerDB.userData.language);
         }
 
         [Fact]
