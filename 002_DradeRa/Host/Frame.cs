@@ -81,6 +81,15 @@ namespace DradeRaHost
             DefinePrefab("ModalPopUpType", () => Buildable("ModalPopUpType", false, "ConfirmButton", "CancelButton"));
             DefinePrefab("ToastPopUpPopUpType", () => Buildable("ToastPopUpPopUpType", false, "OkButton"));
             DefinePrefab("GeneralInfoPopUpType", () => Buildable("GeneralInfoPopUpType", true, "OkButton"));
+            // Refer a friend: the header's button opens it by type, MainManager by its list.
+            foreach (string name in new[] { "ReferAFriendPopUpType", "ReferAFriendPopUp" })
+                DefinePrefab(name, () =>
+                {
+                    var popUp = Node<ReferAFriendPopUp>(name, null);
+                    ButtonTo("ReferButton", popUp.transform, popUp.OnClickReferAFriend);
+                    ButtonTo("CloseButton", popUp.transform, popUp.OnClosePopUp);
+                    return popUp.gameObject;
+                });
             // The settings' notifications panel (the companion's part overrides it).
             DefinePrefab("NotificationsPanel", () => Node("NotificationsPanel", null));
 
