@@ -3,7 +3,7 @@
 // status, live training status, level settings; never results), the game's data files as Resources, a builder for each
 // scene the game loads, then runs the frame loop and feeds scripted input through the game's main flow (Flow.cs).
 //
-//   dotnet run --project 002_DradeRa/Host -- [--training KEY] [--data FOLDER] [--operator FILE] [--visit SECTION,...]
+//   dotnet run --project 002_DradeRa/Host -- [--training KEY] [--data FOLDER] [--operator FILE] [--visit SECTION,...] [--input-file FILE]
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -30,6 +30,8 @@ namespace DradeRaHost
             SynchronizationContext.SetSynchronizationContext(Player.Context);
             using IDisposable results = Rankings.Start(data, Option(args, "--account"));
 
+            // The file the game's file browser (settings: import an input file) answers.
+            SFB.StandaloneFileBrowser.Answer = Option(args, "--input-file") is string input ? new[] { Path.GetFullPath(input) } : new string[0];
             SetUpOperatorDocuments(Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json"));
             Scenes.DefinePrefabs();
             AiMicrogame.DefinePrefabs();
@@ -37,7 +39,10 @@ namespace DradeRaHost
             HostAssets.RegisterResources();
             Scenes.Register();
 
-            return Flow.Run(training, (Option(args, "--visit") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries)) ? 0 : 1;
+            bool done = Flow.Run(training, (Option(args, "--visit") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries));
+            // The player's window closes: Unity's quit (OnApplicationQuit, the PlayerPrefs written), unless the game quit itself.
+            Application.Quit();
+            return done ? 0 : 1;
         }
 
         static string Option(string[] args, string name)
