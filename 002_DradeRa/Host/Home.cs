@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using Ads;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 using static DradeRaHost.HostAssets;
@@ -121,7 +122,7 @@ namespace DradeRaHost
             Set(panel, "_rolePickerUI", role);
             Set(panel, "_rankPickerUI", rank);
             var survivals = Node<SliderToggle>("IncludeSurvivals", panel.transform);
-            (survivals.OnToggleStateChanged = new UnityEngine.Events.UnityEvent<bool>()).AddListener(panel.OnSurvivalToggled);
+            UnityEventTools.AddPersistentListener(survivals.OnToggleStateChanged = new UnityEngine.Events.UnityEvent<bool>(), panel.OnSurvivalToggled);
             Set(panel, "_includeSurvivalsToggle", survivals);
             OnClick(Node<Button>("SaveButton", panel.transform, typeof(Image)), panel.OnSaveRoutineConfig);
             return panel.gameObject;
@@ -140,7 +141,7 @@ namespace DradeRaHost
             var toggle = node.GetComponent<Toggle>();
             toggle.group = picker.GetComponent<ToggleGroup>();
             setValue(node.GetComponent(value));
-            toggle.onValueChanged.AddListener(_ => onToggled(toggle));
+            UnityEventTools.AddPersistentListener(toggle.onValueChanged, _ => onToggled(toggle));
         }
 
         static RoutineUIPanel RoutinePanel(Transform parent)
@@ -168,7 +169,7 @@ namespace DradeRaHost
             var row = Node<RoutineListItemUI>("RoutineListItem", null, typeof(Toggle), typeof(CanvasGroup), typeof(Image));
             Set(row, "_title", Node<TextMeshProUGUI>("Title", row.transform));
             Set(row, "_trainingModeText", Node<TextMeshProUGUI>("Mode", row.transform));
-            row.GetComponent<Toggle>().onValueChanged.AddListener(row.OnToggleRoutineListItem);
+            UnityEventTools.AddPersistentListener(row.GetComponent<Toggle>().onValueChanged, row.OnToggleRoutineListItem);
             return row.gameObject;
         }
 
@@ -226,14 +227,7 @@ namespace DradeRaHost
                 }).ToArray();
                 return tutorial;
             }).ToArray();
-            // The footer's tutorial button reopens the current screen's tutorial.
-            Button button = canvas.GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == "TutorialButton")
-                            ?? Node<Button>("TutorialButton", canvas.GetComponent<MainManager>().footer.transform, typeof(Image));
-            OnClick(button, manager.OnOpenCurrentScreenTutorial);
-
             Node<AdTrackingSaver>("AdTrackingSaver", canvas.transform);
-            MainBodyManager.OnMainBodyOpened += () => Console.WriteLine("[dbg] main body opened " + MainManager.selectedBody);
-            MainManager.instance?.ToString(); Console.WriteLine("[dbg] scene built, selected " + MainManager.selectedBody);
         }
 
         // ---------------- visits ----------------
