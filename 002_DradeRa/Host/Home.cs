@@ -110,18 +110,18 @@ namespace DradeRaHost
             var panel = Node<WeeklyRoutineConfigPanelUI>("ConfigPanel", parent);
             var commitment = Picker<CommitmentPickerUI>("CommitmentPicker", panel.transform);
             foreach (ERoutineCommitment c in new[] { ERoutineCommitment.Low, ERoutineCommitment.Medium, ERoutineCommitment.High })
-                PickerToggle(commitment, c.ToString(), typeof(ERoutineCommitmentClass), o => ((ERoutineCommitmentClass)o).routineCommitment = c, commitment.OnToggledCommitment);
+                PickerToggle(commitment, c.ToString(), typeof(ERoutineCommitmentClass), o => ((ERoutineCommitmentClass)o).routineCommitment = c, (p, t) => p.OnToggledCommitment(t));
             var role = Picker<RolePickerUI>("RolePicker", panel.transform);
             foreach (Role r in Enum.GetValues(typeof(Role)).Cast<Role>().Where(r => r != Role._MAX))
-                PickerToggle(role, r.ToString(), typeof(RoleEnumClass), o => ((RoleEnumClass)o).role = r, role.OnToggledRole);
+                PickerToggle(role, r.ToString(), typeof(RoleEnumClass), o => ((RoleEnumClass)o).role = r, (p, t) => p.OnToggledRole(t));
             // The rank picker stands in a row of its own (the panel hides the row once the rank is known).
             var rank = Picker<RankPickerUI>("RankPicker", Node("RankRow", panel.transform).transform);
             foreach (LeagueRank k in Enum.GetValues(typeof(LeagueRank)).Cast<LeagueRank>().Where(k => k != LeagueRank.Unranked))
-                PickerToggle(rank, k.ToString(), typeof(LeagueRankEnumClass), o => ((LeagueRankEnumClass)o).leagueRank = k, rank.OnToggledRank);
+                PickerToggle(rank, k.ToString(), typeof(LeagueRankEnumClass), o => ((LeagueRankEnumClass)o).leagueRank = k, (p, t) => p.OnToggledRank(t));
             Set(panel, "_commitmentPickerUI", commitment);
             Set(panel, "_rolePickerUI", role);
             Set(panel, "_rankPickerUI", rank);
-            var survivals = Node<SliderToggle>("IncludeSurvivals", panel.transform);
+            var survivals = Node("IncludeSurvivals", panel.transform, typeof(Slider), typeof(SliderToggle)).GetComponent<SliderToggle>();
             UnityEventTools.AddPersistentListener(survivals.OnToggleStateChanged = new UnityEngine.Events.UnityEvent<bool>(), panel.OnSurvivalToggled);
             Set(panel, "_includeSurvivalsToggle", survivals);
             OnClick(Node<Button>("SaveButton", panel.transform, typeof(Image)), panel.OnSaveRoutineConfig);
@@ -135,13 +135,13 @@ namespace DradeRaHost
             return picker;
         }
 
-        static void PickerToggle(BasePickerUI picker, string name, Type value, Action<Component> setValue, Action<Toggle> onToggled)
+        static void PickerToggle<T>(T picker, string name, Type value, Action<Component> setValue, Action<T, Toggle> onToggled) where T : BasePickerUI
         {
             GameObject node = Node(name, picker.transform, typeof(Image), typeof(Toggle), value);
             var toggle = node.GetComponent<Toggle>();
             toggle.group = picker.GetComponent<ToggleGroup>();
             setValue(node.GetComponent(value));
-            UnityEventTools.AddPersistentListener(toggle.onValueChanged, _ => onToggled(toggle));
+            UnityEventTools.AddPersistentListener(toggle.onValueChanged, _ => onToggled(picker, toggle));
         }
 
         static RoutineUIPanel RoutinePanel(Transform parent)
@@ -283,8 +283,9 @@ namespace DradeRaHost
             Console.WriteLine($"[host] routine status {TailoredRoutineManager.CurrentStatus}, panel shown: {ShownPanel(handler)}");
             if (TailoredRoutineManager.CurrentStatus == TailoredRoutineManager.Status.ConfigurationPending)
             {
-                // The configuration: role Mid, rank Gold (the commitment starts at Medium), then Save.
+                // The configuration: commitment High, role Mid, rank Gold, then Save.
                 GameObject config = (GameObject)Get(handler, "_configPanel");
+                Flow.Click(Flow.Child(Flow.Child(config, "CommitmentPicker"), "High"));
                 Flow.Click(Flow.Child(Flow.Child(config, "RolePicker"), "Mid"));
                 Flow.Click(Flow.Child(Flow.Child(config, "RankPicker"), "Gold"));
                 Flow.Click(Flow.Child(config, "SaveButton"));
