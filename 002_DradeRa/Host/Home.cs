@@ -31,7 +31,7 @@ namespace DradeRaHost
             });
             // The popup the tutorials' screens open (PopUpsListSO.PopUpType.Tutorial) and the tip that a notification names.
             DefinePrefab("TutorialPopUpType", () => InfoPopUp("TutorialPopUp"));
-            DefinePrefab("TrainingTipPopUp", () => InfoPopUp("TrainingTipPopUp"));
+            DefinePrefab("TrainingTipPopUp", () => InfoPopUp("TrainingTipPopUp", "NOTIFICATION.TRAINING_TIP_HEADER", "NOTIFICATION.TRAINING_TIP_BODY"));
 
             // The weekly routine's data files, which the game loads through ResourcesFactory.
             foreach (string commitment in new[] { "Low", "Medium", "High" })
@@ -176,6 +176,7 @@ namespace DradeRaHost
         static TimelineSlider Timeline(Transform parent, Type initializer)
         {
             var slider = Node<TimelineSlider>("Timeline", parent, initializer);
+            slider.wholeNumbers = true;
             Set(slider, "_elementsLayoutParent", Node("Elements", slider.transform).transform);
             Set(slider, "_sliderBackgroundLineTransform", (RectTransform)Node("Line", slider.transform, typeof(Image)).transform);
             var package = ScriptableObject.CreateInstance<TimelineSliderElementsPackage>();
@@ -191,11 +192,11 @@ namespace DradeRaHost
         }
 
         /// <summary>A popup with a header, a body and a close button (the tutorial's screens, the notification's tip).</summary>
-        static GameObject InfoPopUp(string name)
+        static GameObject InfoPopUp(string name, string headerKey = "", string bodyKey = "")
         {
             var popUp = Node<BuildablePopUp>(name, null, typeof(CanvasGroup));
-            Set(popUp, "_headerText", Node("Header", popUp.transform, typeof(TextMeshProUGUI), typeof(LocalizedTMP)).GetComponent<LocalizedTMP>());
-            Set(popUp, "_bodyText", Node("Body", popUp.transform, typeof(TextMeshProUGUI), typeof(LocalizedTMP)).GetComponent<LocalizedTMP>());
+            Set(popUp, "_headerText", Frame.Localized("Header", popUp.transform, headerKey));
+            Set(popUp, "_bodyText", Frame.Localized("Body", popUp.transform, bodyKey));
             var close = Node<Button>("CloseButton", popUp.transform, typeof(Image));
             OnClick(close, popUp.OnClosePopUp);
             Set(popUp, "_buttons", new[] { close });
@@ -225,6 +226,8 @@ namespace DradeRaHost
                     bodyKey = $"TUTORIAL.{type.ToString().ToUpper()}_BODY_{i}",
                     skipsOnClick = false,
                 }).ToArray();
+                // As an asset, its OnEnable runs once its fields are read (it looks up whether its type is done).
+                typeof(Tutorial).GetMethod("OnEnable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(tutorial, null);
                 return tutorial;
             }).ToArray();
             Node<AdTrackingSaver>("AdTrackingSaver", canvas.transform);
@@ -234,11 +237,24 @@ namespace DradeRaHost
 
         static GameObject Header => MainManager.instance.header;
 
+        /// <summary>Opens the home screen from the header; a notification that waits for it (after its trainings) is shown
+        /// and closed.</summary>
         static bool OpenHome()
         {
             ClickThroughTutorial();
             Flow.Click(Flow.Child(Header, "HomeButton"));
-            return Player.Until(() => Object.FindObjectOfType<MainBodyManager>() != null, 5f) || Flow.Fail("no home screen");
+            if (!Player.Until(() => Object.FindObjectOfType<MainBodyManager>() != null, 5f)) return Flow.Fail("no home screen");
+            Player.Frame();
+            ClickThroughTutorial();
+            foreach (NotificationData n in ResourcesFactory.Get<NotificationsSO>("Notifications").GetNotificationsData())
+                if (PopupsManager.instance.currentPopup is PopupParent popUp && popUp.name == n.prefab.name)
+                {
+                    Console.WriteLine($"[host] notification {n.notificationID} (after {n.numberOfTrainingsToTrigger} trainings, at {n.notificationPath}): " +
+                                      $"popup {popUp.name} shown after {TrainingTracker.TotalUserTrainings} trainings: {Shown(popUp, "Header")} / {Shown(popUp, "Body")}");
+                    Flow.Click(Flow.Child(popUp.gameObject, "CloseButton"));
+                    Player.Frame();
+                }
+            return true;
         }
 
         /// <summary>Clicks through the tutorial being shown, one screen at a time (each screen's close button).</summary>
@@ -291,7 +307,6 @@ namespace DradeRaHost
                 Flow.Click(Flow.Child(config, "SaveButton"));
                 Player.Wait(0.5f);
                 Console.WriteLine($"[host] routine status {TailoredRoutineManager.CurrentStatus}, panel shown: {ShownPanel(handler)}");
-                ClickThroughTutorial();
             }
             if (TailoredRoutineManager.CurrentStatus == TailoredRoutineManager.Status.EvaluationPending)
             {
@@ -299,6 +314,15 @@ namespace DradeRaHost
                 Console.WriteLine($"[host] evaluation routine: {((TMP_Text)Get(panel, "_routineTitle")).text}: " +
                                   string.Join(", ", panel.GetComponentsInChildren<RoutineListItemUI>().Select(r => ((TMP_Text)Get(r, "_title")).text + " " + ((TMP_Text)Get(r, "_trainingModeText")).text)));
                 Console.WriteLine($"[host] next training: {((TMP_Text)Get(Get(panel, "_nextTrainingPanel"), "_nextTrainingTitle")).text}");
+                // The evaluation starts when its tutorial is first clicked through, later from the next-training button.
+                ClickThroughTutorial();
+                if (!Flow.Active("LoadingTrainingScene")) Flow.Click(Flow.Child(panel.gameObject, "TrainButton"));
+                if (!PlayRoutineTraining()) return false;
+                if (!OpenHome()) return false;
+                handler = Object.FindObjectOfType<TailoredRoutineUIHandler>();
+                panel = ((GameObject)Get(handler, "_evaluationPanel")).GetComponentInChildren<RoutineUIPanel>();
+                Console.WriteLine($"[host] routine status {TailoredRoutineManager.CurrentStatus}: {TailoredRoutineManager.EvaluationRoutine.CompletedTasksCount()} of " +
+                                  $"{TailoredRoutineManager.EvaluationRoutine.TotalTasksCount()} done, next training: {((TMP_Text)Get(Get(panel, "_nextTrainingPanel"), "_nextTrainingTitle")).text}");
             }
             // Restarting the configuration is for subscribers: an unpaid player's click opens the paywall, and the try ends there.
             Flow.Click(Flow.Child(handler.gameObject, "ConfigurationButton"));
@@ -310,23 +334,39 @@ namespace DradeRaHost
             return true;
         }
 
+        /// <summary>Plays the routine's training that is loading (the evaluation's first, SKILLSHOOTER) to its results and
+        /// leaves them for the main menu.</summary>
+        static bool PlayRoutineTraining()
+        {
+            if (!Player.Until(() => Flow.Active("LoadingTrainingScene"), 10f)) return Flow.Fail("the routine's training did not start");
+            if (!Player.Until(() => Object.FindObjectOfType<TrainingSceneLoader>() is TrainingSceneLoader l && (bool)Get(l, "_readyToChange"), 60f))
+                return Flow.Fail("the training scene did not load");
+            TrainingKey key = TrainingConfig.GetCurrentTrainingData().trainingTitle.trainingKey;
+            Console.WriteLine($"[host] routine training {key} ({TrainingConfig.GetCurrentTrainingData().trainingSource})");
+            Flow.Press(KeyCode.Space);
+            if (!Player.Until(() => { Flow.ShootNearestEnemy(); Player.Frame(); return Object.FindObjectOfType<ResultsCanvas>() != null; }, 600f))
+                return Flow.Fail("the routine's training did not end");
+            ResultsCanvas results = Object.FindObjectOfType<ResultsCanvas>();
+            Player.Wait(2f);
+            Console.WriteLine($"[host] results screen: {results.trainingResultsDisplayer.trainingTitleText.text}, score {((TMP_Text)Get(results.trainingResultsDisplayer.resultsScoreDisplayer, "_scoreValueText")).text}");
+            Player.Until(() => results.exitButton.GetComponent<CanvasGroup>() is not CanvasGroup g || g.interactable, 20f);
+            Flow.Click(results.exitButton.gameObject);
+            return Player.Until(() => Flow.Active("MainScene") && MainManager.instance != null, 30f) || Flow.Fail("MainScene did not open");
+        }
+
         static string ShownPanel(TailoredRoutineUIHandler handler) =>
             new[] { "_configPanel", "_evaluationPanel", "_weeklyRoutinePanel" }.FirstOrDefault(f => ((GameObject)Get(handler, f)).activeSelf) ?? "none";
 
         static bool VisitNotification()
         {
-            // The notification's place is the home screen; it shows once its trainings are played.
+            // The notification's place is the home screen (OpenHome shows it); it is shown once, and kept in the history.
             if (!OpenHome()) return false;
-            Player.Wait(0.5f);
-            PopupParent shown = PopupsManager.instance.currentPopup;
-            Console.WriteLine($"[host] trainings played: {TrainingTracker.TotalUserTrainings}, popup shown: {(shown != null ? shown.name : "none")}");
             foreach (NotificationData n in ResourcesFactory.Get<NotificationsSO>("Notifications").GetNotificationsData())
             {
                 var progress = PlayerDB.userData.NotificationHistory.GetNotificationProgress(n.notificationID);
-                Console.WriteLine($"[host] notification {n.notificationID} (after {n.numberOfTrainingsToTrigger} trainings, at {n.notificationPath}): shown {progress?.timesSpawned ?? 0} times");
+                Console.WriteLine($"[host] notification {n.notificationID}: shown {progress?.timesSpawned ?? 0} times (at {progress?.pathSpawned})");
+                if ((progress?.timesSpawned ?? 0) == 0) return Flow.Fail("the notification was not shown");
             }
-            if (shown == null) return Flow.Fail("no notification popup");
-            Flow.Click(Flow.Child(shown.gameObject, "CloseButton"));
             return true;
         }
 
@@ -340,11 +380,9 @@ namespace DradeRaHost
             ClickThroughTutorial();
             var saved = Firebase.Firestore.FirebaseFirestore.DefaultInstance.Collection("v3_Tutorials").Document(PlayerDB.PLAYER_KEY).GetSnapshotAsync();
             Player.Until(() => saved.IsCompleted, 5f);
-            Console.WriteLine($"[host] v3_Tutorials/{PlayerDB.PLAYER_KEY}: " + (saved.Result.Exists ? string.Join(", ", saved.Result.ToDictionary().Select(p => $"{p.Key}={Plain(p.Value)}")) : "none"));
+            Console.WriteLine($"[host] v3_Tutorials/{PlayerDB.PLAYER_KEY}: " + (saved.Result.Exists ? string.Join(", ", saved.Result.ToDictionary().Where(p => Enum.IsDefined(typeof(TutorialType), p.Key)).Select(p => $"{p.Key}={p.Value}")) : "none"));
             return true;
         }
-
-        static string Plain(object value) => value is System.Collections.IEnumerable list && !(value is string) ? "[" + string.Join(",", list.Cast<object>()) + "]" : value?.ToString();
 
         static bool VisitBanners()
         {

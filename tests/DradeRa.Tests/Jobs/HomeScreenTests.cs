@@ -1,0 +1,75 @@
+// The home screen's jobs as the host example reaches them from its start (002_DradeRa/Host/Home.cs): G9 daily missions,
+// G10 the tailored routine as far as an unpaid player goes, G15 the notification after a training, G22 the intro tutorial
+// (once per account), G23 a house banner's impressions stored. The host runs as its own process on a data folder of its
+// own; a second run on the same folder must not show the intro tutorial again.
+using System.Diagnostics;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace DradeRa.Tests.Jobs
+{
+    public class HomeScreenTests
+    {
+        static readonly Lazy<(string first, string second)> Runs = new Lazy<(string, string)>(() =>
+        {
+            string data = Path.Combine(Path.GetTempPath(), "dradera-home-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                return (Host(data, "--visit", "missions,routine,notification,tutorial,banners"), Host(data));
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        });
+
+        static string Host(string data, params string[] more)
+        {
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", data }.Concat(more))
+                start.ArgumentList.Add(arg);
+            using Process host = Process.Start(start);
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            Assert.True(host.ExitCode == 0, output);
+            return output;
+        }
+
+        [Fact]
+        public void G09_a_mission_advanced_by_the_training_is_claimed_for_its_xp()
+        {
+            Assert.Contains("[host] mission CHALLENGES.TRAINING.TRAININGCOMPLETED 20%", Runs.Value.first);
+            Match claimed = Regex.Match(Runs.Value.first, @"claimed CHALLENGES.TRAINING.WARMUP.MIN 100% \+(\d+)xp \[claimed\]: xp (\d+) -> (\d+)");
+            Assert.True(claimed.Success, "no mission claimed");
+            Assert.Equal(int.Parse(claimed.Groups[2].Value) + int.Parse(claimed.Groups[1].Value), int.Parse(claimed.Groups[3].Value));
+        }
+
+        [Fact]
+        public void G10_the_configured_routine_shows_its_evaluation_and_restarting_it_is_paywalled()
+        {
+            Assert.Contains("routine status EvaluationPending, panel shown: _evaluationPanel", Runs.Value.first);
+            Assert.Contains("[host] next training: SKILLSHOOTER", Runs.Value.first);
+            Assert.Contains("routine configuration button (subscription valid: False): popup shown: GetPremiumPopUp", Runs.Value.first);
+        }
+
+        [Fact]
+        public void G15_the_notification_opens_after_its_training()
+        {
+            Assert.Contains("trainings played: 1, popup shown: TrainingTipPopUp", Runs.Value.first);
+        }
+
+        [Fact]
+        public void G22_the_intro_tutorial_is_shown_once_per_account()
+        {
+            Assert.Contains("[host] intro tutorial done: True", Runs.Value.first);
+            Assert.Matches(@"v3_Tutorials/\w+: Intro=True", Runs.Value.first);
+            Assert.DoesNotContain("TUTORIAL.INTRO_HEADER_1", Runs.Value.second);
+        }
+
+        [Fact]
+        public void G23_a_banners_impression_is_stored()
+        {
+            Assert.Matches(@"AdTracking/home_banner: totalImpressions=1, totalDuration=\d", Runs.Value.first);
+        }
+    }
+}
