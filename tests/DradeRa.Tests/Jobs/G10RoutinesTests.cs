@@ -1,4 +1,5 @@
-// The routines' data files as the statistics test reads them (the routine itself is driven through the host: HomeScreenTests).
+// G10 routines: the configuration, the evaluation and its first training run from the host's home screen (HomeScreenTests);
+// here, the weekly routine that a finished evaluation gives is made from the shipped structure and reinforcement-day files.
 using UnityEngine;
 using Xunit;
 using static DradeRa.Tests.Jobs.G08to15Game;
@@ -19,6 +20,24 @@ namespace DradeRa.Tests.Jobs
             FactoryAsset("TasksForSkillEvaluation", tasks);
             FactoryAsset("RankToLevelSO", GameData<RankToLevelConverterSO>("RankToLevelSO"));
             typeof(SkillsByRole).GetField("_skillsByRoleData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        [Fact]
+        public void WeeklyRoutineIsMadeFromTheShippedDataFiles()
+        {
+            StartSignedIn();
+            RoutineAssets();
+            FactoryAsset("RoutineStructureMedium", GameData<DailyRoutineStructure>("RoutineStructureMedium"));
+            FactoryAsset("CommitmentToReinforcementDays", GameData<CommitmentToReinforcementDaysSO>("CommitmentToReinforcementDays"));
+
+            // Mid's evaluated skill (Aim) gets a day, the Medium commitment its reinforcement days (1 to 3, no spread
+            // between skills: 1), and the free-play day closes the week.
+            var config = new WeeklyRoutineUserConfig(ERoutineCommitment.Medium, Role.Mid, LeagueRank.Gold, true);
+            WeeklyRoutine weekly = WeeklyRoutineGenerator.GenerateWeeklyRoutine(config);
+
+            Assert.NotNull(weekly);
+            Assert.Equal(3, weekly.GetRoutines().Count);
+            Assert.All(weekly.GetRoutines(), day => Assert.NotEmpty(day.GetRoutineList()));
         }
     }
 }

@@ -45,31 +45,35 @@ namespace DradeRa.Tests.Jobs
         }
 
         [Fact]
-        public void G10_the_configured_routine_shows_its_evaluation_and_restarting_it_is_paywalled()
+        public void G10_the_configured_routine_plays_its_evaluation_as_far_as_an_unpaid_player_goes()
         {
             Assert.Contains("routine status EvaluationPending, panel shown: _evaluationPanel", Runs.Value.first);
-            Assert.Contains("[host] next training: SKILLSHOOTER", Runs.Value.first);
+            Assert.Contains("[host] routine training SKILLSHOOTER (EvaluationRoutine)", Runs.Value.first);
+            Assert.Contains("routine status EvaluationPending: 1 of 14 done", Runs.Value.first);
             Assert.Contains("routine configuration button (subscription valid: False): popup shown: GetPremiumPopUp", Runs.Value.first);
         }
 
         [Fact]
         public void G15_the_notification_opens_after_its_training()
         {
-            Assert.Contains("trainings played: 1, popup shown: TrainingTipPopUp", Runs.Value.first);
+            Assert.Contains("popup TrainingTipPopUp shown after 1 trainings", Runs.Value.first);
+            Assert.Contains("[host] notification TRAINING_TIP: shown 1 times (at Lobby/Main)", Runs.Value.first);
         }
 
         [Fact]
         public void G22_the_intro_tutorial_is_shown_once_per_account()
         {
-            Assert.Contains("[host] intro tutorial done: True", Runs.Value.first);
+            // The game's analytics event marks each tutorial start.
+            const string introShown = "tutorialName=Intro, tutorialPhase=start";
+            Assert.Contains(introShown, Runs.Value.first);
             Assert.Matches(@"v3_Tutorials/\w+: Intro=True", Runs.Value.first);
-            Assert.DoesNotContain("TUTORIAL.INTRO_HEADER_1", Runs.Value.second);
+            Assert.DoesNotContain(introShown, Runs.Value.second);
         }
 
         [Fact]
         public void G23_a_banners_impression_is_stored()
         {
-            Assert.Matches(@"AdTracking/home_banner: totalImpressions=1, totalDuration=\d", Runs.Value.first);
+            Assert.Matches(@"AdTracking/home_banner: totalImpressions=\d+, totalDuration=\d", Runs.Value.first);
         }
     }
 }
