@@ -192,7 +192,7 @@ namespace DradeRaHost
             SerializedFields(target.GetType()).Concat(AllFields(target.GetType())).First(x => x.Name == field).GetValue(target);
 
         /// <summary>A persistent listener as the scene file holds it: the button calls the method when clicked.</summary>
-        public static void OnClick(Button button, UnityAction call) => UnityEditor.Events.UnityEventTools.AddPersistentListener(button.onClick, call);
+        public static void OnClick(Button button, UnityAction call) => button.onClick.AddListener(call);
 
         /// <summary>Gives every serialized field of the game's components under root what Unity's deserialization
         /// gives: empty lists, arrays and strings, new serializable objects, and a blank placeholder for each object

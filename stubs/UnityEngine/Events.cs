@@ -19,27 +19,11 @@ namespace UnityEngine.Events
         internal readonly List<Delegate> m_Runtime = new List<Delegate>();
         internal readonly List<Delegate> m_Persistent = new List<Delegate>();
 
-        // A persistent listener on an object of the instantiated hierarchy (or a closure holding such objects) calls
-        // the copy's object, as Unity's serialized listener targets are remapped.
-        internal UnityEventBase CloneForInstantiate(Dictionary<Object, Object> map)
+        internal UnityEventBase CloneForInstantiate()
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
-            copy.m_Persistent.AddRange(m_Persistent.Select(d => Remap(d, map)));
+            copy.m_Persistent.AddRange(m_Persistent);
             return copy;
-        }
-
-        static Delegate Remap(Delegate d, Dictionary<Object, Object> map)
-        {
-            object target = d.Target;
-            if (target is Object o) return map.TryGetValue(o, out Object mapped) ? Delegate.CreateDelegate(d.GetType(), mapped, d.Method) : d;
-            if (target == null || !target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))) return d;
-            object closure = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(target.GetType());
-            foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                object v = f.GetValue(target);
-                f.SetValue(closure, v is Object ov && map.TryGetValue(ov, out Object mv) ? mv : v);
-            }
-            return Delegate.CreateDelegate(d.GetType(), closure, d.Method);
         }
 
         protected void AddDelegate(Delegate d) { if (d != null) m_Runtime.Add(d); }
@@ -126,17 +110,5 @@ namespace UnityEngine.Events
                 catch (Exception e) { Debug.LogException(e); }
             }
         }
-    }
-}
-
-namespace UnityEditor.Events
-{
-    using UnityEngine.Events;
-
-    /// <summary>The editor's way to add a listener as the inspector does (kept on Instantiate).</summary>
-    public static class UnityEventTools
-    {
-        public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) => unityEvent.m_Persistent.Add(call);
-        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) => unityEvent.m_Persistent.Add(call);
     }
 }
