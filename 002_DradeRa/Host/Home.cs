@@ -6,7 +6,6 @@ using System;
 using System.Linq;
 using Ads;
 using TMPro;
-using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 using static DradeRaHost.HostAssets;
@@ -110,19 +109,18 @@ namespace DradeRaHost
             var panel = Node<WeeklyRoutineConfigPanelUI>("ConfigPanel", parent);
             var commitment = Picker<CommitmentPickerUI>("CommitmentPicker", panel.transform);
             foreach (ERoutineCommitment c in new[] { ERoutineCommitment.Low, ERoutineCommitment.Medium, ERoutineCommitment.High })
-                PickerToggle(commitment, c.ToString(), typeof(ERoutineCommitmentClass), o => ((ERoutineCommitmentClass)o).routineCommitment = c, (p, t) => p.OnToggledCommitment(t));
+                PickerToggle(commitment, c.ToString(), typeof(ERoutineCommitmentClass), o => ((ERoutineCommitmentClass)o).routineCommitment = c, nameof(CommitmentPickerUI.OnToggledCommitment));
             var role = Picker<RolePickerUI>("RolePicker", panel.transform);
             foreach (Role r in Enum.GetValues(typeof(Role)).Cast<Role>().Where(r => r != Role._MAX))
-                PickerToggle(role, r.ToString(), typeof(RoleEnumClass), o => ((RoleEnumClass)o).role = r, (p, t) => p.OnToggledRole(t));
+                PickerToggle(role, r.ToString(), typeof(RoleEnumClass), o => ((RoleEnumClass)o).role = r, nameof(RolePickerUI.OnToggledRole));
             // The rank picker stands in a row of its own (the panel hides the row once the rank is known).
             var rank = Picker<RankPickerUI>("RankPicker", Node("RankRow", panel.transform).transform);
             foreach (LeagueRank k in Enum.GetValues(typeof(LeagueRank)).Cast<LeagueRank>().Where(k => k != LeagueRank.Unranked))
-                PickerToggle(rank, k.ToString(), typeof(LeagueRankEnumClass), o => ((LeagueRankEnumClass)o).leagueRank = k, (p, t) => p.OnToggledRank(t));
+                PickerToggle(rank, k.ToString(), typeof(LeagueRankEnumClass), o => ((LeagueRankEnumClass)o).leagueRank = k, nameof(RankPickerUI.OnToggledRank));
             Set(panel, "_commitmentPickerUI", commitment);
             Set(panel, "_rolePickerUI", role);
             Set(panel, "_rankPickerUI", rank);
             var survivals = Node("IncludeSurvivals", panel.transform, typeof(Slider), typeof(SliderToggle)).GetComponent<SliderToggle>();
-            UnityEventTools.AddPersistentListener(survivals.OnToggleStateChanged = new UnityEngine.Events.UnityEvent<bool>(), panel.OnSurvivalToggled);
             Set(panel, "_includeSurvivalsToggle", survivals);
             OnClick(Node<Button>("SaveButton", panel.transform, typeof(Image)), panel.OnSaveRoutineConfig);
             return panel.gameObject;
@@ -135,13 +133,14 @@ namespace DradeRaHost
             return picker;
         }
 
-        static void PickerToggle<T>(T picker, string name, Type value, Action<Component> setValue, Action<T, Toggle> onToggled) where T : BasePickerUI
+        static void PickerToggle(BasePickerUI picker, string name, Type value, Action<Component> setValue, string onToggled)
         {
             GameObject node = Node(name, picker.transform, typeof(Image), typeof(Toggle), value);
             var toggle = node.GetComponent<Toggle>();
             toggle.group = picker.GetComponent<ToggleGroup>();
             setValue(node.GetComponent(value));
-            UnityEventTools.AddPersistentListener(toggle.onValueChanged, _ => onToggled(picker, toggle));
+            // Each toggle calls its picker with itself, on and off.
+            Persist(toggle, picker, onToggled, toggle);
         }
 
         static RoutineUIPanel RoutinePanel(Transform parent)
@@ -169,7 +168,7 @@ namespace DradeRaHost
             var row = Node<RoutineListItemUI>("RoutineListItem", null, typeof(Toggle), typeof(CanvasGroup), typeof(Image));
             Set(row, "_title", Node<TextMeshProUGUI>("Title", row.transform));
             Set(row, "_trainingModeText", Node<TextMeshProUGUI>("Mode", row.transform));
-            UnityEventTools.AddPersistentListener(row.GetComponent<Toggle>().onValueChanged, row.OnToggleRoutineListItem);
+            Persist(row.GetComponent<Toggle>(), row, nameof(RoutineListItemUI.OnToggleRoutineListItem));
             return row.gameObject;
         }
 
