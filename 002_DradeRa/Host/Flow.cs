@@ -111,6 +111,7 @@ namespace DradeRaHost
             {
                 if (!Visits.TryGetValue(section, out Func<bool> visit)) return Fail("no section " + section);
                 Step("Visit: " + section);
+                DismissPopups(); // a tutorial the last section opened (a body shown the first time)
                 if (!visit()) return false;
             }
             return true;
