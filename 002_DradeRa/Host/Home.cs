@@ -403,6 +403,10 @@ namespace DradeRaHost
             }, AdTracking.SecondsBetweenPushToFirestore + 5f);
             if (stored == null || !stored.Exists) return Flow.Fail("no impressions stored");
             Console.WriteLine($"[host] AdTracking/{banner.Id}: " + string.Join(", ", stored.ToDictionary().Select(p => $"{p.Key}={p.Value}")));
+            var impressions = ad.Collection("Impressions").GetSnapshotAsync();
+            Player.Until(() => impressions.IsCompleted, 1f);
+            foreach (var impression in impressions.Result.Documents)
+                Console.WriteLine("[host] impression: " + string.Join(", ", impression.ToDictionary().Select(p => $"{p.Key}={p.Value}")));
             return true;
         }
     }

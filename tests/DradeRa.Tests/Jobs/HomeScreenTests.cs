@@ -74,6 +74,7 @@ namespace DradeRa.Tests.Jobs
         public void G23_a_banners_impression_is_stored()
         {
             Assert.Matches(@"AdTracking/home_banner: totalImpressions=\d+, totalDuration=\d", Runs.Value.first);
+            Assert.Matches(@"impression: .*userId=\w+, isPremium=False", Runs.Value.first);
         }
     }
 }
