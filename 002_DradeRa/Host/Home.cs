@@ -229,6 +229,10 @@ namespace DradeRaHost
                 typeof(Tutorial).GetMethod("OnEnable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(tutorial, null);
                 return tutorial;
             }).ToArray();
+            // Each body toggle's alert icon, shown while its tutorial hasn't been seen.
+            foreach (MenuItemToggle toggle in canvas.GetComponentInChildren<LobbyHeaderController>().bodyToggles)
+                Node<AlertIcon>("AlertIcon", toggle.transform, typeof(Image));
+
             Node<AdTrackingSaver>("AdTrackingSaver", canvas.transform);
         }
 
@@ -372,7 +376,8 @@ namespace DradeRaHost
         static bool VisitTutorial()
         {
             if (!OpenHome()) return false;
-            Console.WriteLine($"[host] intro tutorial done: {TutorialManager.IsTutorialDone(TutorialType.Intro)}");
+            Console.WriteLine($"[host] intro tutorial done: {TutorialManager.IsTutorialDone(TutorialType.Intro)}; header alert icons (tutorial not seen): " +
+                              string.Join(", ", Header.GetComponent<LobbyHeaderController>().bodyToggles.Select(t => $"{t.name} {(Flow.Child(t.gameObject, "AlertIcon").activeSelf ? "on" : "off")}")));
             GameObject button = Flow.Child(MainManager.instance.gameObject, "TutorialButton");
             Flow.Click(button);
             if (!TutorialManager.IsInTutorial()) return Flow.Fail("the tutorial button opened no tutorial");
