@@ -248,6 +248,8 @@ namespace DradeRaHost
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
                 if (f.GetValue(target) is object current && !(current is Object o && !o)) continue;
+                // A reference hidden from the inspector is never set in a scene file: it stays empty until the code sets it.
+                if (typeof(Object).IsAssignableFrom(f.FieldType) && f.IsDefined(typeof(HideInInspector))) continue;
                 try
                 {
                     object value = Blank(f.FieldType, owner, f.Name, depth);

@@ -124,6 +124,7 @@ namespace DradeRaHost
             main.spriteLibrary = ScriptableObject.CreateInstance<SpriteLibrarySO>();
             main.spriteLibrary.avatarSprites = ScriptableObject.CreateInstance<SpriteListSO>();
             Set(main.spriteLibrary.avatarSprites, "spriteList", new[] { BlankSprite() });
+            Home.AddToMainScene(canvas);
             return new[] { canvas };
         }
 
@@ -328,6 +329,7 @@ namespace DradeRaHost
             // AiMicrogame.cs, Brain.cs.
             Frame.DefinePrefabs();
             Rankings.DefinePrefabs();
+            Home.DefinePrefabs();
         }
 
         static GameObject TrainingBody()

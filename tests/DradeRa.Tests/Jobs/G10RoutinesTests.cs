@@ -1,5 +1,5 @@
-// G10 routines: the tailored routine starts at its configuration; once the player's role, rank and commitment are set,
-// the evaluation routine of the role's skills is made, saved, and found again at the next sign-in.
+// G10 routines: the configuration, the evaluation and its first training run from the host's home screen (HomeScreenTests);
+// here, the weekly routine that a finished evaluation gives is made from the shipped structure and reinforcement-day files.
 using UnityEngine;
 using Xunit;
 using static DradeRa.Tests.Jobs.G08to15Game;
@@ -23,25 +23,21 @@ namespace DradeRa.Tests.Jobs
         }
 
         [Fact]
-        public void ConfiguredPlayerGetsAnEvaluationRoutineKeptAcrossSignIns()
+        public void WeeklyRoutineIsMadeFromTheShippedDataFiles()
         {
             StartSignedIn();
             RoutineAssets();
-            Wait(TailoredRoutineManager.Initialize());
-            Assert.Equal(TailoredRoutineManager.Status.ConfigurationPending, TailoredRoutineManager.CurrentStatus);
+            FactoryAsset("RoutineStructureMedium", GameData<DailyRoutineStructure>("RoutineStructureMedium"));
+            FactoryAsset("CommitmentToReinforcementDays", GameData<CommitmentToReinforcementDaysSO>("CommitmentToReinforcementDays"));
 
-            PlayerDB.userData.weeklyRoutineUserConfig = new WeeklyRoutineUserConfig(ERoutineCommitment.Medium, Role.Mid, LeagueRank.Gold, true);
-            Assert.True(Wait(PlayerDB.SaveUserData()));
-            TailoredRoutineManager.SetWeeklyRoutineConfiguration(PlayerDB.userData.weeklyRoutineUserConfig);
-            FrameLoop.Tick(0.02f);
-            Assert.Equal("EvaluationPending", Doc("v3_WeeklyRoutines/" + PlayerDB.PLAYER_KEY)["status"]);
+            // Mid's evaluated skill (Aim) gets a day, the Medium commitment its reinforcement days (1 to 3, no spread
+            // between skills: 1), and the free-play day closes the week.
+            var config = new WeeklyRoutineUserConfig(ERoutineCommitment.Medium, Role.Mid, LeagueRank.Gold, true);
+            WeeklyRoutine weekly = WeeklyRoutineGenerator.GenerateWeeklyRoutine(config);
 
-            Wait(PlayerDB.LoadUserData());
-            Wait(TailoredRoutineManager.Initialize());
-            Assert.Equal(TailoredRoutineManager.Status.EvaluationPending, TailoredRoutineManager.CurrentStatus);
-            var items = TailoredRoutineManager.EvaluationRoutine.GetRoutineList();
-            Assert.Equal(new[] { TrainingKey.WU0, TrainingKey.WU0_SURVIVAL }, items.Select(i => i.GetTrainingKey));
-            Assert.False(TailoredRoutineManager.EvaluationRoutine.IsRoutineCompleted());
+            Assert.NotNull(weekly);
+            Assert.Equal(3, weekly.GetRoutines().Count);
+            Assert.All(weekly.GetRoutines(), day => Assert.NotEmpty(day.GetRoutineList()));
         }
     }
 }
