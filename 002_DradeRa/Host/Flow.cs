@@ -164,7 +164,7 @@ namespace DradeRaHost
         // ---------- the trainings' scripted players ----------
 
         /// <summary>One frame of input for the training being played.</summary>
-        static void Play(TrainingKey key)
+        internal static void Play(TrainingKey key)
         {
             switch (EasingUtil.GetBaseTrainingKey(key))
             {

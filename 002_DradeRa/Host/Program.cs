@@ -30,6 +30,7 @@ namespace DradeRaHost
             SynchronizationContext.SetSynchronizationContext(Player.Context);
 
             SetUpOperatorDocuments(Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json"));
+            Tools.Operator(Option(args, "--grant-permission"), Option(args, "--content-creator"));
             Scenes.DefinePrefabs();
             AiMicrogame.DefinePrefabs();
             Microgames3.DefinePrefabs();

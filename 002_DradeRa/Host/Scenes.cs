@@ -131,6 +131,7 @@ namespace DradeRaHost
             main.spriteLibrary = ScriptableObject.CreateInstance<SpriteLibrarySO>();
             main.spriteLibrary.avatarSprites = ScriptableObject.CreateInstance<SpriteListSO>();
             Set(main.spriteLibrary.avatarSprites, "spriteList", new[] { BlankSprite() });
+            Tools.AddToMainScene(main);
             return new[] { canvas };
         }
 
@@ -168,7 +169,7 @@ namespace DradeRaHost
             GameObject[] moba = name == "MicrogameScene" ? Microgame.SceneObjects(hud) : new GameObject[0];
             // Made last, so the scene's objects exist when it spawns the training's manager.
             var load = Node<LoadManager>("LoadManager", null);
-            return new[] { hud }.Concat(moba).Append(load.gameObject).ToArray();
+            return new[] { hud }.Concat(moba).Append(load.gameObject).Concat(Tools.TrainingSceneObjects()).ToArray();
         }
 
         // ---------------- prefabs ----------------
@@ -282,6 +283,7 @@ namespace DradeRaHost
                 results.trainingResultsDisplayer.resultStatisticsDisplayer.statisticsElementTemplate = Prefab("StatisticRow");
                 // TODO: the level progression track (ResultsProgressionTrack with its LevelSelectorTrack and slot views): its
                 // presentation shows the footer buttons when it ends; a blank placeholder track throws and keeps them locked.
+                Tools.AddToResults(results);
                 return results.gameObject;
             });
 
@@ -331,6 +333,7 @@ namespace DradeRaHost
             });
             // The other managers' prefabs: Warmups.cs, Reaction.cs, Microgame.cs, Microgames2.cs, Microgames3.cs,
             // AiMicrogame.cs, Brain.cs.
+            Tools.DefinePrefabs();
         }
 
         static GameObject TrainingBody()
