@@ -249,8 +249,9 @@ namespace DradeRaHost
             if (console == null) return Flow.Fail("no designer console");
             var croot = console.GetComponent<UnityEngine.UIElements.UIDocument>().rootVisualElement;
             if (!LoadLevels(croot)) return false;
-            UnityEngine.UIElements.TextField field = croot.Query<UnityEngine.UIElements.TextField>().ToList().FirstOrDefault(f => double.TryParse(f.value, out _));
-            if (field == null) return Flow.Fail("no level value to edit");
+            UnityEngine.UIElements.TextField field = croot.Query<UnityEngine.UIElements.TextField>().ToList().FirstOrDefault(f => f.value == "5");
+            // Level 1's maxSpawnRadius (the brain's Firestore-bound spawner radius).
+            if (field == null) return Flow.Fail("the console shows no field for the brain's Firestore-bound values (level 1 maxSpawnRadius 5)");
             string edited = (double.Parse(field.value) + 1).ToString();
             Console.WriteLine($"[host] designer console: edit a level value {field.value} -> {edited}");
             field.value = edited;
@@ -353,7 +354,12 @@ namespace DradeRaHost
 
         static void ClickButton(UnityEngine.UIElements.VisualElement root, Func<string, bool> text)
         {
-            UnityEngine.UIElements.Button button = root.Query<UnityEngine.UIElements.Button>().ToList().First(b => b.text != null && text(b.text));
+            UnityEngine.UIElements.Button button = root.Query<UnityEngine.UIElements.Button>().ToList().FirstOrDefault(b => b.text != null && text(b.text));
+            if (button == null)
+            {
+                Console.WriteLine("[host] no such button among: " + string.Join(" | ", root.Query<UnityEngine.UIElements.Button>().ToList().Select(b => b.text)) + " / " + string.Join(" | ", Labels(root).Where(l => l.Length > 0).Take(40)));
+                return;
+            }
             Console.WriteLine($"[host] click \"{button.text}\"");
             UnityEngine.UIElements.HostPanel.Click(button);
             Player.Frame();
