@@ -76,7 +76,7 @@ namespace DradeRaHost
                 var card = Node<TitleTipItemToggle>("TitleTipItemToggle", null, typeof(Toggle), typeof(Image));
                 card.labelText = Node<TextMeshProUGUI>("Label", card.transform);
                 card.thumbnail = Node<RawImage>("Thumbnail", card.transform);
-                card.GetComponent<Toggle>().onValueChanged.AddListener(_ => card.ShowVideo());
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(card.GetComponent<Toggle>().onValueChanged, card.ShowVideo);
                 return card.gameObject;
             });
             DefinePrefab("VideoFilterToggle", () => FilterToggle("VideoFilterToggle", null).gameObject);
@@ -114,9 +114,9 @@ namespace DradeRaHost
             Set(body, "filterPanel", filters);
             body.filterTogglePrefab = Prefab("VideoFilterToggle");
             body.filterSeparatorPrefab = Prefab("VideoFilterSeparator");
-            // The first filter shows every section.
-            VideoFilterToggle all = FilterToggle("AllFilter", filters);
-            all.GetComponent<Toggle>().onValueChanged.AddListener(_ => body.FilterVideo(all));
+            // The first filter shows every section (its call takes the filter as argument, which the stand-in's persistent
+            // calls don't hold: it is left unwired).
+            FilterToggle("AllFilter", filters);
 
             // The chosen tip: its title, description and video.
             Transform panel = Node("VideoPanel", body.transform).transform;
@@ -124,7 +124,7 @@ namespace DradeRaHost
             body.tipInfoContent = Node("TipInfo", panel);
             body.tipTitleText = Node<TextMeshProUGUI>("Title", body.tipInfoContent.transform);
             body.tipDescriptionText = Node<TextMeshProUGUI>("Description", body.tipInfoContent.transform);
-            OnClick(Node<Button>("BackButton", panel, typeof(Image)), body.HideTip);
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(Node<Button>("BackButton", panel, typeof(Image)).onClick, body.HideTip);
             var player = Node<VideoguideYoutubePlayer>("YoutubePlayer", panel, typeof(VideoPlayer), typeof(VideoController), typeof(InvidiousPlayer), typeof(VideoPresenter));
             player.videoController = player.GetComponent<VideoController>();
             player.youtubePlayer = player.GetComponent<InvidiousPlayer>();
@@ -136,7 +136,7 @@ namespace DradeRaHost
             // The play mark over the thumbnail, shown when the tip has a video.
             Node("PlayMark", player.thumbnail.transform, typeof(Image));
             player.playImage = Node<RawImage>("PlayImage", player.transform);
-            OnClick(Node<Button>("PlayButton", player.transform, typeof(Image)), player.Play);
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(Node<Button>("PlayButton", player.transform, typeof(Image)).onClick, player.Play);
             player.fullScreenThumbnail = Node<Image>("FullscreenThumbnail", player.transform);
             body.youtubePlayer = player;
             return body.gameObject;

@@ -19,10 +19,12 @@ namespace UnityEngine.Events
         internal readonly List<Delegate> m_Runtime = new List<Delegate>();
         internal readonly List<Delegate> m_Persistent = new List<Delegate>();
 
-        internal UnityEventBase CloneForInstantiate()
+        // A persistent call on an object of the instantiated hierarchy calls the copy's object, as Unity's does.
+        internal UnityEventBase CloneForInstantiate(Dictionary<Object, Object> map)
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
-            copy.m_Persistent.AddRange(m_Persistent);
+            copy.m_Persistent.AddRange(m_Persistent.Select(d =>
+                d.Target is Object o && map.TryGetValue(o, out Object mapped) ? Delegate.CreateDelegate(d.GetType(), mapped, d.Method) : d));
             return copy;
         }
 
@@ -64,7 +66,8 @@ namespace UnityEngine.Events
         {
             foreach (var d in m_Persistent.Concat(m_Runtime).ToArray())
             {
-                try { ((UnityAction<T0>)d)(arg0); }
+                // A void persistent call (UnityEventTools.AddVoidPersistentListener) takes no argument.
+                try { if (d is UnityAction call) call(); else ((UnityAction<T0>)d)(arg0); }
                 catch (Exception e) { Debug.LogException(e); }
             }
         }
@@ -110,5 +113,20 @@ namespace UnityEngine.Events
                 catch (Exception e) { Debug.LogException(e); }
             }
         }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    using UnityEngine.Events;
+
+    /// <summary>The editor's way to add the persistent (inspector) calls that a scene or prefab file holds.</summary>
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) => unityEvent.m_Persistent.Add(call);
+
+        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) => unityEvent.m_Persistent.Add(call);
+
+        public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) => unityEvent.m_Persistent.Add(call);
     }
 }
