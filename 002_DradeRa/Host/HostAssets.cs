@@ -223,6 +223,9 @@ namespace DradeRaHost
             }
         }
 
+        /// <summary>Optional references ("Type.field") that the scene leaves empty: they get no placeholder.</summary>
+        public static readonly HashSet<string> LeftEmpty = new HashSet<string>();
+
         /// <summary>Unity's defaults for the serialized fields left empty; with an owner, also blank placeholders for
         /// the object references (a data file's own empty references stay empty, as in Unity).</summary>
         static void FillFields(object target, Transform owner, int depth)
@@ -230,6 +233,7 @@ namespace DradeRaHost
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
                 if (f.GetValue(target) is object current && !(current is Object o && !o)) continue;
+                if (LeftEmpty.Contains(target.GetType().Name + "." + f.Name)) continue;
                 try
                 {
                     object value = Blank(f.FieldType, owner, f.Name, depth);

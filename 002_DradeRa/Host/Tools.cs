@@ -89,6 +89,8 @@ namespace DradeRaHost
                 Directory.CreateDirectory(Path.GetDirectoryName(ffmpeg));
                 File.CreateSymbolicLink(ffmpeg, found);
             }
+            // The console's brains for editor testing: the scene leaves them empty, so that it edits the running training's.
+            LeftEmpty.UnionWith(new[] { "TrainingDesignerConsole.brainOverride", "TrainingDesignerConsole.survivalBrainOverride" });
             Flow.Visits["videoguides"] = VisitVideoguides;
             Flow.Visits["record"] = VisitRecord;
             Flow.Visits["designer"] = VisitDesigner;
@@ -230,40 +232,52 @@ namespace DradeRaHost
             return BackToMenu();
         }
 
-        /// <summary>In the brain training, F2 opens the tools hub; its designer console loads the training's level
-        /// documents and uploads an edit of the first level's first field, which a second load reads.</summary>
+        /// <summary>In the brain training, F2 opens the tools hub, whose "Designer console" opens the console; it loads the
+        /// training's level documents, and uploads an edit of level 1's spawn radius, which reloads the training; there
+        /// the console's next load reads the edit.</summary>
         static bool VisitDesigner()
         {
             if (!PlayTraining(TrainingKey.SHOOTVIVAL_V2, toResults: false)) return false;
+            UnityEngine.UIElements.VisualElement root = OpenDesignerConsole();
+            if (root == null || !LoadLevels(root)) return false;
+            // Level 1's maxSpawnRadius (5), which the brain's spawner reads from Firestore.
+            UnityEngine.UIElements.TextField field = root.Query<UnityEngine.UIElements.TextField>().ToList().FirstOrDefault(f => f.value == "5");
+            if (field == null) return Flow.Fail("the console shows no field for level 1's maxSpawnRadius (5)");
+            Console.WriteLine("[host] designer console: level 1 maxSpawnRadius 5 -> 6");
+            field.value = "6";
+            ClickButton(root, t => t == "↑  Upload");
+            ClickButton(root, t => t.StartsWith("↑  Upload ") && t.EndsWith(" fields"));
+            Console.WriteLine("[host] designer console: " + string.Join(" | ", Labels(root).Where(l => l.StartsWith("✓") || l.StartsWith("✕"))));
+            // The upload reloads the training with the values just uploaded.
+            if (!Player.Until(() => Flow.Active("LoadingTrainingScene"), 10f) || !ContinueToTraining(TrainingKey.SHOOTVIVAL_V2)) return false;
+            root = OpenDesignerConsole();
+            if (root == null || !LoadLevels(root)) return false;
+            bool read = root.Query<UnityEngine.UIElements.TextField>().ToList().Any(f => f.value == "6");
+            Console.WriteLine($"[host] designer console: the next load reads level 1's maxSpawnRadius 6: {read}");
+            Flow.Press(KeyCode.Escape);
+            return (read || Flow.Fail("the uploaded value was not read back")) && PlayToResults(TrainingKey.SHOOTVIVAL_V2) && BackToMenu();
+        }
+
+        static UnityEngine.UIElements.VisualElement OpenDesignerConsole()
+        {
             Flow.Press(KeyCode.F2);
             var hub = Object.FindObjectOfType<TrainingToolsHub>(true);
-            if (hub == null || !hub.IsOpen) return Flow.Fail($"F2 did not open the tools hub (permission {PlayerDB.userData.permission})");
+            if (hub == null || !hub.IsOpen) return Fail($"F2 did not open the tools hub (permission {PlayerDB.userData.permission})");
             var root = hub.GetComponent<UnityEngine.UIElements.UIDocument>().rootVisualElement;
-            List<string> labels = Labels(root);
-            Console.WriteLine("[host] tools hub: " + string.Join(" | ", labels.Where(l => l != "")));
+            Console.WriteLine("[host] F2 tools hub: " + string.Join(" | ", Labels(root).Where(l => l != "")));
             UnityEngine.UIElements.Label entry = root.Query<UnityEngine.UIElements.Label>().ToList().FirstOrDefault(l => l.text == "Designer console");
-            if (entry == null) return Flow.Fail("no designer console entry");
+            if (entry == null) return Fail("no designer console entry");
+            Console.WriteLine("[host] click \"Designer console\"");
             UnityEngine.UIElements.HostPanel.Click(entry.parent);
             Player.Frame();
             var console = Object.FindObjectOfType<TrainingDesignerConsole>();
-            if (console == null) return Flow.Fail("no designer console");
-            var croot = console.GetComponent<UnityEngine.UIElements.UIDocument>().rootVisualElement;
-            if (!LoadLevels(croot)) return false;
-            UnityEngine.UIElements.TextField field = croot.Query<UnityEngine.UIElements.TextField>().ToList().FirstOrDefault(f => f.value == "5");
-            // Level 1's maxSpawnRadius (the brain's Firestore-bound spawner radius).
-            if (field == null) return Flow.Fail("the console shows no field for the brain's Firestore-bound values (level 1 maxSpawnRadius 5)");
-            string edited = (double.Parse(field.value) + 1).ToString();
-            Console.WriteLine($"[host] designer console: edit a level value {field.value} -> {edited}");
-            field.value = edited;
-            ClickButton(croot, t => t == "↑  Upload");
-            ClickButton(croot, t => t.StartsWith("↑  Upload ") && t.EndsWith(" fields"));
-            Player.Wait(0.5f);
-            Console.WriteLine("[host] designer console: " + string.Join(" | ", Labels(croot).Where(l => l.StartsWith("✓") || l.StartsWith("✕"))));
-            if (!LoadLevels(croot)) return false;
-            bool read = croot.Query<UnityEngine.UIElements.TextField>().ToList().Any(f => f.value == edited);
-            Console.WriteLine($"[host] designer console: the next load reads the uploaded value {edited}: {read}");
-            console.Close();
-            return read && PlayToResults(TrainingKey.SHOOTVIVAL_V2) && BackToMenu();
+            return console != null && (bool)Get(console, "_isOpen") ? console.GetComponent<UnityEngine.UIElements.UIDocument>().rootVisualElement : Fail("the designer console did not open");
+        }
+
+        static UnityEngine.UIElements.VisualElement Fail(string why)
+        {
+            Flow.Fail(why);
+            return null;
         }
 
         static bool LoadLevels(UnityEngine.UIElements.VisualElement root)
