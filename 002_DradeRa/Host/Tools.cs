@@ -169,7 +169,7 @@ namespace DradeRaHost
             slider.GetComponent<Slider>().maxValue = 1f;
             Set(slider, "clickToToggle", true);
             Set(slider, "OnToggleStateChanged", new UnityEngine.Events.UnityEvent<bool>());
-            slider.OnToggleStateChanged.AddListener(_ => record.ToggleShouldRecord());
+            UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(slider.OnToggleStateChanged, record.ToggleShouldRecord);
             Set(record, "settings", CaptureSettings);
             Set(record, "slider", slider);
         }
@@ -213,7 +213,7 @@ namespace DradeRaHost
         {
             if (!PlayTraining(TrainingKey.AIM_WARM_UP)) return false;
             var record = Object.FindObjectOfType<ShouldRecordSlider>();
-            Flow.Click(Flow.Child(record.gameObject, "Slider"));
+            if (!PlayerPrefsX.GetBool("record", false)) Flow.Click(Flow.Child(record.gameObject, "Slider"));
             Console.WriteLine($"[host] record setting: {PlayerPrefsX.GetBool("record", false)}");
             if (!ResultsButtonsReady()) return false;
             Flow.Click(Object.FindObjectOfType<ResultsCanvas>().retryButton.gameObject);

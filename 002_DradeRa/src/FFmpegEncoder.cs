@@ -408,14 +408,14 @@ public class FFmpegEncoder : IDisposable
                     {
                         _stdin.Write(f.Data);
                         _stdin.Flush();
-                        // A failed write sets the fault flag but the loop keeps going; Done is
-                        // always invoked so the producer is never left waiting.
+                        // A failed write (the candidate's process has ended) drops the frame and the
+                        // loop keeps going, so the next candidate can take over; Done is always
+                        // invoked so the producer is never left waiting.
                         _encodedFrames++;
                     }
                     catch (Exception ex)
                     {
                         Debug.LogError($"[Recorder] Frame write error: {ex.Message}");
-                        _faulted = true;
                     }
                     finally { f.Done?.Invoke(); }
                 }
@@ -436,13 +436,20 @@ public class FFmpegEncoder : IDisposable
     {
         try { _stdin?.Close(); } catch { }
 
-        if (_process != null && !_process.HasExited)
+        // A worker of an earlier candidate may get here after that candidate's process was disposed.
+        if (_process != null && !HasExited(_process))
         {
             try { _process.StandardInput.Close(); } catch { }
 
             if (!_process.WaitForExit(2000))
                 _process.Kill();
         }
+    }
+
+    static bool HasExited(Process process)
+    {
+        try { return process.HasExited; }
+        catch (InvalidOperationException) { return true; }
     }
 
     private readonly object _fallbackLock = new object();  // dedicated guard for shared mutable state
