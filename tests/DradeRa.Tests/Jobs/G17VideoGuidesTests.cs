@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Xunit;
 using Firebase.Firestore;
 using TMPro;
@@ -13,112 +14,33 @@ namespace DradeRa.Tests.Jobs
     [Collection("Game")]
     public class G17VideoGuidesTests
     {
-        static T Ui<T>(string name, Transform parent) where T : Component
+        /// <summary>The host example as its own process with a data folder (and home, where the recording is saved) of its
+        /// own; its output.</summary>
+        internal static string Host(string data, params string[] args)
         {
-            var go = new GameObject(name, typeof(RectTransform));
-            if (parent != null) go.transform.SetParent(parent);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+            start.Environment["HOME"] = data;
+            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", data }.Concat(args))
+                start.ArgumentList.Add(arg);
+            using Process host = Process.Start(start);
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            Assert.True(host.ExitCode == 0, output.Substring(Math.Max(0, output.Length - 3000)));
+            return output;
         }
 
-        static TipData Tip(bool enabled, string video, string title) => new TipData
-        {
-            enabled = enabled, videoURL = video, titles = { ["en"] = title }, descriptions = { ["en"] = title + " explained" }
-        };
-
         [Fact]
-        public void Video_guides_list_the_creators_tips_filter_them_by_section_and_show_the_chosen_one()
+        public void A_training_is_recorded_and_saved_and_a_creators_guide_is_handed_to_the_player()
         {
-            Scene.Fresh();
-            FrameLoop.ResourcesFolder = Scene.GameResources();
-            PlayerPrefs.SetString("languageSufix", "en");
-            new LocalizationManager();
-            PlayerDB.PLAYER_KEY = "g17-" + Guid.NewGuid().ToString("N");
-            string creator = "creator-" + PlayerDB.PLAYER_KEY;
-
-            // The subscription names the content creator whose guides the player sees.
-            FirebaseFirestore.DefaultInstance.Collection("UserSubscriptions").Document(PlayerDB.PLAYER_KEY)
-                .SetAsync(new Dictionary<string, object> { ["contentCreator"] = creator }).Wait();
-            Task loading = SubscriptionHandler.LoadSubscription();
-            Assert.True(Scene.TickUntil(() => loading.IsCompleted));
-            Assert.Equal(creator, SubscriptionHandler.ContentCreator);
-
-            // The creator's store holds a document a section, and the section's tips under it: one tip is switched off.
-            foreach (string section in new[] { "BASIC", "ROLES" })
-                FirebaseFirestore.DefaultInstance.Document(FirestoreCollections.CONTENT_CREATOR_VIDEOGUIDES_PATH + "/" + section)
-                    .SetAsync(new Dictionary<string, object> { ["enabled"] = true }).Wait();
-            Assert.True(PlayerDB.SaveTip("t1", "BASIC", Tip(true, "https://www.youtube.com/watch?v=abc123&t=5", "Last hits")).Result);
-            Assert.True(PlayerDB.SaveTip("t2", "ROLES", Tip(true, "https://youtu.be/def456", "Jungle")).Result);
-            Assert.True(PlayerDB.SaveTip("t3", "ROLES", Tip(false, "https://youtu.be/zzz", "Hidden")).Result);
-
-            VideoGuidesBodyManager body = null;
-            FrameLoop.Build(() =>
-            {
-                var audio = new GameObject("Audio", typeof(AudioSource), typeof(AudioSource), typeof(AudioSource));
-                audio.AddComponent<AudioManager>();
-                var main = FrameLoop.BuildAsset(() => new GameObject("Main", typeof(CanvasGroup)).AddComponent<MainManager>());
-                MainManager.instance = main.With("canvasGroup", main.GetComponent<CanvasGroup>());
-
-                var root = new GameObject("VideoGuides", typeof(RectTransform));
-                root.SetActive(false);
-                body = root.AddComponent<VideoGuidesBodyManager>();
-                body.tipsScroll = Ui<ScrollRect>("Scroll", root.transform);
-                body.tipsToggleGroup = Ui<ToggleGroup>("Tips", root.transform);
-                body.tipInfoContent = new GameObject("Info");
-                body.tipTitleText = Ui<TextMeshProUGUI>("Title", root.transform);
-                body.tipDescriptionText = Ui<TextMeshProUGUI>("Description", root.transform);
-                var filters = Ui<RectTransform>("Filters", root.transform);
-                var all = Ui<VideoFilterToggle>("All", filters);
-                all.gameObject.AddComponent<Toggle>();
-                Ui<TextMeshProUGUI>("Label", all.transform);
-                body.With("videoPanel", Ui<RectTransform>("VideoPanel", root.transform))
-                    .With("videoSearchPanel", Ui<RectTransform>("Search", root.transform)).With("filterPanel", filters);
-
-                var player = Ui<VideoguideYoutubePlayer>("Player", root.transform);
-                player.gameObject.AddComponent<VideoPlayer>();
-                player.videoController = player.gameObject.AddComponent<VideoController>();
-                player.youtubePlayer = player.gameObject.AddComponent<InvidiousPlayer>();
-                player.thumbnail = Ui<RawImage>("Thumbnail", player.transform);
-                Ui<RectTransform>("Play", player.thumbnail.transform);
-                player.playImage = Ui<RawImage>("PlayImage", player.transform);
-                player.fullScreenThumbnail = Ui<Image>("Full", player.transform);
-                body.youtubePlayer = player;
-
-                body.tipPrefab = FrameLoop.BuildAsset(() =>
-                {
-                    var card = Ui<TitleTipItemToggle>("Card", null);
-                    card.labelText = Ui<TextMeshProUGUI>("Label", card.transform);
-                    card.thumbnail = Ui<RawImage>("Thumb", card.transform);
-                    return card.gameObject;
-                });
-                body.filterTogglePrefab = FrameLoop.BuildAsset(() =>
-                {
-                    var toggle = Ui<VideoFilterToggle>("Filter", null);
-                    toggle.gameObject.AddComponent<Toggle>();
-                    Ui<TextMeshProUGUI>("Label", toggle.transform).gameObject.AddComponent<AutoSizeParentUI>();
-                    return toggle.gameObject;
-                });
-                body.filterSeparatorPrefab = FrameLoop.BuildAsset(() => new GameObject("Separator", typeof(RectTransform)));
-            });
-            body.gameObject.SetActive(true);
-
-            var cards = new List<TitleTipItemToggle>();
-            Assert.True(Scene.TickUntil(() => (cards = body.GetComponentsInChildren<TitleTipItemToggle>(true).ToList()).Count == 2
-                                              && body.GetComponentsInChildren<VideoFilterToggle>(true).Length == 3));
-            FrameLoop.Tick(0.1f);
-            Assert.Equal(new[] { "Last hits", "Jungle" }, cards.Select(c => c.labelText.text));
-            Assert.True(((CanvasGroup)MainManager.instance.Get("canvasGroup")).interactable);   // the busy state is cleared
-
-            // The ROLES filter leaves only the ROLES card.
-            var roles = body.GetComponentsInChildren<VideoFilterToggle>(true).Single(f => f.GetVideoSkillType() == "ROLES");
-            roles.GetComponent<Toggle>().isOn = true;
-            Assert.Equal(new[] { false, true }, cards.Select(c => c.gameObject.activeSelf));
-
-            // Choosing the card shows its texts and hands its video id to the player.
-            cards[1].ShowVideo();
-            Assert.Equal("Jungle", body.tipTitleText.text);
-            Assert.Equal("Jungle explained", body.tipDescriptionText.text);
-            Assert.Equal("def456", body.youtubePlayer.youtubePlayer.videoId);
-            Assert.True(((RectTransform)body.Get("videoPanel")).gameObject.activeSelf);
+            string data = Scene.Fresh();
+            Directory.CreateDirectory(Path.Combine(data, "Documents"));
+            // The record switch on the results screen, Retry: the training is captured through ffmpeg and saved.
+            string first = Host(data, "--visit", "record");
+            Assert.Matches(@"recording saved: .*/Documents/JalteLio/Replays/Aim Warm-up_\w+_\d+_\d+\.mp4 \([1-9]\d* bytes\)", first);
+            // The operator links the account to the creator whose guides the operator data holds.
+            string second = Host(data, "--content-creator", "ExampleCreator", "--visit", "videoguides");
+            Assert.Contains("video guides of ExampleCreator: BASIC/Last hits, ROLES/Jungle paths; filters: (all), BASIC, ROLES", second);
+            Assert.Contains("guide chosen: \"Jungle paths\" - A first clear and where to go next.; handed to the player: video jungle02", second);
         }
 
         [Fact]
@@ -185,38 +107,6 @@ namespace DradeRa.Tests.Jobs
             mapping.GetType().GetField("guideId").SetValue(mapping, guideId);
             mapping.GetType().GetField("fileName").SetValue(mapping, fileName);
             return mapping;
-        }
-
-        [Fact]
-        public void A_training_is_captured_to_the_replay_file_through_the_encoder_process()
-        {
-            string dir = Scene.Fresh();
-            // The encoder the game starts: a stand-in for ffmpeg that confirms, then keeps the raw frames it is piped.
-            string ffmpeg = Path.Combine(Application.streamingAssetsPath, "FFmpeg", "ffmpeg.exe");
-            Directory.CreateDirectory(Path.GetDirectoryName(ffmpeg));
-            File.WriteAllText(ffmpeg, "#!/bin/sh\necho 'Stream mapping:' >&2\nfor a; do out=\"$a\"; done\ncat > \"$out\"\n");
-            File.SetUnixFileMode(ffmpeg, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
-
-            var settings = ScriptableObject.CreateInstance<VideoCaptureSettings>();
-            settings.downSampleWidth = 32;
-            settings.downSampleHeight = 18;
-            settings.minimumFrames = 10;
-            settings.enablePerformanceAdaptation = false;
-            VideoCapture capture = null;
-            FrameLoop.Build(() => capture = new GameObject("Capture").AddComponent<VideoCapture>().With("settings", settings));
-            string finished = null;
-            capture.OnCaptureFinished += path => finished = path;
-
-            Assert.True(Scene.TickUntil(() => capture.IsCapturing, 1f / 30f));
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 2500) { FrameLoop.Tick(1f / 30f); Thread.Sleep(10); }
-            capture.StopCapture();
-            Assert.True(Scene.TickUntil(() => finished != null, 1f / 30f));
-
-            Assert.Equal(Path.Combine(Application.persistentDataPath, "Replays", "capture.mp4"), finished);
-            long frame = 32 * 18 * 4;
-            long length = new FileInfo(finished).Length;
-            Assert.True(length >= 10 * frame && length % frame == 0, $"{length} bytes");
         }
     }
 }
