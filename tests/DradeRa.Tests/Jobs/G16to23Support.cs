@@ -33,10 +33,6 @@ namespace DradeRa.Tests.Jobs
             return dir;
         }
 
-        /// <summary>The game's Resources folder (002_DradeRa/Resources), found from this file's place in the repository.</summary>
-        public static string GameResources([System.Runtime.CompilerServices.CallerFilePath] string here = "") =>
-            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../../002_DradeRa/Resources"));
-
         /// <summary>Sets a field the inspector sets in the prefab (private [SerializeField] ones too).</summary>
         public static T With<T>(this T target, string field, object value)
         {
