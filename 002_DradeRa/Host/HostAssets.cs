@@ -241,6 +241,9 @@ namespace DradeRaHost
             }
         }
 
+        /// <summary>Optional references ("Type.field") that the scene leaves empty: they get no placeholder.</summary>
+        public static readonly HashSet<string> LeftEmpty = new HashSet<string>();
+
         /// <summary>Unity's defaults for the serialized fields left empty; with an owner, also blank placeholders for
         /// the object references (a data file's own empty references stay empty, as in Unity).</summary>
         static void FillFields(object target, Transform owner, int depth)
@@ -250,6 +253,7 @@ namespace DradeRaHost
                 if (f.GetValue(target) is object current && !(current is Object o && !o)) continue;
                 // A reference hidden from the inspector is never set in a scene file: it stays empty until the code sets it.
                 if (typeof(Object).IsAssignableFrom(f.FieldType) && f.IsDefined(typeof(HideInInspector))) continue;
+                if (LeftEmpty.Contains(target.GetType().Name + "." + f.Name)) continue;
                 try
                 {
                     object value = Blank(f.FieldType, owner, f.Name, depth);

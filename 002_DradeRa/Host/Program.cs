@@ -33,6 +33,7 @@ namespace DradeRaHost
             // The file the game's file browser (settings: import an input file) answers.
             SFB.StandaloneFileBrowser.Answer = Option(args, "--input-file") is string input ? new[] { Path.GetFullPath(input) } : new string[0];
             SetUpOperatorDocuments(Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json"));
+            Tools.Operator(Option(args, "--grant-permission"), Option(args, "--content-creator"));
             Scenes.DefinePrefabs();
             AiMicrogame.DefinePrefabs();
             Microgames3.DefinePrefabs();

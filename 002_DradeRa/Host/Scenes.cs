@@ -125,6 +125,7 @@ namespace DradeRaHost
             main.spriteLibrary.avatarSprites = ScriptableObject.CreateInstance<SpriteListSO>();
             Set(main.spriteLibrary.avatarSprites, "spriteList", new[] { BlankSprite() });
             Home.AddToMainScene(canvas);
+            Tools.AddToMainScene(main);
             return new[] { canvas };
         }
 
@@ -162,7 +163,7 @@ namespace DradeRaHost
             GameObject[] moba = name == "MicrogameScene" ? Microgame.SceneObjects(hud) : new GameObject[0];
             // Made last, so the scene's objects exist when it spawns the training's manager.
             var load = Node<LoadManager>("LoadManager", null);
-            return new[] { hud }.Concat(moba).Append(load.gameObject).ToArray();
+            return new[] { hud }.Concat(moba).Append(load.gameObject).Concat(Tools.TrainingSceneObjects()).ToArray();
         }
 
         // ---------------- prefabs ----------------
@@ -278,6 +279,7 @@ namespace DradeRaHost
                 // TODO: the level progression track (ResultsProgressionTrack with its LevelSelectorTrack and slot views): its
                 // presentation shows the footer buttons when it ends; a blank placeholder track throws and keeps them locked.
                 Rankings.AddToResults(results.trainingResultsDisplayer);
+                Tools.AddToResults(results);
                 return results.gameObject;
             });
 
@@ -330,6 +332,7 @@ namespace DradeRaHost
             Frame.DefinePrefabs();
             Rankings.DefinePrefabs();
             Home.DefinePrefabs();
+            Tools.DefinePrefabs();
         }
 
         static GameObject TrainingBody()
