@@ -131,6 +131,7 @@ namespace DradeRaHost
             main.spriteLibrary = ScriptableObject.CreateInstance<SpriteLibrarySO>();
             main.spriteLibrary.avatarSprites = ScriptableObject.CreateInstance<SpriteListSO>();
             Set(main.spriteLibrary.avatarSprites, "spriteList", new[] { BlankSprite() });
+            Shop.AddToMainScene(canvas);
             return new[] { canvas };
         }
 
@@ -331,6 +332,7 @@ namespace DradeRaHost
             });
             // The other managers' prefabs: Warmups.cs, Reaction.cs, Microgame.cs, Microgames2.cs, Microgames3.cs,
             // AiMicrogame.cs, Brain.cs.
+            Shop.DefinePrefabs();
         }
 
         static GameObject TrainingBody()

@@ -141,15 +141,20 @@ namespace UnityEngine
         public static bool isFocused { get; internal set; } = true;
         public static string version { get; set; } = Environment.GetEnvironmentVariable("UNITY_STANDIN_VERSION") ?? "1.0.0";
         public static string productName { get; set; } = Environment.GetEnvironmentVariable("UNITY_STANDIN_PRODUCT") ?? "Game";
+        /// <summary>The player the game runs as; a host may set it (e.g. the Windows player the game is built for), else
+        /// the machine's own.</summary>
         public static RuntimePlatform platform
         {
+            set => _platform = value;
             get
             {
+                if (_platform is RuntimePlatform set) return set;
                 if (System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Windows)) return RuntimePlatform.WindowsPlayer;
                 if (System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.OSX)) return RuntimePlatform.OSXPlayer;
                 return RuntimePlatform.LinuxPlayer;
             }
         }
+        static RuntimePlatform? _platform;
         public static SystemLanguage systemLanguage
         {
             get
