@@ -192,7 +192,7 @@ namespace DradeRaHost
             SerializedFields(target.GetType()).Concat(AllFields(target.GetType())).First(x => x.Name == field).GetValue(target);
 
         /// <summary>A persistent listener as the scene file holds it: the button calls the method when clicked.</summary>
-        public static void OnClick(Button button, UnityAction call) => button.onClick.AddListener(call);
+        public static void OnClick(Button button, UnityAction call) => button.onClick.AddPersistentListener(call);
 
         /// <summary>Gives every serialized field of the game's components under root what Unity's deserialization
         /// gives: empty lists, arrays and strings, new serializable objects, and a blank placeholder for each object
@@ -230,6 +230,8 @@ namespace DradeRaHost
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
                 if (f.GetValue(target) is object current && !(current is Object o && !o)) continue;
+                // A hidden object field (MainManager.currentBody) is the game's runtime state: the scene holds none.
+                if (f.FieldType == typeof(GameObject) && f.IsDefined(typeof(HideInInspector))) continue;
                 try
                 {
                     object value = Blank(f.FieldType, owner, f.Name, depth);

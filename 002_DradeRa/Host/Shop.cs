@@ -49,7 +49,7 @@ namespace DradeRaHost
             OnClick(Node<Button>("ShopButton", main.header.transform, typeof(Image)), main.OnGetPremiumPressed);
             GameObject body = Prefab("TrainingBody");
             var detail = body.GetComponentInChildren<TrainingDetailPanel>(true);
-            if (!detail.transform.Find("CustomButton")) FrameLoop.BuildAsset(() => CustomSetups(detail));
+            if (!detail.transform.Find("CustomButtonHolder")) FrameLoop.BuildAsset(() => CustomSetups(detail));
         }
 
         // ---------------- billing ----------------
@@ -168,7 +168,8 @@ namespace DradeRaHost
         static GameObject CustomSetups(TrainingDetailPanel detail)
         {
             Transform t = detail.transform;
-            var custom = Node<Button>("CustomButton", t, typeof(Image));
+            // The panel shows or hides the button's wrapper.
+            var custom = Node<Button>("CustomButton", Node("CustomButtonHolder", t).transform, typeof(Image));
             Set(detail, "_customButton", custom);
             Set(detail, "_customButtonImage", custom.GetComponent<Image>());
             Set(detail, "_normalView", Node("NormalView", t));
@@ -229,7 +230,7 @@ namespace DradeRaHost
             {
                 Player.Wait(0.5f);
                 Console.WriteLine($"[host] free trial: {Texts(trial, "_tokenizedTexts")}{Texts(trial.GetComponentInChildren<FreeTrialStepUI>(), "_title", "_subtitle")}, " +
-                                  $"price {Texts(trial, "_currentPriceText")} (was {Texts(trial, "_previousPriceText")}), save {Texts(trial, "_savePercentText")}%");
+                                  $"price {Texts(trial, "_currentPriceText")} (was {Texts(trial, "_previousPriceText")})");
                 Click(((Button)Get(trial, "_seeAllPlansButton")).gameObject);
             }
             if (!(Shown() is GetPremiumPopUp plans)) return Fail("no plan comparison");
@@ -247,6 +248,7 @@ namespace DradeRaHost
             Player.Wait(1f);
             Console.WriteLine($"[host] after checkout: subscription {SubscriptionHandler.SubscriptionState}, valid {SubscriptionHandler.HasValidSubscription()}");
             PopupsManager.instance.Clear();
+            Player.Until(() => Shown() == null, 5f);
 
             // A premium training's Play still opens the paywall.
             if (!OpenTrainings()) return false;
@@ -258,6 +260,7 @@ namespace DradeRaHost
             Console.WriteLine($"[host] {locked.training} after checkout: locked {Get(Object.FindObjectOfType<TrainingDetailPanel>(), "_isPremiumLocked")}, " +
                               $"training started: {Active("LoadingTrainingScene")}, popup: {Shown()?.name ?? "none"}");
             PopupsManager.instance.Clear();
+            Player.Until(() => Shown() == null, 5f);
             return !Active("LoadingTrainingScene");
         }
 
@@ -269,7 +272,7 @@ namespace DradeRaHost
             Console.WriteLine($"[host] shop: {shop.name}");
             bool any = ShowOffers(shop).Length > 0;
             Click(Child(shop.gameObject, "CloseButton"));
-            Console.WriteLine($"[host] shop closed: {PopupsManager.instance.currentPopup == null}");
+            Console.WriteLine($"[host] shop closed: {Player.Until(() => Shown() == null, 5f)}");
             return any || Fail("the shop lists no plans");
         }
 
@@ -301,6 +304,7 @@ namespace DradeRaHost
                 Console.WriteLine($"[host] Custom opens the paywall: {Shown()?.name ?? "none"}");
                 bool paywall = Shown() is PaywallPopup;
                 PopupsManager.instance.Clear();
+                Player.Until(() => Shown() == null, 5f);
                 return paywall || Fail("no paywall");
             }
             var list = (CustomSaveStatePopulator)Get(detail, "_customPopulator");
@@ -381,9 +385,10 @@ namespace DradeRaHost
 
         static bool OpenTrainings()
         {
-            Click(Child(MainManager.instance.header, "TrainingsButton"));
-            return Player.Until(() => Object.FindObjectOfType<TrainingBodyManager>() is TrainingBodyManager b && (bool)Get(b, "_buildComplete"), 10f)
-                   || Fail("no training cards");
+            static bool Built() => Object.FindObjectOfType<TrainingBodyManager>() is TrainingBodyManager b && (bool)Get(b, "_buildComplete");
+            // The menu comes back from a training on the training section.
+            if (!Built()) Click(Child(MainManager.instance.header, "TrainingsButton"));
+            return Player.Until(Built, 10f) || Fail("no training cards");
         }
 
         static TrainingCard[] Cards() => Object.FindObjectsOfType<TrainingCard>().Where(c => c.gameObject.activeInHierarchy).ToArray();

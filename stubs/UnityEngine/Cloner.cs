@@ -134,7 +134,7 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || v is string || v is decimal || t.IsValueType) return v;
             if (v is Delegate) return Skip;
             if (depth > 10) return Skip;
-            if (v is UnityEventBase ue) return ue.CloneForInstantiate();
+            if (v is UnityEventBase ue) return ue.CloneForInstantiate(map);
             if (v is Array arr)
             {
                 var et = t.GetElementType();

@@ -19,12 +19,17 @@ namespace UnityEngine.Events
         internal readonly List<Delegate> m_Runtime = new List<Delegate>();
         internal readonly List<Delegate> m_Persistent = new List<Delegate>();
 
-        internal UnityEventBase CloneForInstantiate()
+        /// <summary>The copy an instantiated object gets: its persistent listeners, those aimed at an object of the copied
+        /// hierarchy aimed at that object's copy, as Unity does.</summary>
+        internal UnityEventBase CloneForInstantiate(Dictionary<Object, Object> map)
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
-            copy.m_Persistent.AddRange(m_Persistent);
+            copy.m_Persistent.AddRange(m_Persistent.Select(d => d.Target is Object o && map.TryGetValue(o, out Object c) ? Delegate.CreateDelegate(d.GetType(), c, d.Method) : d));
             return copy;
         }
+
+        /// <summary>A persistent listener, as a scene or prefab file holds it (what the editor's UnityEventTools adds).</summary>
+        public void AddPersistentListener(Delegate call) { if (call != null) m_Persistent.Add(call); }
 
         protected void AddDelegate(Delegate d) { if (d != null) m_Runtime.Add(d); }
         protected void RemoveDelegate(Delegate d)
