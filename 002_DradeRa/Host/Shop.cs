@@ -352,9 +352,13 @@ namespace DradeRaHost
             }
             NotificationOptionRow target = rows.Where(r => r.transform.parent != layout).Skip(1).FirstOrDefault();
             if (target == null) return Fail("the tab lists no notifications (is the companion running with this data folder?)");
+            // The group's section opens its body, then the notification's switch is clicked.
+            NotificationSectionRow group = layout.GetComponentsInChildren<NotificationSectionRow>(true).First(r => (GameObject)Get(r, "_body") == target.transform.parent.gameObject);
+            if (!target.gameObject.activeInHierarchy) Click(((Toggle)Get(group, "_foldout")).gameObject);
             Toggle toggle = target.GetComponent<Toggle>();
             Click(toggle.gameObject);
-            Console.WriteLine($"[host] switched {Key(target)} {(toggle.isOn ? "on" : "off")}: {System.IO.File.ReadAllText(Companion.CompanionPaths.PreferencesPath).Replace("\n", " ")}");
+            string prefs = System.IO.File.Exists(Companion.CompanionPaths.PreferencesPath) ? System.IO.File.ReadAllText(Companion.CompanionPaths.PreferencesPath) : "(no preferences file)";
+            Console.WriteLine($"[host] switched {Key(target)} {(toggle.isOn ? "on" : "off")}: {string.Join(" ", prefs.Split('\n').Select(l => l.Trim()))}");
             // The companion watches the preferences file; its log says when it reloads them.
             string log = System.IO.Path.Combine(Companion.CompanionPaths.DataDirectory, "companion.log");
             if (Player.Until(() => Tail(log).Contains("reloaded"), 10f))
