@@ -105,8 +105,10 @@ namespace DradeRa.Tests
         }
 
         /// <summary>One run of the host's Program.Main, and what the game held during and after it.</summary>
-        sealed class HostRun : AssemblyLoadContext
+        internal sealed class HostRun : AssemblyLoadContext
         {
+            /// <summary>Called each frame with the run (a test's own calls into the running game).</summary>
+            Action<HostRun> _onFrame;
             public int ExitCode;
             public string ResultsScore, ResultsXpGained;
             public bool RegisterPanelShown, PremiumPopupShown;
@@ -123,9 +125,11 @@ namespace DradeRa.Tests
                 return File.Exists(path) && name.Name != typeof(HostRun).Assembly.GetName().Name ? LoadFromAssemblyPath(path) : null;
             }
 
-            public static HostRun Start(params string[] args)
+            public static HostRun Start(params string[] args) => Start(null, args);
+
+            public static HostRun Start(Action<HostRun> onFrame, params string[] args)
             {
-                var run = new HostRun();
+                var run = new HostRun { _onFrame = onFrame };
                 Assembly host = run.LoadFromAssemblyName(new AssemblyName("Host"));
                 run._game = run.LoadFromAssemblyName(new AssemblyName("DradeRa"));
                 run._engine = run.LoadFromAssemblyName(new AssemblyName("UnityEngine"));
@@ -162,6 +166,7 @@ namespace DradeRa.Tests
             /// main menu first opens, the results screen's texts.</summary>
             void Watch(float deltaTime)
             {
+                _onFrame?.Invoke(this);
                 RegisterPanelShown |= Find("RegisterUserPanel") != null;
                 object popups = Find("PopupsManager");
                 object popup = popups == null ? null : Field(popups, "currentPopup");
@@ -177,7 +182,10 @@ namespace DradeRa.Tests
                 ResultsXpGained = Text(Field(Field(shown, "resultsXpDisplayer"), "_xpGainedText"));
             }
 
-            object Find(string type)
+            /// <summary>A type of the run's own game or stand-ins (assembly name, type name).</summary>
+            public Type Type(string assembly, string type) => LoadFromAssemblyName(new AssemblyName(assembly)).GetType(type, true);
+
+            public object Find(string type)
             {
                 Type t = _game.GetType(type);
                 MethodInfo find = _engine.GetType("UnityEngine.Object").GetMethods()
@@ -187,7 +195,7 @@ namespace DradeRa.Tests
                 return found != null && !found.Equals(null) ? found : null;
             }
 
-            static object Field(object target, string name)
+            public static object Field(object target, string name)
             {
                 for (Type t = target.GetType(); t != null; t = t.BaseType)
                 {

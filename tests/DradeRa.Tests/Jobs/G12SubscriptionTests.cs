@@ -1,7 +1,10 @@
-// G12 subscription, paywall, trial and purchases: the plans and the checkout session come from the billing functions
-// named in SoftwareURLs (here a local server on 127.0.0.1); a player eligible for the trial gets the free-trial paywall,
-// the checkout page is opened, and nothing is paid: the subscription check stays unpassed and the free-tier items stay
-// shown. An expired subscription stays locked too, and a failing checkout falls back to the shop's page.
+// G12 subscription, paywall, trial and purchases: the host's main menu, visited as a player would (--visit paywall,shop):
+// the footer's premium button opens the free-trial paywall for a trial-eligible player, its plan comparison lists the
+// operator's offers, a plan's checkout is opened at the billing stand-in and answers unpaid, so the subscription stays
+// invalid and a premium training stays locked; the shop lists the same plans. An expired subscription stays locked too,
+// and a failing checkout falls back to the shop's page.
+using System.Diagnostics;
+using System.Text.RegularExpressions;
 using Firebase.Firestore;
 using UnityEngine;
 using Xunit;
@@ -9,66 +12,58 @@ using static DradeRa.Tests.Jobs.G08to15Game;
 
 namespace DradeRa.Tests.Jobs
 {
+    /// <summary>The host example run as its own process in a data folder of its own, with the operator's setup whose
+    /// billing URLs point at a free port of this machine; its output.</summary>
+    internal static class HostProcess
+    {
+        /// <summary>The committed operator setup with the billing functions on a free port (tests run side by side).</summary>
+        public static string OperatorFile(string data)
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Directory.CreateDirectory(data);
+            string operatorFile = Path.Combine(data, "operator.json");
+            File.WriteAllText(operatorFile, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json")).Replace("127.0.0.1:8790", "127.0.0.1:" + port));
+            return operatorFile;
+        }
+
+        public static string Run(string data, IDictionary<string, string> environment, params string[] args)
+        {
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", data, "--operator", OperatorFile(data) }.Concat(args))
+                start.ArgumentList.Add(arg);
+            foreach (var variable in environment) start.Environment[variable.Key] = variable.Value;
+            using Process host = Process.Start(start);
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            Assert.True(host.ExitCode == 0, "the host failed: " + string.Join("\n", output.Split('\n').Where(l => l.StartsWith("[host]")).TakeLast(15)));
+            return output;
+        }
+    }
+
     [Collection("Game")]
     public class G12SubscriptionTests
     {
-        static FreemiumItemsHandler _footer;
-
-        static GameObject FreeTierBanner()
-        {
-            GameObject banner = null;
-            GameObject Paywall(string name) => FrameLoop.BuildAsset(() => Set(new GameObject(name).AddComponent<PopupParent>(), "_buttons", new UnityEngine.UI.Button[0]).gameObject);
-            FrameLoop.Build(() =>
-            {
-                Cursor();
-                Add<UnityEngine.UI.Image>("Background", Add<PopupsManager>("PopUps").transform);
-                var paywalls = Add<GetPremiumPopUpGenerator>("Paywalls");
-                Set(paywalls, "_getPremiumPopUpPrefab", Paywall("GetPremiumPopUp"));
-                Set(paywalls, "_freeTrialPopUpPrefab", Paywall("FreeTrialPopUp"));
-                var footer = _footer = Add<FreemiumItemsHandler>("Footer");
-                banner = new GameObject("GetPremium");
-                Set(footer, "_freemiumGameObjects", new[] { banner });
-                Set(footer, "_freemiumObjects", Array.CreateInstance(typeof(FreemiumItemsHandler).GetField("_freemiumObjects", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType.GetElementType(), 0));
-            });
-            FrameLoop.Tick(0.02f);
-            return banner;
-        }
-
-        static void BillingAt(LocalFunctions functions)
-        {
-            Wait(FirebaseFirestore.DefaultInstance.Document("SoftwareURLs/Stripe").SetAsync(new Dictionary<string, object>
-            {
-                ["subscriptionPlansUrl"] = functions.Url + "/plans",
-                ["checkoutSessionUrl"] = functions.Url + "/checkout",
-            }));
-            Wait(SoftwareURLs.LoadSoftwareURLs());
-        }
-
         [Fact]
-        public void CheckoutIsOpenedFromThePlansAndNothingIsPaid()
+        public void ThePaywallOffersTheOperatorsPlansAndACheckoutAnswersUnpaid()
         {
-            StartSignedIn();
-            using var functions = new LocalFunctions();
-            functions.Answers["/plans"] = (200, "{\"plans\":[{\"priceKey\":\"year\",\"trialDays\":7,\"trialEligible\":true}]}");
-            functions.Answers["/checkout"] = (200, "{\"url\":\"" + functions.Url + "/pay/cs_1\"}");
-            BillingAt(functions);
-            var banner = FreeTierBanner();
+            string data = TempFolder("g12-host");
+            string output = HostProcess.Run(data, new Dictionary<string, string>(), "--visit", "paywall,shop,custom");
 
-            Wait(SubscriptionHandler.LoadSubscription());
-            Wait(BillingService.PrefetchPlansAsync());
-            Assert.True(BillingService.IsTrialEligibleCached);
-            _footer.OpenGetPremiumPopUp();
-            Assert.Equal("FreeTrialPopUp", PopupsManager.instance.currentPopup.name);
-            Wait(BillingService.OpenCheckoutAsync("year"));
-
-            Assert.Equal(functions.Url + "/pay/cs_1", Application.OpenedUrls.Last());
-            var checkout = functions.Asked.Single(a => a.path == "/checkout");
-            Assert.Contains("\"priceKey\":\"year\"", checkout.body);
-            Assert.StartsWith("Bearer ", checkout.authorization);
-            FrameLoop.Tick(0.02f);
-            Assert.Equal(SubscriptionState.NoSubscription, SubscriptionHandler.SubscriptionState);
-            Assert.False(SubscriptionHandler.IsTrialSubscription());
-            Assert.True(banner.activeSelf);
+            Assert.Contains("[host] subscription valid: False, trial-eligible: True", output);
+            Assert.Contains("[host] paywall: FreeTrialPopUp", output);
+            // The plan comparison and the shop: one row per operator plan, the trial on the plan that has one.
+            Assert.Equal(2, Regex.Matches(output, @"\[host\] offer month_1: ").Count);
+            Assert.Equal(2, Regex.Matches(output, @"\[host\] offer month_12: 12 .* 5\.99/month, .*71\.88€, best value, .*FREE_TRIAL").Count);
+            Assert.Matches(@"\[host\] checkout for month_12: http://127\.0\.0\.1:\d+/pay/cs_", output);
+            Assert.Contains("[host] billing answers the checkout: unpaid", output);
+            Assert.Contains("[host] after checkout: subscription NoSubscription, valid False", output);
+            Assert.Matches(@"\[host\] MOUSE_REACTION after checkout: locked True, training started: False, popup: FreeTrialPopUp", output);
+            Assert.Contains("[host] shop: ShopPopUp", output);
+            // G21's try of an unpaid player: SHOOTVIVAL_V2's Custom button opens the paywall.
+            Assert.Contains("[host] Custom opens the paywall: FreeTrialPopUp", output);
         }
 
         [Fact]
@@ -77,19 +72,19 @@ namespace DradeRa.Tests.Jobs
             StartSignedIn();
             using var functions = new LocalFunctions();
             functions.Answers["/checkout"] = (500, "{\"error\":\"internal\"}");
-            BillingAt(functions);
+            Wait(FirebaseFirestore.DefaultInstance.Document("SoftwareURLs/Stripe").SetAsync(new Dictionary<string, object> { ["checkoutSessionUrl"] = functions.Url + "/checkout" }));
+            Wait(SoftwareURLs.LoadSoftwareURLs());
             Wait(FirebaseFirestore.DefaultInstance.Document("UserSubscriptions/" + PlayerDB.PLAYER_KEY).SetAsync(new Dictionary<string, object>
             {
                 ["subscriptionEnd"] = DateTimeOffset.UtcNow.AddDays(-1).ToUnixTimeSeconds(),
                 ["source"] = (int)SubscriptionHandler.PaymentMethod.Stripe,
                 ["isTrial"] = true,
             }));
-            var banner = FreeTierBanner();
 
             Wait(SubscriptionHandler.LoadSubscription());
             Assert.Equal(SubscriptionState.Expired, SubscriptionHandler.SubscriptionState);
             Assert.False(SubscriptionHandler.IsTrialSubscription());
-            Assert.True(banner.activeSelf);
+            Assert.False(SubscriptionHandler.HasValidSubscription());
 
             Wait(BillingService.OpenCheckoutAsync("year"));
             Assert.Equal(SoftwareURLs.GetShopifyCheckoutFallbackUrl(), Application.OpenedUrls.Last());

@@ -10,6 +10,36 @@ namespace DradeRa.Tests.Jobs
         static T Run<T>(Task<T> task) { Assert.True(Scene.TickUntil(() => task.IsCompleted)); return task.Result; }
 
         [Fact]
+        public void With_a_subscription_the_custom_button_creates_saves_and_launches_a_setup()
+        {
+            string data = G08to15Game.TempFolder("g21-host");
+            bool played = false, subscribed = false, launched = false;
+            Task saved = null;
+            // The host's main run, then SHOOTVIVAL_V2's Custom button (--visit custom). Once the training has been played the
+            // test's own call writes the paid subscription the billing webhook would write.
+            var run = HostFlowTests.HostRun.Start(r =>
+            {
+                played |= r.Find("ResultsCanvas") != null;
+                launched |= subscribed && r.Find("LoadingTrainingManager") != null;
+                if (launched && saved == null) saved = (Task)r.Type("DradeRa", "CustomDB").GetMethod("GetSaveStates").Invoke(null, new object[] { "SHOOTVIVAL_V2" });
+                if (!played || subscribed || r.Find("MainManager") == null) return;
+                string key = (string)r.Type("DradeRa", "PlayerDB").GetField("PLAYER_KEY").GetValue(null);
+                r.Type("Firebase", "Firebase.Firestore.FirebaseFirestore").GetMethod("Seed").Invoke(null, new object[] { "UserSubscriptions/" + key,
+                    new Dictionary<string, object> { ["subscriptionEnd"] = DateTimeOffset.UtcNow.AddDays(30).ToUnixTimeSeconds(), ["source"] = 3L, ["isTrial"] = false } });
+                subscribed = true;
+            }, "--data", data, "--operator", HostProcess.OperatorFile(data), "--visit", "custom");
+
+            Assert.Equal(0, run.ExitCode);
+            Assert.True(launched, "the setup was not launched");
+            // The training launched is the saved setup, found in the player's store.
+            object current = run.Type("DradeRa", "TrainingConfig").GetMethod("GetCurrentTrainingData").Invoke(null, null);
+            Assert.Equal("Custom", HostFlowTests.HostRun.Field(current, "trainingSource").ToString());
+            Assert.True(saved.IsCompleted, "the saved list was not read");
+            object setup = Assert.Single(((System.Collections.IEnumerable)saved.GetType().GetProperty("Result").GetValue(saved)).Cast<object>());
+            Assert.Equal(("My setup", HostFlowTests.HostRun.Field(current, "customSaveStateId")), (HostFlowTests.HostRun.Field(setup, "name"), HostFlowTests.HostRun.Field(setup, "id")));
+        }
+
+        [Fact]
         public void A_setup_is_saved_edited_in_training_flushed_and_published_through_the_players_store()
         {
             Scene.Fresh();
