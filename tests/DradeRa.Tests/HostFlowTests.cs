@@ -170,7 +170,8 @@ namespace DradeRa.Tests
                 RegisterPanelShown |= Find("RegisterUserPanel") != null;
                 object popups = Find("PopupsManager");
                 object popup = popups == null ? null : Field(popups, "currentPopup");
-                PremiumPopupShown |= popup != null && !popup.Equals(null) && Field(popup, "name") as string == "GetPremiumPopUp";
+                // The paywall: the premium one, or the free-trial one for a trial-eligible player.
+                PremiumPopupShown |= popup != null && !popup.Equals(null) && _game.GetType("PaywallPopup").IsInstanceOfType(popup);
                 object training = Find("TrainingParent");
                 if (training != null && !TrainingsStarted.Contains(training.GetType().Name)) TrainingsStarted.Add(training.GetType().Name);
                 if (XpAtMainMenu == null && Find("MainManager") != null && _game.GetType("PlayerDB").GetField("userData").GetValue(null) != null)
