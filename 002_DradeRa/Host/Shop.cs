@@ -24,6 +24,7 @@ namespace DradeRaHost
 
         public static void DefinePrefabs()
         {
+            // The player the game is built for: its companion handshake runs only there.
             Application.platform = RuntimePlatform.WindowsPlayer;
             StartBilling();
             DefinePrefab("GetPremiumPopUp", () => Offers("GetPremiumPopUp"));
@@ -355,14 +356,16 @@ namespace DradeRaHost
             // The group's section opens its body, then the notification's switch is clicked.
             NotificationSectionRow group = layout.GetComponentsInChildren<NotificationSectionRow>(true).First(r => (GameObject)Get(r, "_body") == target.transform.parent.gameObject);
             if (!target.gameObject.activeInHierarchy) Click(((Toggle)Get(group, "_foldout")).gameObject);
+            string log = System.IO.Path.Combine(Companion.CompanionPaths.DataDirectory, "companion.log");
+            int logged = Tail(log).Length;
             Toggle toggle = target.GetComponent<Toggle>();
             Click(toggle.gameObject);
             string prefs = System.IO.File.Exists(Companion.CompanionPaths.PreferencesPath) ? System.IO.File.ReadAllText(Companion.CompanionPaths.PreferencesPath) : "(no preferences file)";
             Console.WriteLine($"[host] switched {Key(target)} {(toggle.isOn ? "on" : "off")}: {string.Join(" ", prefs.Split('\n').Select(l => l.Trim()))}");
             // The companion watches the preferences file; its log says when it reloads them.
-            string log = System.IO.Path.Combine(Companion.CompanionPaths.DataDirectory, "companion.log");
-            if (Player.Until(() => Tail(log).Contains("reloaded"), 10f))
-                Console.WriteLine("[host] companion log: " + Tail(log).Split('\n').Last(l => l.Contains("reloaded")).Trim());
+            string Since() { string all = Tail(log); return all.Substring(Math.Min(logged, all.Length)); }
+            if (Player.Until(() => Since().Contains("reloaded"), 10f))
+                Console.WriteLine("[host] companion log: " + Since().Split('\n').First(l => l.Contains("reloaded")).Trim());
             else Console.WriteLine("[host] the companion's log does not show the reload");
             settings.Close();
             return true;
