@@ -126,6 +126,7 @@ namespace DradeRaHost
             Set(main.spriteLibrary.avatarSprites, "spriteList", new[] { BlankSprite() });
             Home.AddToMainScene(canvas);
             Tools.AddToMainScene(main);
+            Shop.AddToMainScene(canvas);
             return new[] { canvas };
         }
 
@@ -333,6 +334,7 @@ namespace DradeRaHost
             Rankings.DefinePrefabs();
             Home.DefinePrefabs();
             Tools.DefinePrefabs();
+            Shop.DefinePrefabs();
         }
 
         static GameObject TrainingBody()
