@@ -130,6 +130,15 @@ public class OFFENSIVE_KITTINGWarmupManager : WarmupTrainingParent, ITargetSolve
                 
             }
         }
+
+        // Each key of the map clicks the target under the cursor.
+        foreach (KeyAction key in keyMap)
+        {
+            if (!InputManager.GetKeyDown(key)) continue;
+            Vector3 mouse = Camera.main.ScreenToWorldPoint(CursorController.instance.GetMousePosition());
+            foreach (RaycastHit2D hit in Physics2D.RaycastAll(new Vector2(mouse.x, mouse.y), Vector2.zero))
+                hit.transform.GetComponent<OFFENSIVE_KITTINGRedSphere>()?.OnClick(key);
+        }
     }
 
     protected override void UpdateEndState()
@@ -165,6 +174,7 @@ public class OFFENSIVE_KITTINGWarmupManager : WarmupTrainingParent, ITargetSolve
         _resultData.resultsGeneral.hits++;
         _hudController.UpdateParameter(ScoreType.MS, string.Format("{0} ms", _resultData.resultsGeneral.averageTime));
         _hudController.UpdateParameter(ScoreType.Hit, _resultData.resultsGeneral.hits.ToString());
+        _spawner.RemoveEntity(_enemy);
     }
 
     public void AddFailure()
