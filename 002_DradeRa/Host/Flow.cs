@@ -204,6 +204,7 @@ namespace DradeRaHost
                 case TrainingKey.SKILLSHOOTER: ShootNearestEnemy(); break;
                 case TrainingKey.LH: case TrainingKey.TH: Microgames2.PlayLastHit(); break;
                 case TrainingKey.OFFENSIVE_KITTING: Smite.PlayOffensiveKiting(); break;
+                case TrainingKey.SMITE_MICROGAME: case TrainingKey.SMITE_MICROGAME_PRO: Smite.PlaySmite(); break;
             }
             Player.Frame();
         }

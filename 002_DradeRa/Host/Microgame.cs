@@ -16,6 +16,7 @@ namespace DradeRaHost
             // The actors' health bars and the damage numbers (missing art: no bar or text graphics).
             var elements = Node<CanvasUIElementsSpawner>("UIElementsCanvas", hud.transform);
             Set(elements, "_healthBarChampion", Prefab("HealthBar"));
+            Set(elements, "_healthBarEpicMonster", Prefab("HealthBar"));
             Set(elements, "_attackDamageUI", Prefab("AttackDamageUI"));
             Set(elements, "_minionAggro", Prefab("MinionAggro"));
             Set(elements, "_attackGoldUI", Prefab("AttackDamageUI"));

@@ -182,7 +182,6 @@ namespace DradeRaHost
             Brain.DefinePrefabs();
             Warmups.DefinePrefabs();
             Reaction.DefinePrefabs();
-            Smite.DefinePrefabs();
             DefinePrefab("MainCamera", () =>
             {
                 GameObject camera = Node("MainCamera", null, typeof(Camera), typeof(DontDestroyOnLoad));

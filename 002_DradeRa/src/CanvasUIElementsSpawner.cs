@@ -105,10 +105,8 @@ public class CanvasUIElementsSpawner : MonoBehaviour
                 healthBar = (Instantiate(_healthBarTower, GetActorCanvasGroupParent(actor))).GetComponent<HealthBarUIElement>();
                 break;
             case ActorType.Monster:
-                MinionController monster = actor as MinionController;
-                // The cast assumes every Monster actor is a MinionController; any other type makes
-                // monster null and throws here.
-                if (!monster.epic)
+                // A monster that is no minion (the smite microgame's target) takes the epic bar.
+                if (actor is MinionController { epic: false })
                 {
                     healthBar = Instantiate(_healthBarMinion, GetActorCanvasGroupParent(actor)).GetComponent<HealthBarUIElement>();
                 }

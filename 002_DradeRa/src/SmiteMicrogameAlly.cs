@@ -28,8 +28,12 @@ public class SmiteMicrogameAlly : SimpleFiniteStateMachine
 
         // The ally removes itself once its death animation ends.
         _controller.OnActorFinishedDeadAnimation += () => { Destroy(gameObject); };
-        
-        // States are built last, because the attack state needs the target set above.
+    }
+
+    // States are built once the actor has started (its Start sets its first state), because the
+    // attack state orders the attack on entering.
+    private void Start()
+    {
         InitStates();
     }
 
