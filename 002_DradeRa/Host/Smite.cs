@@ -90,6 +90,7 @@ namespace DradeRaHost
                 data.coolDown = 5f;
                 var casting = ScriptableObject.CreateInstance<TargetedCastingDataSO>();
                 casting.targetingRange = 500f;
+                casting.castWithoutIndicating = true;
                 data.castingData = casting;
                 Set(smite.GetComponent<SummonerSpellSmite>(), "_casteableData", data);
                 return smite;

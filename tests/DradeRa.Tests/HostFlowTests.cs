@@ -69,6 +69,20 @@ namespace DradeRa.Tests
         }
 
         [Fact]
+        public void OffensiveKitingClicksReachItsSpheres()
+        {
+            InDataFolder(data =>
+            {
+                // A sphere is hit only through the manager's key map dispatching the click to the sphere under the cursor;
+                // without hits the score stays 0.
+                HostRun run = HostRun.Start("--training", "OFFENSIVE_KITTING", "--data", data);
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal(new[] { "OFFENSIVE_KITTINGWarmupManager" }, run.TrainingsStarted);
+                Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no sphere hit: " + run.ResultsScore);
+            });
+        }
+
+        [Fact]
         public void BrainTrainingRunsItsModulesToTheResults()
         {
             InDataFolder(data =>
