@@ -81,10 +81,11 @@ namespace DradeRaHost
                 monster.SetActive(true);
                 return monster;
             });
-            // Smite: targeted, in range 500, its damage the DamageEffect beside it (the manager sets it to the threshold).
+            // Smite: targeted, in range 500, cast at once; its damage the DamageEffect beside it (the manager sets it to the
+            // threshold), and a SpellEffect, the mark by which the manager tells a smite from the allies' attacks.
             DefinePrefab("SummonerSpellSmite", () =>
             {
-                GameObject smite = Node("SummonerSpellSmite", null, typeof(SummonerSpellSmite), typeof(DamageEffect));
+                GameObject smite = Node("SummonerSpellSmite", null, typeof(SummonerSpellSmite), typeof(DamageEffect), typeof(SpellEffect));
                 var data = ScriptableObject.CreateInstance<SpellDataSO>();
                 data.spellType = SpellType.Smite;
                 data.coolDown = 5f;
@@ -118,7 +119,13 @@ namespace DradeRaHost
             SmiteMicrogameTarget monster = manager.GetTarget();
             if (monster == null || !monster.InSmiteThreshold() || monster.GetState() == ActorStates.Dead || Time.frameCount % 5 != 0) return;
             CastingSlot slot = MobaTrainingParent.GetChampionPlayer().SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is SummonerSpellSmite);
-            if (slot != null) Flow.PointAndPress(monster.transform.position, slot.keyAction);
+            if (slot == null) return;
+            // The camera held on the champion (its snap key), so the monster is on the screen.
+            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
+            FrameLoop.KeyDown(snap);
+            Player.Frame();
+            Flow.PointAndPress(monster.transform.position, slot.keyAction);
+            FrameLoop.KeyUp(snap);
         }
     }
 }
