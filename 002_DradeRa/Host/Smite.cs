@@ -67,7 +67,10 @@ namespace DradeRaHost
                 GameObject monster = new GameObject("SmiteMonster");
                 monster.SetActive(false);
                 monster.tag = Actor.MONSTERS_TAG;
-                Node("Actor", monster.transform, typeof(Animator));
+                // Its death clip (missing art: a blank clip) ends with the event the actor's AnimationEvents relays, which
+                // ends its death (DestroyGameObject) and so the round.
+                var death = new AnimationClip { name = "Death", length = 1f, events = new[] { new AnimationEvent { functionName = "DestroyGameObject", time = 1f } } };
+                Node("Actor", monster.transform, typeof(Animator)).GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { death } };
                 Node("Outline", monster.transform, typeof(Outline));
                 monster.AddComponent<CapsuleCollider>();
                 GameObject selection = Node("Selection", monster.transform, typeof(SphereCollider), typeof(SelectionPriority));
