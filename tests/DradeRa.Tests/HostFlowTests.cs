@@ -8,6 +8,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.Loader;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace DradeRa.Tests
@@ -79,6 +80,24 @@ namespace DradeRa.Tests
                 Assert.Equal(0, run.ExitCode);
                 Assert.Equal(new[] { "OFFENSIVE_KITTINGWarmupManager" }, run.TrainingsStarted);
                 Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no sphere hit: " + run.ResultsScore);
+            });
+        }
+
+        [Fact]
+        public void SmiteMicrogameRoundsEndOnTheMonstersDeathToTheResults()
+        {
+            InDataFolder(data =>
+            {
+                // SMITE_MICROGAME is premium in the committed operator file: this test's own copy marks it free. Each round
+                // ends when the monster's death animation ends; the score is the share of rounds the smite took the kill.
+                string copy = Path.Combine(Directory.CreateDirectory(data).FullName, "operator.json");
+                var documents = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json")));
+                documents["TrainingsUG_Live/26.11.2/Status/SMITE_MICROGAME"] = JObject.FromObject(new { enabled = true, free = true });
+                File.WriteAllText(copy, documents.ToString());
+                HostRun run = HostRun.Start("--training", "SMITE_MICROGAME", "--data", data, "--operator", copy);
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal(new[] { "SmiteMicrogameManager" }, run.TrainingsStarted);
+                Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no smite scored: " + run.ResultsScore);
             });
         }
 
