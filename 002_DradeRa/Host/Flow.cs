@@ -221,6 +221,8 @@ namespace DradeRaHost
                 case TrainingKey.SHOOT_DODGE: Microgames3.PlayShootDodge(); break;
                 case TrainingKey.SKILLSHOOTER: ShootNearestEnemy(); break;
                 case TrainingKey.LH: case TrainingKey.TH: Microgames2.PlayLastHit(); break;
+                case TrainingKey.OFFENSIVE_KITTING: Smite.PlayOffensiveKiting(); break;
+                case TrainingKey.SMITE_MICROGAME: case TrainingKey.SMITE_MICROGAME_PRO: Smite.PlaySmite(); break;
             }
             Player.Frame();
         }
