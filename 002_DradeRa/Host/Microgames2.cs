@@ -67,7 +67,7 @@ namespace DradeRaHost
             DefinePrefab("MinionAggro", () => Node("MinionAggro", null, typeof(AggroUIElement)));
         }
 
-        static WaveController Waves(GameObject root)
+        internal static WaveController Waves(GameObject root)
         {
             var waves = root.AddComponent<WaveController>();
             waves.AllySpawner = Node<MinionSpawner>("AllySpawner", root.transform);
