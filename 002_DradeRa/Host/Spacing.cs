@@ -52,6 +52,8 @@ namespace DradeRaHost
             DefinePrefab("AimDodgeTowerHitManager", () =>
             {
                 GameObject root = Drill(typeof(AimDodgeTowerHitManager), true);
+                // The lane walls of each side (missing art: blank obstacles).
+                root.AddComponent<MobaMapObstaclesManagerTwoSided>();
                 foreach (Lane lane in Lanes)
                     foreach (MapSide side in new[] { MapSide.Blue, MapSide.Red })
                         Set(root.GetComponent<AimDodgeTowerHitManager>(), "_championSpawner" + lane + side, Casters(root, lane, side));

@@ -374,6 +374,7 @@ public class AimDodgeLastHitManager : MobaTrainingParent
 
     private void InvokeEndSerie()
     {
+        _resultData.resultsLasthit.lastHitMinionDatas = _waveController.EnemySpawner.GetDeadMinionsByAttack();
         SetResults(_resultData);
         _waveController.Stop();
 

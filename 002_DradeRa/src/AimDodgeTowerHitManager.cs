@@ -340,6 +340,7 @@ public class AimDodgeTowerHitManager : MobaTrainingParent
 		RepositionChampion();
 		_championPlayer.ResetChampion();
 		EnableChampionInput();
+		_waveController.StartWaves(_trainingDuration);
 		// A restart keeps the survival lives handler but gives counter mode a fresh handler,
 		// resetting its wave count.
 		if (!(TrainingEndHandler is LivesTrainingEndHandler))
@@ -401,6 +402,7 @@ public class AimDodgeTowerHitManager : MobaTrainingParent
 
 	private void InvokeEndSerie()
 	{
+		_resultData.resultsLasthit.lastHitMinionDatas = _waveController.EnemySpawner.GetDeadMinionsByAttack();
 		SetResults(_resultData);
 		_waveController.Stop();
 		allies.Clear();

@@ -206,7 +206,7 @@ public static class TrainingConfigArguments
         // The combined lane drills pick their lane's spawners and tower by LANE and TEAM.
         foreach (TrainingKey key in new[] { TrainingKey.DODGE_LAST_HIT, TrainingKey.DODGE_TOWER_HIT, TrainingKey.AIM_LAST_HIT,
                      TrainingKey.AIM_TOWER_HIT, TrainingKey.AIM_DODGE_LASTHIT, TrainingKey.AIM_DODGE_TOWERHIT })
-            _trainingDefaultArguments.Add(key, new Dictionary<string, object> { { LANE, Lane.Mid }, { TEAM, MapSide.Blue } });
+            _trainingDefaultArguments.Add(key, new Dictionary<string, object> { { LANE, Lane.Mid }, { TEAM, MapSide.Red } });
     }
 
 }
