@@ -203,6 +203,7 @@ namespace DradeRaHost
                 case TrainingKey.SHOOT_DODGE: Microgames3.PlayShootDodge(); break;
                 case TrainingKey.SKILLSHOOTER: ShootNearestEnemy(); break;
                 case TrainingKey.LH: case TrainingKey.TH: Microgames2.PlayLastHit(); break;
+                case TrainingKey.AUTO_SPACING: case TrainingKey.SPACING_MICROGAME: case TrainingKey.SPACING_TOP: Spacing.PlaySpacing(); break;
                 case TrainingKey.DODGE_LAST_HIT: case TrainingKey.DODGE_TOWER_HIT: Spacing.PlayDodgeLastHit(); break;
                 case TrainingKey.AIM_LAST_HIT: case TrainingKey.AIM_TOWER_HIT: case TrainingKey.AIM_DODGE_LASTHIT: case TrainingKey.AIM_DODGE_TOWERHIT: Spacing.PlayAimLastHit(); break;
             }

@@ -59,6 +59,18 @@ namespace DradeRaHost
                         Set(root.GetComponent<AimDodgeTowerHitManager>(), "_championSpawner" + lane + side, Casters(root, lane, side));
                 return root;
             });
+            // AUTO_SPACING: the enemy spawner on the mid lane, and the two points beside the lane the enemy's AI evades to
+            // and chases up to (the lane's tier-1 towers, where the walls close the arena).
+            DefinePrefab("AutoSpacingMicrogameManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(AutoSpacingMicrogameManager));
+                var manager = root.GetComponent<AutoSpacingMicrogameManager>();
+                Set(manager, "_spawnerEnemy", Node<AutoSpacingMicrogameSpawner>("EnemySpawner", root.transform));
+                Set(manager, "_distanceFromObstacleToCenter", 20f);
+                Set(manager, "_leftSide", Anchor(root, "LeftSide", Position(RelevantLanePosition.Tier1Turret, Lane.Mid, MapSide.Blue)));
+                Set(manager, "_rightSide", Anchor(root, "RightSide", Position(RelevantLanePosition.Tier1Turret, Lane.Mid, MapSide.Red)));
+                return root;
+            });
             // The aim drills give the enemy minions a spell shield (BuffsFactory's "SpellShield").
             DefinePrefab("SpellShield", () => Node<SpellShield>("SpellShield", null).gameObject);
             Prefab("SpellShield").GetComponent<Buff>().BuffKey = BuffKeysConst.SPELLSHIELD;
@@ -111,6 +123,15 @@ namespace DradeRaHost
         }
 
         // ---------- scripted players ----------
+
+        /// <summary>The spacing microgames, one frame: attack the enemy champion (the move click on it) every few frames.</summary>
+        public static void PlaySpacing()
+        {
+            ChampionController champion = MobaTrainingParent.GetChampionPlayer();
+            Actor enemy = champion == null ? null : Flow.NearestEnemy();
+            if (enemy != null && Time.frameCount % 9 == 0)
+                Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
+        }
 
         /// <summary>The dodge drills, one frame: dodge what is cast, last-hit the minions.</summary>
         public static void PlayDodgeLastHit()

@@ -400,6 +400,8 @@ public class Actor : MonoBehaviour
     /// </summary>
     public void ToIdle()
     {
+        // An actor made this frame has not started yet: Start puts it in its idle states.
+        if (_currentMovementState == null) return;
         // Stop pathfind transform from reseting player pos
         if (_currentMovementState.State != ActorMovementStates.Dashing)
         {

@@ -203,9 +203,9 @@ public static class TrainingConfigArguments
              { LANE, Lane.MaxLanes },
              { TEAM, MapSide.None }
          });
-        // The combined lane drills pick their lane's spawners and tower by LANE and TEAM.
+        // The combined lane drills pick their lane's spawners and tower by LANE and TEAM; AUTO_SPACING its side of the lane.
         foreach (TrainingKey key in new[] { TrainingKey.DODGE_LAST_HIT, TrainingKey.DODGE_TOWER_HIT, TrainingKey.AIM_LAST_HIT,
-                     TrainingKey.AIM_TOWER_HIT, TrainingKey.AIM_DODGE_LASTHIT, TrainingKey.AIM_DODGE_TOWERHIT })
+                     TrainingKey.AIM_TOWER_HIT, TrainingKey.AIM_DODGE_LASTHIT, TrainingKey.AIM_DODGE_TOWERHIT, TrainingKey.AUTO_SPACING })
             _trainingDefaultArguments.Add(key, new Dictionary<string, object> { { LANE, Lane.Mid }, { TEAM, MapSide.Red } });
     }
 
