@@ -90,6 +90,39 @@ namespace DradeRa.Tests
             });
         }
 
+        [Fact]
+        public void CombinedLaneDrillsPlayToTheirResultsWhenTheOperatorMarksThemFree()
+        {
+            // The combined drills are premium in the committed operator file; the operator's copy marks them free. Each plays
+            // its lane's waves (under its tower, with the dodge casters or the aim dummies) to its results screen.
+            var drills = new Dictionary<string, string>
+            {
+                ["DODGE_LAST_HIT"] = "DodgeLastHitManager", ["DODGE_TOWER_HIT"] = "DodgeTowerHitManager",
+                ["AIM_LAST_HIT"] = "AimTowerHitManager", ["AIM_TOWER_HIT"] = "AimTowerHitManager",
+                ["AIM_DODGE_LASTHIT"] = "AimDodgeLastHitManager", ["AIM_DODGE_TOWERHIT"] = "AimDodgeTowerHitManager",
+            };
+            foreach (KeyValuePair<string, string> drill in drills)
+                InDataFolder(data =>
+                {
+                    HostRun run = HostRun.Start("--training", drill.Key, "--data", data, "--operator", OperatorCopy(data, drills.Keys));
+                    Assert.Equal(0, run.ExitCode);
+                    Assert.Equal(new[] { drill.Value }, run.TrainingsStarted);
+                    Assert.True(run.ResultsScore != null, drill.Key + " showed no results screen");
+                });
+        }
+
+        /// <summary>A copy of the host's operator file in the data folder, with the given trainings marked free.</summary>
+        static string OperatorCopy(string data, IEnumerable<string> free)
+        {
+            var setup = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json")));
+            foreach (string key in free)
+                setup["TrainingsUG_Live/26.11.2/Status/" + key] = new Newtonsoft.Json.Linq.JObject { ["enabled"] = true, ["free"] = true };
+            Directory.CreateDirectory(data);
+            string copy = Path.Combine(data, "operator.json");
+            File.WriteAllText(copy, setup.ToString());
+            return copy;
+        }
+
         /// <summary>Runs a test with a data folder of its own for the host's stand-ins, removed afterwards.</summary>
         static void InDataFolder(Action<string> test)
         {
