@@ -223,6 +223,9 @@ namespace DradeRaHost
                 case TrainingKey.LH: case TrainingKey.TH: Microgames2.PlayLastHit(); break;
                 case TrainingKey.OFFENSIVE_KITTING: Smite.PlayOffensiveKiting(); break;
                 case TrainingKey.SMITE_MICROGAME: case TrainingKey.SMITE_MICROGAME_PRO: Smite.PlaySmite(); break;
+                case TrainingKey.AUTO_SPACING: case TrainingKey.SPACING_MICROGAME: case TrainingKey.SPACING_TOP: Spacing.PlaySpacing(); break;
+                case TrainingKey.DODGE_LAST_HIT: case TrainingKey.DODGE_TOWER_HIT: Spacing.PlayDodgeLastHit(); break;
+                case TrainingKey.AIM_LAST_HIT: case TrainingKey.AIM_TOWER_HIT: case TrainingKey.AIM_DODGE_LASTHIT: case TrainingKey.AIM_DODGE_TOWERHIT: Spacing.PlayAimLastHit(); break;
             }
             Player.Frame();
         }

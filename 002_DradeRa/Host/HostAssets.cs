@@ -251,8 +251,8 @@ namespace DradeRaHost
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
                 if (f.GetValue(target) is object current && !(current is Object o && !o)) continue;
-                // A reference hidden from the inspector is never set in a scene file: it stays empty until the code sets it.
-                if (typeof(Object).IsAssignableFrom(f.FieldType) && f.IsDefined(typeof(HideInInspector))) continue;
+                // A hidden object field (MainManager.currentBody) is the game's runtime state: the scene holds none.
+                if (f.FieldType == typeof(GameObject) && f.IsDefined(typeof(HideInInspector))) continue;
                 if (LeftEmpty.Contains(target.GetType().Name + "." + f.Name)) continue;
                 try
                 {

@@ -90,11 +90,7 @@ namespace DradeRa.Tests
             {
                 // SMITE_MICROGAME is premium in the committed operator file: this test's own copy marks it free. Each round
                 // ends when the monster's death animation ends; the score is the share of rounds the smite took the kill.
-                string copy = Path.Combine(Directory.CreateDirectory(data).FullName, "operator.json");
-                var documents = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json")));
-                documents["TrainingsUG_Live/26.11.2/Status/SMITE_MICROGAME"] = JObject.FromObject(new { enabled = true, free = true });
-                File.WriteAllText(copy, documents.ToString());
-                HostRun run = HostRun.Start("--training", "SMITE_MICROGAME", "--data", data, "--operator", copy);
+                HostRun run = HostRun.Start("--training", "SMITE_MICROGAME", "--data", data, "--operator", OperatorCopy(data, new[] { "SMITE_MICROGAME" }));
                 Assert.Equal(0, run.ExitCode);
                 Assert.Equal(new[] { "SmiteMicrogameManager" }, run.TrainingsStarted);
                 Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no smite scored: " + run.ResultsScore);
@@ -134,6 +130,38 @@ namespace DradeRa.Tests
         /// <summary>The host's line that starts with the given text (after "[host] ").</summary>
         internal static string HostLine(string output, string start) =>
             output.Split('\n').Select(l => l.TrimEnd('\r')).LastOrDefault(l => l.StartsWith("[host] " + start)) ?? "";
+        [Fact]
+        public void CombinedLaneDrillsPlayToTheirResultsWhenTheOperatorMarksThemFree()
+        {
+            // The combined drills are premium in the committed operator file; the operator's copy marks them free. Each plays
+            // its lane's waves (under its tower, with the dodge casters or the aim dummies) to its results screen.
+            var drills = new Dictionary<string, string>
+            {
+                ["DODGE_LAST_HIT"] = "DodgeLastHitManager", ["DODGE_TOWER_HIT"] = "DodgeTowerHitManager",
+                ["AIM_LAST_HIT"] = "AimTowerHitManager", ["AIM_TOWER_HIT"] = "AimTowerHitManager",
+                ["AIM_DODGE_LASTHIT"] = "AimDodgeLastHitManager", ["AIM_DODGE_TOWERHIT"] = "AimDodgeTowerHitManager",
+            };
+            foreach (KeyValuePair<string, string> drill in drills)
+                InDataFolder(data =>
+                {
+                    HostRun run = HostRun.Start("--training", drill.Key, "--data", data, "--operator", OperatorCopy(data, drills.Keys));
+                    Assert.Equal(0, run.ExitCode);
+                    Assert.Equal(new[] { drill.Value }, run.TrainingsStarted);
+                    Assert.True(run.ResultsScore != null, drill.Key + " showed no results screen");
+                });
+        }
+
+        /// <summary>A copy of the host's operator file in the data folder, with the given trainings marked free.</summary>
+        static string OperatorCopy(string data, IEnumerable<string> free)
+        {
+            var setup = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json")));
+            foreach (string key in free)
+                setup["TrainingsUG_Live/26.11.2/Status/" + key] = new Newtonsoft.Json.Linq.JObject { ["enabled"] = true, ["free"] = true };
+            Directory.CreateDirectory(data);
+            string copy = Path.Combine(data, "operator.json");
+            File.WriteAllText(copy, setup.ToString());
+            return copy;
+        }
 
         /// <summary>Runs a test with a data folder of its own for the host's stand-ins, removed afterwards.</summary>
         internal static void InDataFolder(Action<string> test)
