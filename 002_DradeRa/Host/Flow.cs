@@ -203,6 +203,7 @@ namespace DradeRaHost
                 case TrainingKey.SHOOT_DODGE: Microgames3.PlayShootDodge(); break;
                 case TrainingKey.SKILLSHOOTER: ShootNearestEnemy(); break;
                 case TrainingKey.LH: case TrainingKey.TH: Microgames2.PlayLastHit(); break;
+                case TrainingKey.KITING_0: case TrainingKey.DEFENSIVE_KITING: Kiting.PlayKiting(); break;
             }
             Player.Frame();
         }

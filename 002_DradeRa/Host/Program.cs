@@ -33,6 +33,7 @@ namespace DradeRaHost
             Scenes.DefinePrefabs();
             AiMicrogame.DefinePrefabs();
             Microgames3.DefinePrefabs();
+            Kiting.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 

@@ -41,8 +41,10 @@ public class ChasingAttackAI : SimpleFiniteStateMachine
             Destroy(gameObject);
         };
         _controller.OnActorTookDamage += SubstactLive;
-        InitStates();
     }
+
+    // The spawner initialises the AI on the frame it makes the actor; the actor's states exist once its Start has run.
+    private void Start() => InitStates();
 
     protected override void InitStates()
     {

@@ -51,8 +51,9 @@ public class StateAttacking : AState
             return;
         }
 
-        if (!CheckIsInRange() && _attackHandler.GetCurrentAttackTime() / _attackHandler.GetCurrentAttackDuration() >=
-            TIME_PERCENTAGE_TO_START_CHASE) //50% de la atk time
+        // Multiplied, not divided: before an actor's first attack both are 0, and 0/0 would start an attack out of range.
+        if (!CheckIsInRange() && _attackHandler.GetCurrentAttackTime() >=
+            TIME_PERCENTAGE_TO_START_CHASE * _attackHandler.GetCurrentAttackDuration()) //50% de la atk time
         {
             _owner.SetMovementState(new StateChasing(_owner, _targetToAttack, this,
                 _owner.GetGameplayAttackRange() + _targetToAttack.GetGameplayRadius()));

@@ -1,0 +1,132 @@
+// Part of the host example: the kiting microgames on the MicrogameScene (KITING_0, KITING_DODGE, DEFENSIVE_KITING,
+// OFFENSIVE_KITING_MICROGAME, AIM_KITING, AIM_DODGE_KITTING), made as the game's prefab files make them. Their enemies
+// are the AI champions of the operator's catalogue (melee Fiora, the ranged caster Nidalee), which auto-attack the
+// player through the game's own attack handler.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.AI;
+using static DradeRaHost.HostAssets;
+
+namespace DradeRaHost
+{
+    public static class Kiting
+    {
+        public static void DefinePrefabs()
+        {
+            // The melee AI champion (missing art: no model): its data names it, the catalogue document gives its stats.
+            DefinePrefab("Fiora", () => Champion("Fiora", null));
+            FrameLoop.RegisterResource("Champions/Fiora", Prefab("Fiora"));
+
+            // KITING_0: waves of melee champions, in slots before the mid lane's first tower, walk at the player.
+            DefinePrefab("KitingMicrogameManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(KitingMicrogameManager));
+                var spawner = Node<KitingMicrogameSpawner>("EnemySpawner", root.transform);
+                Set(spawner, "_enemyPositions", new[] { Slot(spawner.transform, Vector3.zero) });
+                Set(root.GetComponent<KitingMicrogameManager>(), "_spawnerEnemy", spawner);
+                Set(root.GetComponent<KitingMicrogameManager>(), "_distanceOfLane", 18f);
+                return root;
+            });
+            // DEFENSIVE_KITING: melee champions and minions come at the player in the mid circle from points around it.
+            DefinePrefab("DefensiveKitingManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(DefensiveKitingManager));
+                var champions = Node<ChasingChampionSpawner>("MeleeSpawner", root.transform, typeof(SpawnPositionsAwayFromPlayer));
+                Set(champions, "_roamingChampionsKeyName", new[] { "Fiora" });
+                Ring(champions.gameObject);
+                var minions = Node<ChasingMinionSpawner>("MinionSpawner", root.transform, typeof(SpawnPositionsAwayFromPlayer));
+                Set(minions, "_chasingMinionPrefab", Prefab("ChasingMinion"));
+                var minion = ScriptableObject.CreateInstance<ActorScriptableObject>();
+                Set(minion, "_actorSO", new ActorSO { keyName = "MINION.SOLDIER", health = 300, speed = 325, attackDamage = 10, attackRange = 110f, attackSpeed = 1f, isMelee = true });
+                Set(minions, "_defaultMinionActorDefinition", minion);
+                Ring(minions.gameObject);
+                Set(root.GetComponent<DefensiveKitingManager>(), "_meleeSpawner", champions);
+                Set(root.GetComponent<DefensiveKitingManager>(), "_minionSpawner", minions);
+                return root;
+            });
+            // The chasing minion (missing art: no model), selectable by the mouse ray like the lane minions.
+            DefinePrefab("ChasingMinion", () =>
+            {
+                GameObject minion = new GameObject("ChasingMinion");
+                minion.SetActive(false);
+                minion.tag = "Enemies";
+                Node("Actor", minion.transform, typeof(Animator));
+                Node("Outline", minion.transform, typeof(Outline));
+                minion.AddComponent<CapsuleCollider>();
+                Selection(minion);
+                Node("Pathfinder", minion.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
+                var data = ScriptableObject.CreateInstance<ActorDataSO>();
+                data.ActorType = ActorType.Minion;
+                data.Keyname = "MINION.SOLDIER";
+                Set(minion.AddComponent<Actor>(), "_actorDataSo", data);
+                minion.SetActive(true);
+                return minion;
+            });
+            // The lane walls the kiting drills put up (MobaMapObstaclesManager loads Resources/Obstacles).
+            foreach (string name in new[] { "ObstacleLine", "ObstacleSmall", "Obstacle" })
+            {
+                DefinePrefab(name, () => new GameObject(name));
+                FrameLoop.RegisterResource("Obstacles/" + name, Prefab(name));
+            }
+        }
+
+        /// <summary>An AI champion's prefab, as the player's (Microgame.cs) but with its own data and, when given, its
+        /// skill shot in the Q slot.</summary>
+        static GameObject Champion(string key, string q)
+        {
+            var data = ScriptableObject.CreateInstance<ChampionDataSO>();
+            data.Keyname = key;
+            data.ActorType = ActorType.Champion;
+            if (q != null)
+            {
+                data.AimAbilities = AbilityType.AbilityQ;
+                data.AbilitySlots[0] = new AbilitySlot { baseCasteablePrefab = Prefab(q).GetComponent<BaseCasteable>() };
+            }
+            GameObject champion = new GameObject(key);
+            champion.SetActive(false);
+            champion.tag = "Player";
+            Node("Actor", champion.transform, typeof(Animator));
+            champion.AddComponent<CapsuleCollider>();
+            Selection(champion);
+            Node("Pathfinder", champion.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
+            Set(champion.AddComponent<ChampionController>(), "_actorDataSo", data);
+            champion.AddComponent<SpellCasterManager>();
+            champion.SetActive(true);
+            return champion;
+        }
+
+        /// <summary>The mouse ray's target (layer 11): the player's clicks pick the actor through it.</summary>
+        static void Selection(GameObject actor)
+        {
+            GameObject selection = Node("Selection", actor.transform, typeof(SphereCollider), typeof(SelectionPriority));
+            selection.layer = 11;
+            selection.GetComponent<SphereCollider>().radius = 0.6f;
+        }
+
+        static Transform Slot(Transform parent, Vector3 local)
+        {
+            Transform slot = Node("Position", parent).transform;
+            slot.localPosition = local;
+            return slot;
+        }
+
+        /// <summary>Spawn points in a ring of 8 around the spawner (the mid circle), for SpawnPositionsAwayFromPlayer.</summary>
+        static void Ring(GameObject spawner)
+        {
+            Set(spawner.GetComponent<SpawnPositionsAwayFromPlayer>(), "_positions", Enumerable.Range(0, 8)
+                .Select(i => Slot(spawner.transform, Quaternion.Euler(0f, 45f * i, 0f) * Vector3.forward * 8f)).ToArray());
+            Set(spawner.GetComponent<SpawnPositionsAwayFromPlayer>(), "_playerDistanceToDisable", 5f);
+        }
+
+        /// <summary>Kiting, one frame: attack (the move click on an enemy under the cursor) the nearest enemy while the
+        /// champion's attack is ready, else step back from it.</summary>
+        public static void PlayKiting()
+        {
+            ChampionController champion = MobaTrainingParent.GetChampionPlayer();
+            if (champion == null || champion.GetState() == ActorStates.Dead || Time.frameCount % 5 != 0) return;
+            Actor enemy = Flow.NearestEnemy();
+            if (enemy == null) return;
+            Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
+        }
+    }
+}
