@@ -5,6 +5,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
+using Object = UnityEngine.Object;
 using static DradeRaHost.HostAssets;
 
 namespace DradeRaHost
@@ -85,7 +86,7 @@ namespace DradeRaHost
             GameObject champion = new GameObject(key);
             champion.SetActive(false);
             champion.tag = "Player";
-            Node("Actor", champion.transform, typeof(Animator));
+            Node("Actor", champion.transform, typeof(Animator)).GetComponent<Animator>().runtimeAnimatorController = Animations();
             champion.AddComponent<CapsuleCollider>();
             Selection(champion);
             Node("Pathfinder", champion.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
@@ -93,6 +94,14 @@ namespace DradeRaHost
             champion.AddComponent<SpellCasterManager>();
             champion.SetActive(true);
             return champion;
+        }
+
+        /// <summary>The actor's animations (missing art: blank clips); its death clip ends with the event that the actor's
+        /// AnimationEvents relays, which ends its death (DestroyGameObject).</summary>
+        static RuntimeAnimatorController Animations()
+        {
+            var death = new AnimationClip { name = "Death", length = 1f, events = new[] { new AnimationEvent { functionName = "DestroyGameObject", time = 1f } } };
+            return new RuntimeAnimatorController { animationClips = new[] { death } };
         }
 
         /// <summary>The mouse ray's target (layer 11): the player's clicks pick the actor through it.</summary>
@@ -118,15 +127,26 @@ namespace DradeRaHost
             Set(spawner.GetComponent<SpawnPositionsAwayFromPlayer>(), "_playerDistanceToDisable", 5f);
         }
 
-        /// <summary>Kiting, one frame: attack (the move click on an enemy under the cursor) the nearest enemy while the
-        /// champion's attack is ready, else step back from it.</summary>
+        /// <summary>Kiting, one frame: attack (the move click on an enemy under the cursor) the nearest enemy when the
+        /// champion's attack is ready and the enemy is in its range; between attacks, once the attack has gone off, step back
+        /// from an enemy that comes close. The camera is held on the champion (its snap key) so the points are on screen.</summary>
         public static void PlayKiting()
         {
             ChampionController champion = MobaTrainingParent.GetChampionPlayer();
-            if (champion == null || champion.GetState() == ActorStates.Dead || Time.frameCount % 5 != 0) return;
+            if (champion == null || champion.GetState() == ActorStates.Dead || !champion.IsInputEnabled()) return;
             Actor enemy = Flow.NearestEnemy();
-            if (enemy == null) return;
-            Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
+            AttackHandler attack = champion.AttackHandler;
+            if (enemy == null || attack.IsAttacking() && !(bool)Get(attack, "_attackExecuted")) return;
+            Vector3 away = champion.transform.position - enemy.transform.position;
+            away.y = 0f;
+            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
+            FrameLoop.KeyDown(snap);
+            Player.Frame();
+            if (!attack.AttackOnCooldown() && champion.IsInAutoAttackRange(enemy))
+                Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
+            else if (away.magnitude < 6f)
+                Flow.PointAndPress(champion.transform.position + away.normalized * 3f, KeyAction.evtPlayerMoveClick);
+            FrameLoop.KeyUp(snap);
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's animation: nothing is posed. Animator keeps its parameters (declared by its controller or set by the
 // code), triggers, layer weights and the state asked for through Play/CrossFade; its normalized time advances with the
-// frame loop at its speed. StateMachineBehaviour, AnimationClip and the legacy Animation component keep plain state.
+// frame loop at its speed, firing the events of the controller's clip named as the state. StateMachineBehaviour, AnimationClip and the legacy Animation component keep plain state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +26,8 @@ namespace UnityEngine
 
     public sealed class AnimationEvent
     {
+        public string functionName { get; set; } = "";
+        public float time { get; set; }
     }
 
     public class AnimationClip : Motion
@@ -156,7 +158,15 @@ namespace UnityEngine
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = 0f) => Play(stateHashName, layer, normalizedTimeOffset);
         public void Update(float deltaTime)
         {
-            foreach (var k in m_States.Keys.ToList()) { var (s, t) = m_States[k]; m_States[k] = (s, t + deltaTime * speed); }
+            foreach (var k in m_States.Keys.ToList())
+            {
+                var (s, t) = m_States[k];
+                m_States[k] = (s, t + deltaTime * speed);
+                // The events of the clip named as the state fire on the animator's object as its time passes them.
+                var clip = runtimeAnimatorController?.animationClips.FirstOrDefault(c => StringToHash(c.name) == s);
+                foreach (var e in clip?.events ?? new AnimationEvent[0])
+                    if (e.time > t && e.time <= t + deltaTime * speed) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+            }
         }
 
         static void TickAll(float dt)
