@@ -204,6 +204,7 @@ namespace DradeRaHost
                 case TrainingKey.SKILLSHOOTER: ShootNearestEnemy(); break;
                 case TrainingKey.LH: case TrainingKey.TH: Microgames2.PlayLastHit(); break;
                 case TrainingKey.KITING_0: case TrainingKey.DEFENSIVE_KITING: Kiting.PlayKiting(); break;
+                case TrainingKey.KITING_DODGE: Kiting.PlayKitingDodge(); break;
             }
             Player.Frame();
         }

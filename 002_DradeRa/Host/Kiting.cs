@@ -18,6 +18,41 @@ namespace DradeRaHost
             DefinePrefab("Fiora", () => Champion("Fiora", null));
             FrameLoop.RegisterResource("Champions/Fiora", Prefab("Fiora"));
 
+            // The ranged AI caster (missing art: no model) and its skill shot, a spear along the aimed direction.
+            DefinePrefab("NidaleeQ", () =>
+            {
+                GameObject q = Node("NidaleeQ", null, typeof(DirectionalCasteablePawnSpawner), typeof(AbilitySkillshot));
+                var data = ScriptableObject.CreateInstance<AbilityDataSO>();
+                data.abilityType = AbilityType.AbilityQ;
+                data.coolDown = 1f;
+                data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
+                var pawn = ScriptableObject.CreateInstance<ProjectilePawnSO>();
+                pawn.PawnTargetType = PawnTargetEnum.Direction;
+                pawn.PawnPrefab = Prefab("EzrealQProjectile");
+                pawn.ProjectileProperties = new ProjectileProperties();
+                Set(pawn.ProjectileProperties, "_range", 1500f);
+                Set(pawn.ProjectileProperties, "_projectileSpeedOutgoing", 1300f);
+                Set(pawn.ProjectileProperties, "_projectileWidth", 80f);
+                data.castingData.casteablePawnData = pawn;
+                Set(q.GetComponent<AbilitySkillshot>(), "_casteableData", data);
+                Set(q.AddComponent<DamageEffect>(), "_damage", 50f);
+                return q;
+            });
+            DefinePrefab("Nidalee", () => Champion("Nidalee", "NidaleeQ"));
+            FrameLoop.RegisterResource("Champions/Nidalee", Prefab("Nidalee"));
+
+            // KITING_DODGE: a melee champion walks at the player while a ranged caster, out of reach, throws skill shots.
+            DefinePrefab("KitingDodgeManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(KitingDodgeManager));
+                var spawner = Node<KitingDodgeSpawner>("EnemySpawner", root.transform);
+                Set(spawner, "_enemyPositions", new[] { Slot(spawner.transform, Vector3.zero), Slot(spawner.transform, new Vector3(4f, 0f, -3f)),
+                    Slot(spawner.transform, new Vector3(-4f, 0f, -3f)) });
+                Set(root.GetComponent<KitingDodgeManager>(), "_spawnerEnemy", spawner);
+                Set(root.GetComponent<KitingDodgeManager>(), "_distanceOfLane", 18f);
+                return root;
+            });
+
             // KITING_0: waves of melee champions, in slots before the mid lane's first tower, walk at the player.
             DefinePrefab("KitingMicrogameManager", () =>
             {
@@ -146,6 +181,31 @@ namespace DradeRaHost
                 Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
             else if (away.magnitude < 6f)
                 Flow.PointAndPress(champion.transform.position + away.normalized * 3f, KeyAction.evtPlayerMoveClick);
+            FrameLoop.KeyUp(snap);
+        }
+
+        static float _dodgedAt;
+
+        /// <summary>Kiting under skill shots, one frame: when a caster starts casting at the champion, a move click on a
+        /// point aside (across the line from the caster); else kiting.</summary>
+        public static void PlayKitingDodge()
+        {
+            ChampionController champion = MobaTrainingParent.GetChampionPlayer();
+            CastAndDieAI caster = Object.FindObjectsOfType<CastAndDieAI>()
+                .FirstOrDefault(ai => ai.enabled && Get(ai, "_currentState") is SimpleState s && s.StateName == States.Cast);
+            if (champion == null || caster == null || Time.time - _dodgedAt < 1f || !champion.IsInputEnabled())
+            {
+                PlayKiting();
+                return;
+            }
+            _dodgedAt = Time.time;
+            Vector3 line = champion.transform.position - caster.transform.position;
+            line.y = 0f;
+            Vector3 aside = Vector3.Cross(Vector3.up, line.normalized) * (Random.value < 0.5f ? 3f : -3f);
+            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
+            FrameLoop.KeyDown(snap);
+            Player.Frame();
+            Flow.PointAndPress(champion.transform.position + aside, KeyAction.evtPlayerMoveClick);
             FrameLoop.KeyUp(snap);
         }
     }

@@ -89,7 +89,6 @@ public class ChasingCasterAI : CastAndDieAI
         // Setting unlimited ability
         _spellCaster.GetAbility(_spellCaster.ChampionController.ChampionDataSo.AimAbilities).CasteableData.coolDown= 0.0f;
         _aimHandler = AIHelper.GetAIAimHandlerBasedOnAbility(Controller as ChampionController, _abilityToCast, currentAttackRange, paramaters.skillshotOffsetArea, null);
-        InitStates();
     }
     public void Initialize(RangedCasterProgressionDefinition parameters, AbilityType abilityType, Delegates.VoidVoidDelegate onAbilityHitCallback = null,
         Delegates.VoidVoidDelegate onAbilityMissCallback = null)
@@ -109,8 +108,10 @@ public class ChasingCasterAI : CastAndDieAI
         // Setting unlimited ability
         _spellCaster.GetAbility(_spellCaster.ChampionController.ChampionDataSo.AimAbilities).CasteableData.coolDown = 0.0f;
         _aimHandler = AIHelper.GetAIAimHandlerBasedOnAbility(Controller as ChampionController, _abilityToCast, currentAttackRange, parameters.skillshotOffsetArea.GetValue(), null);
-        InitStates();
     }
+
+    // The spawner initialises the AI on the frame it makes the actor; the actor's states exist once its Start has run.
+    private void Start() => InitStates();
 
     /// <summary>
     /// Raises the timer window each wave. For example, with a min of 2, an increment of 0.5 and

@@ -70,8 +70,8 @@ public class KitingDodgeManager : MobaTrainingParent
     }
 
     /// <summary>
-    /// Ticks every frame. EndWave and EndSerie share one handler, so reaching either state shuts
-    /// the drill down on the next frame unless something changes the state first.
+    /// Ticks every frame. EndWave waits for the death animations (CheckTrainingState); EndSerie
+    /// shuts the drill down.
     /// </summary>
     protected override void Update()
     {
@@ -86,7 +86,6 @@ public class KitingDodgeManager : MobaTrainingParent
             case TrainingState.Training:
                 UpdateTrainingState();
                 break;
-            case TrainingState.EndWave:
             case TrainingState.EndSerie:
                 UpdateEndState();
                 break;
