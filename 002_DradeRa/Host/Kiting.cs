@@ -53,6 +53,27 @@ namespace DradeRaHost
                 return root;
             });
 
+            // AIM_KITING: a spell-shielded melee champion (auto-attacks only) walks at the player while dummies roam
+            // around the champion for its skill shot.
+            DefinePrefab("AimKitingManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(AimKitingManager));
+                var manager = root.GetComponent<AimKitingManager>();
+                var spawner = Node<AimKitingSpawner>("EnemySpawner", root.transform);
+                Set(spawner, "_enemyPositions", new[] { Slot(spawner.transform, Vector3.zero) });
+                Set(manager, "_spawnerEnemy", spawner);
+                Set(manager, "_distanceOfLane", 18f);
+                DummySpawner dummies = Dummies(root);
+                Set(manager, "_dummySpawner", dummies);
+                manager._dummySpawnerObject = dummies.gameObject;
+                return root;
+            });
+            // The spell shield buff the aim drills give their champions (Resources/BuffsFactory), beside the others.
+            DefinePrefab("SpellShield", () => Node<SpellShield>("SpellShield", null).gameObject);
+            Prefab("SpellShield").GetComponent<Buff>().BuffKey = BuffKeysConst.SPELLSHIELD;
+            var buffs = Resources.Load<BuffFactoryConfiguration>("BuffsFactory/BuffsFactoryConfiguration");
+            Set(buffs, "_buffsPrefabs", ((Buff[])Get(buffs, "_buffsPrefabs")).Append(Prefab("SpellShield").GetComponent<Buff>()).ToArray());
+
             // KITING_0: waves of melee champions, in slots before the mid lane's first tower, walk at the player.
             DefinePrefab("KitingMicrogameManager", () =>
             {
@@ -104,6 +125,18 @@ namespace DradeRaHost
                 DefinePrefab(name, () => new GameObject(name));
                 FrameLoop.RegisterResource("Obstacles/" + name, Prefab(name));
             }
+        }
+
+        /// <summary>The dummy spawner of the aim drills: roaming dummies in a ring around it.</summary>
+        static DummySpawner Dummies(GameObject root)
+        {
+            var dummies = Node<DummySpawner>("DummySpawner", root.transform, typeof(RandomPositionCircularArea));
+            Set(dummies.GetComponent<RandomPositionCircularArea>(), "_radiusRange", new RangeValues(3f, 7f));
+            dummies.Dummy = Prefab("RoamingDummy");
+            var dummy = ScriptableObject.CreateInstance<ActorScriptableObject>();
+            Set(dummy, "_actorSO", new ActorSO { keyName = "Dummy", health = 100, speed = 300, isMelee = true });
+            Set(dummies, "_defaultMinionActor", dummy);
+            return dummies;
         }
 
         /// <summary>An AI champion's prefab, as the player's (Microgame.cs) but with its own data and, when given, its
@@ -207,6 +240,20 @@ namespace DradeRaHost
             Player.Frame();
             Flow.PointAndPress(champion.transform.position + aside, KeyAction.evtPlayerMoveClick);
             FrameLoop.KeyUp(snap);
+        }
+
+        /// <summary>Kiting with a skill shot, one frame: the Q at the nearest dummy when it is ready, else kiting the
+        /// champion (auto-attacks hit champions only).</summary>
+        public static void PlayAimKiting()
+        {
+            ChampionController champion = MobaTrainingParent.GetChampionPlayer();
+            Actor dummy = MobaTrainingParent.enemies?.Where(a => a && !(a is ChampionController) && a.GetState() != ActorStates.Dead)
+                .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
+            CastingSlot q = champion != null ? champion.SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is EzrealQ) : null;
+            if (dummy != null && q != null && champion.IsInputEnabled() && !q.BaseCasteable.IsOnCooldown && Time.frameCount % 7 == 0)
+                Flow.PointAndPress(dummy.transform.position, q.keyAction);
+            else
+                PlayKiting();
         }
     }
 }

@@ -22,7 +22,7 @@ public class AimDodgeKitingManager : MobaTrainingParent
     /// This hides the base class state with this class's own enum; Update below switches on this
     /// field only.
     /// </summary>
-    private TrainingState _trainingState;
+    private TrainingState _trainingState = TrainingState.StartTraining;
 
     private ResultAimDodgeKiting _resultData = new ResultAimDodgeKiting();
 

@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class AimKitingManager : MobaTrainingParent
 {
-    private AimKitingSpawner _spawnerEnemy;
+    [SerializeField] private AimKitingSpawner _spawnerEnemy;
     [SerializeField] private DummySpawner _dummySpawner;
     public enum TrainingState
     {
@@ -23,7 +23,7 @@ public class AimKitingManager : MobaTrainingParent
     }
     public GameObject _dummySpawnerObject;
 
-    private TrainingState _trainingState;
+    private TrainingState _trainingState = TrainingState.StartSerie;
 
     private ResultAimKiting _resultData = new ResultAimKiting();
 
@@ -163,7 +163,6 @@ public class AimKitingManager : MobaTrainingParent
         {
             AbilityType aimAbilityType = _championPlayer.ChampionDataSo.AimAbilities;
             // Turns everything off first, then re-enables just the champion's aim ability.
-            spellCasterManager.DisableAllAbilities();
             spellCasterManager.DisableAllAbilitiesExcept(aimAbilityType);
             spellCasterManager.AddCallbackOnMiss(TriggerMistakeEvent);
         }
