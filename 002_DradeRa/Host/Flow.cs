@@ -205,7 +205,7 @@ namespace DradeRaHost
                 case TrainingKey.LH: case TrainingKey.TH: Microgames2.PlayLastHit(); break;
                 case TrainingKey.KITING_0: case TrainingKey.DEFENSIVE_KITING: Kiting.PlayKiting(); break;
                 case TrainingKey.KITING_DODGE: Kiting.PlayKitingDodge(); break;
-                case TrainingKey.AIM_KITING: Kiting.PlayAimKiting(); break;
+                case TrainingKey.AIM_KITING: case TrainingKey.AIM_DODGE_KITTING: Kiting.PlayAimKiting(); break;
             }
             Player.Frame();
         }

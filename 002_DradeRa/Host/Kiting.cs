@@ -68,6 +68,21 @@ namespace DradeRaHost
                 manager._dummySpawnerObject = dummies.gameObject;
                 return root;
             });
+            // AIM_DODGE_KITTING: as AIM_KITING, with a spawner on each side (0 blue, 1 red) and the abilities left off.
+            DefinePrefab("AimDodgeKitingManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(AimDodgeKitingManager));
+                var manager = root.GetComponent<AimDodgeKitingManager>();
+                manager.spawners = new[] { "Blue", "Red" }.Select(side =>
+                {
+                    var spawner = Node<AimDodgeKitingSpawner>("EnemySpawner" + side, root.transform);
+                    Set(spawner, "_enemyPositions", new[] { Slot(spawner.transform, Vector3.zero) });
+                    return spawner;
+                }).ToArray();
+                Set(manager, "_distanceOfLane", 18f);
+                manager._dummySpawner = Dummies(root);
+                return root;
+            });
             // The spell shield buff the aim drills give their champions (Resources/BuffsFactory), beside the others.
             DefinePrefab("SpellShield", () => Node<SpellShield>("SpellShield", null).gameObject);
             Prefab("SpellShield").GetComponent<Buff>().BuffKey = BuffKeysConst.SPELLSHIELD;

@@ -205,6 +205,7 @@ public class AimDodgeKitingManager : MobaTrainingParent
 
     private void InitializeSpawners()
     {
+        _spawnerEnemy = spawners[_side.Opposite() == MapSide.Blue ? 0 : 1];
         // The enemy spawner sits at the opposing tier 1 turret of mid lane and faces down the
         // lane.
         _spawnerEnemy.transform.position
