@@ -206,6 +206,7 @@ namespace DradeRaHost
                 case TrainingKey.KITING_0: case TrainingKey.DEFENSIVE_KITING: Kiting.PlayKiting(); break;
                 case TrainingKey.KITING_DODGE: Kiting.PlayKitingDodge(); break;
                 case TrainingKey.AIM_KITING: case TrainingKey.AIM_DODGE_KITTING: Kiting.PlayAimKiting(); break;
+                case TrainingKey.OFFENSIVE_KITING_MICROGAME: Kiting.PlayChase(); break;
             }
             Player.Frame();
         }

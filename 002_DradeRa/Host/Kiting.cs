@@ -83,6 +83,14 @@ namespace DradeRaHost
                 manager._dummySpawner = Dummies(root);
                 return root;
             });
+            // OFFENSIVE_KITING_MICROGAME: an AI champion flees from the player to its tower at the top lane.
+            DefinePrefab("OffensiveKitingMicrogameManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(OffensiveKitingMicrogameManager));
+                Set(root.GetComponent<OffensiveKitingMicrogameManager>(), "_spawnerEnemy", Node<OffensiveKitingMicrogameSpawner>("EnemySpawner", root.transform));
+                Set(root.GetComponent<OffensiveKitingMicrogameManager>(), "_enemyTower", Node("EnemyTower", root.transform).transform);
+                return root;
+            });
             // The spell shield buff the aim drills give their champions (Resources/BuffsFactory), beside the others.
             DefinePrefab("SpellShield", () => Node<SpellShield>("SpellShield", null).gameObject);
             Prefab("SpellShield").GetComponent<Buff>().BuffKey = BuffKeysConst.SPELLSHIELD;
@@ -269,6 +277,19 @@ namespace DradeRaHost
                 Flow.PointAndPress(dummy.transform.position, q.keyAction);
             else
                 PlayKiting();
+        }
+
+        /// <summary>Chasing, one frame: attack (the move click on it) the fleeing enemy, the camera held on the champion.</summary>
+        public static void PlayChase()
+        {
+            ChampionController champion = MobaTrainingParent.GetChampionPlayer();
+            Actor enemy = Flow.NearestEnemy();
+            if (champion == null || enemy == null || !champion.IsInputEnabled() || Time.frameCount % 10 != 0) return;
+            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
+            FrameLoop.KeyDown(snap);
+            Player.Frame();
+            Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
+            FrameLoop.KeyUp(snap);
         }
     }
 }

@@ -23,8 +23,10 @@ public class FleeWhenPlayerInputAI : SimpleFiniteStateMachine
         _playerController = MobaTrainingParent.GetChampionPlayer();
         _controller = GetComponent<ChampionController>();
         _distanceThresholdToDestination = distanceThresholdToDestination;
-        InitStates();
     }
+
+    // The spawner initialises the AI on the frame it makes the actor; the actor's states exist once its Start has run.
+    private void Start() => InitStates();
 
     protected override void InitStates()
     {
