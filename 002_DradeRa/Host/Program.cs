@@ -38,6 +38,7 @@ namespace DradeRaHost
             AiMicrogame.DefinePrefabs();
             Microgames3.DefinePrefabs();
             Smite.DefinePrefabs();
+            Kiting.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 
