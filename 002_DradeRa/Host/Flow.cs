@@ -227,6 +227,8 @@ namespace DradeRaHost
                 case TrainingKey.KITING_DODGE: Kiting.PlayKitingDodge(); break;
                 case TrainingKey.AIM_KITING: case TrainingKey.AIM_DODGE_KITTING: Kiting.PlayAimKiting(); break;
                 case TrainingKey.OFFENSIVE_KITING_MICROGAME: Kiting.PlayChase(); break;
+                case TrainingKey.DODGE_LAST_HIT: case TrainingKey.DODGE_TOWER_HIT: Spacing.PlayDodgeLastHit(); break;
+                case TrainingKey.AIM_LAST_HIT: case TrainingKey.AIM_TOWER_HIT: case TrainingKey.AIM_DODGE_LASTHIT: case TrainingKey.AIM_DODGE_TOWERHIT: Spacing.PlayAimLastHit(); break;
             }
             Player.Frame();
         }

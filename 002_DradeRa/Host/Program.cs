@@ -39,6 +39,7 @@ namespace DradeRaHost
             Microgames3.DefinePrefabs();
             Smite.DefinePrefabs();
             Kiting.DefinePrefabs();
+            Spacing.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 
