@@ -223,6 +223,7 @@ namespace DradeRaHost
                 case TrainingKey.LH: case TrainingKey.TH: Microgames2.PlayLastHit(); break;
                 case TrainingKey.OFFENSIVE_KITTING: Smite.PlayOffensiveKiting(); break;
                 case TrainingKey.SMITE_MICROGAME: case TrainingKey.SMITE_MICROGAME_PRO: Smite.PlaySmite(); break;
+                case TrainingKey.PEELING_MICROGAME: Peeling.PlayPeeling(); break;
                 case TrainingKey.KITING_0: case TrainingKey.DEFENSIVE_KITING: Kiting.PlayKiting(); break;
                 case TrainingKey.KITING_DODGE: Kiting.PlayKitingDodge(); break;
                 case TrainingKey.AIM_KITING: case TrainingKey.AIM_DODGE_KITTING: Kiting.PlayAimKiting(); break;

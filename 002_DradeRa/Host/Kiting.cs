@@ -164,7 +164,7 @@ namespace DradeRaHost
 
         /// <summary>An AI champion's prefab, as the player's (Microgame.cs) but with its own data and, when given, its
         /// skill shot in the Q slot.</summary>
-        static GameObject Champion(string key, string q)
+        internal static GameObject Champion(string key, string q)
         {
             var data = ScriptableObject.CreateInstance<ChampionDataSO>();
             data.Keyname = key;

@@ -38,6 +38,7 @@ namespace DradeRaHost
             AiMicrogame.DefinePrefabs();
             Microgames3.DefinePrefabs();
             Smite.DefinePrefabs();
+            Peeling.DefinePrefabs();
             Kiting.DefinePrefabs();
             Spacing.DefinePrefabs();
             HostAssets.RegisterResources();

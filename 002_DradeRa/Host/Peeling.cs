@@ -1,0 +1,70 @@
+// Part of the host example: the peeling microgame (PEELING_MICROGAME), its prefabs as the game's prefab files make them,
+// and its scripted player. The player's champion shields an AI ally that wanders the bot lane while casters chase it.
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using static DradeRaHost.HostAssets;
+
+namespace DradeRaHost
+{
+    public static class Peeling
+    {
+        public static void DefinePrefabs()
+        {
+            // The support champion the peeling drill gives the player (its definition forces it; missing art: no model):
+            // its E is a shield cast on an ally (or itself), a spell shield buff that its effect applies.
+            DefinePrefab("JannaE", () =>
+            {
+                GameObject e = Node("JannaE", null, typeof(AbilityTargeted));
+                var data = ScriptableObject.CreateInstance<AbilityDataSO>();
+                data.abilityType = AbilityType.AbilityE;
+                data.coolDown = 3f;
+                var casting = ScriptableObject.CreateInstance<TargetedCastingDataSO>();
+                casting.targetingRange = 800f;
+                data.castingData = casting;
+                Set(e.GetComponent<AbilityTargeted>(), "_casteableData", data);
+                var shield = Node<SpellShield>("Shield", e.transform);
+                shield.BuffKey = BuffKeysConst.SPELLSHIELD;
+                Set(e.AddComponent<BuffEffect>(), "_buff", shield);
+                return e;
+            });
+            DefinePrefab("Janna", () =>
+            {
+                GameObject janna = Kiting.Champion("Janna", null);
+                var data = (ChampionDataSO)Get(janna.GetComponent<ChampionController>(), "_actorDataSo");
+                data.AbilitySlots[2] = new AbilitySlot { baseCasteablePrefab = Prefab("JannaE").GetComponent<BaseCasteable>() };
+                return janna;
+            });
+            FrameLoop.RegisterResource("Champions/Janna", Prefab("Janna"));
+            // The manager: the ally's spawn point on the bot lane, the marker its wandering leaves (missing art), and the
+            // casters' spawner with its spawn points around the lane's bend, used when away from the ally and the player.
+            DefinePrefab("PeelingMicrogameManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(PeelingMicrogameManager));
+                var manager = root.GetComponent<PeelingMicrogameManager>();
+                GameObject ally = Node("AllySpawnPoint", root.transform);
+                ally.transform.position = new Vector3(81.15f, 0f, -89.1f);
+                Set(manager, "allySpawnPoint", ally.transform);
+                Set(manager, "markerPrefab", Node("WanderMarker", null));
+                root.AddComponent<ChasingCastersSpawner>();
+                var positions = root.AddComponent<SpawnPositionsAwayFromTargets>();
+                GameObject points = Node("SpawnPoints", root.transform);
+                Set(positions, "_positions", new[] { new Vector3(55f, 0f, -97f), new Vector3(97f, 0f, -55f), new Vector3(62f, 0f, -70f), new Vector3(70f, 0f, -62f) }
+                    .Select(p => { var t = Node("SpawnPoint", points.transform).transform; t.position = p; return t; }).ToArray());
+                return root;
+            });
+        }
+
+        /// <summary>PEELING_MICROGAME, one frame: the shield (E) on the ally when a caster comes near it.</summary>
+        public static void PlayPeeling()
+        {
+            ChampionController player = MobaTrainingParent.GetChampionPlayer();
+            if (player == null || Time.frameCount % 10 != 0) return;
+            ChampionController ally = Object.FindObjectsOfType<ChampionController>().FirstOrDefault(c => c.CompareTag("Allies"));
+            CastAndDieAI caster = Object.FindObjectsOfType<CastAndDieAI>().FirstOrDefault();
+            if (ally == null || caster == null) return;
+            CastingSlot slot = player.SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is AbilityTargeted);
+            if (slot != null) Flow.PointAndPress(ally.transform.position, slot.keyAction);
+        }
+    }
+}
