@@ -196,7 +196,7 @@ namespace DradeRaHost
         }
 
         /// <summary>The mouse ray's target (layer 11): the player's clicks pick the actor through it.</summary>
-        static void Selection(GameObject actor)
+        internal static void Selection(GameObject actor)
         {
             GameObject selection = Node("Selection", actor.transform, typeof(SphereCollider), typeof(SelectionPriority));
             selection.layer = 11;

@@ -21,6 +21,7 @@ namespace DradeRaHost
                 data.coolDown = 3f;
                 var casting = ScriptableObject.CreateInstance<TargetedCastingDataSO>();
                 casting.targetingRange = 800f;
+                data.targetingData = new TargetingData(TargetRelativeToTeam.Ally, ActorType.Champion);
                 data.castingData = casting;
                 Set(e.GetComponent<AbilityTargeted>(), "_casteableData", data);
                 var shield = Node<SpellShield>("Shield", e.transform);
@@ -36,6 +37,8 @@ namespace DradeRaHost
                 return janna;
             });
             FrameLoop.RegisterResource("Champions/Janna", Prefab("Janna"));
+            // Ezreal, as the ally the shield is cast on, is picked by the mouse ray as the other champions are.
+            Kiting.Selection(Prefab("Ezreal"));
             // The manager: the ally's spawn point on the bot lane, the marker its wandering leaves (missing art), and the
             // casters' spawner with its spawn points around the lane's bend, used when away from the ally and the player.
             DefinePrefab("PeelingMicrogameManager", () =>
@@ -55,16 +58,25 @@ namespace DradeRaHost
             });
         }
 
-        /// <summary>PEELING_MICROGAME, one frame: the shield (E) on the ally when a caster comes near it.</summary>
+        static int _frames;
+
+        /// <summary>PEELING_MICROGAME, one frame: the peeler keeps by the ally (a move click beside it) and casts the shield
+        /// (E) on it whenever it is ready, the camera held on the champion (its snap key) so the ally is on the screen.</summary>
         public static void PlayPeeling()
         {
             ChampionController player = MobaTrainingParent.GetChampionPlayer();
-            if (player == null || Time.frameCount % 10 != 0) return;
+            if (player == null || ++_frames % 5 != 0) return;
             ChampionController ally = Object.FindObjectsOfType<ChampionController>().FirstOrDefault(c => c.CompareTag("Allies"));
-            CastAndDieAI caster = Object.FindObjectsOfType<CastAndDieAI>().FirstOrDefault();
-            if (ally == null || caster == null) return;
             CastingSlot slot = player.SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is AbilityTargeted);
-            if (slot != null) Flow.PointAndPress(ally.transform.position, slot.keyAction);
+            if (ally == null || slot == null) return;
+            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
+            FrameLoop.KeyDown(snap);
+            Player.Frame();
+            if (Vector3.Distance(player.transform.position, ally.transform.position) > 6f)
+                Flow.PointAndPress(ally.transform.position + Vector3.back * 2f, KeyAction.evtPlayerMoveClick);
+            else if (!slot.BaseCasteable.IsOnCooldown)
+                Flow.PointAndPress(ally.transform.position, slot.keyAction);
+            FrameLoop.KeyUp(snap);
         }
     }
 }
