@@ -71,7 +71,7 @@ namespace DradeRaHost
                 // ends its death (DestroyGameObject) and so the round.
                 var death = new AnimationClip { name = "Death", length = 1f, events = new[] { new AnimationEvent { functionName = "DestroyGameObject", time = 1f } } };
                 Node("Actor", monster.transform, typeof(Animator)).GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { death } };
-                Node("Outline", monster.transform, typeof(Outline));
+                var outline = Node<Outline>("Outline", monster.transform);
                 monster.AddComponent<CapsuleCollider>();
                 GameObject selection = Node("Selection", monster.transform, typeof(SphereCollider), typeof(SelectionPriority));
                 selection.layer = 11;
@@ -81,6 +81,7 @@ namespace DradeRaHost
                 data.ActorType = ActorType.Monster;
                 data.Keyname = "NASHOR";
                 Set(monster.AddComponent<SmiteMicrogameTarget>(), "_actorDataSo", data);
+                monster.GetComponent<SmiteMicrogameTarget>().outline = outline;
                 monster.SetActive(true);
                 return monster;
             });

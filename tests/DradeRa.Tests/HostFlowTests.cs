@@ -102,6 +102,25 @@ namespace DradeRa.Tests
         }
 
         [Fact]
+        public void PeelingMicrogameShieldsTheWanderingAllyToTheResults()
+        {
+            InDataFolder(data =>
+            {
+                // PEELING_MICROGAME is premium in the committed operator file: this test's own copy marks it free. Its
+                // definition gives the player the support champion whose E shields the ally that wanders the bot lane
+                // while casters chase it; the timer ends the drill with its results.
+                string copy = Path.Combine(Directory.CreateDirectory(data).FullName, "operator.json");
+                var documents = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json")));
+                documents["TrainingsUG_Live/26.11.2/Status/PEELING_MICROGAME"] = JObject.FromObject(new { enabled = true, free = true });
+                File.WriteAllText(copy, documents.ToString());
+                HostRun run = HostRun.Start("--training", "PEELING_MICROGAME", "--data", data, "--operator", copy);
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal(new[] { "PeelingMicrogameManager" }, run.TrainingsStarted);
+                Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no peeling score: " + run.ResultsScore);
+            });
+        }
+
+        [Fact]
         public void BrainTrainingRunsItsModulesToTheResults()
         {
             InDataFolder(data =>
