@@ -91,11 +91,7 @@ namespace DradeRaHost
                 Set(root.GetComponent<OffensiveKitingMicrogameManager>(), "_enemyTower", Node("EnemyTower", root.transform).transform);
                 return root;
             });
-            // The spell shield buff the aim drills give their champions (Resources/BuffsFactory), beside the others.
-            DefinePrefab("SpellShield", () => Node<SpellShield>("SpellShield", null).gameObject);
-            Prefab("SpellShield").GetComponent<Buff>().BuffKey = BuffKeysConst.SPELLSHIELD;
-            var buffs = Resources.Load<BuffFactoryConfiguration>("BuffsFactory/BuffsFactoryConfiguration");
-            Set(buffs, "_buffsPrefabs", ((Buff[])Get(buffs, "_buffsPrefabs")).Append(Prefab("SpellShield").GetComponent<Buff>()).ToArray());
+            // The spell shield buff the aim drills give their champions: Spacing.cs adds it to Resources/BuffsFactory.
 
             // KITING_0: waves of melee champions, in slots before the mid lane's first tower, walk at the player.
             DefinePrefab("KitingMicrogameManager", () =>
