@@ -224,6 +224,11 @@ namespace DradeRaHost
                 case TrainingKey.OFFENSIVE_KITTING: Smite.PlayOffensiveKiting(); break;
                 case TrainingKey.SMITE_MICROGAME: case TrainingKey.SMITE_MICROGAME_PRO: Smite.PlaySmite(); break;
                 case TrainingKey.AUTO_SPACING: case TrainingKey.SPACING_MICROGAME: case TrainingKey.SPACING_TOP: Spacing.PlaySpacing(); break;
+                case TrainingKey.PEELING_MICROGAME: Peeling.PlayPeeling(); break;
+                case TrainingKey.KITING_0: case TrainingKey.DEFENSIVE_KITING: Kiting.PlayKiting(); break;
+                case TrainingKey.KITING_DODGE: Kiting.PlayKitingDodge(); break;
+                case TrainingKey.AIM_KITING: case TrainingKey.AIM_DODGE_KITTING: Kiting.PlayAimKiting(); break;
+                case TrainingKey.OFFENSIVE_KITING_MICROGAME: Kiting.PlayChase(); break;
                 case TrainingKey.DODGE_LAST_HIT: case TrainingKey.DODGE_TOWER_HIT: Spacing.PlayDodgeLastHit(); break;
                 case TrainingKey.AIM_LAST_HIT: case TrainingKey.AIM_TOWER_HIT: case TrainingKey.AIM_DODGE_LASTHIT: case TrainingKey.AIM_DODGE_TOWERHIT: Spacing.PlayAimLastHit(); break;
             }

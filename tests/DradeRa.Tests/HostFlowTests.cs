@@ -98,6 +98,21 @@ namespace DradeRa.Tests
         }
 
         [Fact]
+        public void PeelingMicrogameShieldsTheWanderingAllyToTheResults()
+        {
+            InDataFolder(data =>
+            {
+                // PEELING_MICROGAME is premium in the committed operator file: this test's own copy marks it free. Its
+                // definition gives the player the support champion whose E shields the ally that wanders the bot lane
+                // while casters chase it; the timer ends the drill with its results.
+                HostRun run = HostRun.Start("--training", "PEELING_MICROGAME", "--data", data, "--operator", OperatorCopy(data, new[] { "PEELING_MICROGAME" }));
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal(new[] { "PeelingMicrogameManager" }, run.TrainingsStarted);
+                Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no peeling score: " + run.ResultsScore);
+            });
+        }
+
+        [Fact]
         public void BrainTrainingRunsItsModulesToTheResults()
         {
             InDataFolder(data =>
@@ -161,6 +176,21 @@ namespace DradeRa.Tests
             string copy = Path.Combine(data, "operator.json");
             File.WriteAllText(copy, setup.ToString());
             return copy;
+        }
+
+        [Fact]
+        public void KitingMicrogameMarkedFreeByTheOperatorPlaysItsWavesToTheResults()
+        {
+            InDataFolder(data =>
+            {
+                // KITING_0 is premium in the committed operator file: the operator marks it free in a copy of its own. Waves
+                // of melee AI champions walk at the champion; the score needs the scripted kiter's timed attacks and falls
+                // with each hit taken, so it stays 0 unless the AI attacks, dies and the next wave comes.
+                HostRun run = HostRun.Start("--training", "KITING_0", "--data", data, "--operator", OperatorCopy(data, new[] { "KITING_0" }));
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal(new[] { "KitingMicrogameManager" }, run.TrainingsStarted);
+                Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no kiting scored: " + run.ResultsScore);
+            });
         }
 
         /// <summary>Runs a test with a data folder of its own for the host's stand-ins, removed afterwards.</summary>
