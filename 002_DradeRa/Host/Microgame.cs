@@ -108,9 +108,6 @@ namespace DradeRaHost
                 champion.tag = "Player";
                 Node("Actor", champion.transform, typeof(Animator));
                 champion.AddComponent<CapsuleCollider>();
-                // The mouse ray's target (layer 11) as an enemy; the player's own is removed (Actor.InitActor).
-                GameObject selection = Node("Selection", champion.transform, typeof(SphereCollider), typeof(SelectionPriority));
-                selection.layer = 11;
                 Node("Pathfinder", champion.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
                 Set(champion.AddComponent<ChampionController>(), "_actorDataSo", data);
                 champion.AddComponent<SpellCasterManager>();
