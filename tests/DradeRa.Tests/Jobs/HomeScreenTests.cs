@@ -50,7 +50,8 @@ namespace DradeRa.Tests.Jobs
             Assert.Contains("routine status EvaluationPending, panel shown: _evaluationPanel", Runs.Value.first);
             Assert.Contains("[host] routine training SKILLSHOOTER (EvaluationRoutine)", Runs.Value.first);
             Assert.Contains("routine status EvaluationPending: 1 of 14 done", Runs.Value.first);
-            Assert.Contains("routine configuration button (subscription valid: False): popup shown: GetPremiumPopUp", Runs.Value.first);
+            // The paywall is the free-trial one once the billing plans have come (BillingService.IsTrialEligibleCached).
+            Assert.Matches(@"routine configuration button \(subscription valid: False\): popup shown: (GetPremiumPopUp|FreeTrialPopUp)", Runs.Value.first);
         }
 
         [Fact]
