@@ -185,7 +185,7 @@ namespace DradeRaHost
 
         /// <summary>The actor's animations (missing art: blank clips); its death clip ends with the event that the actor's
         /// AnimationEvents relays, which ends its death (DestroyGameObject).</summary>
-        static RuntimeAnimatorController Animations()
+        internal static RuntimeAnimatorController Animations()
         {
             var death = new AnimationClip { name = "Death", length = 1f, events = new[] { new AnimationEvent { functionName = "DestroyGameObject", time = 1f } } };
             return new RuntimeAnimatorController { animationClips = new[] { death } };

@@ -71,6 +71,9 @@ namespace DradeRaHost
                 Set(manager, "_rightSide", Anchor(root, "RightSide", Position(RelevantLanePosition.Tier1Turret, Lane.Mid, MapSide.Red)));
                 return root;
             });
+            // AUTO_SPACING's enemy is a ranged AI champion of the catalogue, Ezreal among them: its death ends with the
+            // blank death clip's event, as the kiting enemies' do.
+            Prefab("Ezreal").transform.Find("Actor").GetComponent<Animator>().runtimeAnimatorController = Kiting.Animations();
             // The aim drills give the enemy minions a spell shield (BuffsFactory's "SpellShield").
             DefinePrefab("SpellShield", () => Node<SpellShield>("SpellShield", null).gameObject);
             Prefab("SpellShield").GetComponent<Buff>().BuffKey = BuffKeysConst.SPELLSHIELD;
