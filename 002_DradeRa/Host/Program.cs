@@ -41,6 +41,7 @@ namespace DradeRaHost
             Peeling.DefinePrefabs();
             Kiting.DefinePrefabs();
             Spacing.DefinePrefabs();
+            SpacingMicrogame.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 
