@@ -193,6 +193,21 @@ namespace DradeRa.Tests
             });
         }
 
+        [Fact]
+        public void AutoSpacingMarkedFreeByTheOperatorPlaysItsWavesToTheResults()
+        {
+            InDataFolder(data =>
+            {
+                // AUTO_SPACING is premium in the committed operator file: the operator marks it free in a copy of its own.
+                // Each wave a ranged AI champion chases and evades the champion, which attacks it; the next wave (and the
+                // results after the last) comes only when the enemy's death animation ends with its event.
+                HostRun run = HostRun.Start("--training", "AUTO_SPACING", "--data", data, "--operator", OperatorCopy(data, new[] { "AUTO_SPACING" }));
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal(new[] { "AutoSpacingMicrogameManager" }, run.TrainingsStarted);
+                Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no spacing scored: " + run.ResultsScore);
+            });
+        }
+
         /// <summary>Runs a test with a data folder of its own for the host's stand-ins, removed afterwards.</summary>
         internal static void InDataFolder(Action<string> test)
         {
