@@ -50,9 +50,10 @@ namespace DradeRaHost
         }
 
         static bool _casting;
+        static float _steppedAt;
 
         /// <summary>Spacing, one frame: when the caster starts a cast, a move click aside (across the line from it); else,
-        /// every few frames, a step that keeps the champion inside the caster's ring, a little way from its edge. The
+        /// every tenth of a second, a step that keeps the champion inside the caster's ring, a little way from its edge. The
         /// camera is held on the champion (its snap key) so the points are on the screen.</summary>
         public static void PlaySpacingMicrogame()
         {
@@ -61,16 +62,17 @@ namespace DradeRaHost
             if (champion == null || caster == null || !champion.IsInputEnabled()) return;
             Vector3 line = champion.transform.position - caster.transform.position;
             line.y = 0f;
-            float ring = caster.GetAbilityToCast().RangeHandler.GetRangeToHit() + EasingUtil.EspaceLolToUni(275f);
+            float ring = ((RangeDisplay)Get(Object.FindObjectOfType<SpacingMicrogameManager>(), "_rangeDisplayWalkable")).GetRange();
             bool casting = Get(caster, "_currentState") is SimpleState state && state.StateName == States.Cast;
             bool castStarts = casting && !_casting;
             _casting = casting;
             Vector3 step;
             if (castStarts) step = Vector3.Cross(Vector3.up, line.normalized) * (Random.value < 0.5f ? 3f : -3f);
-            else if (Time.frameCount % 6 != 0) return;
+            else if (Time.time - _steppedAt < 0.1f) return;
             else if (line.magnitude > ring - 1f) step = -line.normalized * 2f;
             else if (line.magnitude < ring - 3f) step = line.normalized * 2f;
             else return;
+            _steppedAt = Time.time;
             KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
             FrameLoop.KeyDown(snap);
             Player.Frame();
