@@ -71,6 +71,9 @@ namespace DradeRaHost
                 Set(manager, "_rightSide", Anchor(root, "RightSide", Position(RelevantLanePosition.Tier1Turret, Lane.Mid, MapSide.Red)));
                 return root;
             });
+            // AUTO_SPACING's enemy is a ranged AI champion of the catalogue, Ezreal among them: its death ends with the
+            // blank death clip's event, as the kiting enemies' do.
+            Prefab("Ezreal").transform.Find("Actor").GetComponent<Animator>().runtimeAnimatorController = Kiting.Animations();
             // The aim drills give the enemy minions a spell shield (BuffsFactory's "SpellShield").
             DefinePrefab("SpellShield", () => Node<SpellShield>("SpellShield", null).gameObject);
             Prefab("SpellShield").GetComponent<Buff>().BuffKey = BuffKeysConst.SPELLSHIELD;
@@ -95,7 +98,7 @@ namespace DradeRaHost
 
         /// <summary>A lane's relevant position from the map's data file (the prefabs are made before LanePathUtils can
         /// load it).</summary>
-        static Vector3 Position(RelevantLanePosition name, Lane lane, MapSide side = MapSide.None)
+        internal static Vector3 Position(RelevantLanePosition name, Lane lane, MapSide side = MapSide.None)
         {
             _positions ??= (RelevantPositionsContainerSO)LoadScriptableObject(typeof(RelevantPositionsContainerSO),
                 System.IO.File.ReadAllText(System.IO.Path.Combine(ResourcesFolder, "RelevantPositionsContainer.json")));
@@ -104,7 +107,7 @@ namespace DradeRaHost
 
         static RelevantPositionsContainerSO _positions;
 
-        static Transform Anchor(GameObject root, string name, Vector3 position)
+        internal static Transform Anchor(GameObject root, string name, Vector3 position)
         {
             Transform anchor = Node(name, root.transform).transform;
             anchor.position = position;
