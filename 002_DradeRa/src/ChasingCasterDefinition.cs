@@ -10,11 +10,6 @@ public class ChasingCasterDefinition : BaseChasingCasterDefinition
     public float skillshotOffsetArea;
     public int movementSpeed;
     public RangeValues attackRange;
-    /// <summary>
-    /// Hides the base field, so code reading the base type sees the base skillshotToUse, which is
-    /// the one Serialize writes and Deserialize fills.
-    /// </summary>
-    public new AbilityType skillshotToUse;
 
     [HideOnConsole]
     public override FloatLogaritmic SpawnWeight
