@@ -223,7 +223,9 @@ namespace DradeRaHost
                 case TrainingKey.LH: case TrainingKey.TH: Microgames2.PlayLastHit(); break;
                 case TrainingKey.OFFENSIVE_KITTING: Smite.PlayOffensiveKiting(); break;
                 case TrainingKey.SMITE_MICROGAME: case TrainingKey.SMITE_MICROGAME_PRO: Smite.PlaySmite(); break;
-                case TrainingKey.AUTO_SPACING: case TrainingKey.SPACING_MICROGAME: case TrainingKey.SPACING_TOP: Spacing.PlaySpacing(); break;
+                case TrainingKey.AUTO_SPACING: case TrainingKey.SPACING_MICROGAME: Spacing.PlaySpacing(); break;
+                case TrainingKey.SPACING_AIM: SpacingAim.PlaySpacingAim(); break;
+                case TrainingKey.SPACING_TOP: SpacingAim.PlaySpacingTop(); break;
                 case TrainingKey.PEELING_MICROGAME: Peeling.PlayPeeling(); break;
                 case TrainingKey.KITING_0: case TrainingKey.DEFENSIVE_KITING: Kiting.PlayKiting(); break;
                 case TrainingKey.KITING_DODGE: Kiting.PlayKitingDodge(); break;

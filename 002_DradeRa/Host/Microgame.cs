@@ -21,6 +21,8 @@ namespace DradeRaHost
             Set(elements, "_minionAggro", Prefab("MinionAggro"));
             Set(elements, "_attackGoldUI", Prefab("AttackDamageUI"));
             Set(elements, "_levelUpUI", Prefab("AttackDamageUI"));
+            Set(elements, "_abilityBoxInfo", Prefab("AbilityBox"));
+            Set(elements, "_patienceBar", Prefab("PatienceBar"));
             var controller = hud.GetComponent<HUDController>();
             controller.smiteIndicator = Node("SmiteIndicator", hud.transform);
             Node("Amount", controller.smiteIndicator.transform, typeof(TextMeshProUGUI));
@@ -34,7 +36,7 @@ namespace DradeRaHost
             ground.layer = 11;
             var floor = ground.AddComponent<BoxCollider>();
             floor.center = new Vector3(0f, -0.5f, 0f);
-            floor.size = new Vector3(200f, 1f, 200f);
+            floor.size = new Vector3(240f, 1f, 240f);
             GameObject environment = Node("Environment", null, typeof(MicrogameEnvironmentSetter));
             // The move-click marker (missing art: blank sprites).
             var marker = Node("AimTarget", null, typeof(SpriteRenderer), typeof(Animator), typeof(AimTargetController));

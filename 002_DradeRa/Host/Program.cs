@@ -41,6 +41,7 @@ namespace DradeRaHost
             Peeling.DefinePrefabs();
             Kiting.DefinePrefabs();
             Spacing.DefinePrefabs();
+            SpacingAim.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 

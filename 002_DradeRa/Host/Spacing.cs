@@ -95,7 +95,7 @@ namespace DradeRaHost
 
         /// <summary>A lane's relevant position from the map's data file (the prefabs are made before LanePathUtils can
         /// load it).</summary>
-        static Vector3 Position(RelevantLanePosition name, Lane lane, MapSide side = MapSide.None)
+        internal static Vector3 Position(RelevantLanePosition name, Lane lane, MapSide side = MapSide.None)
         {
             _positions ??= (RelevantPositionsContainerSO)LoadScriptableObject(typeof(RelevantPositionsContainerSO),
                 System.IO.File.ReadAllText(System.IO.Path.Combine(ResourcesFolder, "RelevantPositionsContainer.json")));
@@ -104,7 +104,7 @@ namespace DradeRaHost
 
         static RelevantPositionsContainerSO _positions;
 
-        static Transform Anchor(GameObject root, string name, Vector3 position)
+        internal static Transform Anchor(GameObject root, string name, Vector3 position)
         {
             Transform anchor = Node(name, root.transform).transform;
             anchor.position = position;
