@@ -59,6 +59,7 @@ namespace DradeRaHost
             {
                 var box = Node<AbilityBoxUIElement>("AbilityBox", null, typeof(CanvasGroup));
                 var slot = Node<CasteableSlotUI>("Slot", box.transform);
+                // The slot's active-effect border (missing art: its border material is blank).
                 var border = Node<UIBorderProgress>("ActiveEffectBorder", slot.transform, typeof(UnityEngine.UI.Image));
                 border.GetComponent<UnityEngine.UI.Image>().material = new Material((Shader)null);
                 Set(slot, "_activeEffectBorder", border);
