@@ -42,6 +42,7 @@ namespace DradeRaHost
             Kiting.DefinePrefabs();
             Spacing.DefinePrefabs();
             SpacingMicrogame.DefinePrefabs();
+            SpacingAim.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 
