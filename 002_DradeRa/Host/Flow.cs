@@ -225,6 +225,7 @@ namespace DradeRaHost
                 case TrainingKey.SMITE_MICROGAME: case TrainingKey.SMITE_MICROGAME_PRO: Smite.PlaySmite(); break;
                 case TrainingKey.AUTO_SPACING: case TrainingKey.SPACING_MICROGAME: case TrainingKey.SPACING_TOP: Spacing.PlaySpacing(); break;
                 case TrainingKey.PEELING_MICROGAME: Peeling.PlayPeeling(); break;
+                case TrainingKey.LAINING_MICROGAME: Laning.PlayLaning(); break;
                 case TrainingKey.KITING_0: case TrainingKey.DEFENSIVE_KITING: Kiting.PlayKiting(); break;
                 case TrainingKey.KITING_DODGE: Kiting.PlayKitingDodge(); break;
                 case TrainingKey.AIM_KITING: case TrainingKey.AIM_DODGE_KITTING: Kiting.PlayAimKiting(); break;

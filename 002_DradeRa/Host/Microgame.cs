@@ -21,6 +21,7 @@ namespace DradeRaHost
             Set(elements, "_minionAggro", Prefab("MinionAggro"));
             Set(elements, "_attackGoldUI", Prefab("AttackDamageUI"));
             Set(elements, "_levelUpUI", Prefab("AttackDamageUI"));
+            Set(elements, "_patienceBar", Prefab("PatienceBar"));
             var controller = hud.GetComponent<HUDController>();
             controller.smiteIndicator = Node("SmiteIndicator", hud.transform);
             Node("Amount", controller.smiteIndicator.transform, typeof(TextMeshProUGUI));

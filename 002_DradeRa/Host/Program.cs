@@ -39,6 +39,7 @@ namespace DradeRaHost
             Microgames3.DefinePrefabs();
             Smite.DefinePrefabs();
             Peeling.DefinePrefabs();
+            Laning.DefinePrefabs();
             Kiting.DefinePrefabs();
             Spacing.DefinePrefabs();
             HostAssets.RegisterResources();

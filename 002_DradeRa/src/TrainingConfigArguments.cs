@@ -203,6 +203,12 @@ public static class TrainingConfigArguments
              { LANE, Lane.MaxLanes },
              { TEAM, MapSide.None }
          });
+        // The laning drill reads its lane and its enemy pick (the AI list's default, Caitlyn).
+        _trainingDefaultArguments.Add(TrainingKey.LAINING_MICROGAME, new Dictionary<string, object>
+         {
+             { LANE, Lane.MaxLanes },
+             { ENEMY_SELECTION, "Caitlyn" }
+         });
         // The combined lane drills pick their lane's spawners and tower by LANE and TEAM; AUTO_SPACING its side of the lane.
         foreach (TrainingKey key in new[] { TrainingKey.DODGE_LAST_HIT, TrainingKey.DODGE_TOWER_HIT, TrainingKey.AIM_LAST_HIT,
                      TrainingKey.AIM_TOWER_HIT, TrainingKey.AIM_DODGE_LASTHIT, TrainingKey.AIM_DODGE_TOWERHIT, TrainingKey.AUTO_SPACING })
