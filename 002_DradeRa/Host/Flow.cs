@@ -228,6 +228,7 @@ namespace DradeRaHost
                 case TrainingKey.SPACING_AIM: SpacingAim.PlaySpacingAim(); break;
                 case TrainingKey.SPACING_TOP: SpacingAim.PlaySpacingTop(); break;
                 case TrainingKey.PEELING_MICROGAME: Peeling.PlayPeeling(); break;
+                case TrainingKey.LAINING_MICROGAME: Laning.PlayLaning(); break;
                 case TrainingKey.KITING_0: case TrainingKey.DEFENSIVE_KITING: Kiting.PlayKiting(); break;
                 case TrainingKey.KITING_DODGE: Kiting.PlayKitingDodge(); break;
                 case TrainingKey.AIM_KITING: case TrainingKey.AIM_DODGE_KITTING: Kiting.PlayAimKiting(); break;

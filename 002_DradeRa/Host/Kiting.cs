@@ -280,7 +280,7 @@ namespace DradeRaHost
         {
             ChampionController champion = MobaTrainingParent.GetChampionPlayer();
             Actor enemy = Flow.NearestEnemy();
-            if (champion == null || enemy == null || !champion.IsInputEnabled() || Time.frameCount % 10 != 0) return;
+            if (champion == null || enemy == null || !champion.IsInputEnabled() || Time.frameCount % 9 != 0) return;
             KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
             FrameLoop.KeyDown(snap);
             Player.Frame();
