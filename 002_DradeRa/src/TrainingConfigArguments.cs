@@ -213,6 +213,8 @@ public static class TrainingConfigArguments
         foreach (TrainingKey key in new[] { TrainingKey.DODGE_LAST_HIT, TrainingKey.DODGE_TOWER_HIT, TrainingKey.AIM_LAST_HIT,
                      TrainingKey.AIM_TOWER_HIT, TrainingKey.AIM_DODGE_LASTHIT, TrainingKey.AIM_DODGE_TOWERHIT, TrainingKey.AUTO_SPACING })
             _trainingDefaultArguments.Add(key, new Dictionary<string, object> { { LANE, Lane.Mid }, { TEAM, MapSide.Red } });
+        // OFFENSIVE_KITING_MICROGAME places its enemy and the enemy's tower on the top lane by TEAM (a random side).
+        _trainingDefaultArguments.Add(TrainingKey.OFFENSIVE_KITING_MICROGAME, new Dictionary<string, object> { { TEAM, MapSide.None } });
     }
 
 }
