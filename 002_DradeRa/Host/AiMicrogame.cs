@@ -49,12 +49,8 @@ namespace DradeRaHost
             _dodged = caster;
             Vector3 line = player.transform.position - caster.transform.position;
             line.y = 0f;
-            Vector3 aside = Vector3.Cross(Vector3.up, line.normalized) * (Random.value < 0.5f ? 3f : -3f);
-            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(snap);
-            Player.Frame();
-            Flow.PointAndPress(player.transform.position + aside, KeyAction.evtPlayerMoveClick);
-            FrameLoop.KeyUp(snap);
+            Vector3 aside = Flow.Aside(line);
+            Flow.WithCameraHeld(() => Flow.PointAndPress(player.transform.position + aside, KeyAction.evtPlayerMoveClick));
         }
     }
 }

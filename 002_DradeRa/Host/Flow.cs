@@ -247,6 +247,20 @@ namespace DradeRaHost
             Press(InputManager.GetKeyCastByAction(action).firstKeyBind.mainKey);
         }
 
+        /// <summary>Runs a MOBA player's clicks with the camera held on the champion (its snap key held a frame before), so
+        /// the points near it are on the screen.</summary>
+        internal static void WithCameraHeld(Action clicks)
+        {
+            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
+            FrameLoop.KeyDown(snap);
+            Player.Frame();
+            clicks();
+            FrameLoop.KeyUp(snap);
+        }
+
+        /// <summary>A step of 3 across a line (from a caster to the champion), to one side or the other at random: a dodge.</summary>
+        internal static Vector3 Aside(Vector3 line) => Vector3.Cross(Vector3.up, line.normalized) * (UnityEngine.Random.value < 0.5f ? 3f : -3f);
+
         /// <summary>Moves the game's cursor onto a world position by one frame's mouse movement.</summary>
         internal static void Point(Vector3 world)
         {

@@ -226,14 +226,13 @@ namespace DradeRaHost
             if (enemy == null || attack.IsAttacking() && !(bool)Get(attack, "_attackExecuted")) return;
             Vector3 away = champion.transform.position - enemy.transform.position;
             away.y = 0f;
-            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(snap);
-            Player.Frame();
-            if (!attack.AttackOnCooldown() && champion.IsInAutoAttackRange(enemy))
-                Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
-            else if (away.magnitude < 6f)
-                Flow.PointAndPress(champion.transform.position + away.normalized * 3f, KeyAction.evtPlayerMoveClick);
-            FrameLoop.KeyUp(snap);
+            Flow.WithCameraHeld(() =>
+            {
+                if (!attack.AttackOnCooldown() && champion.IsInAutoAttackRange(enemy))
+                    Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
+                else if (away.magnitude < 6f)
+                    Flow.PointAndPress(champion.transform.position + away.normalized * 3f, KeyAction.evtPlayerMoveClick);
+            });
         }
 
         static float _dodgedAt;
@@ -253,12 +252,8 @@ namespace DradeRaHost
             _dodgedAt = Time.time;
             Vector3 line = champion.transform.position - caster.transform.position;
             line.y = 0f;
-            Vector3 aside = Vector3.Cross(Vector3.up, line.normalized) * (Random.value < 0.5f ? 3f : -3f);
-            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(snap);
-            Player.Frame();
-            Flow.PointAndPress(champion.transform.position + aside, KeyAction.evtPlayerMoveClick);
-            FrameLoop.KeyUp(snap);
+            Vector3 aside = Flow.Aside(line);
+            Flow.WithCameraHeld(() => Flow.PointAndPress(champion.transform.position + aside, KeyAction.evtPlayerMoveClick));
         }
 
         /// <summary>Kiting with a skill shot, one frame: the Q at the nearest dummy when it is ready, else kiting the
@@ -281,11 +276,7 @@ namespace DradeRaHost
             ChampionController champion = MobaTrainingParent.GetChampionPlayer();
             Actor enemy = Flow.NearestEnemy();
             if (champion == null || enemy == null || !champion.IsInputEnabled() || Time.frameCount % 9 != 0) return;
-            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(snap);
-            Player.Frame();
-            Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick);
-            FrameLoop.KeyUp(snap);
+            Flow.WithCameraHeld(() => Flow.PointAndPress(enemy.transform.position, KeyAction.evtPlayerMoveClick));
         }
     }
 }

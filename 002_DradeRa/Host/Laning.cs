@@ -128,14 +128,13 @@ namespace DradeRaHost
             MinionController minion = Object.FindObjectsOfType<MinionController>().Where(m => m.CompareTag("Enemies") && m.GetState() != ActorStates.Dead)
                 .OrderBy(m => Vector3.Distance(m.transform.position, player.transform.position)).FirstOrDefault();
             CastingSlot q = player.SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is EzrealQ);
-            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(snap);
-            Player.Frame();
-            if (enemy != null && q != null && !q.BaseCasteable.IsOnCooldown && Vector3.Distance(enemy.transform.position, player.transform.position) < 15f)
-                Flow.PointAndPress(enemy.transform.position, q.keyAction);
-            else if (minion != null)
-                Flow.PointAndPress(minion.transform.position, KeyAction.evtPlayerMoveClick);
-            FrameLoop.KeyUp(snap);
+            Flow.WithCameraHeld(() =>
+            {
+                if (enemy != null && q != null && !q.BaseCasteable.IsOnCooldown && Vector3.Distance(enemy.transform.position, player.transform.position) < 15f)
+                    Flow.PointAndPress(enemy.transform.position, q.keyAction);
+                else if (minion != null)
+                    Flow.PointAndPress(minion.transform.position, KeyAction.evtPlayerMoveClick);
+            });
         }
     }
 }

@@ -69,14 +69,13 @@ namespace DradeRaHost
             ChampionController ally = Object.FindObjectsOfType<ChampionController>().FirstOrDefault(c => c.CompareTag("Allies"));
             CastingSlot slot = player.SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is AbilityTargeted);
             if (ally == null || slot == null) return;
-            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(snap);
-            Player.Frame();
-            if (Vector3.Distance(player.transform.position, ally.transform.position) > 6f)
-                Flow.PointAndPress(ally.transform.position + Vector3.back * 2f, KeyAction.evtPlayerMoveClick);
-            else if (!slot.BaseCasteable.IsOnCooldown)
-                Flow.PointAndPress(ally.transform.position, slot.keyAction);
-            FrameLoop.KeyUp(snap);
+            Flow.WithCameraHeld(() =>
+            {
+                if (Vector3.Distance(player.transform.position, ally.transform.position) > 6f)
+                    Flow.PointAndPress(ally.transform.position + Vector3.back * 2f, KeyAction.evtPlayerMoveClick);
+                else if (!slot.BaseCasteable.IsOnCooldown)
+                    Flow.PointAndPress(ally.transform.position, slot.keyAction);
+            });
         }
     }
 }

@@ -67,10 +67,8 @@ namespace DradeRaHost
                 GameObject monster = new GameObject("SmiteMonster");
                 monster.SetActive(false);
                 monster.tag = Actor.MONSTERS_TAG;
-                // Its death clip (missing art: a blank clip) ends with the event the actor's AnimationEvents relays, which
-                // ends its death (DestroyGameObject) and so the round.
-                var death = new AnimationClip { name = "Death", length = 1f, events = new[] { new AnimationEvent { functionName = "DestroyGameObject", time = 1f } } };
-                Node("Actor", monster.transform, typeof(Animator)).GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { death } };
+                // Its blank death clip ends its death (DestroyGameObject) and so the round.
+                Node("Actor", monster.transform, typeof(Animator)).GetComponent<Animator>().runtimeAnimatorController = Kiting.Animations();
                 var outline = Node<Outline>("Outline", monster.transform);
                 monster.AddComponent<CapsuleCollider>();
                 GameObject selection = Node("Selection", monster.transform, typeof(SphereCollider), typeof(SelectionPriority));
@@ -124,12 +122,7 @@ namespace DradeRaHost
             if (monster == null || !monster.InSmiteThreshold() || monster.GetState() == ActorStates.Dead || Time.frameCount % 5 != 0) return;
             CastingSlot slot = MobaTrainingParent.GetChampionPlayer().SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is SummonerSpellSmite);
             if (slot == null) return;
-            // The camera held on the champion (its snap key), so the monster is on the screen.
-            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(snap);
-            Player.Frame();
-            Flow.PointAndPress(monster.transform.position, slot.keyAction);
-            FrameLoop.KeyUp(snap);
+            Flow.WithCameraHeld(() => Flow.PointAndPress(monster.transform.position, slot.keyAction));
         }
     }
 }

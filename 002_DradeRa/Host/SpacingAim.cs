@@ -95,12 +95,8 @@ namespace DradeRaHost
             _dodgedAt = Time.time;
             Vector3 line = champion.transform.position - ai.transform.position;
             line.y = 0f;
-            Vector3 aside = Vector3.Cross(Vector3.up, line.normalized) * (Random.value < 0.5f ? 3f : -3f);
-            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(snap);
-            Player.Frame();
-            Flow.PointAndPress(champion.transform.position + aside, KeyAction.evtPlayerMoveClick);
-            FrameLoop.KeyUp(snap);
+            Vector3 aside = Flow.Aside(line);
+            Flow.WithCameraHeld(() => Flow.PointAndPress(champion.transform.position + aside, KeyAction.evtPlayerMoveClick));
             return true;
         }
 
@@ -131,11 +127,7 @@ namespace DradeRaHost
             ChampionController champion = MobaTrainingParent.GetChampionPlayer();
             var spawner = Object.FindObjectOfType<SpacingTopMicrogameSpawner>();
             if (champion == null || spawner == null || !champion.IsInputEnabled() || Dodge(champion) || Time.frameCount % 9 != 0) return;
-            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(snap);
-            Player.Frame();
-            Flow.PointAndPress(spawner.GetDummy().transform.position, KeyAction.evtPlayerMoveClick);
-            FrameLoop.KeyUp(snap);
+            Flow.WithCameraHeld(() => Flow.PointAndPress(spawner.GetDummy().transform.position, KeyAction.evtPlayerMoveClick));
         }
     }
 }

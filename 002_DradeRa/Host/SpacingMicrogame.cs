@@ -67,17 +67,13 @@ namespace DradeRaHost
             bool castStarts = casting && !_casting;
             _casting = casting;
             Vector3 step;
-            if (castStarts) step = Vector3.Cross(Vector3.up, line.normalized) * (Random.value < 0.5f ? 3f : -3f);
+            if (castStarts) step = Flow.Aside(line);
             else if (Time.time - _steppedAt < 0.1f) return;
             else if (line.magnitude > ring - 1f) step = -line.normalized * 2f;
             else if (line.magnitude < ring - 3f) step = line.normalized * 2f;
             else return;
             _steppedAt = Time.time;
-            KeyCode snap = InputManager.GetKeyCastByAction(KeyAction.evtCameraSnap).firstKeyBind.mainKey;
-            FrameLoop.KeyDown(snap);
-            Player.Frame();
-            Flow.PointAndPress(champion.transform.position + step, KeyAction.evtPlayerMoveClick);
-            FrameLoop.KeyUp(snap);
+            Flow.WithCameraHeld(() => Flow.PointAndPress(champion.transform.position + step, KeyAction.evtPlayerMoveClick));
         }
     }
 }
