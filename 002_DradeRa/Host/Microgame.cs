@@ -149,20 +149,24 @@ namespace DradeRaHost
             FrameLoop.RegisterResource("RangedRangeDisplay", new Texture2D(1, 1));
             // ChampionManager.LoadChampion loads a champion's prefab from Resources/Champions.
             FrameLoop.RegisterResource("Champions/Ezreal", Prefab("Ezreal"));
-            DefinePrefab("RoamingDummy", () =>
-            {
-                GameObject dummy = new GameObject("RoamingDummy");
-                dummy.SetActive(false);
-                dummy.tag = "Enemies";
-                dummy.AddComponent<CapsuleCollider>();
-                Node("Pathfinder", dummy.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
-                var data = ScriptableObject.CreateInstance<ActorDataSO>();
-                data.ActorType = ActorType.Dummy;
-                data.Keyname = "Dummy";
-                Set(dummy.AddComponent<Actor>(), "_actorDataSo", data);
-                dummy.SetActive(true);
-                return dummy;
-            });
+            DefinePrefab("RoamingDummy", () => DummyPrefab("RoamingDummy"));
+        }
+
+        /// <summary>A dummy actor (missing art: no model), with what a drill adds to it.</summary>
+        internal static GameObject DummyPrefab(string name, System.Action<GameObject> add = null)
+        {
+            GameObject dummy = new GameObject(name);
+            dummy.SetActive(false);
+            dummy.tag = "Enemies";
+            dummy.AddComponent<CapsuleCollider>();
+            Node("Pathfinder", dummy.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
+            var data = ScriptableObject.CreateInstance<ActorDataSO>();
+            data.ActorType = ActorType.Dummy;
+            data.Keyname = "Dummy";
+            Set(dummy.AddComponent<Actor>(), "_actorDataSo", data);
+            add?.Invoke(dummy);
+            dummy.SetActive(true);
+            return dummy;
         }
 
         static Sprite BlankSprite() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);

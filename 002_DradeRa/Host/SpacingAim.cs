@@ -38,10 +38,10 @@ namespace DradeRaHost
                 return root;
             });
             // The roaming dummy, with the health regeneration that the manager turns on while the player is far.
-            DefinePrefab("SpacingAimDummy", () => DummyPrefab(dummy => dummy.AddComponent<HealthOverTimeModifier>()));
+            DefinePrefab("SpacingAimDummy", () => Microgame.DummyPrefab("Dummy", dummy => dummy.AddComponent<HealthOverTimeModifier>()));
 
             // The dummy that SPACING_TOP's player attacks: selectable by the mouse ray.
-            DefinePrefab("SpacingTopDummy", () => DummyPrefab(Kiting.Selection));
+            DefinePrefab("SpacingTopDummy", () => Microgame.DummyPrefab("Dummy", Kiting.Selection));
             // SPACING_TOP: the spawner (its area: the points the enemy retreats to) with the dummy it guards.
             DefinePrefab("SpacingTopMicrogameManager", () =>
             {
@@ -53,23 +53,6 @@ namespace DradeRaHost
                 Set(root.GetComponent<SpacingTopMicrogameManager>(), "_distanceFromObstacleToCenter", 20f);
                 return root;
             });
-        }
-
-        /// <summary>A dummy as Microgame's RoamingDummy (missing art: no model), with what the drill adds.</summary>
-        static GameObject DummyPrefab(System.Action<GameObject> add)
-        {
-            GameObject dummy = new GameObject("Dummy");
-            dummy.SetActive(false);
-            dummy.tag = "Enemies";
-            dummy.AddComponent<CapsuleCollider>();
-            Node("Pathfinder", dummy.transform, typeof(UnityEngine.AI.NavMeshAgent), typeof(ActorPathfinder));
-            var data = ScriptableObject.CreateInstance<ActorDataSO>();
-            data.ActorType = ActorType.Dummy;
-            data.Keyname = "Dummy";
-            Set(dummy.AddComponent<Actor>(), "_actorDataSo", data);
-            add(dummy);
-            dummy.SetActive(true);
-            return dummy;
         }
 
         static ActorScriptableObject Dummy(int health)
