@@ -19,25 +19,7 @@ namespace DradeRaHost
             FrameLoop.RegisterResource("Champions/Fiora", Prefab("Fiora"));
 
             // The ranged AI caster (missing art: no model) and its skill shot, a spear along the aimed direction.
-            DefinePrefab("NidaleeQ", () =>
-            {
-                GameObject q = Node("NidaleeQ", null, typeof(DirectionalCasteablePawnSpawner), typeof(AbilitySkillshot));
-                var data = ScriptableObject.CreateInstance<AbilityDataSO>();
-                data.abilityType = AbilityType.AbilityQ;
-                data.coolDown = 1f;
-                data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
-                var pawn = ScriptableObject.CreateInstance<ProjectilePawnSO>();
-                pawn.PawnTargetType = PawnTargetEnum.Direction;
-                pawn.PawnPrefab = Prefab("EzrealQProjectile");
-                pawn.ProjectileProperties = new ProjectileProperties();
-                Set(pawn.ProjectileProperties, "_range", 1500f);
-                Set(pawn.ProjectileProperties, "_projectileSpeedOutgoing", 1300f);
-                Set(pawn.ProjectileProperties, "_projectileWidth", 80f);
-                data.castingData.casteablePawnData = pawn;
-                Set(q.GetComponent<AbilitySkillshot>(), "_casteableData", data);
-                Set(q.AddComponent<DamageEffect>(), "_damage", 50f);
-                return q;
-            });
+            DefinePrefab("NidaleeQ", () => SkillShot("NidaleeQ", 1f, 1500f, 1300f, 80f, 50f));
             DefinePrefab("Nidalee", () => Champion("Nidalee", "NidaleeQ"));
             FrameLoop.RegisterResource("Champions/Nidalee", Prefab("Nidalee"));
 
@@ -181,6 +163,28 @@ namespace DradeRaHost
             champion.AddComponent<SpellCasterManager>();
             champion.SetActive(true);
             return champion;
+        }
+
+        /// <summary>An AI champion's Q: a skill shot along the aimed direction (range, speed and width in game units) whose hit
+        /// deals its damage.</summary>
+        internal static GameObject SkillShot(string name, float coolDown, float range, float speed, float width, float damage)
+        {
+            GameObject q = Node(name, null, typeof(DirectionalCasteablePawnSpawner), typeof(AbilitySkillshot));
+            var data = ScriptableObject.CreateInstance<AbilityDataSO>();
+            data.abilityType = AbilityType.AbilityQ;
+            data.coolDown = coolDown;
+            data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
+            var pawn = ScriptableObject.CreateInstance<ProjectilePawnSO>();
+            pawn.PawnTargetType = PawnTargetEnum.Direction;
+            pawn.PawnPrefab = Prefab("EzrealQProjectile");
+            pawn.ProjectileProperties = new ProjectileProperties();
+            Set(pawn.ProjectileProperties, "_range", range);
+            Set(pawn.ProjectileProperties, "_projectileSpeedOutgoing", speed);
+            Set(pawn.ProjectileProperties, "_projectileWidth", width);
+            data.castingData.casteablePawnData = pawn;
+            Set(q.GetComponent<AbilitySkillshot>(), "_casteableData", data);
+            Set(q.AddComponent<DamageEffect>(), "_damage", damage);
+            return q;
         }
 
         /// <summary>The actor's animations (missing art: blank clips); its death clip ends with the event that the actor's

@@ -17,25 +17,7 @@ namespace DradeRaHost
         {
             // The AI Caitlyn (missing art: no model) and her Q, a long skill shot along the aimed direction. No file of the
             // repository gives her abilities' data: this is the plainest one (Q only), in the way of Nidalee's (Kiting.cs).
-            DefinePrefab("CaitlynQ", () =>
-            {
-                GameObject q = Node("CaitlynQ", null, typeof(DirectionalCasteablePawnSpawner), typeof(AbilitySkillshot));
-                var data = ScriptableObject.CreateInstance<AbilityDataSO>();
-                data.abilityType = AbilityType.AbilityQ;
-                data.coolDown = 7f;
-                data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
-                var pawn = ScriptableObject.CreateInstance<ProjectilePawnSO>();
-                pawn.PawnTargetType = PawnTargetEnum.Direction;
-                pawn.PawnPrefab = Prefab("EzrealQProjectile");
-                pawn.ProjectileProperties = new ProjectileProperties();
-                Set(pawn.ProjectileProperties, "_range", 1300f);
-                Set(pawn.ProjectileProperties, "_projectileSpeedOutgoing", 2200f);
-                Set(pawn.ProjectileProperties, "_projectileWidth", 90f);
-                data.castingData.casteablePawnData = pawn;
-                Set(q.GetComponent<AbilitySkillshot>(), "_casteableData", data);
-                Set(q.AddComponent<DamageEffect>(), "_damage", 60f);
-                return q;
-            });
+            DefinePrefab("CaitlynQ", () => Kiting.SkillShot("CaitlynQ", 7f, 1300f, 2200f, 90f, 60f));
             DefinePrefab("Caitlyn", () => Kiting.Champion("Caitlyn", "CaitlynQ"));
             FrameLoop.RegisterResource("Champions/Caitlyn", Prefab("Caitlyn"));
             FrameLoop.RegisterResource("ComplexTraderBT", ComplexTraderBT());
