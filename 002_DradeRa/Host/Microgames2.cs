@@ -85,10 +85,7 @@ namespace DradeRaHost
             Node("Actor", minion.transform, typeof(Animator));
             Node("Outline", minion.transform, typeof(Outline));
             minion.AddComponent<CapsuleCollider>();
-            // The mouse ray's target (layer 11): the player's clicks pick the minion through it.
-            GameObject selection = Node("Selection", minion.transform, typeof(SphereCollider), typeof(SelectionPriority));
-            selection.layer = 11;
-            selection.GetComponent<SphereCollider>().radius = 0.6f;
+            Kiting.Selection(minion);
             Node("Pathfinder", minion.transform, typeof(NavMeshAgent), typeof(ActorPathfinder));
             var data = ScriptableObject.CreateInstance<ActorDataSO>();
             data.ActorType = ActorType.Minion;
