@@ -153,6 +153,7 @@ namespace DradeRaHost
             var info = Node<RoutineItemInfoPanel>("ItemInfo", panel.transform);
             Set(info, "_title", Node("Title", info.transform, typeof(TextMeshProUGUI), typeof(LocalizedTMP)).GetComponent<LocalizedTMP>());
             Set(info, "_infoText", Node("Info", info.transform, typeof(TextMeshProUGUI), typeof(LocalizedTMP)).GetComponent<LocalizedTMP>());
+            Options.AddToRoutineItem(info);
             Set(panel, "_routineItemInfoPanel", info);
             var next = Node<NextTrainingRoutineUIPanel>("NextTraining", panel.transform);
             Set(next, "_nextTrainingTitle", Node<TextMeshProUGUI>("Title", next.transform));

@@ -127,6 +127,7 @@ namespace DradeRaHost
             Home.AddToMainScene(canvas);
             Tools.AddToMainScene(main);
             Shop.AddToMainScene(canvas);
+            Options.AddToMainScene(canvas);
             return new[] { canvas };
         }
 
@@ -349,6 +350,7 @@ namespace DradeRaHost
             var detail = Node<TrainingDetailPanel>("DetailPanel", body.transform);
             Set(detail, "_playButton", Node<Button>("PlayButton", detail.transform, typeof(Image)));
             Set(detail, "_playButtonImage", detail.transform.Find("PlayButton").GetComponent<Image>());
+            Options.AddToDetailPanel(detail);
             return body;
         }
 
