@@ -89,6 +89,7 @@ namespace DradeRaHost
             if (!Player.Until(() => { Play(key); return Object.FindObjectOfType<ResultsCanvas>() != null; }, 600f)) return Fail("the training did not end");
 
             ResultsCanvas results = Object.FindObjectOfType<ResultsCanvas>();
+            Levels.Watch(results);
             Console.WriteLine("[host] HUD at the end: " + string.Join(", ", Object.FindObjectsOfType<HUDElement>().Where(e => e.gameObject.activeInHierarchy)
                 .Select(e => $"{e.scoreType} {((TMP_Text)Get(e, "elementText")).text}")));
             Player.Wait(2f);
@@ -98,12 +99,11 @@ namespace DradeRaHost
                               $"score {((TMP_Text)Get(shown.resultsScoreDisplayer, "_scoreValueText")).text}, " +
                               $"xp {((TMP_Text)Get(shown.resultsXpDisplayer, "_xpGainedText")).text} ({((TMP_Text)Get(shown.resultsXpDisplayer, "_xpText")).text})");
             Rankings.ShowBoard(results);
+            // The level track's moment; the footer buttons take input once it has been presented.
+            if (!Levels.ShowResults(results)) return false;
+            if (visits.Contains("levels") && (results = Levels.PlayOn(results)) == null) return false;
 
             Step("6. Back to the main menu");
-            // The footer buttons take input once the level progression has been presented (a test has none).
-            if (!Player.Until(() => !TrainingProgression.AppliesTo(TrainingConfig.GetCurrentTrainingData()) ||
-                                    results.exitButton.GetComponent<CanvasGroup>() is CanvasGroup g && g.interactable, 20f))
-                return Fail("the results screen's buttons stayed locked");
             Click(results.exitButton.gameObject);
             if (!Player.Until(() => Active("MainScene") && MainManager.instance != null, 30f)) return Fail("MainScene did not open");
             ShowProfile();

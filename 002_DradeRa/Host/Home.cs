@@ -352,7 +352,7 @@ namespace DradeRaHost
             ResultsCanvas results = Object.FindObjectOfType<ResultsCanvas>();
             Player.Wait(2f);
             Console.WriteLine($"[host] results screen: {results.trainingResultsDisplayer.trainingTitleText.text}, score {((TMP_Text)Get(results.trainingResultsDisplayer.resultsScoreDisplayer, "_scoreValueText")).text}");
-            Player.Until(() => results.exitButton.GetComponent<CanvasGroup>() is not CanvasGroup g || g.interactable, 20f);
+            if (!Levels.ShowResults(results)) return false;
             Flow.Click(results.exitButton.gameObject);
             return Player.Until(() => Flow.Active("MainScene") && MainManager.instance != null, 30f) || Flow.Fail("MainScene did not open");
         }

@@ -277,10 +277,9 @@ namespace DradeRaHost
                 // One row of the statistics list.
                 results.trainingResultsDisplayer.resultStatisticsDisplayer = Node<ResultStatisticsDisplayer>("Statistics", results.trainingResultsDisplayer.transform);
                 results.trainingResultsDisplayer.resultStatisticsDisplayer.statisticsElementTemplate = Prefab("StatisticRow");
-                // TODO: the level progression track (ResultsProgressionTrack with its LevelSelectorTrack and slot views): its
-                // presentation shows the footer buttons when it ends; a blank placeholder track throws and keeps them locked.
                 Rankings.AddToResults(results.trainingResultsDisplayer);
                 Tools.AddToResults(results);
+                Levels.AddToResults(results);
                 return results.gameObject;
             });
 
