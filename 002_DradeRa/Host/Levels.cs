@@ -105,6 +105,7 @@ namespace DradeRaHost
                 }
             }
             Set(badge, "_visual", visual);
+            Set(visual.GetComponent<BadgeEvolution>(), "_visual", visual);
             Set(badge, "_nameText", Node<TextMeshProUGUI>("Name", badge.transform));
             Set(badge, "_levelText", Node<TextMeshProUGUI>("Level", badge.transform));
             return badge;
@@ -209,7 +210,7 @@ namespace DradeRaHost
         // ---------------- playing the next and a lower level ----------------
 
         /// <summary>--visit levels, on from the default run's results screen (AIM_WARM_UP level 1 played to a score that
-        /// unlocks level 2): Shift+Up, a forced level step, does nothing without permission 99; "play next level" loads
+        /// unlocks level 2): Shift+Up, a forced level step, does nothing without permission 99 (with it, the step is presented); "play next level" loads
         /// level 2, played to a middling score: progress only, no next level offered; Retry, level 2 played to a low score:
         /// "play lower level" loads level 1, played well, whose track shows the best of level 2 from the results backend.
         /// Returns the last results screen (Flow's step 6 leaves it), or null.</summary>
@@ -226,6 +227,8 @@ namespace DradeRaHost
             FrameLoop.KeyUp(KeyCode.LeftShift);
             Console.WriteLine($"[host] Shift+Up (permission {PlayerDB.userData.permission}, can force levels {TrainingProgression.CanForceLevels}): " +
                               $"selected level {selected} -> {results.ProgressionOutcome?.newSelectedLevel}");
+            // A forced step is presented as a result's is.
+            if (results.ProgressionOutcome?.newSelectedLevel != selected && !ShowResults(results)) return null;
             results = Replay(results, "PlayNextLevelButton", 50);
             results = results != null ? Replay(results, "RetryButton", 20) : null;
             return results != null ? Replay(results, "PlayLowerLevelButton", 100) : null;
