@@ -19,6 +19,7 @@ namespace DradeRaHost
         {
             DefinePrefab("ConfigItemLane", () => Toggles<ConfigurationItemLane>("ConfigItemLane", "laneToggles", "OnLaneToggle", "Top", "Mid", "Bot", "Random"));
             DefinePrefab("ConfigItemTeam", () => Toggles<ConfigurationItemTeam>("ConfigItemTeam", "teamToggles", "OnTeamToggle", "Red", "Blue", "Random"));
+            DefinePrefab("ConfigItemLevel", Level);
             DefinePrefab("ConfigItemLockedLevel", LockedLevel);
             DefinePrefab("ConfigItemSurvivalRecord", SurvivalRecord);
             DefinePrefab("ConfigItemEnemySelection", EnemySelectionButton);
@@ -77,7 +78,7 @@ namespace DradeRaHost
 
         /// <summary>The configuration items by key (one asset, shared by the detail panel and the routine's popup).</summary>
         static ConfigItemsListSO ConfigItems => _configItems ??= Items(
-            ("LOCKED_LEVEL", "ConfigItemLockedLevel", TileSize.Half), ("SURVIVAL_RECORD", "ConfigItemSurvivalRecord", TileSize.Full),
+            ("LEVEL", "ConfigItemLevel", TileSize.Full), ("LOCKED_LEVEL", "ConfigItemLockedLevel", TileSize.Half), ("SURVIVAL_RECORD", "ConfigItemSurvivalRecord", TileSize.Full),
             ("LANE", "ConfigItemLane", TileSize.Half), ("TEAM", "ConfigItemTeam", TileSize.Half),
             ("ENEMY_SELECTION", "ConfigItemEnemySelection", TileSize.Half));
 
@@ -105,6 +106,23 @@ namespace DradeRaHost
                 Persist(toggle, item, method, toggle);
                 return toggle;
             }).ToArray());
+            return item.gameObject;
+        }
+
+        /// <summary>The level selector: the level track (Levels.cs), its fitter and the relevel animation with its note.</summary>
+        static GameObject Level()
+        {
+            var item = Node<ConfigurationItemLevelSelector>("ConfigItemLevel", null, typeof(LevelSelectorFitter));
+            LevelSelectorTrack track = Levels.Track(item.transform);
+            Set(item, "_track", track);
+            Set(item.GetComponent<LevelSelectorFitter>(), "_content", (RectTransform)track.transform);
+            Set(item, "_fitter", item.GetComponent<LevelSelectorFitter>());
+            var relevel = Node<RelevelAnimation>("Relevel", item.transform, typeof(CanvasGroup), typeof(TooltipTrigger));
+            Set(relevel, "_track", track);
+            Set(relevel, "_note", Node<TextMeshProUGUI>("Note", relevel.transform));
+            Set(relevel, "_noteGroup", relevel.GetComponent<CanvasGroup>());
+            Set(relevel, "_infoTooltip", relevel.GetComponent<TooltipTrigger>());
+            Set(item, "_relevelAnimation", relevel);
             return item.gameObject;
         }
 
@@ -251,6 +269,17 @@ namespace DradeRaHost
                 Flow.Click(heart.gameObject);
                 Console.WriteLine($"[host] LH favourite: {(heart.isOn ? "on" : "off")}; favourites {string.Join(", ", Object.FindObjectOfType<FavouritesHandler>().Favourites)}; first card: {FirstCard()}");
             }
+            // A level above the highest unlocked one: its circle is locked and says so, and a click leaves the level as it is.
+            Player.Wait(0.5f);
+            LevelSelectorSlotView locked = detail.GetComponentsInChildren<LevelSelectorSlotView>().FirstOrDefault(v => v.Slot.IsLevel && v.Slot.look == LevelLook.Locked);
+            if (locked == null) return Flow.Fail("no locked level shown");
+            Flow.Click(locked.gameObject);
+            TooltipTrigger tip = locked.GetComponent<TooltipTrigger>();
+            Console.WriteLine($"[host] locked level {locked.Slot.level} clicked: level {Current(detail).level} (highest unlocked {Current(detail).highestUnlockedLevel}); " +
+                              $"its tooltip {(tip.enabled ? "on" : "off")}: \"{LocalizationManager.instance.GetLocalizedValue((string)Get(tip, "_descriptionKey"))}\"");
+            // Level 1 chosen on the track (the operator's LH documents stop at level 1).
+            Flow.Click(detail.GetComponentsInChildren<LevelSelectorSlotView>().First(v => v.Slot.IsLevel && v.Slot.level == 1).gameObject);
+            Console.WriteLine($"[host] level 1 clicked: level {Current(detail).level}");
             Flow.Click(Flow.Child(Items(detail).OfType<ConfigurationItemLane>().Single().gameObject, "Bot"));
             Flow.Click(Flow.Child(Items(detail).OfType<ConfigurationItemTeam>().Single().gameObject, "Blue"));
             ShowItems(detail);
@@ -391,8 +420,14 @@ namespace DradeRaHost
             Console.WriteLine($"[host] {data.trainingTitle.trainingKey} detail: mode {Get(detail, "_currentTaskMode")}, champion {(((GameObject)Get(detail, "_championRoot")).activeSelf ? data.championSO.keyName : "none")}, " +
                               $"args {string.Join(", ", data.args.Select(a => $"{a.Key}={a.Value}"))}");
             foreach (BaseConfigurationItem item in Items(detail))
-                Console.WriteLine($"[host]   item {item.GetType().Name}: " + string.Join(" ", item.GetComponentsInChildren<Toggle>().Where(t => t.isOn).Select(t => t.name + " on")
-                    .Concat(item.GetComponentsInChildren<TMP_Text>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => $"{t.name} \"{t.text}\""))));
+                Console.WriteLine($"[host]   item {item.GetType().Name}: " + (item is ConfigurationItemLevelSelector level ? Track(level) : string.Join(" ", item.GetComponentsInChildren<Toggle>().Where(t => t.isOn).Select(t => t.name + " on")
+                    .Concat(item.GetComponentsInChildren<TMP_Text>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => $"{t.name} \"{t.text}\"")))));
+        }
+
+        static string Track(ConfigurationItemLevelSelector item)
+        {
+            LevelSelectorState state = ((LevelSelectorTrack)Get(item, "_track")).State;
+            return $"level {state.selectedLevel} selected, highest unlocked {state.highestUnlockedLevel}";
         }
 
         /// <summary>The champion grid: each champion, whether it can be picked, its lock and tooltip.</summary>
