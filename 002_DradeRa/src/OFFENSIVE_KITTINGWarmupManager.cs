@@ -68,6 +68,7 @@ public class OFFENSIVE_KITTINGWarmupManager : WarmupTrainingParent, ITargetSolve
         
         _timer = gameObject.AddComponent<ChronometerTimer>();
         TrainingEndHandler = new LivesTrainingEndHandler(warmup.trainingDefinition.lives, this);
+        MistakeHandler = new MistakeHandler(this);
         MistakeHandler.AddResponse(new LifeHudTextResponse(_hudController, (LivesTrainingEndHandler) TrainingEndHandler));
         _spawner.SetEntityProperties(new OFFENSIVE_KITTINGRedSphereEntityProperties(this, warmup.targetMovementSpeed, 
             warmup.initialTargetLife, warmup.targetLifeTime,PlayerOrb,isSurvival));
