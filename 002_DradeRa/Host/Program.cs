@@ -35,6 +35,7 @@ namespace DradeRaHost
             SetUpOperatorDocuments(Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json"));
             Tools.Operator(Option(args, "--grant-permission"), Option(args, "--content-creator"));
             Scenes.DefinePrefabs();
+            Sections.DefinePrefabs();
             AiMicrogame.DefinePrefabs();
             Microgames3.DefinePrefabs();
             Smite.DefinePrefabs();

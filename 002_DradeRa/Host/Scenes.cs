@@ -127,6 +127,7 @@ namespace DradeRaHost
             Home.AddToMainScene(canvas);
             Tools.AddToMainScene(main);
             Shop.AddToMainScene(canvas);
+            Sections.AddToMainScene(main);
             return new[] { canvas };
         }
 
@@ -237,8 +238,7 @@ namespace DradeRaHost
 
             DefinePrefab("MainBody", () => Node("MainBody", null, typeof(MainBodyManager)));
             DefinePrefab("TrainingBody", TrainingBody);
-            foreach (string body in new[] { "Test", "Statistics", "Videoguides", "Coaching" })
-                DefinePrefab(body + "Body", () => Node(body + "Body", null)); // TODO: the other bodies' managers (G8, G10, G11, G17).
+            // The other bodies: Frame.cs (statistics), Tools.cs (video guides), Sections.cs (tests, coaching).
             DefinePrefab("GetPremiumPopUp", () => Node("GetPremiumPopUp", null, typeof(GetPremiumPopUp)));
             foreach (string popUp in Enum.GetNames(typeof(MainManager.PopUps)))
                 DefinePrefab(popUp + "PopUp", () => Node(popUp + "PopUp", null));

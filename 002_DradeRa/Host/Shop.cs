@@ -68,10 +68,13 @@ namespace DradeRaHost
                     priceKey = (string)p["priceKey"], interval = (string)p["interval"], intervalAmount = Convert.ToInt32(p["intervalAmount"]),
                     amount = Convert.ToSingle(p["totalPrice"]), trialDays = p.TryGetValue("trialDays", out object t) ? Convert.ToInt32(t) : 0,
                 }).ToList();
+            // The coaching offers are one-time products with price keys of their own.
+            var products = FirebaseFirestore.DefaultInstance.Collection("Ecommerce").Document("Ecommerce").Collection("Products").GetSnapshotAsync().Result.Documents
+                .Select(d => (string)d.ToDictionary()["PriceKey"]).ToList();
             try
             {
-                Billing = new BillingServer(url.GetLeftPart(UriPartial.Authority), prices);
-                Console.WriteLine($"[host] billing stand-in at {Billing.Url}: plans {string.Join(", ", prices.Select(p => p.priceKey + (p.trialDays > 0 ? $" ({p.trialDays}-day trial)" : "")))}");
+                Billing = new BillingServer(url.GetLeftPart(UriPartial.Authority), prices, products);
+                Console.WriteLine($"[host] billing stand-in at {Billing.Url}: plans {string.Join(", ", prices.Select(p => p.priceKey + (p.trialDays > 0 ? $" ({p.trialDays}-day trial)" : "")))}; products {string.Join(", ", products)}");
             }
             catch (System.Net.HttpListenerException e)
             {

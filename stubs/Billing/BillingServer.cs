@@ -1,8 +1,9 @@
 // Stand-in for the game's billing cloud functions (the card checkout service behind SoftwareURLs/Stripe), served on this
 // machine: POST subscriptionPlans answers the operator's plans with the caller's trial eligibility, POST
-// checkoutSession opens an unpaid checkout session for a plan and answers its page's URL, POST customerPortal answers
-// the caller's portal page. The caller is the Firebase id token's subject. Nothing is ever paid here: a session stays
-// unpaid unless a test's own call to MarkPaid pays it, after which the customer has an active subscription and no trial.
+// checkoutSession opens an unpaid checkout session for a plan or a one-time product (the operator's coaching offers)
+// and answers its page's URL, POST customerPortal answers the caller's portal page. The caller is the Firebase id
+// token's subject. Nothing is ever paid here: a session stays unpaid unless a test's own call to MarkPaid pays it; a
+// paid plan gives the customer an active subscription and no trial.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,14 +33,16 @@ namespace Billing
 
         readonly HttpListener _listener = new HttpListener();
         readonly List<Plan> _plans;
+        readonly List<string> _products;
         readonly List<Session> _sessions = new List<Session>();
         public string Url { get; }
 
-        /// <summary>Serves at the given origin (e.g. http://127.0.0.1:8790/).</summary>
-        public BillingServer(string origin, IEnumerable<Plan> plans)
+        /// <summary>Serves at the given origin (e.g. http://127.0.0.1:8790/) the plans and the one-time products' price keys.</summary>
+        public BillingServer(string origin, IEnumerable<Plan> plans, IEnumerable<string> products = null)
         {
             Url = origin.TrimEnd('/') + "/";
             _plans = plans.ToList();
+            _products = products?.ToList() ?? new List<string>();
             _listener.Prefixes.Add(Url);
             _listener.Start();
             _ = Serve();
@@ -55,7 +58,7 @@ namespace Billing
 
         bool HasPaid(string customer)
         {
-            lock (_sessions) return _sessions.Any(s => s.customer == customer && s.paid);
+            lock (_sessions) return _sessions.Any(s => s.customer == customer && s.paid && _plans.Any(p => p.priceKey == s.priceKey));
         }
 
         async Task Serve()
@@ -104,8 +107,9 @@ namespace Billing
                     break;
                 case "checkoutSession":
                     string priceKey = (string)body["priceKey"];
-                    if (paid) { Reply(context, 409, new JObject { ["error"] = "already_subscribed" }); break; }
-                    if (_plans.All(p => p.priceKey != priceKey)) { Reply(context, 400, new JObject { ["error"] = "unknown_price" }); break; }
+                    bool plan = _plans.Any(p => p.priceKey == priceKey);
+                    if (paid && plan) { Reply(context, 409, new JObject { ["error"] = "already_subscribed" }); break; }
+                    if (!plan && !_products.Contains(priceKey)) { Reply(context, 400, new JObject { ["error"] = "unknown_price" }); break; }
                     var created = new Session { id = "cs_" + Guid.NewGuid().ToString("N").Substring(0, 12), customer = customer, priceKey = priceKey };
                     lock (_sessions) _sessions.Add(created);
                     Reply(context, 200, new JObject { ["url"] = Url + "pay/" + created.id });
