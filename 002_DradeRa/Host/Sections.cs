@@ -112,6 +112,8 @@ namespace DradeRaHost
             TrainingCard locked = cards.FirstOrDefault(Locked);
             if (locked == null) return Fail("no locked test card");
             Console.WriteLine($"[host] {locked.training} shown locked: lock shown, premium colour {locked.CardColor == ColorPalette.GetColor(ColorPaletteSO.ColorCode.Premium)}");
+            Click(((Button)Get(locked.GetComponentInChildren<BaseCard>(), "_cardButton")).gameObject);
+            Console.WriteLine($"[host] {locked.training} clicked: training started {Player.Until(() => Active("LoadingTrainingScene"), 2f)}");
 
             TrainingCard free = cards.FirstOrDefault(c => !Locked(c));
             if (free == null) return Fail("no free test card");

@@ -20,6 +20,7 @@ public class TrainingCard : MonoBehaviour, ITrainingCard
 
     [HideInInspector] public TrainingKey training;
     [HideInInspector] public bool launchOnClick;
+    private bool _locked;
     private TrainingConfigData _trainingConfigData;
     /// <summary>
     /// Built lazily and discarded when a config for the same base training is saved, so the next
@@ -110,11 +111,12 @@ public class TrainingCard : MonoBehaviour, ITrainingCard
     /// </summary>
     public void OnStartTaskButton()
     {
-        // Launch cards start the training straight away and never change the selection or saved
+        // Launch cards start the training straight away (unless locked) and never change the selection or saved
         // preference.
         if (launchOnClick)
         {
-            TrainingLoader.LoadTraining(TrainingConfigData, EasingUtil.GetTaskMode(training));
+            if (!_locked)
+                TrainingLoader.LoadTraining(TrainingConfigData, EasingUtil.GetTaskMode(training));
             return;
         }
 
@@ -150,6 +152,7 @@ public class TrainingCard : MonoBehaviour, ITrainingCard
 
     public void SetLocked()
     {
+        _locked = true;
         _baseCard?.SetLockedVisual();
         _barAnimation?.SetLocked();
         // Locked cards switch to the premium color; listeners re-read it if this card is selected.

@@ -20,6 +20,7 @@ namespace DradeRa.Tests.Jobs
             Assert.Contains("[host] tests tutorial done: True", output);
             Assert.Matches(@"\[host\] test cards \(subscription valid: False\): .*KEY_REACTION 'KEY REACTION' launches free.*, MOUSE_REACTION 'MOUSE REACTION' launches locked", output);
             Assert.Contains("[host] MOUSE_REACTION shown locked: lock shown, premium colour True", output);
+            Assert.Contains("[host] MOUSE_REACTION clicked: training started False", output);
             Assert.Matches(@"\[host\] \w+_REACTION from the tests section: results screen \w+ REACTION, score \d+", output);
 
             Assert.Contains("[host] coaching offer coaching_session: 'Coaching session', price 'From €29.99', button 'Get Book', " +
