@@ -19,7 +19,7 @@ namespace DradeRaHost
     {
         public const string DefaultTraining = "AIM_WARM_UP";
         internal static string Email = "player@example.com";
-        const string Password = "Warmup2Start";
+        internal const string Password = "Warmup2Start";
         internal static string Username = "Player One";
 
         /// <summary>The main menu's sections that --visit names, each a scripted visit that clicks the game's own buttons and
@@ -35,6 +35,8 @@ namespace DradeRaHost
             SceneManager.LoadScene("StartupScene");
             if (!Player.Until(() => Active("MainScene") || LoginPanelShown(), 30f)) return Fail("neither the login panels nor the main menu");
             Console.WriteLine($"[host] software status: {SoftwareStatusManager.CurrentStatus}");
+            // An outdated build stops at its update popup (Account.cs).
+            if (SoftwareStatusManager.CurrentStatus == SoftwareStatusManager.SoftwareStatus.OUTDATED_VERSION) return Account.UpdateGame();
 
             if (!Active("MainScene"))
             {

@@ -252,7 +252,9 @@ namespace DradeRaHost
             Set(popUp, "_leagueRankPicker", picker);
             ButtonTo("LeagueRankButton", t, popUp.OnOpenLeagueRankConfiguration);
             ButtonTo("AvatarButton", t, popUp.OpenChangeProfileIcon);
+            popUp.avatarPopUpPrefab = Prefab("SelectAvatar");
             ButtonTo("EditPasswordButton", t, popUp.OpenEditPassword);
+            popUp.changePasswordPopUpPrefab = Prefab("ChangePasswordPopUp");
             ButtonTo("ValidateRiotButton", t, popUp.OnValidateRiotUsername);
             ButtonTo("SaveButton", t, popUp.SaveChanges);
             ButtonTo("CancelButton", t, popUp.OnCancel);

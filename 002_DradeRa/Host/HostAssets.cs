@@ -58,6 +58,7 @@ namespace DradeRaHost
             ["MovementRestrictionConfig"] = typeof(MovementRestrictionConfig),
             ["RelevantPositionsContainer"] = typeof(RelevantPositionsContainerSO),
             ["Tools/TrainingToolsHubPanel"] = typeof(UnityEngine.UIElements.PanelSettings),
+            ["URLs/ServerURLs"] = typeof(ServerUrls),
         };
 
         /// <summary>A ScriptableObject with its serialized fields read from JSON as Unity would: public and [SerializeField]

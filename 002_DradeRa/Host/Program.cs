@@ -32,7 +32,8 @@ namespace DradeRaHost
 
             // The file the game's file browser (settings: import an input file) answers.
             SFB.StandaloneFileBrowser.Answer = Option(args, "--input-file") is string input ? new[] { Path.GetFullPath(input) } : new string[0];
-            SetUpOperatorDocuments(Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json"));
+            string operatorFile = Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json");
+            SetUpOperatorDocuments(operatorFile);
             Tools.Operator(Option(args, "--grant-permission"), Option(args, "--content-creator"));
             Scenes.DefinePrefabs();
             AiMicrogame.DefinePrefabs();
@@ -44,7 +45,9 @@ namespace DradeRaHost
             Spacing.DefinePrefabs();
             SpacingMicrogame.DefinePrefabs();
             SpacingAim.DefinePrefabs();
+            Account.DefinePrefabs();
             HostAssets.RegisterResources();
+            using IDisposable account = Account.Start(data, operatorFile);
             Scenes.Register();
 
             bool done = Flow.Run(training, (Option(args, "--visit") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries));
@@ -60,11 +63,11 @@ namespace DradeRaHost
         }
 
         /// <summary>What an operator sets up in Firestore (Host/OperatorSetup.json, or the operator's own copy given with
-        /// --operator); the software status names this build's version.</summary>
+        /// --operator); the software status names this build's version where the file names none.</summary>
         static void SetUpOperatorDocuments(string file)
         {
             var documents = JObject.Parse(File.ReadAllText(file));
-            documents["SoftwareStatus/Live"]["version"] = Application.version;
+            if (string.IsNullOrEmpty((string)documents["SoftwareStatus/Live"]["version"])) documents["SoftwareStatus/Live"]["version"] = Application.version;
             foreach (KeyValuePair<string, JToken> document in documents)
             {
                 Firebase.Firestore.FirebaseFirestore.Seed(document.Key, (Dictionary<string, object>)Plain(document.Value));

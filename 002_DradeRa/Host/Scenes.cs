@@ -72,7 +72,8 @@ namespace DradeRaHost
             Set(username, "_submitButton", submit);
             Set(panels, "_selectUsernamePanel", username.gameObject);
 
-            foreach (string field in new[] { "_connectionPanel", "_launchAppPanel", "_connectionErrorPanel", "_googleSignInPanel" })
+            Account.AddToLogin(panels, signIn, canvas);
+            foreach (string field in new[] { "_launchAppPanel", "_connectionErrorPanel" })
             {
                 GameObject panel = Node(field.TrimStart('_'), canvas.transform);
                 panel.SetActive(false);
@@ -120,10 +121,10 @@ namespace DradeRaHost
             main.bodiesPrefabs = Enum.GetNames(typeof(MainManager.Bodies)).Select(b => Prefab(b + "Body")).ToArray();
             // Indexed by MainManager.PopUps (Frame.cs and the sections' files define them).
             main.popupsPrefabs = Enum.GetNames(typeof(MainManager.PopUps)).Select(p => Prefab(p + "PopUp")).ToArray();
-            // The avatars: one blank sprite (missing art).
+            // The avatars: six blank sprites (missing art), named by their id.
             main.spriteLibrary = ScriptableObject.CreateInstance<SpriteLibrarySO>();
             main.spriteLibrary.avatarSprites = ScriptableObject.CreateInstance<SpriteListSO>();
-            Set(main.spriteLibrary.avatarSprites, "spriteList", new[] { BlankSprite() });
+            Set(main.spriteLibrary.avatarSprites, "spriteList", Enumerable.Range(0, 6).Select(i => { Sprite s = BlankSprite(); s.name = "Avatar" + i; return s; }).ToArray());
             Home.AddToMainScene(canvas);
             Tools.AddToMainScene(main);
             Shop.AddToMainScene(canvas);
