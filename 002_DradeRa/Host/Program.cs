@@ -27,6 +27,9 @@ namespace DradeRaHost
             // finds the remembered account.
             Environment.SetEnvironmentVariable(Firebase.StandInData.FolderVariable, Path.Combine(data, "firebase"));
             Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", Path.Combine(data, "player"));
+            // The build's company and product name key its PlayerPrefs in the registry, where the companion reads them.
+            Application.companyName = "JalteLio";
+            Application.productName = "JalteLio";
             SynchronizationContext.SetSynchronizationContext(Player.Context);
             using IDisposable results = Rankings.Start(data, Option(args, "--account"));
 

@@ -2,7 +2,8 @@
 // Debug writes to the console. Application's paths lie under the folder named by the environment variable
 // UNITY_STANDIN_DATA (default: <temp>/unity-standin): persistentDataPath = <folder>/persistent, dataPath = <folder>/data,
 // streamingAssetsPath = <folder>/data/StreamingAssets.
-// PlayerPrefs are kept in <persistentDataPath>/playerprefs.json, written on Save() and on quit.
+// PlayerPrefs are kept in <persistentDataPath>/playerprefs.json, written on Save() and on quit; on the Windows player also
+// in the registry key Software\<companyName>\<productName>, as Unity keeps them there (PlayerPrefsRegistry.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -141,6 +142,7 @@ namespace UnityEngine
         public static bool isFocused { get; internal set; } = true;
         public static string version { get; set; } = Environment.GetEnvironmentVariable("UNITY_STANDIN_VERSION") ?? "1.0.0";
         public static string productName { get; set; } = Environment.GetEnvironmentVariable("UNITY_STANDIN_PRODUCT") ?? "Game";
+        public static string companyName { get; set; } = "DefaultCompany";
         /// <summary>The player the game runs as; a host may set it (e.g. the Windows player the game is built for), else
         /// the machine's own.</summary>
         public static RuntimePlatform platform
@@ -238,6 +240,7 @@ namespace UnityEngine
         {
             var prefs = Prefs;
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(prefs, Formatting.Indented));
+            if (Application.platform == RuntimePlatform.WindowsPlayer) PlayerPrefsRegistry.Write(prefs);
         }
     }
 }
