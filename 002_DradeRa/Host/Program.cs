@@ -32,6 +32,7 @@ namespace DradeRaHost
             Application.productName = "JalteLio";
             SynchronizationContext.SetSynchronizationContext(Player.Context);
             using IDisposable results = Rankings.Start(data, Option(args, "--account"));
+            using IDisposable lookups = Lookups.Start();
 
             // The file the game's file browser (settings: import an input file) answers.
             SFB.StandaloneFileBrowser.Answer = Option(args, "--input-file") is string input ? new[] { Path.GetFullPath(input) } : new string[0];
