@@ -27,8 +27,12 @@ namespace DradeRaHost
             // finds the remembered account.
             Environment.SetEnvironmentVariable(Firebase.StandInData.FolderVariable, Path.Combine(data, "firebase"));
             Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", Path.Combine(data, "player"));
+            // The build's company and product name key its PlayerPrefs in the registry, where the companion reads them.
+            Application.companyName = "JalteLio";
+            Application.productName = "JalteLio";
             SynchronizationContext.SetSynchronizationContext(Player.Context);
             using IDisposable results = Rankings.Start(data, Option(args, "--account"));
+            using IDisposable lookups = Lookups.Start();
 
             // The file the game's file browser (settings: import an input file) answers.
             SFB.StandaloneFileBrowser.Answer = Option(args, "--input-file") is string input ? new[] { Path.GetFullPath(input) } : new string[0];
