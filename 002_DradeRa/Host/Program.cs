@@ -35,7 +35,6 @@ namespace DradeRaHost
             SetUpOperatorDocuments(Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json"));
             Tools.Operator(Option(args, "--grant-permission"), Option(args, "--content-creator"));
             Scenes.DefinePrefabs();
-            Levels.DefinePrefabs();
             AiMicrogame.DefinePrefabs();
             Microgames3.DefinePrefabs();
             Smite.DefinePrefabs();

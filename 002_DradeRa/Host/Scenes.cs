@@ -178,6 +178,7 @@ namespace DradeRaHost
             Brain.DefinePrefabs();
             Warmups.DefinePrefabs();
             Reaction.DefinePrefabs();
+            Levels.DefinePrefabs();
             DefinePrefab("MainCamera", () =>
             {
                 GameObject camera = Node("MainCamera", null, typeof(Camera), typeof(DontDestroyOnLoad));
