@@ -23,6 +23,7 @@ namespace DradeRaHost
             {
                 GameObject root = ComponentPrefab(typeof(MobaTrainingParent));
                 Set(root.GetComponent<MobaTrainingParent>(), "UseBrainSystem", true);
+                Controls.AddSettingsHUD(root);
                 return root;
             });
         }

@@ -91,6 +91,7 @@ namespace DradeRaHost
             ResultsCanvas results = Object.FindObjectOfType<ResultsCanvas>();
             Console.WriteLine("[host] HUD at the end: " + string.Join(", ", Object.FindObjectsOfType<HUDElement>().Where(e => e.gameObject.activeInHierarchy)
                 .Select(e => $"{e.scoreType} {((TMP_Text)Get(e, "elementText")).text}")));
+            Controls.ShowHitFeedback();
             Player.Wait(2f);
             // What the results screen shows: the score, and the XP gained with the player's XP towards the next level.
             TrainingResultsDisplayer shown = results.trainingResultsDisplayer;

@@ -334,7 +334,7 @@ namespace DradeRaHost
             KeyAction.evtPlayerMoveClick, KeyAction.evtPlayerSelectClick, KeyAction.evtCastSpell1, KeyAction.evtCastSpell2, KeyAction.evtCastSpell3,
             KeyAction.evtCastSpell4, KeyAction.evtCastAvatarSpell1, KeyAction.evtCastAvatarSpell2, KeyAction.evtUseItem1, KeyAction.evtUseItem2,
             KeyAction.evtUseItem3, KeyAction.evtUseVisionItem, KeyAction.evtCameraSnap, KeyAction.evtSelectSelf, KeyAction.evtPlayerStopPosition,
-            KeyAction.evtPlayerAttackMove, KeyAction.evtSysMenu,
+            KeyAction.evtPlayerAttackMove, KeyAction.evtSysMenu, KeyAction.evtUseItem7,
         };
 
         static GameObject SettingsPrefab()
@@ -400,6 +400,7 @@ namespace DradeRaHost
             popUp.attackMoveToLeftClickToggle = Toggle("AttackMoveToLeftClick", controls);
             popUp.automaticAttackToggle = Toggle("AutomaticAttack", controls);
             popUp.mouseButtonDragScrollToggle = Toggle("MouseButtonDragScroll", controls);
+            Controls.AddToControlsPanel(popUp, controls);
             var importer = Node<LoLInputImporter>("LoLInputImporter", controls);
             Set(importer, "keyBindChangerManager", keys);
             Set(importer, "importButton", Node<Button>("ImportButton", importer.transform, typeof(Image)));
@@ -410,6 +411,7 @@ namespace DradeRaHost
             popUp.cursorScaleSlider = Slider("CursorScaleSlider", mouse, popUp, nameof(popUp.SetCursorSizeValue));
             popUp.cursorSpeedSlider = Slider("CursorSpeedSlider", mouse, max: 20f);
             popUp.mouseColorPreview = Node<Image>("ColorPreview", mouse);
+            Controls.AddToMousePanel(popUp, mouse);
 
             // Sounds: music and effects volumes, their mutes and mute-all.
             Transform sounds = (popUp.soundsPanel = Panel("SoundsPanel")).transform;
@@ -426,7 +428,7 @@ namespace DradeRaHost
             return popUp.gameObject;
         }
 
-        static SettingsPopUp OpenSettings()
+        internal static SettingsPopUp OpenSettings()
         {
             Flow.Click(Flow.Child(MainManager.instance.footer.gameObject, "SettingsButton"));
             Player.Frame();
@@ -445,7 +447,7 @@ namespace DradeRaHost
         static string Shown(TMP_Dropdown d) => d.value < d.options.Count ? $"'{d.options[d.value].text}'" : $"#{d.value} of {d.options.Count}";
 
         /// <summary>Picks a dropdown's option as the player does: opens it and clicks the option.</summary>
-        static void Choose(TMP_Dropdown dropdown, int option)
+        internal static void Choose(TMP_Dropdown dropdown, int option)
         {
             Flow.Click(dropdown.gameObject);
             Console.WriteLine($"[host] choose {dropdown.name}: {dropdown.options[option].text}");
@@ -454,7 +456,7 @@ namespace DradeRaHost
             Player.Frame();
         }
 
-        static void Slide(Slider slider, float value)
+        internal static void Slide(Slider slider, float value)
         {
             Console.WriteLine($"[host] slide {slider.name} to {value}");
             slider.value = value;
@@ -546,7 +548,7 @@ namespace DradeRaHost
             user.Values.OfType<System.Collections.Generic.IDictionary<string, object>>().FirstOrDefault(d => d.ContainsKey("rank")) ?? user;
 
         /// <summary>A document as the Firestore stand-in keeps it.</summary>
-        static System.Collections.Generic.Dictionary<string, object> Document(string path)
+        internal static System.Collections.Generic.Dictionary<string, object> Document(string path)
         {
             var read = Firebase.Firestore.FirebaseFirestore.DefaultInstance.Document(path).GetSnapshotAsync();
             Player.Until(() => read.IsCompleted, 10f);

@@ -44,6 +44,7 @@ namespace DradeRaHost
             Spacing.DefinePrefabs();
             SpacingMicrogame.DefinePrefabs();
             SpacingAim.DefinePrefabs();
+            Controls.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 

@@ -153,6 +153,7 @@ namespace DradeRaHost
             GameObject hud = Node("HUD", null, typeof(Canvas), name == "MicrogameScene" ? typeof(HUDController) : typeof(HUDWarmUp));
             // The red screen edge that mistakes flash.
             Node("ScreenEdge", hud.transform, typeof(Image), typeof(ScreenEdgeDamageFeedbackController));
+            Controls.AddToTrainingHUD(hud);
             foreach (ScoreType score in Enum.GetValues(typeof(ScoreType)))
             {
                 if (score == ScoreType.None) continue;
@@ -209,11 +210,7 @@ namespace DradeRaHost
                 // One sprite for each CursorSprite after Windows (missing art: blank sprites).
                 Set(cursor, "_sprites", Enumerable.Range(0, 4).Select(_ => BlankSprite()).ToArray());
                 Set(cursor, "_outlineSprites", Enumerable.Range(0, 4).Select(_ => BlankSprite()).ToArray());
-                // The cursor colours; the settings' default colour key is "Black".
-                var colors = ScriptableObject.CreateInstance<CursorColorSO>();
-                colors.defaultCursorColor = new CursorColor { colorKey = "Black", color = Color.black };
-                colors._cursorList = new System.Collections.Generic.List<CursorColor>();
-                Set(cursor, "_cursorColors", colors);
+                Set(cursor, "_cursorColors", Controls.CursorColors);
                 return canvas;
             });
             DefinePrefab("Audio", () =>
@@ -317,6 +314,7 @@ namespace DradeRaHost
                 manager._spawner = Node<KeyCoordinationSpawner>("Spawner", root.transform);
                 Set(manager._spawner, "_sphereQuadPrefab", Prefab("SphereQuad"));
                 Set(manager._spawner, "_groupActions", LoadScriptableObject(typeof(KeyRainKeyActionGroupsSO), KeyRainGroups));
+                Controls.AddHitFeedback(root);
                 return root;
             });
             DefinePrefab("SphereQuad", () =>

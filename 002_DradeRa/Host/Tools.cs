@@ -316,7 +316,7 @@ namespace DradeRaHost
 
         // ---------- playing a training from the main menu ----------
 
-        static bool PlayTraining(TrainingKey key, bool toResults = true)
+        internal static bool PlayTraining(TrainingKey key, bool toResults = true)
         {
             // Back from a training the menu reopens the training section; home first, so that the section is built anew.
             Flow.Click(Flow.Child(MainManager.instance.header, "HomeButton"));
@@ -331,7 +331,7 @@ namespace DradeRaHost
             return ContinueToTraining(key) && (!toResults || PlayToResults(key));
         }
 
-        static bool ContinueToTraining(TrainingKey key)
+        internal static bool ContinueToTraining(TrainingKey key)
         {
             if (!Player.Until(() => Object.FindObjectOfType<TrainingSceneLoader>() is TrainingSceneLoader l && (bool)Get(l, "_readyToChange"), 60f))
                 return Flow.Fail("the training scene did not load");
@@ -339,7 +339,7 @@ namespace DradeRaHost
             return Player.Until(() => Object.FindObjectOfType<TrainingParent>() != null, 10f) || Flow.Fail("no training manager");
         }
 
-        static bool PlayToResults(TrainingKey key)
+        internal static bool PlayToResults(TrainingKey key)
         {
             if (!Player.Until(() => { Flow.Play(key); return Object.FindObjectOfType<ResultsCanvas>() != null; }, 600f))
                 return Flow.Fail(key + " did not end");
@@ -356,7 +356,7 @@ namespace DradeRaHost
                    || Flow.Fail("the results screen's buttons stayed locked");
         }
 
-        static bool BackToMenu()
+        internal static bool BackToMenu()
         {
             if (!ResultsButtonsReady()) return false;
             Flow.Click(Object.FindObjectOfType<ResultsCanvas>().exitButton.gameObject);

@@ -372,6 +372,8 @@ public class SettingsPopUp : PopupParent
 
         wasdModeOriginal = PlayerDB.userData.settings.UseWASDMovement;
         wasdModeTemp = wasdModeOriginal;
+        foreach (var element in wasdExclusiveUIElements)
+            element.SetActive(wasdModeTemp);
     }
     
     private void SaveControlsConfiguration()
