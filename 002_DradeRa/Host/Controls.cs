@@ -252,22 +252,26 @@ namespace DradeRaHost
             if (!Tools.PlayTraining(TrainingKey.WU0, toResults: false)) return false;
             TrainingParent training = Object.FindObjectOfType<TrainingParent>();
             PlayFor(TrainingKey.WU0, 2f);
-            Flow.Click(Object.FindObjectOfType<ResetButton>().gameObject);
-            if (!(PopupsManager.instance.currentPopup is BuildablePopUp popUp)) return Flow.Fail("the restart button asked nothing");
-            var remind = (Toggle)Get(popUp, "_toggle");
-            Frame.Say($"restart popup: '{popUp.transform.Find("Body").GetComponent<TMP_Text>().text}', '{((LocalizedTMP)Get(popUp, "_toggleText")).GetComponent<TMP_Text>().text}' " +
-                      $"shown {remind.gameObject.activeSelf}; training paused: time scale {Time.timeScale}");
-            Flow.Click(Flow.Child(popUp.gameObject, "CancelButton"));
-            PlayFor(TrainingKey.WU0, 1f);
-            bool running = !Flow.Active("LoadingTrainingScene") && Object.FindObjectOfType<TrainingParent>() == training && Time.timeScale == 1f;
-            Frame.Say($"restart cancelled: the training goes on {running} (same training, time scale {Time.timeScale})");
-            if (!running) return Flow.Fail("the cancelled restart stopped the training");
+            // Asked until a confirmation ticks "do not show again" (kept in PlayerPrefs).
+            if (PlayerPrefs.GetInt("DoNotRemindRestart") == 0)
+            {
+                Flow.Click(Object.FindObjectOfType<ResetButton>().gameObject);
+                if (!(PopupsManager.instance.currentPopup is BuildablePopUp popUp)) return Flow.Fail("the restart button asked nothing");
+                var remind = (Toggle)Get(popUp, "_toggle");
+                Frame.Say($"restart popup: '{popUp.transform.Find("Body").GetComponent<TMP_Text>().text}', '{((LocalizedTMP)Get(popUp, "_toggleText")).GetComponent<TMP_Text>().text}' " +
+                          $"shown {remind.gameObject.activeSelf}; training paused: time scale {Time.timeScale}");
+                Flow.Click(Flow.Child(popUp.gameObject, "CancelButton"));
+                PlayFor(TrainingKey.WU0, 1f);
+                bool running = !Flow.Active("LoadingTrainingScene") && Object.FindObjectOfType<TrainingParent>() == training && Time.timeScale == 1f;
+                Frame.Say($"restart cancelled: the training goes on {running} (same training, time scale {Time.timeScale})");
+                if (!running) return Flow.Fail("the cancelled restart stopped the training");
 
-            Flow.Click(Object.FindObjectOfType<ResetButton>().gameObject);
-            popUp = (BuildablePopUp)PopupsManager.instance.currentPopup;
-            Flow.Click(((Toggle)Get(popUp, "_toggle")).gameObject);
-            Flow.Click(Flow.Child(popUp.gameObject, "ConfirmButton"));
-            if (!Restarted("the button", null)) return false;
+                Flow.Click(Object.FindObjectOfType<ResetButton>().gameObject);
+                popUp = (BuildablePopUp)PopupsManager.instance.currentPopup;
+                Flow.Click(((Toggle)Get(popUp, "_toggle")).gameObject);
+                Flow.Click(Flow.Child(popUp.gameObject, "ConfirmButton"));
+                if (!Restarted("the button", null)) return false;
+            }
             Flow.Click(Object.FindObjectOfType<ResetButton>().gameObject);
             if (!Restarted($"the button again, without asking (do not remind: {PlayerPrefs.GetInt("DoNotRemindRestart")})", null)) return false;
 
