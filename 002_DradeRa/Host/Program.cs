@@ -51,6 +51,7 @@ namespace DradeRaHost
             SpacingMicrogame.DefinePrefabs();
             SpacingAim.DefinePrefabs();
             Account.DefinePrefabs();
+            Controls.DefinePrefabs();
             HostAssets.RegisterResources();
             using IDisposable account = Account.Start(data, operatorFile);
             Scenes.Register();
