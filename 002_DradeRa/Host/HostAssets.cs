@@ -241,7 +241,8 @@ namespace DradeRaHost
             }
         }
 
-        /// <summary>Optional references ("Type.field") that the scene leaves empty: they get no placeholder.</summary>
+        /// <summary>Optional references ("Type.field", the type or the class that declares the field) that the scene
+        /// leaves empty: they get no placeholder.</summary>
         public static readonly HashSet<string> LeftEmpty = new HashSet<string>();
 
         /// <summary>Unity's defaults for the serialized fields left empty; with an owner, also blank placeholders for
@@ -253,7 +254,7 @@ namespace DradeRaHost
                 if (f.GetValue(target) is object current && !(current is Object o && !o)) continue;
                 // A hidden object field (MainManager.currentBody) is the game's runtime state: the scene holds none.
                 if (f.FieldType == typeof(GameObject) && f.IsDefined(typeof(HideInInspector))) continue;
-                if (LeftEmpty.Contains(target.GetType().Name + "." + f.Name)) continue;
+                if (LeftEmpty.Contains(target.GetType().Name + "." + f.Name) || LeftEmpty.Contains(f.DeclaringType.Name + "." + f.Name)) continue;
                 try
                 {
                     object value = Blank(f.FieldType, owner, f.Name, depth);
@@ -350,6 +351,8 @@ namespace DradeRaHost
         {
             // The method that takes the argument, or else the one that takes none.
             object arg = argument != null ? argument : hasNumber ? number : value;
+            // A bool argument (Unity's bool persistent call) is kept as a number: 0 false, else true.
+            if (hasNumber && target.GetType().GetMethod(method)?.GetParameters() is { Length: 1 } p && p[0].ParameterType == typeof(bool)) arg = number != 0;
             MethodInfo m = target.GetType().GetMethods().Where(x => x.Name == method)
                 .OrderByDescending(x => x.GetParameters().Length)
                 .First(x => x.GetParameters().Length == 0 || x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(arg));

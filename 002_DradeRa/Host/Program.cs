@@ -44,6 +44,7 @@ namespace DradeRaHost
             Spacing.DefinePrefabs();
             SpacingMicrogame.DefinePrefabs();
             SpacingAim.DefinePrefabs();
+            Designer.DefinePrefabs();
             HostAssets.RegisterResources();
             Scenes.Register();
 

@@ -144,15 +144,15 @@ namespace DradeRaHost
             return body.gameObject;
         }
 
-        /// <summary>The training scene's tools: the replay capture and the designer console (which destroys itself
-        /// unless the account edits configs with permission 99). Made after the LoadManager, so that they find the
-        /// training it spawns.</summary>
+        /// <summary>The training scene's tools: the replay capture, the designer console (which destroys itself
+        /// unless the account edits configs with permission 99) and the legacy console's spawner (Designer.cs). Made
+        /// after the LoadManager, so that they find the training it spawns.</summary>
         public static GameObject[] TrainingSceneObjects()
         {
             var capture = Node<VideoCapture>("VideoCapture", null);
             Set(capture, "settings", CaptureSettings);
             GameObject console = Node("TrainingDesignerConsole", null, typeof(UnityEngine.UIElements.UIDocument), typeof(TrainingDesignerConsole));
-            return new[] { capture.gameObject, console };
+            return new[] { capture.gameObject, console, Designer.ConsoleInstantiator() };
         }
 
         /// <summary>The results screen's replay parts: the save button (locked until a recording exists) and the player's
@@ -316,7 +316,7 @@ namespace DradeRaHost
 
         // ---------- playing a training from the main menu ----------
 
-        static bool PlayTraining(TrainingKey key, bool toResults = true)
+        internal static bool PlayTraining(TrainingKey key, bool toResults = true)
         {
             // Back from a training the menu reopens the training section; home first, so that the section is built anew.
             Flow.Click(Flow.Child(MainManager.instance.header, "HomeButton"));
@@ -331,7 +331,7 @@ namespace DradeRaHost
             return ContinueToTraining(key) && (!toResults || PlayToResults(key));
         }
 
-        static bool ContinueToTraining(TrainingKey key)
+        internal static bool ContinueToTraining(TrainingKey key)
         {
             if (!Player.Until(() => Object.FindObjectOfType<TrainingSceneLoader>() is TrainingSceneLoader l && (bool)Get(l, "_readyToChange"), 60f))
                 return Flow.Fail("the training scene did not load");
@@ -339,7 +339,7 @@ namespace DradeRaHost
             return Player.Until(() => Object.FindObjectOfType<TrainingParent>() != null, 10f) || Flow.Fail("no training manager");
         }
 
-        static bool PlayToResults(TrainingKey key)
+        internal static bool PlayToResults(TrainingKey key)
         {
             if (!Player.Until(() => { Flow.Play(key); return Object.FindObjectOfType<ResultsCanvas>() != null; }, 600f))
                 return Flow.Fail(key + " did not end");
@@ -356,17 +356,17 @@ namespace DradeRaHost
                    || Flow.Fail("the results screen's buttons stayed locked");
         }
 
-        static bool BackToMenu()
+        internal static bool BackToMenu()
         {
             if (!ResultsButtonsReady()) return false;
             Flow.Click(Object.FindObjectOfType<ResultsCanvas>().exitButton.gameObject);
             return Player.Until(() => Flow.Active("MainScene") && MainManager.instance != null, 30f) || Flow.Fail("MainScene did not open");
         }
 
-        static List<string> Labels(UnityEngine.UIElements.VisualElement root) =>
+        internal static List<string> Labels(UnityEngine.UIElements.VisualElement root) =>
             root.Query<UnityEngine.UIElements.Label>().ToList().Select(l => l.text ?? "").ToList();
 
-        static void ClickButton(UnityEngine.UIElements.VisualElement root, Func<string, bool> text)
+        internal static void ClickButton(UnityEngine.UIElements.VisualElement root, Func<string, bool> text)
         {
             UnityEngine.UIElements.Button button = root.Query<UnityEngine.UIElements.Button>().ToList().FirstOrDefault(b => b.text != null && text(b.text));
             if (button == null)
