@@ -52,6 +52,7 @@ namespace DradeRaHost
             SpacingAim.DefinePrefabs();
             Account.DefinePrefabs();
             Controls.DefinePrefabs();
+            Designer.DefinePrefabs();
             HostAssets.RegisterResources();
             using IDisposable account = Account.Start(data, operatorFile);
             Scenes.Register();

@@ -144,15 +144,15 @@ namespace DradeRaHost
             return body.gameObject;
         }
 
-        /// <summary>The training scene's tools: the replay capture and the designer console (which destroys itself
-        /// unless the account edits configs with permission 99). Made after the LoadManager, so that they find the
-        /// training it spawns.</summary>
+        /// <summary>The training scene's tools: the replay capture, the designer console (which destroys itself
+        /// unless the account edits configs with permission 99) and the legacy console's spawner (Designer.cs). Made
+        /// after the LoadManager, so that they find the training it spawns.</summary>
         public static GameObject[] TrainingSceneObjects()
         {
             var capture = Node<VideoCapture>("VideoCapture", null);
             Set(capture, "settings", CaptureSettings);
             GameObject console = Node("TrainingDesignerConsole", null, typeof(UnityEngine.UIElements.UIDocument), typeof(TrainingDesignerConsole));
-            return new[] { capture.gameObject, console };
+            return new[] { capture.gameObject, console, Designer.ConsoleInstantiator() };
         }
 
         /// <summary>The results screen's replay parts: the save button (locked until a recording exists) and the player's
@@ -363,10 +363,10 @@ namespace DradeRaHost
             return Player.Until(() => Flow.Active("MainScene") && MainManager.instance != null, 30f) || Flow.Fail("MainScene did not open");
         }
 
-        static List<string> Labels(UnityEngine.UIElements.VisualElement root) =>
+        internal static List<string> Labels(UnityEngine.UIElements.VisualElement root) =>
             root.Query<UnityEngine.UIElements.Label>().ToList().Select(l => l.text ?? "").ToList();
 
-        static void ClickButton(UnityEngine.UIElements.VisualElement root, Func<string, bool> text)
+        internal static void ClickButton(UnityEngine.UIElements.VisualElement root, Func<string, bool> text)
         {
             UnityEngine.UIElements.Button button = root.Query<UnityEngine.UIElements.Button>().ToList().FirstOrDefault(b => b.text != null && text(b.text));
             if (button == null)
