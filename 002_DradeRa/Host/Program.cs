@@ -27,15 +27,20 @@ namespace DradeRaHost
             // finds the remembered account.
             Environment.SetEnvironmentVariable(Firebase.StandInData.FolderVariable, Path.Combine(data, "firebase"));
             Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", Path.Combine(data, "player"));
+            // The build's company and product name key its PlayerPrefs in the registry, where the companion reads them.
+            Application.companyName = "JalteLio";
+            Application.productName = "JalteLio";
             SynchronizationContext.SetSynchronizationContext(Player.Context);
             using IDisposable results = Rankings.Start(data, Option(args, "--account"));
+            using IDisposable lookups = Lookups.Start();
 
             // The file the game's file browser (settings: import an input file) answers.
             SFB.StandaloneFileBrowser.Answer = Option(args, "--input-file") is string input ? new[] { Path.GetFullPath(input) } : new string[0];
-            SetUpOperatorDocuments(Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json"));
+            string operatorFile = Option(args, "--operator") ?? Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json");
+            SetUpOperatorDocuments(operatorFile);
             Tools.Operator(Option(args, "--grant-permission"), Option(args, "--content-creator"));
             Scenes.DefinePrefabs();
-            Levels.DefinePrefabs();
+            Sections.DefinePrefabs();
             AiMicrogame.DefinePrefabs();
             Microgames3.DefinePrefabs();
             Smite.DefinePrefabs();
@@ -45,8 +50,12 @@ namespace DradeRaHost
             Spacing.DefinePrefabs();
             SpacingMicrogame.DefinePrefabs();
             SpacingAim.DefinePrefabs();
+            Account.DefinePrefabs();
+            Controls.DefinePrefabs();
+            Designer.DefinePrefabs();
             Options.DefinePrefabs();
             HostAssets.RegisterResources();
+            using IDisposable account = Account.Start(data, operatorFile);
             Scenes.Register();
 
             bool done = Flow.Run(training, (Option(args, "--visit") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries));
@@ -62,11 +71,11 @@ namespace DradeRaHost
         }
 
         /// <summary>What an operator sets up in Firestore (Host/OperatorSetup.json, or the operator's own copy given with
-        /// --operator); the software status names this build's version.</summary>
+        /// --operator); the software status names this build's version where the file names none.</summary>
         static void SetUpOperatorDocuments(string file)
         {
             var documents = JObject.Parse(File.ReadAllText(file));
-            documents["SoftwareStatus/Live"]["version"] = Application.version;
+            if (string.IsNullOrEmpty((string)documents["SoftwareStatus/Live"]["version"])) documents["SoftwareStatus/Live"]["version"] = Application.version;
             foreach (KeyValuePair<string, JToken> document in documents)
             {
                 Firebase.Firestore.FirebaseFirestore.Seed(document.Key, (Dictionary<string, object>)Plain(document.Value));

@@ -72,7 +72,8 @@ namespace DradeRaHost
             Set(username, "_submitButton", submit);
             Set(panels, "_selectUsernamePanel", username.gameObject);
 
-            foreach (string field in new[] { "_connectionPanel", "_launchAppPanel", "_connectionErrorPanel", "_googleSignInPanel" })
+            Account.AddToLogin(panels, signIn, canvas);
+            foreach (string field in new[] { "_launchAppPanel", "_connectionErrorPanel" })
             {
                 GameObject panel = Node(field.TrimStart('_'), canvas.transform);
                 panel.SetActive(false);
@@ -120,13 +121,14 @@ namespace DradeRaHost
             main.bodiesPrefabs = Enum.GetNames(typeof(MainManager.Bodies)).Select(b => Prefab(b + "Body")).ToArray();
             // Indexed by MainManager.PopUps (Frame.cs and the sections' files define them).
             main.popupsPrefabs = Enum.GetNames(typeof(MainManager.PopUps)).Select(p => Prefab(p + "PopUp")).ToArray();
-            // The avatars: one blank sprite (missing art).
+            // The avatars: six blank sprites (missing art), named by their id.
             main.spriteLibrary = ScriptableObject.CreateInstance<SpriteLibrarySO>();
             main.spriteLibrary.avatarSprites = ScriptableObject.CreateInstance<SpriteListSO>();
-            Set(main.spriteLibrary.avatarSprites, "spriteList", new[] { BlankSprite() });
+            Set(main.spriteLibrary.avatarSprites, "spriteList", Enumerable.Range(0, 6).Select(i => { Sprite s = BlankSprite(); s.name = "Avatar" + i; return s; }).ToArray());
             Home.AddToMainScene(canvas);
             Tools.AddToMainScene(main);
             Shop.AddToMainScene(canvas);
+            Sections.AddToMainScene(main);
             Options.AddToMainScene(canvas);
             return new[] { canvas };
         }
@@ -154,6 +156,7 @@ namespace DradeRaHost
             GameObject hud = Node("HUD", null, typeof(Canvas), name == "MicrogameScene" ? typeof(HUDController) : typeof(HUDWarmUp));
             // The red screen edge that mistakes flash.
             Node("ScreenEdge", hud.transform, typeof(Image), typeof(ScreenEdgeDamageFeedbackController));
+            Controls.AddToTrainingHUD(hud);
             foreach (ScoreType score in Enum.GetValues(typeof(ScoreType)))
             {
                 if (score == ScoreType.None) continue;
@@ -179,6 +182,7 @@ namespace DradeRaHost
             Brain.DefinePrefabs();
             Warmups.DefinePrefabs();
             Reaction.DefinePrefabs();
+            Levels.DefinePrefabs();
             DefinePrefab("MainCamera", () =>
             {
                 GameObject camera = Node("MainCamera", null, typeof(Camera), typeof(DontDestroyOnLoad));
@@ -210,11 +214,7 @@ namespace DradeRaHost
                 // One sprite for each CursorSprite after Windows (missing art: blank sprites).
                 Set(cursor, "_sprites", Enumerable.Range(0, 4).Select(_ => BlankSprite()).ToArray());
                 Set(cursor, "_outlineSprites", Enumerable.Range(0, 4).Select(_ => BlankSprite()).ToArray());
-                // The cursor colours; the settings' default colour key is "Black".
-                var colors = ScriptableObject.CreateInstance<CursorColorSO>();
-                colors.defaultCursorColor = new CursorColor { colorKey = "Black", color = Color.black };
-                colors._cursorList = new System.Collections.Generic.List<CursorColor>();
-                Set(cursor, "_cursorColors", colors);
+                Set(cursor, "_cursorColors", Controls.CursorColors);
                 return canvas;
             });
             DefinePrefab("Audio", () =>
@@ -238,8 +238,7 @@ namespace DradeRaHost
 
             DefinePrefab("MainBody", () => Node("MainBody", null, typeof(MainBodyManager)));
             DefinePrefab("TrainingBody", TrainingBody);
-            foreach (string body in new[] { "Test", "Statistics", "Videoguides", "Coaching" })
-                DefinePrefab(body + "Body", () => Node(body + "Body", null)); // TODO: the other bodies' managers (G8, G10, G11, G17).
+            // The other bodies: Frame.cs (statistics), Tools.cs (video guides), Sections.cs (tests, coaching).
             DefinePrefab("GetPremiumPopUp", () => Node("GetPremiumPopUp", null, typeof(GetPremiumPopUp)));
             foreach (string popUp in Enum.GetNames(typeof(MainManager.PopUps)))
                 DefinePrefab(popUp + "PopUp", () => Node(popUp + "PopUp", null));
@@ -317,6 +316,7 @@ namespace DradeRaHost
                 manager._spawner = Node<KeyCoordinationSpawner>("Spawner", root.transform);
                 Set(manager._spawner, "_sphereQuadPrefab", Prefab("SphereQuad"));
                 Set(manager._spawner, "_groupActions", LoadScriptableObject(typeof(KeyRainKeyActionGroupsSO), KeyRainGroups));
+                Controls.AddHitFeedback(root);
                 return root;
             });
             DefinePrefab("SphereQuad", () =>
