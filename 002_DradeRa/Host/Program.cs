@@ -53,6 +53,7 @@ namespace DradeRaHost
             Account.DefinePrefabs();
             Controls.DefinePrefabs();
             Designer.DefinePrefabs();
+            Options.DefinePrefabs();
             HostAssets.RegisterResources();
             using IDisposable account = Account.Start(data, operatorFile);
             Scenes.Register();

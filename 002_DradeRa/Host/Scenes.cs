@@ -129,6 +129,7 @@ namespace DradeRaHost
             Tools.AddToMainScene(main);
             Shop.AddToMainScene(canvas);
             Sections.AddToMainScene(main);
+            Options.AddToMainScene(canvas);
             return new[] { canvas };
         }
 
@@ -348,6 +349,7 @@ namespace DradeRaHost
             var detail = Node<TrainingDetailPanel>("DetailPanel", body.transform);
             Set(detail, "_playButton", Node<Button>("PlayButton", detail.transform, typeof(Image)));
             Set(detail, "_playButtonImage", detail.transform.Find("PlayButton").GetComponent<Image>());
+            Options.AddToDetailPanel(detail);
             return body;
         }
 
