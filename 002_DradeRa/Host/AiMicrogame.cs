@@ -20,7 +20,8 @@ namespace DradeRaHost
                 root.AddComponent<ChasingCastersSpawner>();
                 return root;
             });
-            // The summoner spells the training definitions name (here Flash), as SummonerSpellFactory loads them.
+            // The summoner spells the training definitions name (here Flash, with its range ring for normal cast, and Ghost),
+            // as SummonerSpellFactory loads them.
             DefinePrefab("SummonerSpellFlash", () =>
             {
                 GameObject flash = Node("SummonerSpellFlash", null, typeof(SummonerSpellFlash));
@@ -28,10 +29,11 @@ namespace DradeRaHost
                 data.spellType = SpellType.Flash;
                 data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
                 Set(flash.GetComponent<SummonerSpellFlash>(), "_casteableData", data);
+                Attacks.Indicators(flash, new string[0], "PreCastIndicatorRange");
                 return flash;
             });
             var summoners = ScriptableObject.CreateInstance<SummonerSpellFactoryConfiguration>();
-            Set(summoners, "_summonersPrefabs", new[] { Prefab("SummonerSpellFlash").GetComponent<BaseSummonerSpell>() });
+            Set(summoners, "_summonersPrefabs", new[] { Prefab("SummonerSpellFlash").GetComponent<BaseSummonerSpell>(), Prefab("SummonerSpellGhost").GetComponent<BaseSummonerSpell>() });
             FrameLoop.RegisterResource("BuffsFactory/SummonersFactoryConfiguration", summoners);
         }
 

@@ -34,8 +34,9 @@ namespace DradeRaHost
             if (champion == null) return;
             Actor target = Object.FindObjectsOfType<Actor>().Where(a => a != champion && a.gameObject.activeInHierarchy)
                 .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
-            if (target == null) return;
-            Flow.PointAndPress(target.transform.position, KeyAction.evtCastSpell1);
+            CastingSlot q = champion.SpellCasterManager.castingSlots[0];
+            if (target == null || q == null) return;
+            Attacks.Cast(target.transform.position, q);
         }
     }
 }

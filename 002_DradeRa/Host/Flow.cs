@@ -229,7 +229,8 @@ namespace DradeRaHost
                 case TrainingKey.SPACING_TOP: SpacingAim.PlaySpacingTop(); break;
                 case TrainingKey.PEELING_MICROGAME: Peeling.PlayPeeling(); break;
                 case TrainingKey.LAINING_MICROGAME: Laning.PlayLaning(); break;
-                case TrainingKey.KITING_0: case TrainingKey.DEFENSIVE_KITING: Kiting.PlayKiting(); break;
+                case TrainingKey.KITING_0: Kiting.PlayKiting(); break;
+                case TrainingKey.DEFENSIVE_KITING: Kiting.PlayDefensiveKiting(); break;
                 case TrainingKey.KITING_DODGE: Kiting.PlayKitingDodge(); break;
                 case TrainingKey.AIM_KITING: case TrainingKey.AIM_DODGE_KITTING: Kiting.PlayAimKiting(); break;
                 case TrainingKey.OFFENSIVE_KITING_MICROGAME: Kiting.PlayChase(); break;
@@ -282,13 +283,14 @@ namespace DradeRaHost
                 .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
         }
 
-        /// <summary>Points at the nearest live enemy and presses the key of the champion's Q slot.</summary>
+        /// <summary>Casts the champion's Q at the nearest live enemy, or its W (the aim drills' other aim ability) while the Q
+        /// is on cooldown.</summary>
         internal static void ShootNearestEnemy()
         {
             Actor enemy = NearestEnemy();
+            CastingSlot q = Attacks.Slot<EzrealQ>(), w = MobaTrainingParent.GetChampionPlayer().SpellCasterManager.castingSlots[1];
             if (enemy != null)
-                PointAndPress(enemy.transform.position, MobaTrainingParent.GetChampionPlayer().SpellCasterManager.castingSlots
-                    .First(s => s?.BaseCasteable is EzrealQ).keyAction);
+                Attacks.Cast(enemy.transform.position, q.BaseCasteable.IsOnCooldown && w?.BaseCasteable is AbilitySkillshot ability && !ability.IsOnCooldown ? w : q);
         }
 
         // ---------- input ----------

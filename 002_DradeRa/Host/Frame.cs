@@ -391,6 +391,12 @@ namespace DradeRaHost
                     item.bindingIndex = binding;
                     item.keyBindTMP = Node<TextMeshProUGUI>("Key", item.transform);
                     item.keyActionBindingText = Localized("Action", item.transform);
+                    // A cast key's quick-cast (smart cast) toggle, with its checkmark on the key.
+                    if (binding == 0 && action >= KeyAction.evtCastSpell4 && action <= KeyAction.evtCastAvatarSpell1)
+                    {
+                        item.smartCastToggle = Toggle("SmartCast", item.transform, keys, nameof(keys.OnToggleSmartCastItem), argument: item);
+                        item.checkmarkInKey = Node("Checkmark", item.transform);
+                    }
                 }
             keys.popUpKeyParent = Node("PressAKey", keys.transform);
             keys.popUpKeyParent.SetActive(false);

@@ -14,8 +14,15 @@ namespace DradeRaHost
     {
         public static void DefinePrefabs()
         {
-            // The melee AI champion (missing art: no model): its data names it, the catalogue document gives its stats.
-            DefinePrefab("Fiora", () => Champion("Fiora", null));
+            // The melee AI champion (missing art: no model): its data names it, the catalogue document gives its stats; her Q
+            // and W (Attacks.cs) in their slots.
+            DefinePrefab("Fiora", () =>
+            {
+                GameObject fiora = Champion("Fiora", "FioraQ", true);
+                var data = (ChampionDataSO)Get(fiora.GetComponent<ChampionController>(), "_actorDataSo");
+                data.AbilitySlots[1] = new AbilitySlot { baseCasteablePrefab = Prefab("FioraW").GetComponent<BaseCasteable>() };
+                return fiora;
+            });
             FrameLoop.RegisterResource("Champions/Fiora", Prefab("Fiora"));
 
             // The ranged AI caster (missing art: no model) and its skill shot, a spear along the aimed direction.
@@ -116,6 +123,7 @@ namespace DradeRaHost
                 var data = ScriptableObject.CreateInstance<ActorDataSO>();
                 data.ActorType = ActorType.Minion;
                 data.Keyname = "MINION.SOLDIER";
+                data.AttackData = Attacks.Attack(true);
                 Set(minion.AddComponent<Actor>(), "_actorDataSo", data);
                 minion.SetActive(true);
                 return minion;
@@ -140,13 +148,14 @@ namespace DradeRaHost
             return dummies;
         }
 
-        /// <summary>An AI champion's prefab, as the player's (Microgame.cs) but with its own data and, when given, its
-        /// skill shot in the Q slot.</summary>
-        internal static GameObject Champion(string key, string q)
+        /// <summary>An AI champion's prefab, as the player's (Microgame.cs) but with its own data, its auto-attack (a melee
+        /// swing or a projectile) and, when given, its Q.</summary>
+        internal static GameObject Champion(string key, string q, bool melee = false)
         {
             var data = ScriptableObject.CreateInstance<ChampionDataSO>();
             data.Keyname = key;
             data.ActorType = ActorType.Champion;
+            data.AttackData = Attacks.Attack(melee);
             if (q != null)
             {
                 data.AimAbilities = AbilityType.AbilityQ;
@@ -167,22 +176,9 @@ namespace DradeRaHost
 
         /// <summary>An AI champion's Q: a skill shot along the aimed direction (range, speed and width in game units) whose hit
         /// deals its damage.</summary>
-        internal static GameObject SkillShot(string name, float coolDown, float range, float speed, float width, float damage)
+        internal static GameObject SkillShot(string name, float coolDown, float range, float speed, float width, float damage, System.Type ability = null)
         {
-            GameObject q = Node(name, null, typeof(DirectionalCasteablePawnSpawner), typeof(AbilitySkillshot));
-            var data = ScriptableObject.CreateInstance<AbilityDataSO>();
-            data.abilityType = AbilityType.AbilityQ;
-            data.coolDown = coolDown;
-            data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
-            var pawn = ScriptableObject.CreateInstance<ProjectilePawnSO>();
-            pawn.PawnTargetType = PawnTargetEnum.Direction;
-            pawn.PawnPrefab = Prefab("EzrealQProjectile");
-            pawn.ProjectileProperties = new ProjectileProperties();
-            Set(pawn.ProjectileProperties, "_range", range);
-            Set(pawn.ProjectileProperties, "_projectileSpeedOutgoing", speed);
-            Set(pawn.ProjectileProperties, "_projectileWidth", width);
-            data.castingData.casteablePawnData = pawn;
-            Set(q.GetComponent<AbilitySkillshot>(), "_casteableData", data);
+            GameObject q = Attacks.SkillShot(name, AbilityType.AbilityQ, coolDown, range, speed, width, ability);
             Set(q.AddComponent<DamageEffect>(), "_damage", damage);
             return q;
         }
@@ -269,7 +265,21 @@ namespace DradeRaHost
                 .OrderBy(a => Vector3.Distance(a.transform.position, champion.transform.position)).FirstOrDefault();
             CastingSlot q = champion != null ? champion.SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is EzrealQ) : null;
             if (dummy != null && q != null && champion.IsInputEnabled() && !q.BaseCasteable.IsOnCooldown && Time.frameCount % 7 == 0)
-                Flow.PointAndPress(dummy.transform.position, q.keyAction);
+                Attacks.Cast(dummy.transform.position, q);
+            else
+                PlayKiting();
+        }
+
+        /// <summary>DEFENSIVE_KITING, one frame: Ghost (the summoner spell its definition gives) when it is ready and an enemy
+        /// comes close, else kiting.</summary>
+        public static void PlayDefensiveKiting()
+        {
+            ChampionController champion = MobaTrainingParent.GetChampionPlayer();
+            CastingSlot ghost = Attacks.Slot<SummonerSpellGhost>();
+            Actor enemy = champion == null ? null : Flow.NearestEnemy();
+            if (ghost != null && enemy != null && champion.IsInputEnabled() && !ghost.BaseCasteable.IsOnCooldown &&
+                Vector3.Distance(enemy.transform.position, champion.transform.position) < 6f)
+                Attacks.Cast(champion.transform.position, ghost);
             else
                 PlayKiting();
         }

@@ -95,7 +95,8 @@ namespace DradeRaHost
         static bool _regenOn;
 
         /// <summary>LAINING_MICROGAME, one frame: once the drill runs, its health regeneration turned on (its H key); then the
-        /// Q at the enemy champion when it is ready and the champion is in its reach, else a move click on (an attack of) the
+        /// W (its mark) or else the Q (which sets the mark off) at the enemy champion when one is ready and the champion is in
+        /// its reach, else a move click on (an attack of) the
         /// nearest enemy minion, the camera held on the champion (its snap key) so the points are on the screen.</summary>
         public static void PlayLaning()
         {
@@ -109,11 +110,13 @@ namespace DradeRaHost
             ChampionController enemy = Object.FindObjectsOfType<ChampionController>().FirstOrDefault(c => c.CompareTag("Enemies") && c.GetState() != ActorStates.Dead);
             MinionController minion = Object.FindObjectsOfType<MinionController>().Where(m => m.CompareTag("Enemies") && m.GetState() != ActorStates.Dead)
                 .OrderBy(m => Vector3.Distance(m.transform.position, player.transform.position)).FirstOrDefault();
-            CastingSlot q = player.SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is EzrealQ);
+            CastingSlot q = player.SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is EzrealQ), w = player.SpellCasterManager.castingSlots[1];
+            CastingSlot shot = w?.BaseCasteable != null && !w.BaseCasteable.IsOnCooldown ? w : q;
             Flow.WithCameraHeld(() =>
             {
-                if (enemy != null && q != null && !q.BaseCasteable.IsOnCooldown && Vector3.Distance(enemy.transform.position, player.transform.position) < 15f)
-                    Flow.PointAndPress(enemy.transform.position, q.keyAction);
+                if (enemy != null && shot != null && !shot.BaseCasteable.IsOnCooldown &&
+                    Vector3.Distance(enemy.transform.position, player.transform.position) < ((BaseAbility)shot.BaseCasteable).RangeHandler.GetRangeToHit())
+                    Attacks.Cast(enemy.transform.position, shot);
                 else if (minion != null)
                     Flow.PointAndPress(minion.transform.position, KeyAction.evtPlayerMoveClick);
             });

@@ -46,6 +46,7 @@ namespace DradeRaHost
 
         public static void DefinePrefabs()
         {
+            Attacks.DefinePrefabs();
             // The skill shooter: its manager spawns roaming dummies in a ring around itself.
             DefinePrefab("AimMicrogameManager", () =>
             {
@@ -59,26 +60,12 @@ namespace DradeRaHost
                 spawner.SetDefaultMinionActor(minion);
                 return root;
             });
-            // The champion the player plays: its abilities are prefabs, each with its data (missing art: no model).
+            // The champion the player plays: its abilities are prefabs, each with its data (missing art: no model). The Q: a
+            // projectile along the aimed direction (range, speed and width in game units) whose hit's damage takes down a dummy.
             DefinePrefab("EzrealQ", () =>
             {
-                GameObject q = Node("EzrealQ", null, typeof(DirectionalCasteablePawnSpawner), typeof(EzrealQ));
-                var data = ScriptableObject.CreateInstance<AbilityDataSO>();
-                data.abilityType = AbilityType.AbilityQ;
-                data.coolDown = 1f;
-                data.cooldownAimMicrogame = 0.5f;
-                data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
-                // A projectile along the aimed direction (range, speed and width in game units).
-                var pawn = ScriptableObject.CreateInstance<ProjectilePawnSO>();
-                pawn.PawnTargetType = PawnTargetEnum.Direction;
-                pawn.PawnPrefab = Prefab("EzrealQProjectile");
-                pawn.ProjectileProperties = new ProjectileProperties();
-                Set(pawn.ProjectileProperties, "_range", 1200f);
-                Set(pawn.ProjectileProperties, "_projectileSpeedOutgoing", 2000f);
-                Set(pawn.ProjectileProperties, "_projectileWidth", 120f);
-                data.castingData.casteablePawnData = pawn;
-                Set(q.GetComponent<EzrealQ>(), "_casteableData", data);
-                // A hit's effect: damage enough to take down a dummy.
+                GameObject q = Attacks.SkillShot("EzrealQ", AbilityType.AbilityQ, 1f, 1200f, 2000f, 120f, typeof(EzrealQ));
+                ((AbilityDataSO)Get(q.GetComponent<EzrealQ>(), "_casteableData")).cooldownAimMicrogame = 0.5f;
                 Set(q.AddComponent<DamageEffect>(), "_damage", 100f);
                 return q;
             });
@@ -93,6 +80,8 @@ namespace DradeRaHost
                 projectile.AddComponent<DirectionalProjectileMovementController>();
                 projectile.AddComponent<ProjectileCollisionDetection>();
                 projectile.AddComponent<ProjectileDestroyOnReachedDestination>();
+                // Destroyed on its pawn's maxHitsToDestroy-th hit (1: a skill shot stops on its first target).
+                projectile.AddComponent<ProjectileActorHitsToDestroy>();
                 projectile.SetActive(true);
                 return projectile;
             });
@@ -101,8 +90,12 @@ namespace DradeRaHost
                 var data = ScriptableObject.CreateInstance<ChampionDataSO>();
                 data.Keyname = "Ezreal";
                 data.ActorType = ActorType.Champion;
-                data.AimAbilities = AbilityType.AbilityQ;
+                // The aim drills count his Q and W (AimMicrogameManager's Ezreal W).
+                data.AimAbilities = AbilityType.AbilityQ | AbilityType.AbilityW;
+                data.AttackData = Attacks.Attack(false);
                 data.AbilitySlots[0] = new AbilitySlot { baseCasteablePrefab = Prefab("EzrealQ").GetComponent<EzrealQ>() };
+                data.AbilitySlots[1] = new AbilitySlot { baseCasteablePrefab = Prefab("EzrealW").GetComponent<BaseCasteable>() };
+                data.AbilitySlots[2] = new AbilitySlot { baseCasteablePrefab = Prefab("EzrealE").GetComponent<EzrealE>() };
                 GameObject champion = new GameObject("Ezreal");
                 champion.SetActive(false);
                 // The champion prefabs are tagged Player: the player's actor registers itself as the champion player

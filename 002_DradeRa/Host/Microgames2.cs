@@ -38,6 +38,7 @@ namespace DradeRaHost
                 var data = ScriptableObject.CreateInstance<ActorDataSO>();
                 data.ActorType = ActorType.Tower;
                 data.Keyname = "TOWER";
+                data.AttackData = Attacks.Attack(false);
                 var controller = tower.AddComponent<TowerController>();
                 Set(controller, "_actorDataSo", data);
                 controller.attackArea = Node<MeshRenderer>("AttackArea", tower.transform);
@@ -57,11 +58,11 @@ namespace DradeRaHost
                 DefinePrefab("SiegeMinion" + side, () => Minion("SiegeMinion" + side, tag, new MinionSO
                     { keyName = "MINION.SIEGE", health = 912, speed = 325, attackDamage = 40, attackRange = 300f, attackSpeed = 1f, projectileSpeed = 1200f, gold = 60, numberByWave = 1, waveFrequency = 3 }));
             }
-            // The buffs the factory hands out by key (Resources/BuffsFactory): a minion's damage against champions.
+            // The buffs the factory hands out by key (Resources/BuffsFactory): a minion's damage against champions, Ghost.
             DefinePrefab("MinionDamageBuff", () => Node<MinionDamageBuff>("MinionDamageBuff", null).gameObject);
             Prefab("MinionDamageBuff").GetComponent<Buff>().BuffKey = "MinionDamageBuff";
             var buffs = ScriptableObject.CreateInstance<BuffFactoryConfiguration>();
-            Set(buffs, "_buffsPrefabs", new[] { Prefab("MinionDamageBuff").GetComponent<Buff>() });
+            Set(buffs, "_buffsPrefabs", new[] { Prefab("MinionDamageBuff").GetComponent<Buff>(), Prefab("Ghost").GetComponent<Buff>() });
             FrameLoop.RegisterResource("BuffsFactory/BuffsFactoryConfiguration", buffs);
             // A minion's aggro icon over its health bar (missing art).
             DefinePrefab("MinionAggro", () => Node("MinionAggro", null, typeof(AggroUIElement)));
@@ -90,6 +91,7 @@ namespace DradeRaHost
             var data = ScriptableObject.CreateInstance<ActorDataSO>();
             data.ActorType = ActorType.Minion;
             data.Keyname = stats.keyName;
+            data.AttackData = Attacks.Attack(stats.isMelee);
             var controller = minion.AddComponent<MinionController>();
             Set(controller, "_actorDataSo", data);
             var wave = ScriptableObject.CreateInstance<MinionScriptableObject>();

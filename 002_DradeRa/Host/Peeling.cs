@@ -27,6 +27,7 @@ namespace DradeRaHost
                 var shield = Node<SpellShield>("Shield", e.transform);
                 shield.BuffKey = BuffKeysConst.SPELLSHIELD;
                 Set(e.AddComponent<BuffEffect>(), "_buff", shield);
+                Attacks.Indicators(e, new string[0], "PreCastIndicatorRange");
                 return e;
             });
             DefinePrefab("Janna", () =>
@@ -74,7 +75,7 @@ namespace DradeRaHost
                 if (Vector3.Distance(player.transform.position, ally.transform.position) > 6f)
                     Flow.PointAndPress(ally.transform.position + Vector3.back * 2f, KeyAction.evtPlayerMoveClick);
                 else if (!slot.BaseCasteable.IsOnCooldown)
-                    Flow.PointAndPress(ally.transform.position, slot.keyAction);
+                    Attacks.Cast(ally.transform.position, slot);
             });
         }
     }

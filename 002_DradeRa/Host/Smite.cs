@@ -83,7 +83,7 @@ namespace DradeRaHost
                 monster.SetActive(true);
                 return monster;
             });
-            // Smite: targeted, in range 500, cast at once; its damage the DamageEffect beside it (the manager sets it to the
+            // Smite: targeted, in range 500 (its range ring for normal cast); its damage the DamageEffect beside it (the manager sets it to the
             // threshold), and a SpellEffect, the mark by which the manager tells a smite from the allies' attacks.
             DefinePrefab("SummonerSpellSmite", () =>
             {
@@ -93,9 +93,9 @@ namespace DradeRaHost
                 data.coolDown = 5f;
                 var casting = ScriptableObject.CreateInstance<TargetedCastingDataSO>();
                 casting.targetingRange = 500f;
-                casting.castWithoutIndicating = true;
                 data.castingData = casting;
                 Set(smite.GetComponent<SummonerSpellSmite>(), "_casteableData", data);
+                Attacks.Indicators(smite, new string[0], "PreCastIndicatorRange");
                 return smite;
             });
             // One more summoner spell in the factory's configuration.
@@ -122,7 +122,7 @@ namespace DradeRaHost
             if (monster == null || !monster.InSmiteThreshold() || monster.GetState() == ActorStates.Dead || Time.frameCount % 5 != 0) return;
             CastingSlot slot = MobaTrainingParent.GetChampionPlayer().SpellCasterManager.castingSlots.FirstOrDefault(s => s?.BaseCasteable is SummonerSpellSmite);
             if (slot == null) return;
-            Flow.WithCameraHeld(() => Flow.PointAndPress(monster.transform.position, slot.keyAction));
+            Flow.WithCameraHeld(() => Attacks.Cast(monster.transform.position, slot));
         }
     }
 }

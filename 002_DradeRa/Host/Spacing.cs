@@ -149,8 +149,7 @@ namespace DradeRaHost
             AiMicrogame.PlayDodge();
             Object dummy = Object.FindObjectsOfType<RoamingActorAI>().FirstOrDefault();
             if (dummy is RoamingActorAI ai && Time.frameCount % 7 == 0)
-                Flow.PointAndPress(ai.transform.position, MobaTrainingParent.GetChampionPlayer().SpellCasterManager.castingSlots
-                    .First(s => s?.BaseCasteable is EzrealQ).keyAction);
+                Attacks.Cast(ai.transform.position, Attacks.Slot<EzrealQ>());
             Microgames2.PlayLastHit();
         }
     }

@@ -94,13 +94,16 @@ namespace DradeRaHost
             var ability = (BaseAbility)q.BaseCasteable;
             float range = ability.RangeHandler.GetRangeToHit();
             float speed = EasingUtil.EspaceLolToUni(((ProjectilePawnSO)ability.CasteableData.castingData.casteablePawnData).ProjectileProperties.projectileSpeedOutgoing);
+            // The skill shot stops on its first hit: a dummy behind the enemy champion (within 1.5 of the line) is not shot at.
+            Vector3 from = champion.transform.position, enemy = Object.FindObjectOfType<SpacingAI>()?.transform.position ?? from + Vector3.up * 100f;
             Actor dummy = Object.FindObjectsOfType<RoamingActorAI>().Select(d => d.GetComponent<Actor>())
-                .Where(d => d.GetState() != ActorStates.Dead && Vector3.Distance(d.transform.position, champion.transform.position) < range)
-                .OrderBy(d => Vector3.Distance(d.transform.position, champion.transform.position)).FirstOrDefault();
+                .Where(d => d.GetState() != ActorStates.Dead && Vector3.Distance(d.transform.position, from) < range &&
+                            Vector3.Cross((d.transform.position - from).normalized, enemy - from).magnitude > 1.5f)
+                .OrderBy(d => Vector3.Distance(d.transform.position, from)).FirstOrDefault();
             if (dummy == null) return;
             // Aimed where the dummy will be when the projectile gets there.
-            float time = ability.GetCastTime() + Vector3.Distance(dummy.transform.position, champion.transform.position) / speed;
-            Flow.PointAndPress(dummy.transform.position + dummy.Pathfinder.CurrentAgent.velocity * time, q.keyAction);
+            float time = ability.GetCastTime() + Vector3.Distance(dummy.transform.position, from) / speed;
+            Attacks.Cast(dummy.transform.position + dummy.Pathfinder.CurrentAgent.velocity * time, q);
         }
 
         /// <summary>SPACING_TOP, one frame: dodge the enemy's cast; else attack (the move click on it) the dummy every few

@@ -167,7 +167,7 @@ namespace DradeRa.Tests
         }
 
         /// <summary>A copy of the host's operator file in the data folder, with the given trainings marked free.</summary>
-        static string OperatorCopy(string data, IEnumerable<string> free)
+        internal static string OperatorCopy(string data, IEnumerable<string> free)
         {
             var setup = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "OperatorSetup.json")));
             foreach (string key in free)
