@@ -95,6 +95,7 @@ namespace DradeRaHost
                 data.abilityType = AbilityType.AbilityQ;
                 data.coolDown = 1f;
                 data.castingData = ScriptableObject.CreateInstance<CastingDataSO>();
+                data.stabVFX = new GameObject("StabVFX");
                 Set(q.GetComponent<FioraQ>(), "_casteableData", data);
                 return q;
             });

@@ -96,8 +96,8 @@ namespace DradeRaHost
 
         /// <summary>LAINING_MICROGAME, one frame: once the drill runs, its health regeneration turned on (its H key); then the
         /// W (its mark) or else the Q (which sets the mark off) at the enemy champion when one is ready and the champion is in
-        /// its reach, else a move click on (an attack of) the
-        /// nearest enemy minion, the camera held on the champion (its snap key) so the points are on the screen.</summary>
+        /// its reach, else the E (a blink and its homing missile) toward the nearest enemy minion when it is ready, else a move
+        /// click on (an attack of) that minion, the camera held on the champion (its snap key) so the points are on the screen.</summary>
         public static void PlayLaning()
         {
             ChampionController player = MobaTrainingParent.GetChampionPlayer();
@@ -117,6 +117,8 @@ namespace DradeRaHost
                 if (enemy != null && shot != null && !shot.BaseCasteable.IsOnCooldown &&
                     Vector3.Distance(enemy.transform.position, player.transform.position) < ((BaseAbility)shot.BaseCasteable).RangeHandler.GetRangeToHit())
                     Attacks.Cast(enemy.transform.position, shot);
+                else if (minion != null && player.SpellCasterManager.castingSlots[2] is CastingSlot e && e.BaseCasteable != null && !e.BaseCasteable.IsOnCooldown)
+                    Attacks.Cast(minion.transform.position, e);
                 else if (minion != null)
                     Flow.PointAndPress(minion.transform.position, KeyAction.evtPlayerMoveClick);
             });
