@@ -260,7 +260,7 @@ namespace DradeRaHost
             foreach (Ghost ghost in Object.FindObjectsOfType<Ghost>())
                 if (ghost.Owner != null && Watched.Add(ghost))
                     Say("ghost", $"Ghost cast: the Ghost buff on {ghost.Owner.ActorDataSo.Keyname} for {ghost.TimerDuration} s, movement speed {ghost.Owner.GetBaseSpeed()} -> {ghost.Owner.GetSpeed()}, " +
-                                 $"its trail playing {(bool)Get(ghost.Owner.GetComponent<GhostTrail>(), "_playEffect")}");
+                                 $"its trail playing {(bool)Get(ghost.Owner.GetComponent<GhostTrail>(), "_playEffect")}, the spell's cooldown {Slot<SummonerSpellGhost>()?.BaseCasteable.CasteableData.coolDown} s");
         }
 
         static void WatchActor(Actor actor)
