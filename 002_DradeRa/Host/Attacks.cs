@@ -162,8 +162,8 @@ namespace DradeRaHost
             return shot;
         }
 
-        /// <summary>The normal-cast indicators of an ability (PreCasteableIndicatorManager): those aimed while the key is
-        /// held down before the click (sized each frame) and the static ones (its range).</summary>
+        /// <summary>The normal-cast indicators of an ability (PreCasteableIndicatorManager): those aimed at the mouse between
+        /// the key and the click (sized each frame) and the static ones (its range).</summary>
         internal static void Indicators(GameObject ability, string[] aimed, params string[] statics)
         {
             var manager = ability.AddComponent<PreCasteableIndicatorManager>();
@@ -223,7 +223,7 @@ namespace DradeRaHost
             var q = Flow.Child(settings.gameObject, $"{KeyAction.evtCastSpell1}_0").GetComponent<KeyItemController>();
             Console.WriteLine($"[host] settings: Q quick cast {q.smartCastToggle.isOn} (key map: {InputManager.GetSmartCast(KeyAction.evtCastSpell1)})");
             Flow.Click(q.smartCastToggle.gameObject);
-            Console.WriteLine($"[host] settings: Q quick cast {q.smartCastToggle.isOn} (key map: {InputManager.GetSmartCast(KeyAction.evtCastSpell1)}, key checkmark {q.checkmarkInKey.activeSelf})");
+            Console.WriteLine($"[host] settings: Q quick cast {q.smartCastToggle.isOn} (key map: {InputManager.GetSmartCast(KeyAction.evtCastSpell1)})");
             Flow.Click(Flow.Child(settings.gameObject, "SaveButton"));
             Player.Wait(1f);
             Console.WriteLine($"[host] settings saved: Q quick cast {PlayerDB.userData.settings.keyMapping[(int)KeyAction.evtCastSpell1].smartCast}");
