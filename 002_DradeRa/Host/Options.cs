@@ -28,6 +28,20 @@ namespace DradeRaHost
             DefinePrefab("ChampionSelectionItem", ChampionItem);
             DefinePrefab("TrainingChampionSelectionPopUp", ChampionPopUp);
             DefinePrefab("TrainingConfigurationPopUp", ConfigurationPopUp);
+            // SHOOTVIVAL_V2's survival variant: chasing casters around it (as SHOOT_DODGE's), DEFENSIVE_KITING's melee champions
+            // and minions.
+            DefinePrefab("ShootvivalManager", () =>
+            {
+                GameObject root = ComponentPrefab(typeof(ShootvivalManager));
+                var manager = root.GetComponent<ShootvivalManager>();
+                var casters = Node<ChasingCastersSpawner>("CastersSpawner", root.transform, typeof(RandomPositionCircularArea));
+                Set(casters.GetComponent<RandomPositionCircularArea>(), "_radiusRange", new RangeValues(9f, 13f));
+                Set(manager, "_championSpawner", casters);
+                var kiting = Prefab("DefensiveKitingManager").GetComponent<DefensiveKitingManager>();
+                Set(manager, "_meleeSpawner", Object.Instantiate((ChasingChampionSpawner)Get(kiting, "_meleeSpawner"), root.transform));
+                Set(manager, "_minionSpawner", Object.Instantiate((ChasingMinionSpawner)Get(kiting, "_minionSpawner"), root.transform));
+                return root;
+            });
             Flow.Visits["options"] = Visit;
         }
 
@@ -255,9 +269,10 @@ namespace DradeRaHost
 
         // ---------------- the visit ----------------
 
-        /// <summary>LH's lane and team picked and played; its survival tab played to the survival board; SKILLSHOOTER's
-        /// champion choice (a premium champion locked, a free one other than Ezreal picked and played); the favourite heart;
-        /// the laning drill's AI enemy; the routine item's settings and champion buttons.</summary>
+        /// <summary>LH's lane and team picked and played; the survival tabs of LH, SHOOTVIVAL_V2, SKILLSHOOTER and SHOOT_DODGE
+        /// played to their survival boards; SKILLSHOOTER's champion choice (a premium champion locked, a free one other than
+        /// Ezreal picked and played); the favourite heart; the laning drill's AI enemy; the routine item's settings and
+        /// champion buttons.</summary>
         static bool Visit()
         {
             TrainingDetailPanel detail = Select(TrainingKey.LH, TaskModes.TRAINING);
@@ -290,25 +305,10 @@ namespace DradeRaHost
                     Console.WriteLine($"[host] LH played on lane {Get(manager, "_lane")}, team {Get(manager, "_side")}");
                 })) return false;
 
-            // The survival tab: the record tile, then LH_SURVIVAL played until its lives run out, its modifiers raising the
-            // champion's attack speed and damage over time.
-            detail = Select(TrainingKey.LH, TaskModes.SURVIVAL);
-            if (detail == null) return false;
-            Player.Wait(1f);
-            ShowItems(detail);
-            Flow.Click(PlayButton(detail));
-            (float speed, int damage) start = default;
-            if (!PlayToResults(Microgames2.PlayLastHit, () =>
-                {
-                    ChampionController c = MobaTrainingParent.GetChampionPlayer();
-                    start = (c.GetAttackSpeed(), c.GetAttackDamage());
-                    Console.WriteLine($"[host] {TrainingConfig.GetCurrentTrainingData().trainingTitle.trainingKey}: lives {(Object.FindObjectOfType<TrainingParent>().TrainingEndHandler as LivesTrainingEndHandler)?.MaxLives}, " +
-                                      $"over-time modifiers {string.Join(", ", c.GetComponents<Modifier>().Select(m => m.GetType().Name))}");
-                }, () =>
-                {
-                    ChampionController c = MobaTrainingParent.GetChampionPlayer();
-                    Console.WriteLine($"[host] after {ProgressionTimer.CurrentTime():0} s: attack speed {start.speed:0.00} -> {c.GetAttackSpeed():0.00}, attack damage {start.damage} -> {c.GetAttackDamage()}");
-                })) return false;
+            // The survival tabs, each played until its lives run out: LH's (its modifiers raise the champion's attack speed and
+            // damage over time); SHOOTVIVAL_V2's, on its own manager, with Ghost against its chasers; SKILLSHOOTER's and SHOOT_DODGE's.
+            if (!Survival(TrainingKey.LH, Microgames2.PlayLastHit) || !Survival(TrainingKey.SHOOTVIVAL_V2, Kiting.PlayDefensiveKiting) ||
+                !Survival(TrainingKey.SKILLSHOOTER, Flow.ShootNearestEnemy) || !Survival(TrainingKey.SHOOT_DODGE, Flow.ShootNearestEnemy)) return false;
 
             // SKILLSHOOTER's champion button: the catalogue's playable champions; an unpaid player can't pick a premium one.
             detail = Select(TrainingKey.SKILLSHOOTER, TaskModes.TRAINING);
@@ -329,7 +329,8 @@ namespace DradeRaHost
             Console.WriteLine($"[host] {free.GetChampion().keyName} clicked: training champion {Current(detail).championSO.keyName}");
             PopupsManager.instance.Close();
             Player.Frame();
-            Flow.Click(PlayButton(detail));
+            // The panel comes back on the mode last played (its survival tab).
+            Flow.Click(PlayButton(Select(TrainingKey.SKILLSHOOTER, TaskModes.TRAINING)));
             if (!PlayToResults(PlaySkillShooter, () =>
                 {
                     ChampionController c = MobaTrainingParent.GetChampionPlayer();
@@ -355,6 +356,30 @@ namespace DradeRaHost
             PopupsManager.instance.Close();
             Player.Frame();
             return Routine();
+        }
+
+        /// <summary>A survival tab (its record tile) played to its results and survival board: the lives, the over-time
+        /// modifiers and summoner spells the manager gives the champion, and its attack speed and damage at the end.</summary>
+        static bool Survival(TrainingKey key, Action play)
+        {
+            TrainingDetailPanel detail = Select(key, TaskModes.SURVIVAL);
+            if (detail == null) return false;
+            Player.Wait(1f);
+            ShowItems(detail);
+            Flow.Click(PlayButton(detail));
+            (float speed, int damage) start = default;
+            return PlayToResults(play, () =>
+                {
+                    ChampionController c = MobaTrainingParent.GetChampionPlayer();
+                    start = (c.GetAttackSpeed(), c.GetAttackDamage());
+                    Console.WriteLine($"[host] {TrainingConfig.GetCurrentTrainingData().trainingTitle.trainingKey}: lives {(Object.FindObjectOfType<TrainingParent>().TrainingEndHandler as LivesTrainingEndHandler)?.MaxLives}, " +
+                                      $"over-time modifiers {string.Join(", ", c.GetComponents<Modifier>().Select(m => m.GetType().Name))}, summoner spells " +
+                                      string.Join(", ", new[] { SpellType.Flash, SpellType.Ghost }.Select(c.SpellCasterManager.GetSummonerSpell).Where(s => s != null).Select(s => $"{s.name} ({s.CasteableData.coolDown} s)")));
+                }, () =>
+                {
+                    ChampionController c = MobaTrainingParent.GetChampionPlayer();
+                    Console.WriteLine($"[host] after {ProgressionTimer.CurrentTime():0} s: attack speed {start.speed:0.00} -> {c.GetAttackSpeed():0.00}, attack damage {start.damage} -> {c.GetAttackDamage()}");
+                });
         }
 
         /// <summary>The home routine's item (after the routine visit's evaluation has started): its settings and champion

@@ -100,6 +100,8 @@ public class ActorAnimatorController : IActorAnimatorController
 
     private void PlayMovement()
     {
+        // A dead actor keeps its death animation (a stop or idle call after it died) until it is revived.
+        if (_owner && _owner.GetState() == ActorStates.Dead) return;
         Play(_movementState == ActorMovementStates.Idle ? IDLE : WALK);
     }
 

@@ -3,7 +3,7 @@ using static DradeRa.Tests.HostFlowTests;
 
 namespace DradeRa.Tests.Jobs
 {
-    /// <summary>G3: the training section's options through the host (--visit options): lane and team, the survival tab,
+    /// <summary>G3: the training section's options through the host (--visit options): lane and team, the survival tabs,
     /// the champion choice, the favourite; the routine item's settings and champion buttons for a subscriber.</summary>
     [Collection("Game")]
     public class G03TrainingOptionsTests
@@ -23,6 +23,7 @@ namespace DradeRa.Tests.Jobs
             var played = new List<string>();
             string laneAndTeam = null, champion = null;
             bool subscribed = false, settingsPopup = false, championPopup = false;
+            float? firstSpeed = null, lastSpeed = null;
             // Once the champion chosen unpaid plays, the test's own call writes the paid subscription the billing webhook
             // would write; the visit's routine step then finds the routine item's buttons shown.
             var run = HostRun.Start(r =>
@@ -35,6 +36,13 @@ namespace DradeRa.Tests.Jobs
                 object player = key == "SKILLSHOOTER" && r.Find("AimMicrogameManager") != null
                     ? r.Type("DradeRa", "MobaTrainingParent").GetMethod("GetChampionPlayer").Invoke(null, null) : null;
                 if (player != null && !player.Equals(null)) champion ??= (string)HostRun.Field(HostRun.Field(player, "ChampionDataSo"), "Keyname");
+                // SHOOTVIVAL_V2's survival manager raises the champion's attack speed over time.
+                object survivor = key == "SHOOTVIVAL_V2_SURVIVAL" ? r.Type("DradeRa", "MobaTrainingParent").GetMethod("GetChampionPlayer").Invoke(null, null) : null;
+                if (survivor != null && !survivor.Equals(null))
+                {
+                    lastSpeed = (float)survivor.GetType().GetMethod("GetAttackSpeed").Invoke(survivor, null);
+                    firstSpeed ??= lastSpeed;
+                }
                 if (subscribed)
                 {
                     settingsPopup |= r.Find("TrainingConfigurationPopUp") != null;
@@ -48,9 +56,11 @@ namespace DradeRa.Tests.Jobs
             }, "--data", data, "--operator", operatorFile, "--visit", "options");
 
             Assert.Equal(0, run.ExitCode);
-            // LH played with the lane and team picked; its survival tab played to results, whose board the backend keeps.
+            // LH played with the lane and team picked; the survival tabs played to results, whose board the backend keeps.
             Assert.Equal("Bot Blue", laneAndTeam);
-            Assert.Contains("LH_SURVIVAL", played);
+            foreach (string survival in new[] { "LH_SURVIVAL", "SHOOTVIVAL_V2_SURVIVAL", "SKILLSHOOTER_SURVIVAL", "SHOOT_DODGE_SURVIVAL" })
+                Assert.Contains(survival, played);
+            Assert.True(lastSpeed > firstSpeed, $"SHOOTVIVAL_V2 survival attack speed {firstSpeed} -> {lastSpeed}");
             Assert.Contains("LH_SURVIVAL", File.ReadAllText(Path.Combine(data, "results", "results.json")));
             // SKILLSHOOTER played with the free champion other than Ezreal that the unpaid player picked.
             Assert.Equal("Janna", champion);
