@@ -38,14 +38,7 @@ namespace DradeRaHost
             // The errors the game logs (the mistakes' messages that no text shows).
             Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Error) _lastError = message; };
             HttpListener update = ServeUpdate(operatorFile);
-            return new Stop(() => { _mail.Dispose(); update?.Close(); });
-        }
-
-        sealed class Stop : IDisposable
-        {
-            readonly Action _stop;
-            public Stop(Action stop) => _stop = stop;
-            public void Dispose() => _stop();
+            return new Rankings.Stop(() => { _mail.Dispose(); update?.Close(); });
         }
 
         /// <summary>The operator's update download when SoftwareStatus/Live's update URL is on this machine: the file of
@@ -258,7 +251,7 @@ namespace DradeRaHost
             Frame.Say($"profile picture {profile.profileImage.sprite?.name}");
             Flow.Click(Flow.Child(profile.gameObject, "SaveButton"));
             Player.Wait(1f);
-            Frame.Say($"avatar saved: profile document avatar {Document("v3_Users/" + PlayerDB.PLAYER_KEY)["avatar"]}");
+            Frame.Say($"avatar saved: profile document avatar {Frame.Document("v3_Users/" + PlayerDB.PLAYER_KEY)["avatar"]}");
             return PopupsManager.instance.currentPopup == null || Flow.Fail("the profile stayed open");
         }
 
@@ -391,14 +384,6 @@ namespace DradeRaHost
             Player.Wait(0.5f);
             Frame.Say($"signed in with {how}: {FirebaseAuth.DefaultInstance.CurrentUser.Email}, username {PlayerDB.userData.username}");
             return true;
-        }
-
-        /// <summary>A document as the Firestore stand-in keeps it.</summary>
-        static System.Collections.Generic.Dictionary<string, object> Document(string path)
-        {
-            var read = Firebase.Firestore.FirebaseFirestore.DefaultInstance.Document(path).GetSnapshotAsync();
-            Player.Until(() => read.IsCompleted, 10f);
-            return read.Result.ToDictionary();
         }
     }
 }

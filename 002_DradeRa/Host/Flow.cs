@@ -176,9 +176,9 @@ namespace DradeRaHost
             }
         }
 
-        static TrainingCard[] Cards() => Object.FindObjectsOfType<TrainingCard>().Where(c => c.gameObject.activeInHierarchy).ToArray();
+        internal static TrainingCard[] Cards() => Object.FindObjectsOfType<TrainingCard>().Where(c => c.gameObject.activeInHierarchy).ToArray();
 
-        static void Select(TrainingCard card) => Click(((Button)Get(card.GetComponentInChildren<BaseCard>(), "_cardButton")).gameObject);
+        internal static void Select(TrainingCard card) => Click(((Button)Get(card.GetComponentInChildren<BaseCard>(), "_cardButton")).gameObject);
 
         static GameObject PlayButton() => ((Button)Get(Object.FindObjectOfType<TrainingDetailPanel>(), "_playButton")).gameObject;
 

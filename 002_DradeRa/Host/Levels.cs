@@ -178,9 +178,8 @@ namespace DradeRaHost
         /// level track (its state, each slot's look, the rank badges) and what the source's level callback shows.</summary>
         public static bool ShowResults(ResultsCanvas results)
         {
+            if (!Tools.ResultsButtonsReady()) return false;
             TrainingConfigData config = TrainingConfig.GetCurrentTrainingData();
-            if (!Player.Until(() => !TrainingProgression.AppliesTo(config) || results.exitButton.GetComponent<CanvasGroup>() is CanvasGroup g && g.interactable, 20f))
-                return Flow.Fail("the results screen's buttons stayed locked");
             LevelSelectorTrack track = TrackOf(results);
             if (!track.gameObject.activeInHierarchy)
                 Console.WriteLine($"[host] level track: hidden ({config.trainingTitle.trainingKey} from {config.trainingSource}: no level progression)");
@@ -241,14 +240,9 @@ namespace DradeRaHost
             GameObject target = Flow.Child(results.gameObject, button);
             if (!target.activeInHierarchy) { Flow.Fail($"the results screen shows no {button}"); return null; }
             Flow.Click(target);
-            if (!Player.Until(() => Object.FindObjectOfType<TrainingSceneLoader>() is TrainingSceneLoader l && (bool)Get(l, "_readyToChange"), 60f))
-            {
-                Flow.Fail("the training scene did not load");
-                return null;
-            }
+            if (!Tools.ContinueToTraining(TrainingKey.AIM_WARM_UP)) return null;
             TrainingConfigData config = TrainingConfig.GetCurrentTrainingData();
             Console.WriteLine($"[host] {config.trainingTitle.trainingKey} level {config.level} loads (highest unlocked {config.highestUnlockedLevel}), played at {accuracy}% accuracy");
-            Flow.Press(KeyCode.Space);
             if (!Player.Until(() => { PlayAt(accuracy); return Object.FindObjectOfType<ResultsCanvas>() != null; }, 600f))
             {
                 Flow.Fail("the training did not end");

@@ -32,7 +32,7 @@ namespace DradeRaHost
             if (!(PopupsManager.instance.currentPopup is ProfilePopUp profile)) return Fail("no profile popup");
             Player.Wait(0.5f);
             var field = (TMP_InputField)Get(profile, "_riotUsernameInputField");
-            var saved = FirebaseDocument("v3_Users/" + PlayerDB.PLAYER_KEY);
+            var saved = Frame.Document("v3_Users/" + PlayerDB.PLAYER_KEY);
             Frame.Say($"profile: country {saved["country"]}, region {saved["region"]}; linked account shown '{field.text}'");
             if (field.text != "") return Validate(profile, "") && Close();
             foreach (string name in new[] { "Quelo", "Nobody#EUW", "Quelo#EUW" })
@@ -48,7 +48,7 @@ namespace DradeRaHost
             if (!Player.Until(() => !MainManager.instance.GetInTask(), 30f)) return Fail("the account check did not end");
             Player.Wait(0.5f);
             var error = (TMP_Text)Get(profile, "_riotUsernameErrorText");
-            var user = FirebaseDocument("v3_Users/" + PlayerDB.PLAYER_KEY);
+            var user = Frame.Document("v3_Users/" + PlayerDB.PLAYER_KEY);
             Frame.Say($"account '{name}': " + (error.gameObject.activeSelf ? error.text : "accepted") +
                       $"; profile saved riotUsername '{user["riotUsername"]}', riotPuuid '{user["riotPuuid"]}'");
             return true;
@@ -58,13 +58,6 @@ namespace DradeRaHost
         {
             Click(Child(PopupsManager.instance.currentPopup.gameObject, "CancelButton"));
             return true;
-        }
-
-        static System.Collections.Generic.Dictionary<string, object> FirebaseDocument(string path)
-        {
-            var read = Firebase.Firestore.FirebaseFirestore.DefaultInstance.Document(path).GetSnapshotAsync();
-            Player.Until(() => read.IsCompleted, 10f);
-            return read.Result.ToDictionary();
         }
     }
 }

@@ -299,7 +299,7 @@ namespace DradeRaHost
             Flow.Click(Flow.Child(Items(detail).OfType<ConfigurationItemTeam>().Single().gameObject, "Blue"));
             ShowItems(detail);
             Flow.Click(PlayButton(detail));
-            if (!PlayToResults(Microgames2.PlayLastHit, () =>
+            if (!PlayToResults(TrainingKey.LH, Microgames2.PlayLastHit, () =>
                 {
                     var manager = Object.FindObjectOfType<LastHitMicrogameManager>();
                     Console.WriteLine($"[host] LH played on lane {Get(manager, "_lane")}, team {Get(manager, "_side")}");
@@ -331,7 +331,7 @@ namespace DradeRaHost
             Player.Frame();
             // The panel comes back on the mode last played (its survival tab).
             Flow.Click(PlayButton(Select(TrainingKey.SKILLSHOOTER, TaskModes.TRAINING)));
-            if (!PlayToResults(PlaySkillShooter, () =>
+            if (!PlayToResults(TrainingKey.SKILLSHOOTER, PlaySkillShooter, () =>
                 {
                     ChampionController c = MobaTrainingParent.GetChampionPlayer();
                     Console.WriteLine($"[host] SKILLSHOOTER spawned champion {c.ChampionDataSo.Keyname} ({c.name})");
@@ -368,7 +368,7 @@ namespace DradeRaHost
             ShowItems(detail);
             Flow.Click(PlayButton(detail));
             (float speed, int damage) start = default;
-            return PlayToResults(play, () =>
+            return PlayToResults(key, play, () =>
                 {
                     ChampionController c = MobaTrainingParent.GetChampionPlayer();
                     start = (c.GetAttackSpeed(), c.GetAttackDamage());
@@ -411,9 +411,7 @@ namespace DradeRaHost
 
         // ---------------- the visit's helpers ----------------
 
-        static TrainingCard[] Cards() => Object.FindObjectsOfType<TrainingCard>().Where(c => c.gameObject.activeInHierarchy).ToArray();
-
-        static TrainingKey FirstCard() => Cards().OrderBy(c => c.transform.GetSiblingIndex()).First().training;
+        static TrainingKey FirstCard() => Flow.Cards().OrderBy(c => c.transform.GetSiblingIndex()).First().training;
 
         /// <summary>Opens the training section (the menu comes back from a training on it), selects a card and the tab of a
         /// mode (the panel opens on the mode last played, else the tab last chosen).</summary>
@@ -423,9 +421,9 @@ namespace DradeRaHost
             if (!Built()) Flow.Click(Flow.Child(MainManager.instance.header, "TrainingsButton"));
             if (!Player.Until(Built, 10f)) { Flow.Fail("no training cards"); return null; }
             Flow.DismissPopups();
-            TrainingCard card = Cards().FirstOrDefault(c => c.training == key);
+            TrainingCard card = Flow.Cards().FirstOrDefault(c => c.training == key);
             if (card == null) { Flow.Fail("no card " + key); return null; }
-            Flow.Click(((Button)Get(card.GetComponentInChildren<BaseCard>(), "_cardButton")).gameObject);
+            Flow.Select(card);
             var detail = Object.FindObjectOfType<TrainingDetailPanel>();
             if ((TaskModes)Get(detail, "_currentTaskMode") != mode) Flow.Click(Flow.Child(detail.gameObject, mode == TaskModes.SURVIVAL ? "SurvivalTab" : "TrainingTab"));
             return detail;
@@ -481,12 +479,10 @@ namespace DradeRaHost
         }
 
         /// <summary>The training Play loaded, played to its results screen (its board shown), then the main menu again.</summary>
-        static bool PlayToResults(Action play, Action started, Action ended = null)
+        static bool PlayToResults(TrainingKey key, Action play, Action started, Action ended = null)
         {
             if (!Player.Until(() => Flow.Active("LoadingTrainingScene"), 10f)) return Flow.Fail("the training did not start");
-            if (!Player.Until(() => Object.FindObjectOfType<TrainingSceneLoader>() is TrainingSceneLoader l && (bool)Get(l, "_readyToChange"), 60f))
-                return Flow.Fail("the training scene did not load");
-            Flow.Press(KeyCode.Space);
+            if (!Tools.ContinueToTraining(key)) return false;
             if (!Player.Until(() => MobaTrainingParent.GetChampionPlayer() != null, 10f)) return Flow.Fail("no champion");
             started();
             if (!Player.Until(() => { play(); Player.Frame(); return Object.FindObjectOfType<ResultsCanvas>() != null; }, 600f))
@@ -497,10 +493,7 @@ namespace DradeRaHost
             TrainingResultsDisplayer shown = results.trainingResultsDisplayer;
             Console.WriteLine($"[host] results screen: {shown.trainingTitleText.text} {shown.trainingLevelText.text}, score {((TMP_Text)Get(shown.resultsScoreDisplayer, "_scoreValueText")).text}");
             Rankings.ShowBoard(results);
-            Player.Until(() => !TrainingProgression.AppliesTo(TrainingConfig.GetCurrentTrainingData()) ||
-                               results.exitButton.GetComponent<CanvasGroup>() is CanvasGroup g && g.interactable, 20f);
-            Flow.Click(results.exitButton.gameObject);
-            return Player.Until(() => Flow.Active("MainScene") && MainManager.instance != null, 30f) || Flow.Fail("MainScene did not open");
+            return Tools.BackToMenu();
         }
     }
 }

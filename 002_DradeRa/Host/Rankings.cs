@@ -39,7 +39,8 @@ namespace DradeRaHost
             });
         }
 
-        sealed class Stop : IDisposable
+        /// <summary>A stand-in's stop at the end of the run (the account's stand-ins use it too).</summary>
+        internal sealed class Stop : IDisposable
         {
             readonly Action _stop;
             public Stop(Action stop) => _stop = stop;

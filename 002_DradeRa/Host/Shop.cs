@@ -401,10 +401,6 @@ namespace DradeRaHost
             return Player.Until(Built, 10f) || Fail("no training cards");
         }
 
-        static TrainingCard[] Cards() => Object.FindObjectsOfType<TrainingCard>().Where(c => c.gameObject.activeInHierarchy).ToArray();
-
-        static void Select(TrainingCard card) => Click(((Button)Get(card.GetComponentInChildren<BaseCard>(), "_cardButton")).gameObject);
-
         /// <summary>The texts of a component's TMP_Text or LocalizedTMP fields, joined.</summary>
         static string Texts(Component owner, params string[] fields) => owner == null ? "" : string.Join(" ", fields.SelectMany(f => Get(owner, f) switch
         {

@@ -348,7 +348,7 @@ namespace DradeRaHost
             return true;
         }
 
-        static bool ResultsButtonsReady()
+        internal static bool ResultsButtonsReady()
         {
             ResultsCanvas results = Object.FindObjectOfType<ResultsCanvas>();
             return Player.Until(() => !TrainingProgression.AppliesTo(TrainingConfig.GetCurrentTrainingData()) ||
