@@ -67,6 +67,7 @@ public class AbilityDash : BaseAbility, IDashCallbacks
         // avoid leaving it hanging.
         if (Owner.GetMovementState() != ActorMovementStates.Dashing)
         {
+            EndDash();
             NotifyExecutionFinished(CastOutcome.Interrupted);
         }
     }
