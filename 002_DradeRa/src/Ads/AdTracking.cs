@@ -62,7 +62,7 @@ namespace Ads
 
             try
             {
-                foreach (string adId in temporaryDictionary.Keys)
+                foreach (string adId in new List<string>(temporaryDictionary.Keys))
                 {
                     int impressionsAdded = 0;
                     float newImpressionsDuration = 0;
@@ -91,6 +91,7 @@ namespace Ads
                     // MergeAll keeps the document's other fields, and creates the document if it
                     // is missing.
                     await adDataDocument.SetAsync(adDataData, SetOptions.MergeAll);
+                    temporaryDictionary.Remove(adId);
 
                     Debug.Log($">>>Pushed adId statistics {adId}: ImpressionsAdded: {impressionsAdded}. TotalDurationAdded: {newImpressionsDuration}");
                 }
@@ -98,6 +99,14 @@ namespace Ads
             catch (Exception e)
             {
                 Debug.LogError(">>>There was a problem saving Ads Data to firebase. Message: " + e.Message + " | " + e.StackTrace);
+                // Impressions of ads whose totals were not pushed go back into the pending list.
+                foreach (var pair in temporaryDictionary)
+                {
+                    if (_impressionsByAdId.TryGetValue(pair.Key, out var pending))
+                        pending.AddRange(pair.Value);
+                    else
+                        _impressionsByAdId.Add(pair.Key, pair.Value);
+                }
             }
         }
 
