@@ -78,6 +78,8 @@ public class AggroUIElement : BaseUICanvasElement
     {
         if (_targetHandler)
             _targetHandler.OnPriorityChanged -= PriorityEvaluate;
+        if (_owner != null)
+            _owner.OnActorDead -= OwnerDead;
     }
 
     void PriorityEvaluate(IMinionPriority priority)
