@@ -57,6 +57,7 @@ public class AimDodgeKitingSpawner : MonoBehaviour
 
         // Resets the counter from int.MaxValue to the real wave limit.
         Counter.Reset(maxWave);
+        currentWave = -1;
 
         _enemyStats = statsDefinition.enemyStats;
         _enemyStatsIncrement = statsDefinition.enemyStatsIncrement;
