@@ -18,8 +18,8 @@ public class AimDodgeScoreStrategy : ScoreStrategySO
 		int num4 = ((component2 != null) ? Mathf.Max(0, component2.abilitiesReceived) : 0);
 		float num5 = ((component2 != null) ? Mathf.Max(0f, component2.maximumDodgeTime) : 0f);
 		int num6 = ((component3 != null) ? Mathf.Max(0, component3.maxCombo) : 0);
-		// Dodges are counted twice in this total, which is used as the divisor for max combo.
-		int amount = num3 + num3 + num + num2;
+		// Dodged, received, hit and missed abilities are each counted once in this total, which is used as the divisor for max combo.
+		int amount = num3 + num4 + num + num2;
 		float num7 = 0f;
 		// Weights 0.3 + 0.55 + 0.1 + 0.05 add up to 1, so the result stays within the scale used
 		// by GetPercentage.
