@@ -30,6 +30,7 @@ public class AimKitingSpawner : MonoBehaviour
     public void SetParameters(int maxWave,PlayerAndEnemyStatsDefinition statsDefinition)
     {
         Counter.Reset(maxWave);
+        currentWave = -1;
         _enemyStats = statsDefinition.enemyStats;
         _enemyStatsIncrement = statsDefinition.enemyStatsIncrement;
         _enemies = new List<ChampionController>();
