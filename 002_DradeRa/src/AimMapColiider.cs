@@ -20,13 +20,13 @@ public class AimMapColiider : MonoBehaviour
             // close top
             if (collision.collider.transform.position.y < contactTop.y)
             {
-                Vector3 reflect = Vector3.Reflect(collision.relativeVelocity, new Vector3(-2, 0, 0));
+                Vector3 reflect = Vector3.Reflect(collision.relativeVelocity, new Vector3(-1, 0, 0));
                 collision.rigidbody.AddForce(reflect * 5);
             }
             // close bottom
             else if (collision.collider.transform.position.x > contactBottom.x)
             {
-                Vector3 reflect = Vector3.Reflect(collision.relativeVelocity, new Vector3(0, 2, 0));
+                Vector3 reflect = Vector3.Reflect(collision.relativeVelocity, new Vector3(0, 1, 0));
                 collision.rigidbody.AddForce(reflect * 5);
             }
         }
