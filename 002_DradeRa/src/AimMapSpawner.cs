@@ -156,9 +156,13 @@ public class AimMapSpawner : MonoBehaviour
                 Random.Range(0.0f, 1.0f)
             );
 
-            // Rejections here skip the attempt counter check below, so while every sample lands
-            // inside the circle the loop cannot stop.
-            if (Vector2.Distance(new Vector2(0.5f, 0.5f), randomSpawnPos) < _spawnAreaRadius.GetValue() + VIEWPORT_SPAWN_OFFSET) continue;
+            // Rejections here also check the attempt counter, so the loop stops even while every
+            // sample lands inside the circle.
+            if (Vector2.Distance(new Vector2(0.5f, 0.5f), randomSpawnPos) < _spawnAreaRadius.GetValue() + VIEWPORT_SPAWN_OFFSET)
+            {
+                if (attempts > 999) break;
+                continue;
+            }
 
             randomSpawnPos = Camera.main.ViewportToWorldPoint(new Vector3(randomSpawnPos.x, randomSpawnPos.y));
 
