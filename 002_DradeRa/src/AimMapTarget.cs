@@ -118,7 +118,7 @@ public class AimMapTarget : BaseClickTarget
         if (!collision.rigidbody) return;
 
         Vector3 direction = transform.position - collision.gameObject.transform.position;
-        Vector3 reflection = Vector3.Reflect(collision.relativeVelocity, direction);
+        Vector3 reflection = Vector3.Reflect(collision.relativeVelocity, direction.normalized);
         // Pushes the other body away along the reflected velocity, twenty times stronger than the
         // border bounce.
         collision.rigidbody.AddForce(reflection * 20);

@@ -99,7 +99,7 @@ public class KitingWarmupTarget : BaseClickTarget
             if (!collision.rigidbody)
                 return;
             var direction = transform.position - collision.gameObject.transform.position;
-            var deflection = Vector3.Reflect(collision.relativeVelocity, direction);
+            var deflection = Vector3.Reflect(collision.relativeVelocity, direction.normalized);
             // Pushes the other body away along the mirrored relative velocity, scaled by 20.
             collision.rigidbody.AddForce(deflection * 20f);
         }
