@@ -55,7 +55,7 @@ public class AimMicrogameSpawner : SpawnerBase
 
         _entityLifeTime = definition.targetsLifeSpan;
         _spawnsPerSecond = definition.targetsPerSecond;
-        _spawnerType = new AimMicrogameSpawnerProgressive(definition.targetsSpeedMin, definition.targetsSpeedMin);
+        _spawnerType = new AimMicrogameSpawnerProgressive(definition.targetsSpeedMin, definition.targetsSpeedMax);
     }
 
     public override void SpawnEntity()
