@@ -30,10 +30,13 @@ public class AimTowerHitManager : MobaTrainingParent
         RepositionChampion();
 
         // Only survival modes count the champion's own death as a mistake here;
-        // InstantiateChampion also subscribes the same handler, so in survival a death reaches
-        // TriggerMistakeEvent twice.
+        // InstantiateChampion also subscribes the same handler, so it is removed first to keep a
+        // single subscription.
         if (EasingUtil.IsSurvival(_resultData.trainingTitle.trainingKey))
+        {
+            GetChampionPlayer().OnActorDead -= TriggerMistakeEvent;
             GetChampionPlayer().OnActorDead += TriggerMistakeEvent;
+        }
     }
 
     #endregion
@@ -159,6 +162,7 @@ public class AimTowerHitManager : MobaTrainingParent
     private void SetTrainingPropertiesWithTowers(TrainingConfigData trainingData)
     {
         hasTowers = true;
+        _isUnderTower = true;
 
         var levelProperties = trainingData.levelSO as AimTowerHitSO;
         _trainingDuration = levelProperties.trainingDefinition.trainingDuration;
@@ -195,6 +199,7 @@ public class AimTowerHitManager : MobaTrainingParent
     private void SetSurvivalTrainingPropertiesWithTowers(TrainingConfigData trainingData)
     {
         hasTowers = true;
+        _isUnderTower = true;
 
         var levelProperties = trainingData.levelSO as AimTowerHitSOSurvival;
         _trainingDuration = int.MaxValue;
@@ -245,8 +250,7 @@ public class AimTowerHitManager : MobaTrainingParent
         if (key == TrainingKey.AIM_TOWER_HIT ||
             key == TrainingKey.AIM_TOWER_HIT_SURVIVAL)
         {
-            // Must be set before InitializeSpawners reads it, so it has to run in the same load
-            // call as the setup above.
+            // The tower setups also set it, since InitializeSpawners reads it before this runs.
             _isUnderTower = true;
 
             if (_side == MapSide.Blue)
@@ -322,9 +326,9 @@ public class AimTowerHitManager : MobaTrainingParent
 
         _championPlayer.ActorLastHitEvent += OnActorLastHit;
         _championPlayer.OnActorDead += TriggerMistakeEvent;
-        // This line is outside the TryGetComponent block, so a champion without a
-        // SpellCasterManager throws here.
-        spellCasterManager.AddCallbackOnMiss(IncreaseFailures);
+        // A champion without a SpellCasterManager has no miss callback to register.
+        if (spellCasterManager != null)
+            spellCasterManager.AddCallbackOnMiss(IncreaseFailures);
 
         //InitialPosition logic
         var path = LanePathUtils.GetPathCompleteTerrain(_lane);
@@ -647,7 +651,7 @@ public class ResultAimTowerHit : ResultMobaData
                 correctlyLastHittedCount += data.correctlyLastHitted;
                 totalValidMinionsCount += data.totalDeadMinions;
                 // The list is not changed inside the loop, so the count stays equal and only the
-                // else branch runs; each entry then holds double its own values.
+                // else branch runs; each entry is then written back with its own values.
                 if (resultsLasthit.lastHitMinionDatas.Count != listCount)
                 {
                     resultsLasthit.lastHitMinionDatas.Add(data);
@@ -655,8 +659,8 @@ public class ResultAimTowerHit : ResultMobaData
                 else
                 {
                     var newData = resultsLasthit.lastHitMinionDatas[i];
-                    newData.correctlyLastHitted += data.correctlyLastHitted;
-                    newData.totalDeadMinions += data.totalDeadMinions;
+                    newData.correctlyLastHitted = data.correctlyLastHitted;
+                    newData.totalDeadMinions = data.totalDeadMinions;
                     resultsLasthit.lastHitMinionDatas[i] = newData;
                 }
             }
