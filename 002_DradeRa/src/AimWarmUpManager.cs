@@ -32,7 +32,6 @@ public class AimWarmUpManager : WarmupTrainingParent, ITargetSolver
         _targetsAlive = new List<AimWarmUpTarget>();
         _basicSpawner.OnSpawnEntity += (GameObject g) => { _targetsAlive.Add(g.GetComponent<AimWarmUpTarget>()); };
         _basicSpawner.StartSpawner();
-        OnTrainingStart?.Invoke();
     }
 
     private KeyAction[] GetKeyMap()
