@@ -126,7 +126,7 @@ public class AimWarmUpTarget : BaseClickTarget
         var contact = transform.position - collision.gameObject.transform.position;
         // Mirrors the impact velocity around the line between the two centres and pushes the other
         // body with 20 times that vector.
-        var r_f = Vector3.Reflect(collision.relativeVelocity, contact);
+        var r_f = Vector3.Reflect(collision.relativeVelocity, contact.normalized);
         collision.rigidbody.AddForce(r_f * 20);
     }
 
