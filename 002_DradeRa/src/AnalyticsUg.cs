@@ -458,6 +458,7 @@ public static partial class AnalyticsUg
             {
                 { "elementName", name }
             };
+            Send("ui_click", data);
         }
         catch (Exception e)
         {
@@ -540,6 +541,7 @@ public static partial class AnalyticsUg
                 { "state", hasClosed? "Closed": "Open" },
                 { "buttonPressed", methodOfClosing.ToString() },
             };
+            Send("ui_click", data);
         }
         catch (Exception e)
         {
