@@ -787,6 +787,14 @@ public class UISlideFadeReveal : MonoBehaviour
 		{
 			base.gameObject.SetActive(value: true);
 		}
+		// A parent may still be inactive, and then no coroutine can run, so the shown state is
+		// applied directly.
+		if (!base.gameObject.activeInHierarchy)
+		{
+			_canvasGroup.alpha = 1f;
+			_rect.anchoredPosition = _shownPosition;
+			return;
+		}
 		RestartAnimation(ShowRoutine());
 	}
 
