@@ -81,7 +81,7 @@ public partial class AttackEntityAI : SimpleFiniteStateMachine, IAICaster
         // Subscribed once per InitStates call, so each call adds another handler to
         // OnFinishedCasting.
         _spellCaster.OnFinishedCasting += castToChaseTriggerCondition.Trigger; // Register trigger condition against finished casting event
-        Transition castToChaseTransition = new Transition("CastToChase", "Chase", castToChaseTriggerCondition);
+        Transition castToChaseTransition = new Transition("CastToChase", "Chasing", castToChaseTriggerCondition);
         // Attach transition to state and add state to FSM:
         castState.transitions.Add(castToChaseTransition);
         states.Add(castState);
