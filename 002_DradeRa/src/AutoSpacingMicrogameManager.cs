@@ -38,6 +38,7 @@ public class AutoSpacingMicrogameManager : MobaTrainingParent
     private float _optimizationMaxDistance;
     private TrainingState _microgameState;
     private ResultAutoSpacingMicrogame _resultData = new ResultAutoSpacingMicrogame();
+    private RangeDisplay _waveRangeDisplay;
 
     private ChampionStatsDefinition _playerStats;
     private FloatLogaritmic _playerAttackSpeed;
@@ -370,6 +371,9 @@ public class AutoSpacingMicrogameManager : MobaTrainingParent
 
         rangeDisplay.Disable();
         rangeDisplay.SetVisible(true);
+        if (_waveRangeDisplay is not null)
+            OnWaveStart -= _waveRangeDisplay.Enable;
+        _waveRangeDisplay = rangeDisplay;
         OnWaveStart += rangeDisplay.Enable;
 
         // Switching state here makes Update wait for the countdown instead of calling
