@@ -150,6 +150,7 @@ public class BasicSpawner : MonoBehaviour
         }
 
         _nextTimeToSpawn = Time.time + _frequency.GetSeconds();
+        CancelInvoke(nameof(StopSpawner));
         // float.MaxValue means no lifetime; any other value schedules StopSpawner after that many
         // seconds.
         if (spawnerLifeTime != float.MaxValue)

@@ -189,6 +189,7 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (var c in m_Coroutines.ToArray()) c.Stop(); }
 
         public void Invoke(string methodName, float time) => FrameLoop.AddInvoke(this, methodName, time, -1f);
+        public void CancelInvoke(string methodName) => m_Invokes.RemoveAll(i => i.method == methodName);
 
         internal override void DestroyNow()
         {
