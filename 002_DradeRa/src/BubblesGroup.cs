@@ -22,11 +22,10 @@ public class BubblesGroup : MonoBehaviour
     public void SetBubbles(BubbleController[] bubbles)
     {
         // The old bubbles are destroyed before the new array is stored. Passing the same array
-        // again would destroy the bubbles it holds. A null array is stored as is, and
-        // DestroyBubbles then reads its Length.
+        // again would destroy the bubbles it holds. A null array is stored as an empty one.
         DestroyBubbles();
         int bubbleslength = bubbles != null ? bubbles.Length : 0;
-        _bubbles = bubbles;
+        _bubbles = bubbles ?? new BubbleController[0];
         _currentId = -1;
         for (int i = 0; i < bubbleslength; i++)
         {
