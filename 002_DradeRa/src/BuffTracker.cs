@@ -6,6 +6,15 @@ public class BuffTracker : MonoBehaviour
     protected List<BuffManager> BuffsToTrack = new();
     public event Delegates.VoidActorDelegate OnBuffAdded;
 
+    private void OnEnable()
+    {
+        foreach (var buffManager in BuffsToTrack)
+        {
+            buffManager.OnBuffAdded -= BuffAdded;
+            buffManager.OnBuffAdded += BuffAdded;
+        }
+    }
+
     /// <summary>
     /// Handlers are removed on disable, but the list is kept.
     /// </summary>
