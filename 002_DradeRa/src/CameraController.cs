@@ -139,10 +139,9 @@ public class CameraController : MonoBehaviour
         if (GetComponent<CameraTweakerUI>() == null)
             gameObject.AddComponent<CameraTweakerUI>();
 
-        LoadCameraSensitivity();
-
         if (PlayerDB.userData != null)
         {
+            LoadCameraSensitivity();
             ApplySavedMode();
             return;
         }
@@ -168,7 +167,7 @@ public class CameraController : MonoBehaviour
 
     public void LoadCameraSensitivity()
     {
-        // This reads PlayerDB.userData without a null check, so Start calls it before testing
+        // This reads PlayerDB.userData without a null check, so Start calls it only after testing
         // userData for null.
         float sensitivity = PlayerDB.userData.settings.cameraSensitivity;
         float sensitivityKeyboard = PlayerDB.userData.settings.cameraSensitivityKeyboard;
@@ -434,10 +433,10 @@ public class CameraController : MonoBehaviour
                         continue;
                 }
 
-                targetablePriority = currentTargetablePriority;
-                // The ranking trackers change only if the actor passes the state checks. A
-                // rejected high-tag candidate still raises targetablePriority, though.
+                // The ranking trackers change only if the actor passes the state checks.
                 SetHoveredActor(hit, ref closestDistance, currentDistance, ref highestSelectionPriority, selectionPriority.Priority);
+                if (mouseRayCastData.hoveredActor == hit.collider.GetComponentInParent<Actor>())
+                    targetablePriority = currentTargetablePriority;
             }
         }
     }
