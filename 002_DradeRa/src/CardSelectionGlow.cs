@@ -105,6 +105,10 @@ public class CardSelectionGlow : MonoBehaviour
             // card reactivates.
             _targetAlpha = 0f;
         }
+        else
+        {
+            _targetAlpha = _maxAlpha;
+        }
 
         // --- Alpha (optional soft pulse while shown) ---
         if (_canvasGroup != null)
