@@ -21,7 +21,7 @@ public class CastSummonerSpell : Action
         CastData castData;
         // With no target transform, the destination is Vector3.zero. The target entity is passed
         // in both cases.
-        if (targetTransform != null)
+        if (targetTransform != null && targetTransform.Value != null)
             castData = new CastData(transform.position, targetTransform.Value.position, targetEntity.Value);
         else
            castData = new CastData(transform.position, Vector3.zero, targetEntity.Value);
