@@ -198,7 +198,7 @@ public class ChallengeLoginConsecutive : Challenge
         }
         else
         {
-            var entryDate = DateTimeOffset.FromUnixTimeSeconds((long)progressData[0]);
+            var entryDate = DateTimeOffset.FromUnixTimeSeconds(long.Parse(progressData[0].ToString()));
 
             // Day number since the streak started, counted in whole 24-hour spans rather than
             // calendar days. Logging in 30 hours after the start gives day 2.
