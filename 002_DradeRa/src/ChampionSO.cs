@@ -43,6 +43,7 @@ public class ChampionSO : ActorSO
 		fs.Add("isEnabled", isEnabled);
 		fs.Add("isPlayable", isPlayable);
 		fs.Add("isAiUsable", isAiUsable);
+		fs.Add("isFree", isFree);
 		// Saved as the enum name, not a number, and read back with ToEnum.
 		fs.Add("releaseStage", releaseStage.ToString());
 	}
