@@ -33,9 +33,8 @@ public class ChampionsConsoleElementsHolder : MonoBehaviour{
         
         public void Initialize(){
 
-          // The dictionary key is used directly, so if panels exist but none is keyed Ezreal this
-          // lookup throws KeyNotFoundException.
-          if (_consoleElements.Count > 0){
+          // The Ezreal panel is shown first, but only when one is keyed Ezreal.
+          if (_consoleElements.ContainsKey(ChampionKey.Ezreal)){
             _shownConsoleElement = _consoleElements[ChampionKey.Ezreal];
             _shownConsoleElement.gameObject.SetActive(true);
             _selectedChampion = (_consoleElements[ChampionKey.Ezreal].Definition as BaseChasingCasterDefinition).GetChampionKey();
