@@ -32,10 +32,10 @@ public class ChampionsLogaritmicConsoleElementsHolder : MonoBehaviour{
             AddNewChampionElement(baseChampion, baseChampion.GetChampionKey().ToString());
           }
           if (_championsDefinitions.Count > 0){
-            // Throws KeyNotFoundException if champions are selected but Ezreal is not one of them.
-            _selectedChampionDefinition = _championsDefinitions[ChampionKey.Ezreal];
+            // Falls back to the first selected champion if Ezreal is not one of them.
+            _selectedChampionDefinition = _championsDefinitions.ContainsKey(ChampionKey.Ezreal) ? _championsDefinitions[ChampionKey.Ezreal] : _championsDefinitions.Values.First();
             _selectedChampionDefinition.gameObject.SetActive(true);
-            _selectedChampion = (_championsDefinitions[ChampionKey.Ezreal].Definition as BaseChasingCasterDefinition).GetChampionKey();
+            _selectedChampion = (_selectedChampionDefinition.Definition as BaseChasingCasterDefinition).GetChampionKey();
           }
            
 
