@@ -10,6 +10,8 @@ using UnityEngine.Video;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Runtime.Serialization;
+using System.Reflection;
 
 
 #region MonoBehaviour Classes
@@ -73,6 +75,39 @@ public class ChampionFile
     private const string LAST_CHAMP_FILE = "LastChampion.bin";
     private const string LAST_CHAMP_FILE_SUFFIX = "_Last.bin";
 
+    internal sealed class SavedDataBinder : SerializationBinder
+    {
+        private readonly Assembly[] allowedAssemblies;
+
+        public SavedDataBinder(params Assembly[] allowedAssemblies)
+        {
+            this.allowedAssemblies = allowedAssemblies.Where(a => a != typeof(object).Assembly).ToArray();
+        }
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !IsAllowed(type))
+            {
+                throw new SerializationException("Type not allowed in saved data: " + typeName);
+            }
+            return type;
+        }
+
+        private bool IsAllowed(Type type)
+        {
+            if (type.IsArray)
+            {
+                return IsAllowed(type.GetElementType());
+            }
+            if (type.IsGenericType && !type.IsGenericTypeDefinition && type.Namespace == "System.Collections.Generic" && type.Assembly == typeof(object).Assembly)
+            {
+                return type.GetGenericArguments().All(IsAllowed);
+            }
+            return type == typeof(object) || type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || allowedAssemblies.Contains(type.Assembly);
+        }
+    }
+
     public ChampionFile()
     {
         if (PlayerDB.userData != null)
@@ -96,6 +131,7 @@ public class ChampionFile
                 {
                     Stream stream = File.OpenRead(path);
                     BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new SavedDataBinder(typeof(ChampionSO).Assembly);
                     lastChamp = (ChampionSO) formatter.Deserialize(stream);
                     stream.Close();
                 }
@@ -143,6 +179,7 @@ public class ChampionFile
             {
                 Stream stream = File.OpenRead(path);
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new SavedDataBinder(typeof(ChampionSO).Assembly);
                 lastChamp = (ChampionSO)formatter.Deserialize(stream);
                 stream.Close();
                 if (lastChamp.keyName != keyName)
@@ -405,6 +442,7 @@ public class FileManager
         {
             BinaryFormatter formatter = new BinaryFormatter();
             Stream stream = File.OpenRead(fullPath);
+            formatter.Binder = new ChampionFile.SavedDataBinder(typeof(FileManager).Assembly, typeof(T).Assembly);
             deserializedObject = (T)formatter.Deserialize(stream);
             stream.Close();
         }
