@@ -62,6 +62,11 @@ public class ClickTargetSpawner : MonoBehaviour
         while (true)
         {
             Vector2 spawnPosition = GetRandomTargetPosition();
+            while (Physics2D.OverlapCircle(spawnPosition, .5f))
+            {
+                yield return null;
+                spawnPosition = GetRandomTargetPosition();
+            }
 
             var target = Instantiate(_sphereTargetPrefab, spawnPosition, Quaternion.identity);
             target.InitializeTarget(_lastHitWarmUp2Manager, _lifetime.GetValue(), KeyAction.evtPlayerMoveClick);
@@ -75,11 +80,11 @@ public class ClickTargetSpawner : MonoBehaviour
     {
         Vector2 position = Vector2.zero;
         position = _spawnCirclePos + Random.insideUnitCircle * _spawnCircleRadius;
-        // Tries again at a new spot while something lies within 0.5 units. It recurses with no
-        // limit, so a full area never returns.
+        // Tries once more at a new spot if something lies within 0.5 units; the caller waits a
+        // frame and asks again while the spot stays taken.
         if (Physics2D.OverlapCircle(position, .5f))
         {
-            position = GetRandomTargetPosition();
+            position = _spawnCirclePos + Random.insideUnitCircle * _spawnCircleRadius;
         }
         else
         {
