@@ -37,8 +37,12 @@ public static class ColorPalette
 
     public static Gradient GetGradient(ColorPaletteSO.GradientCode gradientCode)
     {
-        // Unlike GetColor this does not initialize lazily, so it fails if called before any colour
-        // lookup or Initialize.
+        // Like GetColor this initializes the palette lazily on first use.
+        if (_colorPalette == null)
+        {
+            Initialize();
+        }
+
         return _colorPalette.GetGradient(gradientCode);
     }
 
