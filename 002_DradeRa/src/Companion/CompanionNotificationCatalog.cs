@@ -26,7 +26,7 @@ namespace Companion
         public bool IsEmpty
         {
             // Groups are not counted, because a group with no notifications is never shown anyway.
-            get { return Notifications.Count == 0; }
+            get { return Notifications == null || Notifications.Count == 0; }
         }
 
 
