@@ -63,11 +63,17 @@ public int value;
   }
   
   /// <summary>
-  /// Shows the stored int as the dropdown index, which holds only when it matches the option
-  /// position; a flags value of 4 selects option 4.
+  /// Shows the stored int as the dropdown index. For [Flags] enums a value above 0 is mapped back
+  /// from its bit to the index; a flags value of 4 selects option 3.
   /// </summary>
   public void SetValue(){
-    dropdownField.value = value;
+    if (value <= 0 || !_hasFlags){
+      dropdownField.value = value;
+      return;
+    }
+    int index = 1;
+    for (int v = value >> 1; v != 0; v >>= 1) index++;
+    dropdownField.value = index;
   }
 
   /// <summary>
