@@ -58,12 +58,13 @@ public class ConsoleElement : MonoBehaviour, IConsoleElement {
   private void CreateElementsByType(object variable, string variableName, bool isExternal, string prefix = "", string sufix = ""){
     // Looks names up on this element's definition, so external fields named in another object find
     // no member here and skip the hide check.
-    FieldInfo field = definition.GetType().GetField(variableName);
-    PropertyInfo property = definition.GetType().GetProperty(variableName);
+    FieldInfo field = definition?.GetType().GetField(variableName);
+    PropertyInfo property = definition?.GetType().GetProperty(variableName);
     if (field != null && field.GetCustomAttribute(typeof(HideOnConsoleAttribute)) != null) { return; }
     if (property != null && property.GetCustomAttribute(typeof(HideOnConsoleAttribute)) != null) { return; }
 
-    // A null member value throws here.
+    // A null member value gets no control.
+    if (variable == null) { return; }
     Type type = variable.GetType();
     // Serializable members get their own console element from the generator rather than a field in
     // this panel.
@@ -180,7 +181,7 @@ public class ConsoleElement : MonoBehaviour, IConsoleElement {
       externalField.ParseValue(levelSO);
     }
 
-    ParseExternalValues(definition);
+    if (definition != null) { ParseExternalValues(definition); }
   }
 
   /// <summary>
