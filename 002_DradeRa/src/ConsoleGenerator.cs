@@ -98,12 +98,16 @@ public class ConsoleGenerator : MonoBehaviour
             CreateLogaritmicChampionConsoleHolder(x.GetValue(_levelSO), x.Name);
         });
 
-        // The first IFSSerializable field handled here becomes consoleElements[0], which then also
-        // receives every plain field and property.
+        // The first non-empty IFSSerializable field handled here becomes consoleElements[0], which
+        // then also receives every plain field and property.
         fields.Where(x => x.GetValue(_levelSO) is IFSSerializable).ForEach(x =>
         {
             AddConsoleElementWithName(x.GetValue(_levelSO), x.Name);
         });
+        if (consoleElements.Count == 0)
+        {
+            AddEmptyConsoleElement("Training Definition");
+        }
         // Plain values are attached as external inputs to the first panel unless they carry
         // HideOnConsole.
         fields.Where(x => !(x.GetValue(_levelSO) is IFSSerializable) && x.GetCustomAttribute<HideOnConsoleAttribute>() == null).ForEach(x =>
@@ -147,8 +151,8 @@ public class ConsoleGenerator : MonoBehaviour
         element.gameObject.name = string.Concat(tidiedName.Select(x => Char.IsUpper(x) ? " " + x : x.ToString())).TrimStart(' ');
 
         consoleElements.Add(element);
-        // The element is added to the list before Initialize. Element [0] stays in the list even
-        // if it is destroyed below for being empty.
+        // The element is added to the list before Initialize, and taken out again if it is
+        // destroyed below for being empty.
         element.Initialize(field, this);
 
         if (!element.ConsoleElementEmpty)
@@ -157,6 +161,7 @@ public class ConsoleGenerator : MonoBehaviour
         }
         else
         {
+            consoleElements.Remove(element);
             Destroy(element.gameObject);
         }
     }
