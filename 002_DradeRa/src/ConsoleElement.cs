@@ -83,8 +83,8 @@ public class ConsoleElement : MonoBehaviour, IConsoleElement {
       logaritmicConsoleElements.Add(consoleGenerator.AddLogaritmicConsoleElement(rangeValues.Max, variableName + "Max", prefix, sufix));
       return;
     }
-    // Strings and bools also get numeric input fields; ConsoleInputField converts with
-    // Convert.ToSingle, so non-numeric text throws.
+    // Strings and bools also get numeric input fields; ConsoleInputField shows non-numeric text
+    // as it is.
     if (type == typeof(float)|| type == typeof(int) || type == typeof(string) || type == typeof(bool))
     {
       if (isExternal){

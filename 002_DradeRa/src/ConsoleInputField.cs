@@ -14,13 +14,15 @@ public class ConsoleInputField : MonoBehaviour {
   public TMP_InputField inputField;
 
   public float value;
+  private string shownText;
 
   public string fieldName;
 
   public void Initialize(object value, string fieldName, string titleName){
     inputField = GetComponent<TMP_InputField>();
     // Value is stored as float, so large ints can lose precision before display.
-    this.value = Convert.ToSingle(value);
+    if (value is string text && !float.TryParse(text, out _)) shownText = text;
+    else this.value = Convert.ToSingle(value);
     
     this.fieldName = fieldName;
     
@@ -41,7 +43,7 @@ public class ConsoleInputField : MonoBehaviour {
   }
 
   public void SetValue(){
-    inputField.text = value.ToString();
+    inputField.text = shownText ?? value.ToString();
   }
   
   public void ParseValue(object definition){
