@@ -19,16 +19,19 @@ public class CustomSaveStatePopulator : MonoBehaviour
     public event Action<CustomSaveState> OnSaveStateDelete;
 
     private readonly List<CustomSaveStateListItem> _items = new List<CustomSaveStateListItem>();
+    private int _populateVersion;
 
     /// <summary>Fetches the current user's states and rebuilds the list.</summary>
     public async void Populate(string trainingKey)
     {
-        // Clearing first means a calling twice before the first fetch ends can add both result
-        // sets, since the earlier call's rows are added after the later Clear.
+        // Each call takes a new version; a fetch that ends after a later call has started is
+        // dropped, so only the latest result set is added.
+        int version = ++_populateVersion;
         Clear();
         if (!HasBindings()) return;
 
         List<CustomSaveState> states = await CustomDB.GetSaveStates(trainingKey);
+        if (version != _populateVersion) return;
         foreach (CustomSaveState state in states)
             AddItem(state, community: false);
 
@@ -44,10 +47,12 @@ public class CustomSaveStatePopulator : MonoBehaviour
     /// </summary>
     public async void PopulateCommunity(string trainingKey)
     {
+        int version = ++_populateVersion;
         Clear();
         if (!HasBindings()) return;
 
         List<CustomSaveState> states = await CustomDB.GetCommunity(trainingKey);
+        if (version != _populateVersion) return;
         foreach (CustomSaveState state in states)
             AddItem(state, community: true);
 
