@@ -63,6 +63,10 @@ namespace DebugTools.Tags
                 panel = host.AddComponent<TrainingTagsPanel>();
             }
 
+            // Activating a reused inactive panel runs Awake/OnEnable, which builds the UI tree.
+            panel.gameObject.SetActive(true);
+            panel.enabled = true;
+
             // The parent is set before OpenPanel because opening pauses this parent.
             panel._trainingParent = trainingParent;
             panel.OpenPanel();
