@@ -368,8 +368,8 @@ public class ResultDodgeTowerHitData : ResultMobaData
         else
         {
           LastHitMinionData finalLastHitMinionData = resultsLasthit.lastHitMinionDatas[i];
-          finalLastHitMinionData.correctlyLastHitted += aux.correctlyLastHitted;
-          finalLastHitMinionData.totalDeadMinions += aux.totalDeadMinions;
+          finalLastHitMinionData.correctlyLastHitted = aux.correctlyLastHitted;
+          finalLastHitMinionData.totalDeadMinions = aux.totalDeadMinions;
           resultsLasthit.lastHitMinionDatas[i] = finalLastHitMinionData;
         }
       }
