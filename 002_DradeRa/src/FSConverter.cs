@@ -142,7 +142,7 @@ public static class FSConverter
         float floatValue;
         // Parsing through the invariant-culture string accepts ints, longs, doubles and numeric
         // strings alike; "3.6" becomes 4.
-        if (float.TryParse(value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
+        if (float.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
         {
             // Mathf.RoundToInt rounds halves to even, so 2.5 gives 2 and 3.5 gives 4.
             var intValue = Mathf.RoundToInt(floatValue);
@@ -180,7 +180,7 @@ public static class FSConverter
         }
 
         double doubleValue;
-        if (double.TryParse(value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
+        if (double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
         {
             // Unlike ToInt, halves round away from zero: 2.5 gives 3 and -2.5 gives -3.
             var resultValue = (long)Math.Round(doubleValue, MidpointRounding.AwayFromZero);
@@ -202,7 +202,7 @@ public static class FSConverter
         }
 
         float floatValue;
-        if (float.TryParse(value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
+        if (float.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
         {
             dictionary[key] = floatValue;
             return floatValue;
@@ -222,7 +222,7 @@ public static class FSConverter
         }
 
         double doubleValue;
-        if (double.TryParse(value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
+        if (double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
         {
             dictionary[key] = doubleValue;
             return doubleValue;

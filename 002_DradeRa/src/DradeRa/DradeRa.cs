@@ -326,7 +326,7 @@ namespace DradeRa
                 ReportInjectionIssue($"Firestore key '{key}' holds a boolean where a number was expected. The override default applies instead.", severe: true);
                 return false;
             }
-            var s = obj.ToString();
+            var s = Convert.ToString(obj, CultureInfo.InvariantCulture);
             // Parsing goes through ToString, so a numeric value in the document works as well as a
             // numeric string. Invariant culture keeps "1.5" from depending on the device locale.
             if (float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f))
@@ -898,9 +898,10 @@ namespace DradeRa
                 }
                 else if (targetType == typeof(float))
                 {
-                    // These TryParse calls use the current culture, unlike the Firestore path, so
-                    // "1.5" may fail on devices whose locale uses a decimal comma.
-                    if (float.TryParse(value, out float f))
+                    // The invariant culture is tried first, matching the Firestore path, so "1.5"
+                    // parses whatever the device locale; text the settings controls wrote in the
+                    // device culture still parses as before.
+                    if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) || float.TryParse(value, out f))
                     {
                         result = f;
                         return true;
@@ -918,7 +919,7 @@ namespace DradeRa
                 }
                 else if (targetType == typeof(double))
                 {
-                    if (double.TryParse(value, out double d))
+                    if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) || double.TryParse(value, out d))
                     {
                         result = d;
                         return true;
@@ -1148,7 +1149,7 @@ namespace DradeRa
 
                 // Types not handled here fall through to string conversion, so JSON-shaped values
                 // must be stored as strings.
-                string valStr = val?.ToString() ?? "";
+                string valStr = Convert.ToString(val, CultureInfo.InvariantCulture) ?? "";
 
                 if (targetType == typeof(string))
                 {

@@ -653,9 +653,10 @@ namespace DradeRa.Runtime
             // Float
             if (overrideType == typeof(float))
             {
-                // Parsing and formatting use the current culture, so a stored value like "1.5" may
-                // not parse the same way under a culture that uses a comma decimal separator.
-                float.TryParse(setting.constantValue, out float parsedFloat);
+                // A stored value is read in the invariant culture first, as the brain reads it, so
+                // "1.5" shows right under a comma locale; input and display use the current culture.
+                if (!float.TryParse(setting.constantValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float parsedFloat))
+                    float.TryParse(setting.constantValue, out parsedFloat);
                 var field = new TextField { value = parsedFloat.ToString("G"), isDelayed = true };
                 field.AddToClassList("override-value-field");
                 field.RegisterValueChangedCallback(evt =>

@@ -210,12 +210,12 @@ namespace DradeRa.Runtime
         private string FindValueInData(string key, Dictionary<string, object> data, out string bucket)
         {
             // A top-level match reports no bucket. A null stored value becomes an empty string.
-            if (data.TryGetValue(key, out var val)) { bucket = null; return val?.ToString() ?? ""; }
+            if (data.TryGetValue(key, out var val)) { bucket = null; return ToInvariantString(val) ?? ""; }
             // Only one level of nesting is searched, and the first dictionary holding the key
             // wins, in dictionary enumeration order.
             foreach (var outer in data)
                 if (outer.Value is Dictionary<string, object> nested && nested.TryGetValue(key, out var nestedVal))
-                { bucket = outer.Key; return nestedVal?.ToString() ?? ""; }
+                { bucket = outer.Key; return ToInvariantString(nestedVal) ?? ""; }
             bucket = null;
             // A missing key yields an empty string, never null.
             return "";

@@ -234,17 +234,17 @@ namespace DradeRa.Runtime
                 {
                     // Growth entry in the survival collection — restore log-equation params
                     config.isConstant = false;
-                    if (float.TryParse(survInit?.ToString(), System.Globalization.NumberStyles.Float,
+                    if (float.TryParse(ToInvariantString(survInit), System.Globalization.NumberStyles.Float,
                         System.Globalization.CultureInfo.InvariantCulture, out float extractedInitial))
                         config.initial = extractedInitial;
                     if (survEntryDict.TryGetValue(ov.firestoreKey + "ScalingFactor", out object scObj))
                     {
-                        if (float.TryParse(scObj?.ToString(), System.Globalization.NumberStyles.Float,
+                        if (float.TryParse(ToInvariantString(scObj), System.Globalization.NumberStyles.Float,
                             System.Globalization.CultureInfo.InvariantCulture, out float extractedScaling))
                             config.scaling = extractedScaling;
                     }
                     if (survEntryDict.TryGetValue(ov.firestoreKey + "ConstantValue", out object ccObj) &&
-                        float.TryParse(ccObj?.ToString(), System.Globalization.NumberStyles.Float,
+                        float.TryParse(ToInvariantString(ccObj), System.Globalization.NumberStyles.Float,
                         System.Globalization.CultureInfo.InvariantCulture, out float extractedLogConst))
                         config.logConstant = extractedLogConst;
                 }

@@ -42,7 +42,8 @@ namespace DradeRa.Runtime.UI.Controls
             // Use the explicit defaultValue if supplied (e.g. from a module template's original
             // base value), otherwise fall back to the current runtime field value.
             if (!string.IsNullOrEmpty(valueOverride.defaultValue) &&
-                float.TryParse(valueOverride.defaultValue, out float parsedDefault))
+                (float.TryParse(valueOverride.defaultValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float parsedDefault)
+                 || float.TryParse(valueOverride.defaultValue, out parsedDefault)))
             {
                 // The template default wins over the live value, so a reset returns to the
                 // template's base value and not to whatever a session left behind.
