@@ -12,6 +12,7 @@ namespace DradeRa.Modules
         private List<ScoreRule> scoreRules = new List<ScoreRule>();
 
         private Dictionary<string, int> _runtimeScores = new Dictionary<string, int>();
+        private Dictionary<string, int> _hudScores = new Dictionary<string, int>();
 
         public override void OnTrainingStart()
         {
@@ -19,6 +20,7 @@ namespace DradeRa.Modules
 
             // Scores are cleared on each start, so totals never carry over between runs.
             _runtimeScores.Clear();
+            _hudScores.Clear();
 
             HUDController hud = FindObjectOfType<HUDController>();
             if (hud != null)
@@ -72,15 +74,15 @@ namespace DradeRa.Modules
             // A second total is kept per score type for the HUD, separate from the blackboard
             // total, so rules with different value names but the same type sum together on screen.
             string scoreTypeStr = rule.scoreType.ToString();
-            if (!_runtimeScores.ContainsKey(scoreTypeStr))
+            if (!_hudScores.ContainsKey(scoreTypeStr))
             {
-                _runtimeScores[scoreTypeStr] = 0;
+                _hudScores[scoreTypeStr] = 0;
             }
-            _runtimeScores[scoreTypeStr] += rule.value;
+            _hudScores[scoreTypeStr] += rule.value;
 
             if (hud != null)
             {
-                hud.UpdateParameter(rule.scoreType, _runtimeScores[scoreTypeStr].ToString());
+                hud.UpdateParameter(rule.scoreType, _hudScores[scoreTypeStr].ToString());
             }
         }
 
