@@ -66,11 +66,12 @@ namespace DradeRa.Modules
                 }
             }
 
-            // A kill by another actor and the end of the death animation both raise
-            // OnEntityKilled, so one death can raise it twice.
-            actor.OnActorKilledByActor += (killed, killer) => OnEntityKilledTrigger?.Invoke();
+            // A kill by another actor and the end of the death animation can both report a death;
+            // only the first of them per minion raises OnEntityKilled.
+            bool killReported = false;
+            actor.OnActorKilledByActor += (killed, killer) => { if (!killReported) { killReported = true; OnEntityKilledTrigger?.Invoke(); } };
             actor.OnSelfDestroy += () => OnEntitySuicidedTrigger?.Invoke();
-            actor.OnActorFinishedDeadAnimation += () => OnEntityKilledTrigger?.Invoke();
+            actor.OnActorFinishedDeadAnimation += () => { if (!killReported) { killReported = true; OnEntityKilledTrigger?.Invoke(); } };
             
             return newEntity;
         }
