@@ -61,9 +61,10 @@ namespace DradeRa.Modules
                 }
             }
 
-            instanceActor.OnActorKilledByActor += (killed, killer) => OnEntityKilledTrigger?.Invoke();
+            bool killReported = false;
+            instanceActor.OnActorKilledByActor += (killed, killer) => { if (!killReported) { killReported = true; OnEntityKilledTrigger?.Invoke(); } };
             instanceActor.OnSelfDestroy += () => OnEntitySuicidedTrigger?.Invoke();
-            instanceActor.OnActorFinishedDeadAnimation += () => OnEntityKilledTrigger?.Invoke();
+            instanceActor.OnActorFinishedDeadAnimation += () => { if (!killReported) { killReported = true; OnEntityKilledTrigger?.Invoke(); } };
 
             return newEntity;
 
