@@ -115,9 +115,12 @@ namespace DradeRa.Modules
             toRestart = false;
             this.Publish("CurrentReactionTime", 0);
 
-            reactionTime1 = -1f;
-            reactionTime2 = -1f;
-            reactionTime3 = -1f;
+            if (currentRound == 0)
+            {
+                reactionTime1 = -1f;
+                reactionTime2 = -1f;
+                reactionTime3 = -1f;
+            }
 
             // Zero means no threshold has been chosen yet, so first start uses round 1's; on
             // restart, OnRestart sets it before calling this method.
