@@ -45,6 +45,7 @@ namespace DradeRa.Modules
         protected Transform _container;
         protected List<EntityTModule> _activeModules = new();
         protected List<CollectionPool> _collectionPools = new List<CollectionPool>();
+        private readonly Dictionary<EntityTModule, string> _instanceKeys = new();
         /// <summary>
         /// This is a private copy taken at Initialize, so pools can be rebuilt on each training
         /// start.
@@ -258,7 +259,8 @@ namespace DradeRa.Modules
             foreach (var module in _activeModules)
             {
                 if (module == null) continue;
-                string key = module is SmartChampionTModule smart
+                string key = _instanceKeys.TryGetValue(module, out var storedKey) ? storedKey
+                    : module is SmartChampionTModule smart
                     ? smart.championKey.ToString()
                     : module.GetType().Name.Replace("TModule", "");
                 if (key == entityKey) result.Add(module);
@@ -530,6 +532,7 @@ namespace DradeRa.Modules
             ResetState();
             _activeModules.Clear();
             _collectionPools.Clear();
+            _instanceKeys.Clear();
 
             SpawnCollectionInstances();
         }
@@ -553,6 +556,7 @@ namespace DradeRa.Modules
                 if (module == null || module.GetEntityPrefab() == null)
                 {
                     _activeModules.RemoveAt(i);
+                    if (module is not null) _instanceKeys.Remove(module);
                     continue;
                 }
 
@@ -569,6 +573,7 @@ namespace DradeRa.Modules
 
             _activeModules.Clear();
             _collectionPools.Clear();
+            _instanceKeys.Clear();
             // Destroying the container also destroys every spawned prefab parented under it.
             // _container is not nulled, though Unity's null check still treats a destroyed object
             // as null on the next start.
@@ -712,6 +717,7 @@ namespace DradeRa.Modules
             // The instance is counted as alive only after spawning, so ShouldSpawn's cap check
             // sees it from the next tick.
             _activeModules.Add(instance);
+            _instanceKeys[instance] = injectKey;
             OnEntitySpawnedTrigger?.Invoke();
         }
 
