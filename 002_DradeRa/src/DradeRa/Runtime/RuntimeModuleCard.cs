@@ -274,7 +274,7 @@ namespace DradeRa.Runtime
             // Build the visual override row (label, toggle, mode/key dropdown, value field)
             var rowContainer = CreateOverrideRow(
                 fullKey,
-                field.FieldType,
+                overrideType,
                 string.IsNullOrEmpty(customLabel) ? field.Name : customLabel,
                 dotClass,
                 defaultKey,
