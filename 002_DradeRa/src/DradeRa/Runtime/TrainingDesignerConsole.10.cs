@@ -373,8 +373,12 @@ namespace DradeRa.Runtime
             backdrop.style.top = backdrop.style.left = backdrop.style.right = backdrop.style.bottom = 0;
             backdrop.pickingMode = PickingMode.Position;
             // The full-screen backdrop closes the picker on any pointer press outside the list.
-            // Row presses also reach it, but a row picks first.
-            backdrop.RegisterCallback<PointerDownEvent>(_ => backdrop.RemoveFromHierarchy());
+            // Presses inside the flyout bubble up to it but are ignored.
+            backdrop.RegisterCallback<PointerDownEvent>(evt =>
+            {
+                if (evt.target == backdrop)
+                    backdrop.RemoveFromHierarchy();
+            });
             _root.Add(backdrop);
 
             var rect = anchor.worldBound;
@@ -489,7 +493,7 @@ namespace DradeRa.Runtime
                 for (int i = 0; i < filtered.Count; i++)
                     list.contentContainer[i].style.backgroundColor = new StyleColor(
                         i == highlighted ? P.BgHover : P.BgSurface);
-                list.contentContainer[highlighted].BringToFront();
+                list.ScrollTo(list.contentContainer[highlighted]);
             }
 
             search.RegisterValueChangedCallback(evt => Refresh(evt.newValue));
