@@ -27,6 +27,21 @@ public class DurationPatienceBarBuffController : MonoBehaviour
         _handler.OnPatienceBarEmptied += HideBar;
     }
 
+    private void OnEnable()
+    {
+        foreach (var manager in _buffManagers)
+        {
+            manager.OnBuffAdded -= OnBuffAdded;
+            manager.OnBuffAdded += OnBuffAdded;
+        }
+
+        if (_trackedBuff != null)
+        {
+            _trackedBuff.OnBuffExpired -= HandleBuffExpired;
+            _trackedBuff.OnBuffExpired += HandleBuffExpired;
+        }
+    }
+
     /// <summary>
     /// Unhooks from every manager and the tracked buff so disabled instances receive no events.
     /// </summary>
