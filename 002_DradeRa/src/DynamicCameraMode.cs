@@ -585,7 +585,7 @@ public class DynamicCameraMode : ICameraMode
         public override void Enter()
         {
             _dragOrigin = CursorController.instance.GetMousePosition();
-            _dragStartOffset = Context._currentTotalOffset;
+            _dragStartOffset = Context._currentTotalOffset - new Vector2(Context._activeBoundaryOffset.x, Context._activeBoundaryOffset.z);
         }
 
         public override Vector2 GetTargetOffset()
