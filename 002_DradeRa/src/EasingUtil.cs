@@ -304,11 +304,10 @@ public static class EasingUtil
 
     public static long SetTimestampToEndOfDay(long timestamp)
     {
-        // DateTime here has Unspecified kind holding the UTC clock time, and the new
-        // DateTimeOffset reads it as local time. So outside UTC+0, end of day means 23:59 of the
-        // UTC date, interpreted as local time.
+        // The local clock time is taken, and the new DateTimeOffset reads the result as local
+        // time, so end of day means 23:59 of the local date.
         DateTimeOffset dateTimeOffset = DateTimeOffset.FromUnixTimeSeconds(timestamp);
-        dateTimeOffset = new DateTimeOffset(SetTimeToEndOfDay(dateTimeOffset.DateTime));
+        dateTimeOffset = new DateTimeOffset(SetTimeToEndOfDay(dateTimeOffset.LocalDateTime));
         return dateTimeOffset.ToUnixTimeSeconds();
     }
 
