@@ -95,11 +95,12 @@ public class FFmpegEncoder : IDisposable
 
     public void Dispose()
     {
-        // Cancelling first lets the worker exit its loop; the join is bounded so a stuck pipe
-        // write cannot hang disposal forever.
+        // Cancelling first lets the worker write the queued frames and exit its loop; the join is
+        // bounded so a stuck pipe write cannot hang disposal forever.
         _running = false;
         _cts.Cancel();
         _worker?.Join(3000);
+        while (_queue.TryDequeue(out var left)) left.Done?.Invoke();
         ShutdownProcess();
         _stdin?.Dispose();
         _process?.Dispose();
@@ -179,7 +180,7 @@ public class FFmpegEncoder : IDisposable
             Thread.Sleep(2000);
             lock (_fallbackLock)  // Use the dedicated lock object
             {
-                if (_faulted || _encoderConfirmed)
+                if (_faulted || _encoderConfirmed || !_running)
                     return;
 
                 if (_process == null || _process.HasExited)
@@ -207,12 +208,15 @@ public class FFmpegEncoder : IDisposable
         // atomically claim the fault flag – prevent re-entrancy
         lock (_fallbackLock)
         {
-            if (_faulted) return;       // someone already did it
+            if (_faulted || !_running) return;       // someone already did it, or disposed
             _faulted = true;
         }
 
         // kill any lingering process + pipe
         ShutdownProcess();
+        var oldWorker = _worker;
+        _worker = null;
+        oldWorker?.Join(3000);
         _stdin?.Dispose();
         _process?.Dispose();
 
@@ -331,7 +335,8 @@ public class FFmpegEncoder : IDisposable
 
         // Stderr must be drained asynchronously; an unread full pipe would block ffmpeg and stall
         // the frame writes.
-        _process.ErrorDataReceived += (_, e) => OnFfmpegLine(e.Data, enc);
+        var proc = _process;
+        _process.ErrorDataReceived += (_, e) => { if (proc == _process) OnFfmpegLine(e.Data, enc); };
         _process.BeginErrorReadLine();
 
         _stdin = new BinaryWriter(_process.StandardInput.BaseStream);
@@ -400,7 +405,7 @@ public class FFmpegEncoder : IDisposable
     {
         try
         {
-            while (!_cts.IsCancellationRequested)
+            while ((!_cts.IsCancellationRequested || !_queue.IsEmpty) && _worker == Thread.CurrentThread)
             {
                 if (_queue.TryDequeue(out var f))
                 {
