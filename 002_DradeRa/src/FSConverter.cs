@@ -78,7 +78,7 @@ public static class FSConverter
     {
         // Ahora key puede ser "focusPosition.offPositions.offPositionActivate.easingType"
         var value = ResolvePath(key, dictionary);
-        if (value == null)
+        if (value == null && dictionary != null)
         {
             foreach (KeyValuePair<string, object> pair in dictionary)
             {
