@@ -28,6 +28,16 @@ public class FavouritesHandler : MonoBehaviour
         if (keys != null)
         {
             // A null result keeps the empty list rather than clearing it.
+            if (_hasChanged)
+            {
+                foreach (TrainingKey local in _favourites)
+                {
+                    if (!keys.Contains(local))
+                    {
+                        keys.Add(local);
+                    }
+                }
+            }
             _favourites = keys;
         }
 
