@@ -31,6 +31,16 @@ public class FillBar : MonoBehaviour
         SetWidth(_value);
     }
 
+    void OnDisable()
+    {
+        // Disabling the object stops its coroutines, so the bar is placed at its target value.
+        if (_coroutine != null)
+        {
+            _coroutine = null;
+            SetWidth(_value);
+        }
+    }
+
     public float GetValue()
     {
         return _value;
