@@ -250,7 +250,7 @@ public class FlexGridLayout : LayoutGroup
             row = Mathf.Max(0, row);
 
             _cells[i] = new Cell { col = col, row = row, colSpan = cs, rowSpan = rs, fill = fgc != null && fgc.Fill };
-            rows = Mathf.Max(rows, row + 1);
+            rows = Mathf.Max(rows, row + rs);
         }
 
         _colsWork.Clear();
