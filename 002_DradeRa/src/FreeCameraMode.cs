@@ -120,6 +120,7 @@ public class FreeCameraMode : ICameraMode
                      _currentDragVelocity = Vector2.Lerp(_currentDragVelocity, targetDragVelocity, DRAG_LERP_SPEED * Time.deltaTime);
                      
                      _controller.PositionBase += _currentDragVelocity * Time.deltaTime;
+                     _controller.ClampPosition();
                      
                      // Update state for next frame (Strict 1:1 tracking)
                      _previousMousePosition = currentMousePos;
@@ -152,8 +153,8 @@ public class FreeCameraMode : ICameraMode
                      dragInput * _controller.CameraSpeedMouse) * Time.deltaTime;
              }
              
-             // Clamping happens only when there is edge, key or directional input. Continuous drag
-             // alone is not clamped here.
+             // Clamping happens here when there is edge, key or directional input. Continuous drag
+             // is clamped above, where it moves.
              _controller.ClampPosition();
         }
     }
