@@ -102,6 +102,7 @@ public class GenericBrainTrainingSO : TrainingParentSO
 
         // Start from a copy of the incoming data
         rawFirestoreData = fs != null ? new Dictionary<string, object>(fs) : new Dictionary<string, object>();
+        if (fs == null) return;
 
         // Store top-level non-dictionary values; dotted paths are stored under their leaf key
         foreach (var kvp in fs)
