@@ -17,9 +17,10 @@ public class GetAtatckSpeedTime : Action
 
     public override void OnStart()
     {
-        // Computed once per start as GetAttackSpeed() plus extraTimeToAdd. OnUpdate only checks
-        // the controller.
-        AttackSpeedTime.Value = ChampionController.Value.GetAttackSpeed() + extraTimeToAdd;
+        // Computed once per start, when the controller is set, as GetAttackSpeed() plus
+        // extraTimeToAdd. OnUpdate only checks the controller.
+        if (ChampionController.Value != null)
+            AttackSpeedTime.Value = ChampionController.Value.GetAttackSpeed() + extraTimeToAdd;
     }
 
     public override TaskStatus OnUpdate()
