@@ -16,8 +16,8 @@ public class ChangePathfindingSettings : Action
     private NavMeshAgent _navmehsAgent;
     public override void OnStart()
     {
-        _actorPathfinder = ThisChampionController.Value.Pathfinder;
-        _navmehsAgent = _actorPathfinder.CurrentAgent;
+        _actorPathfinder = ThisChampionController.Value != null ? ThisChampionController.Value.Pathfinder : null;
+        _navmehsAgent = _actorPathfinder != null ? _actorPathfinder.CurrentAgent : null;
     }
 
     public override TaskStatus OnUpdate()

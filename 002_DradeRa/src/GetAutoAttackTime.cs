@@ -20,7 +20,8 @@ public class GetAutoAttackTime : Action
     {
         // Computed once per start as GetWindUpTime() plus extraTimeToAdd. For example, a 0.25
         // wind-up plus 0.1 gives 0.35.
-        AATime.Value = ChampionController.Value.GetWindUpTime() + extraTimeToAdd;
+        if (ChampionController.Value != null)
+            AATime.Value = ChampionController.Value.GetWindUpTime() + extraTimeToAdd;
     }
 
 
