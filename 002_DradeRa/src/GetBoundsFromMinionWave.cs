@@ -21,8 +21,8 @@ public class GetBoundsFromMinionWave : Action
 
     public override TaskStatus OnUpdate()
     {
-        // This checks only the shared variable, not its Value.
-        if (Utilities == null) return TaskStatus.Failure;
+        // This checks both the shared variable and its Value.
+        if (Utilities == null || Utilities.Value == null) return TaskStatus.Failure;
 
         BoxOutput.Value = Utilities.Value.GetSafeZoneBox(Side, Width, Height, Offset);
 
