@@ -46,7 +46,14 @@ public class GreyScaleGroup : MonoBehaviour
         var greyScaledComponents = GetComponentsInChildren<GreyScaleBase>();
         for (int i = 0, len = greyScaledComponents.Length; i < len; i++)
         {
-            Destroy(greyScaledComponents[i]);
+            if (Application.isPlaying)
+            {
+                Destroy(greyScaledComponents[i]);
+            }
+            else
+            {
+                DestroyImmediate(greyScaledComponents[i]);
+            }
         }
     }
 
