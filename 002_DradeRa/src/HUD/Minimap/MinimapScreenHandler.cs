@@ -27,14 +27,14 @@ namespace HUD.Minimap
         }
         
         /// <summary>
-        /// The value is clamped to 0–100 but passed to Lerp as t, which Lerp clamps to 0–1. So 0.5
-        /// gives a scale of 0.75, and anything from 1 upwards gives 1.
+        /// The value is clamped to 0–100 and divided by 100 to give Lerp's t. So 50
+        /// gives a scale of 0.75, and 100 gives 1.
         /// </summary>
         public void SetSize(float sizePercentage)
         {
             sizePercentage = Mathf.Clamp(sizePercentage, 0f, 100f);
             
-            var targetValue = Mathf.Lerp(MIN_SCALE, MAX_SCALE, sizePercentage);
+            var targetValue = Mathf.Lerp(MIN_SCALE, MAX_SCALE, sizePercentage / 100f);
             _minimapTransform.transform.localScale = new Vector3(targetValue, targetValue, targetValue);
         }
         
