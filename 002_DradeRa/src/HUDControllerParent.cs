@@ -26,6 +26,7 @@ public abstract class HUDControllerParent : MonoBehaviour
     public TMP_Text countdownSkipText;
 
     protected int _currentCountdownSeconds = 0;
+    private Coroutine _countdownCoroutine;
     public Delegates.VoidVoidDelegate OnCountdownEnd;
 
     protected virtual void Awake()
@@ -154,7 +155,7 @@ public abstract class HUDControllerParent : MonoBehaviour
 
             if (skippable) countdownSkipText.gameObject.SetActive(true);
 
-            StartCoroutine(CountdownCoroutine(countdownSpeed, skippable));
+            _countdownCoroutine = StartCoroutine(CountdownCoroutine(countdownSpeed, skippable));
             
         }
     }
@@ -200,6 +201,11 @@ public abstract class HUDControllerParent : MonoBehaviour
 
     public void StopCountdown()
     {
+        if (_countdownCoroutine != null)
+        {
+            StopCoroutine(_countdownCoroutine);
+            _countdownCoroutine = null;
+        }
         countdownText.gameObject.SetActive(false);
         countdownSkipText?.gameObject.SetActive(false);
     }
