@@ -24,8 +24,8 @@ public class HasBeenIdling : Conditional
     public override void OnStart()
     {
         // Tracking runs as a coroutine on the owner and continues between task runs. It is started
-        // only once per task instance, so the idle timer keeps counting while this task is not
-        // active.
+        // only when it is not already running, so the idle timer keeps counting while this task is
+        // not active.
         if (_trackingCoroutine == null)
         {
             if (ControllerToCheck?.Value != null)
@@ -98,5 +98,9 @@ public class HasBeenIdling : Conditional
             // Wait for next check
             yield return new WaitForSeconds(_checkInterval.Value);
         }
+
+        _isCurrentlyIdle = false;
+        _idleTimer = 0f;
+        _trackingCoroutine = null;
     }
 }
