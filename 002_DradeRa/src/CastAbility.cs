@@ -17,6 +17,7 @@ public class CastAbility : Action
     {
         _finishedCasting = false;
         SelfController.Value.ToStopMovement(false);
+        if (_spellCaster != null) _spellCaster.OnFinishedCasting -= FinishedCasting;
         _spellCaster = SelfController.Value.SpellCasterManager;
         // Channeling abilities are fired through the key-release smart cast and all others through
         // key-press. Both aim from the spell caster's position toward the aim handler's
@@ -30,14 +31,14 @@ public class CastAbility : Action
             Ability.Value.CasteableInputHandler.OnKeyPressedSmartCast(new CastData(_spellCaster.transform.position, AimHandler.Value.GetAbilityDestination()));
 
         }
-        // The task stays Running until the spell caster raises OnFinishedCasting. The handler is
-        // added on every start.
-        _spellCaster.OnFinishedCasting += () =>
-        {
-            _finishedCasting = true;
-        
-        };
+        // The task stays Running until the spell caster raises OnFinishedCasting. The handler of
+        // the previous start is removed above, so only one is added.
+        _spellCaster.OnFinishedCasting += FinishedCasting;
 
+    }
+    void FinishedCasting()
+    {
+        _finishedCasting = true;
     }
     public override TaskStatus OnUpdate()
     {

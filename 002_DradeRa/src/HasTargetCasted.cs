@@ -17,11 +17,12 @@ public class HasTargetCasted : Conditional
     private bool _hasCasted;
 
     /// <summary>
-    /// Subscribes on every start and never unsubscribes here, so a task restarted many times adds
-    /// one handler per start to the same event.
+    /// Subscribes on every start after removing the previous subscription, so a task restarted many
+    /// times keeps a single handler on the tracked caster.
     /// </summary>
     public override void OnStart()
     {
+        if (_spellCaster != null) _spellCaster.OnStartingToCastEvent -= HasCasted;
         _spellCaster = ChampionToTrack.Value.SpellCasterManager;
         _spellCaster.OnStartingToCastEvent += HasCasted;
     }
