@@ -76,8 +76,8 @@ public static class InputManager
     }
 
     /// <summary>
-    /// Short labels for key-binding UI. Any key not listed, such as arrows, Return, Home or F10,
-    /// logs an error and returns an empty string, so a new default key needs a case here too.
+    /// Short labels for key-binding UI. Any key not listed logs an error and returns an empty
+    /// string, so a new default key needs a case here too.
     /// </summary>
     public static string GetKeyCodeString(KeyCode keyCode)
     {
@@ -205,6 +205,14 @@ public static class InputManager
             case KeyCode.F7:
             case KeyCode.F8:
             case KeyCode.F9:
+            case KeyCode.F10:
+            case KeyCode.F11:
+            case KeyCode.Home:
+            case KeyCode.Return:
+            case KeyCode.UpArrow:
+            case KeyCode.DownArrow:
+            case KeyCode.LeftArrow:
+            case KeyCode.RightArrow:
                 keyCodeString = keyCode.ToString();
                 break;
             default:
@@ -323,8 +331,8 @@ public static class InputManager
     }
 
     /// <summary>
-    /// Expects the shape written by SerializeKeyMap. An unknown action or key name makes Enum.Parse
-    /// throw, as does more than three modifier flags.
+    /// Expects the shape written by SerializeKeyMap. An unknown action returns the default map; an
+    /// unknown key name makes Enum.Parse throw, as does more than three modifier flags.
     /// </summary>
     public static KeyCast[] DeserializeKeyMap(Dictionary<string, object> settingsDictionary, string keyName)
     {
@@ -340,7 +348,11 @@ public static class InputManager
         foreach (Dictionary<string, object> keyCastDict in keyCastsDict.Values)
         {
             KeyCast keyCast = new KeyCast();
-            keyCast.keyAction = Enum.Parse<KeyAction>(FSConverter.ToString("KeyAction", keyCastDict));
+            if (!Enum.TryParse(FSConverter.ToString("KeyAction", keyCastDict), out KeyAction parsedAction))
+            {
+                return CreateDefaultKeyMap(keyName == "InputsWASD");
+            }
+            keyCast.keyAction = parsedAction;
 
             Dictionary<string, object> firstKeyBindDict = (Dictionary<string, object>)keyCastDict["firstKeyBind"];
             KeyBind firstKeyBind = new KeyBind();
@@ -719,13 +731,17 @@ public static class InputManager
             UpdateKeyMapVersion();
         }
 
-        // ignoreAdditionalKeys is always taken from the classic defaults, never from saved data,
-        // so the true values in the WASD table do not survive a load.
+        // ignoreAdditionalKeys is always taken from the defaults of the active layout, never from
+        // saved data.
         for (int i = 0; i < _keyMapping.Length; i++)
         {
             KeyAction keyAction = (KeyAction)i;
             bool ignoreAdditionalKeys = false;
-            if (defaultKeyCastMap.ContainsKey(keyAction))
+            if (PlayerDB.userData.settings.UseWASDMovement && defaultWASDKeyCastMap.ContainsKey(keyAction))
+            {
+                ignoreAdditionalKeys = defaultWASDKeyCastMap[keyAction].ignoreAdditionalKeys;
+            }
+            else if (defaultKeyCastMap.ContainsKey(keyAction))
             {
                 ignoreAdditionalKeys = defaultKeyCastMap[keyAction].ignoreAdditionalKeys;
             }
@@ -782,8 +798,8 @@ public static class InputManager
     }
 
     /// <summary>
-    /// Growing keeps the old entries by index and fills the new tail with defaults. Shrinking
-    /// cannot be mapped by index, so it resets to defaults.
+    /// Growing keeps the old entries under their own action and fills the new slots with defaults.
+    /// Shrinking cannot be mapped by index, so it resets to defaults.
     /// </summary>
     private static void UpdateKeyMapVersion()
     {
@@ -802,7 +818,7 @@ public static class InputManager
                 _keyMapping = new KeyCast[newKeysAmount];
                 for (int i = 0; i < oldKeysAmount; i++)
                 {
-                    _keyMapping[i] = oldMapping[i];
+                    _keyMapping[(int)oldMapping[i].keyAction] = oldMapping[i];
                 }
                 for (int i = 0; i < newKeysAmount; i++)
                 {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The keys that can be bound and are polled for input, each with the value of its KeyCode so the
-/// two convert by cast. They are the keys InputManager.GetKeyCodeString has a label for.
+/// two convert by cast. InputManager.GetKeyCodeString has a label for each of them.
 /// </summary>
 public enum KeyCodesAllowed
 {
