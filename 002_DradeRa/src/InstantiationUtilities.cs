@@ -55,7 +55,7 @@ public static class InstantiationUtilities
         // The holder is deactivated before it is parented, so it is never active under parent.
         coreObject.SetActive(false);
         Transform coreObjectTransform = coreObject.transform;
-        coreObjectTransform.SetParent(parent);
+        coreObjectTransform.SetParent(parent, false);
 
         return (coreObject, coreObjectTransform);
     }
