@@ -18,6 +18,7 @@ public class KeyCoordinationSpawner : MonoBehaviour
     private List<SphereInfo> _spheresInfo = new List<SphereInfo>();
 
     private int _timeSerie = 60;
+    private Coroutine _spawnRoutine;
 
 
     private FloatLogaritmic keyPercentage;
@@ -143,12 +144,14 @@ public class KeyCoordinationSpawner : MonoBehaviour
         // Clears the global delete flag so new spheres are not removed as soon as they spawn.
         SphereQuad.deleteSpheres = false;
         _timeSerie = time;
-        StartCoroutine(SpawnFiguresRoutine());
+        if (_spawnRoutine != null) StopCoroutine(_spawnRoutine);
+        _spawnRoutine = StartCoroutine(SpawnFiguresRoutine());
     }
     public void StopSpawnFigures()
     {
         _timeSerie = 0;
-        StopCoroutine(SpawnFiguresRoutine());
+        if (_spawnRoutine != null) StopCoroutine(_spawnRoutine);
+        _spawnRoutine = null;
     }
 
     public IEnumerator SpawnFiguresRoutine()
