@@ -64,6 +64,7 @@ public class KitingDodgeSpawner : MonoBehaviour
     public void SetParameters(int maxWave, int rangedEnemiesLength, KitingDodgeSO kitingDodgeDefinition)
     {
         _survival = false;
+        currentWave = -1;
         _waveLength = maxWave;
         _rangedEnemyLength = rangedEnemiesLength;
         Counter.Reset(maxWave);
