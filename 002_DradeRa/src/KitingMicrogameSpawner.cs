@@ -138,12 +138,12 @@ public class KitingMicrogameSpawner : MonoBehaviour
 
             if (!isSurvival)
             {
-                // Counter.Value - 1 is used because the counter is advanced only after the wave is
-                // built, so wave 1 adds no increment.
-                championController.SetBaseAttackDamage(enemyAttackDamage.GetValue() + _enemyStatsIncrement.attackDamage * (Counter.Value - 1));
-                championController.SetBaseAttackSpeed(enemyAttackSpeed.GetValue() + _enemyStatsIncrement.attackSpeed * (Counter.Value - 1));
-                championController.SetBaseMovementSpeed(enemySpeed.GetValue() + _enemyStatsIncrement.speed * (Counter.Value - 1));
-                championController.SetMaxHealth(enemyHealth.GetValue() + _enemyStatsIncrement.health * (Counter.Value - 1));
+                // Counter.Value is used as is because the counter is advanced only after the wave
+                // is built, so wave 1 adds no increment.
+                championController.SetBaseAttackDamage(enemyAttackDamage.GetValue() + _enemyStatsIncrement.attackDamage * Counter.Value);
+                championController.SetBaseAttackSpeed(enemyAttackSpeed.GetValue() + _enemyStatsIncrement.attackSpeed * Counter.Value);
+                championController.SetBaseMovementSpeed(enemySpeed.GetValue() + _enemyStatsIncrement.speed * Counter.Value);
+                championController.SetMaxHealth(enemyHealth.GetValue() + _enemyStatsIncrement.health * Counter.Value);
             }
             else
             {

@@ -117,10 +117,10 @@ public class OffensiveKitingMicrogameSpawner : MonoBehaviour
         if (!_isSurvival)
         {
             // Linear growth on top of the progression: with increment 5 and Counter.Value 3,
-            // attack damage gets +10.
-            _enemy.SetBaseAttackDamage(_enemyAttackDamage.GetValue() + _enemyStatsIncrement.attackDamage * (Counter.Value - 1));
-            _enemy.SetBaseMovementSpeed(_enemySpeed.GetValue() + _enemyStatsIncrement.speed * (Counter.Value - 1));
-            _enemy.SetMaxHealth(_enemyHealth.GetValue() + _enemyStatsIncrement.health * (Counter.Value - 1));
+            // attack damage gets +15; wave 1 reads 0 and adds none.
+            _enemy.SetBaseAttackDamage(_enemyAttackDamage.GetValue() + _enemyStatsIncrement.attackDamage * Counter.Value);
+            _enemy.SetBaseMovementSpeed(_enemySpeed.GetValue() + _enemyStatsIncrement.speed * Counter.Value);
+            _enemy.SetMaxHealth(_enemyHealth.GetValue() + _enemyStatsIncrement.health * Counter.Value);
         }
         else
         {
