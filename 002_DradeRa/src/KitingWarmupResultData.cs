@@ -20,7 +20,7 @@ public class KitingWarmupResultData : ResultData
         public override void Deserialize(Dictionary<string, object> fs)
         {
             base.Deserialize(fs);
-            resultsGeneral.Serialize(fs);
+            resultsGeneral.Deserialize(fs);
         }
 
         public override void CalculateScore()
