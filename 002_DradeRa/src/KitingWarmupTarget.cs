@@ -83,9 +83,9 @@ public class KitingWarmupTarget : BaseClickTarget
             // only after coming within 3 units, which stops it flipping every frame at the edge.
             if ((Vector3.Distance(transform.position, _kitingWarmupSpawner.gameObject.transform.position) > 4.2f && !hasTurned))
             {
-                // Reflects against the world-origin direction of the target, which matches the
-                // spawner only if the spawner sits at the origin.
-                _rigidBody.velocity = Vector3.Reflect(_rigidBody.velocity, transform.position.normalized);
+                // Reflects against the direction of the target as seen from the spawner, wherever
+                // the spawner sits.
+                _rigidBody.velocity = Vector3.Reflect(_rigidBody.velocity, (transform.position - _kitingWarmupSpawner.gameObject.transform.position).normalized);
                 hasTurned = true;
             }
             else if (Vector3.Distance(transform.position, _kitingWarmupSpawner.gameObject.transform.position) < 3f && hasTurned)
