@@ -163,8 +163,8 @@ public static class LanePathUtils
         float auxDistance = float.MaxValue;
         // The loop exits one step past the closest point, so centerPointIdx ends on the first
         // point whose distance grew. If the distance keeps falling to the last point, the index
-        // runs past the end and throws.
-        while(auxDistance > closestDistance)
+        // stops on the last point.
+        while(centerPointIdx < pathLength - 1 && auxDistance > closestDistance)
         {
             auxDistance = closestDistance;
             closestDistance = (path[++centerPointIdx] - centerPosition).sqrMagnitude;
@@ -172,8 +172,8 @@ public static class LanePathUtils
 
         // get the range arround the center
         int start = centerPointIdx - (length / 2);
-        // Near either end of the path, start is negative or start + length exceeds the array, and
-        // Array.Copy throws instead of clamping.
+        // Near either end of the path, start is clamped so the range stays inside the array.
+        start = Mathf.Clamp(start, 0, pathLength - length);
         System.Array.Copy(path, start, range, 0, length);
 
         return range;
