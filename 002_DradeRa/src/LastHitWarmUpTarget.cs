@@ -33,6 +33,7 @@ public class LastHitWarmUpTarget : BaseClickTarget {
     }
     public override void OnClick(KeyAction key = KeyAction.none) {
         // A click counts only once health is below the threshold; any earlier click is a failure.
+        if(_alive==false)return;
         if(_health>=_thresHold){
             onFailure?.Invoke(this);
             return ;
