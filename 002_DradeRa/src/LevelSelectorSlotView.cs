@@ -219,6 +219,7 @@ public class LevelSelectorSlotView : MonoBehaviour, IPointerEnterHandler, IPoint
             && slot.level == Slot.level;
         if (!mid)
         {
+            _lookFade?.Kill(complete: false);
             _lookFade = null;
         }
 
