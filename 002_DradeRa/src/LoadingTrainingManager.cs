@@ -57,8 +57,20 @@ public class LoadingTrainingManager : MonoBehaviour
         if (currentTrainingData.levelSO != null || currentTrainingData.trainingTitle.Leveling == LevelingType.None)
             _levelIsNotLoaded = false;
         else
-            LoadLevel();
+            LoadLevelAndReport();
         StartCoroutine(LoadYourAsyncScene());
+    }
+    private async void LoadLevelAndReport()
+    {
+        try
+        {
+            await LoadLevel();
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogException(e);
+            SceneManager.LoadScene("MainScene");
+        }
     }
     private void SetSceneLoader()
     {
