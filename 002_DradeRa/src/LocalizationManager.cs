@@ -447,7 +447,7 @@ public class LocalizationManager
             case SystemLanguage.Indonesian: languageDetected = "in"; break;
             case SystemLanguage.Italian: languageDetected = "it"; break;
             case SystemLanguage.Japanese: languageDetected = "ja"; break;
-            case SystemLanguage.Korean: languageDetected = "ko"; break;
+            case SystemLanguage.Korean: languageDetected = "kr"; break;
             case SystemLanguage.Latvian: languageDetected = "lv"; break;
             case SystemLanguage.Lithuanian: languageDetected = "lt"; break;
             case SystemLanguage.Norwegian: languageDetected = "no"; break;
