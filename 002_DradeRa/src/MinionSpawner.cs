@@ -336,7 +336,7 @@ public class MinionSpawner : MonoBehaviour
                 OnActorSpawner?.Invoke(mc);
 
                 LaneMinionAI laneMinionAi = mc.gameObject.AddComponent<LaneMinionAI>();
-                laneMinionAi.Initialize(path.ToList());
+                laneMinionAi.Initialize(GetPath());
 
                 livingMinions++;
                 wd.livingMinions++;
