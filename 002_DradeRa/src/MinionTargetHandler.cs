@@ -357,8 +357,8 @@ public class MinionTargetHandler : MonoBehaviour
     }
 
     public bool AnyTargetAvailable() {
-        // Returns true when no enemies are nearby, despite the name.
-        return _nearbyEnemies.Count == 0;
+        // Returns true when at least one enemy is nearby.
+        return _nearbyEnemies.Count > 0;
     }
 
     public Actor GetTarget() {
