@@ -76,8 +76,9 @@ public class MovementRestrictionHUDManager : MonoBehaviour
         _movementRestrictionHandler.enabled = _setEnabled.isOn;
         SetMouseConfigurationVisibility();
 
-        if (_setEnabled.isOn)
+        if (_setEnabled.isOn && !_movementRestrictionHandler.IsRangeVisible())
         {
+            _movementRestrictionHandler.StopAllCoroutines();
             _movementRestrictionHandler.ShowAndHideAfterSeconds();
         }
     }
