@@ -96,6 +96,10 @@ public class NestedConsoleInputField
     
     private void CreateElementsByType(object variable, string variableName, string titleName)
     {
+        if (variable == null)
+        {
+            return;
+        }
         System.Type type = variable.GetType();
         
         if (type == typeof(float) || type == typeof(int) || type == typeof(string) || type == typeof(bool))
