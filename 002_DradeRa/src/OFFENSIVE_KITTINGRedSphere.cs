@@ -14,6 +14,7 @@ public class OFFENSIVE_KITTINGRedSphere : BaseTarget, IClickableTarget
     protected FloatProgression _speed;
     protected float _health;
     private bool _canDestroy;
+    private bool _scored;
     private bool _collidesWithPlayer;
     private PlayerSphereWarmupMovement _playerOrb;
     private ITargetSolver _clickTargetSolver;
@@ -110,10 +111,11 @@ public class OFFENSIVE_KITTINGRedSphere : BaseTarget, IClickableTarget
     {
         if (CanDestroy())
         {
-            // Clicks at or below zero health still call AddSuccess again.
+            // Only the first click that brings health to zero or below calls AddSuccess.
             _health--;
-            if (_health <= 0)
+            if (_health <= 0 && !_scored)
             {
+                _scored = true;
                 _clickTargetSolver.AddSuccess(_targetType);
             }
         }
