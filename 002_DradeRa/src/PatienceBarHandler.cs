@@ -118,9 +118,12 @@ public class PatienceBarHandler : MonoBehaviour
     {
         if (_isActive == state) return;
 
-        // Invoked without a null check, so a listener must be attached to OnPatienceBarIsFull
-        // before the first state change.
-        OnPatienceBarIsFull.Invoke();
+        // Stopping hides the bar; once restarted, the next not-full check shows it again.
+        if (!state)
+        {
+            OnPatienceBarIsFull?.Invoke();
+            _isNotFullTriggered = false;
+        }
         _isActive = state;
     }
 
