@@ -22,6 +22,7 @@ public class PlayerSphereSpacingWarmUp : MonoBehaviour
 
     private void Update()
     {
+        _timeMoving += Time.deltaTime;
         SetDestinationMovement();
         Movement();
     }
@@ -64,7 +65,7 @@ public class PlayerSphereSpacingWarmUp : MonoBehaviour
         MousePrecisionHit mousePrecisionHit = Instantiate(mouseHitPrefab, position, Quaternion.identity);
         mousePrecisionHit.SetColor(new Color(1, 1, 1));
         mousePrecisionHit.OnHit(.3f);
-        // The hold timer only grows when a click marker is made, and SetDestinationMovement then
+        // The hold timer grows every frame and also when a click marker is made, and SetDestinationMovement then
         // resets it to zero.
         _timeMoving += Time.deltaTime;
     }
