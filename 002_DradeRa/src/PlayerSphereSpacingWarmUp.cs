@@ -20,6 +20,11 @@ public class PlayerSphereSpacingWarmUp : MonoBehaviour
         _speed = playerDefinition.movementSpeed;
     }
 
+    private void Start()
+    {
+        destination = transform.position;
+    }
+
     private void Update()
     {
         _timeMoving += Time.deltaTime;

@@ -27,6 +27,7 @@ public class PlayerSphereWarmupMovement : MonoBehaviour
 
     private void Start()
     {
+        destination = transform.position;
         if (TryGetComponent(out PlayerSphereWarmupAttack playerSphereWarmupAttack))
         {
             _playerAttack = playerSphereWarmupAttack;
