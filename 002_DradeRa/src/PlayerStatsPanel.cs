@@ -26,6 +26,7 @@ public class PlayerStatsPanel : MonoBehaviour
     void Start()
     {
         _titlePanelTMP.text = PlayerDB.userData.username;
+        LoadUsedChampions();
     }
 
     public void OnNextChampion()
@@ -70,11 +71,13 @@ public class PlayerStatsPanel : MonoBehaviour
             .ToArray();
         var totalChampionsCount = _championsKeys.Length;
         _championLeftButton.SetActive(false);
-        // With 0 or 1 champions both arrows stay hidden. With 0, DisplayChampion would index an
-        // empty array.
+        // With 0 or 1 champions both arrows stay hidden. With 0 no champion is displayed.
         _championRightButton.SetActive(totalChampionsCount > 1);
         _championId = 0;
-        DisplayChampion();
+        if (totalChampionsCount > 0)
+        {
+            DisplayChampion();
+        }
     }
 
     private void DisplayChampion()
