@@ -24,6 +24,7 @@ public class PolygonLadderGraphic : MaskableGraphic
     public void DrawPolygon(int sides)
     {
         this.sides = sides;
+        SetVerticesDirty();
         
         CalculateVertices();
     }
@@ -32,6 +33,7 @@ public class PolygonLadderGraphic : MaskableGraphic
     {
         this.sides = sides;
         this.rotation = rotation;
+        SetVerticesDirty();
         
         CalculateVertices();
     }
