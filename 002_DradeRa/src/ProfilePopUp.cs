@@ -63,6 +63,7 @@ public class ProfilePopUp : PopupParent
         emailInputField.text = userData.email;
 
         ugLevel.text = userData.level.ToString();
+        LoadUserRankDivision(userData);
 
         _riotUsernameInputField.text = userData.riotUsername;
     }
