@@ -19,6 +19,6 @@ public class ProjectilePawnSO: CasteablePawnSO
     /// </summary>
     public override float GetAbilityRange() => TravelRange - ProjectileProperties.projectileWidth / 2f;
     public override float GetLateralExtent() => ProjectileProperties.projectileWidth;
-    public override float GetHitRadius() => ProjectileProperties.projectileWidth;
+    public override float GetHitRadius() => ProjectileProperties.projectileWidth / 2f;
     public override IndicatorSize GetIndicatorSize() => new IndicatorSize(ProjectileProperties.projectileWidth * indicatorMultipliers.width, TravelRange * indicatorMultipliers.range);
 }
