@@ -231,6 +231,7 @@ public class ReactionTimeManager : WarmupTrainingParent
         // A random delay of 1000-5000 ms before the change, so the change cannot be predicted. The
         // int overload returns at most 4999.
         _startWaiting = UnityEngine.Random.Range(1000, 5000);
+        _elapsedMs = 0.0f;
 
         state = State.WaitingForChange;
     }
