@@ -51,7 +51,7 @@ public class RecastablePawn : Projectile
         var position = _casteablePawnData.targetPosition;
         // The pawn lands on the stored target position, wherever the projectile is when the recast
         // happens.
-        var pawn = Instantiate(_pawnData.PawnPrefab);
+        var pawn = Instantiate(GetSpawnedPawnData().CasteablePawn.PawnPrefab);
         pawn.transform.position = position;
         var castsPawn = pawn.GetComponent<ICasteablePawn>();
         if (castsPawn == null)
