@@ -27,7 +27,7 @@ public static class RelevelClient
     private static readonly Dictionary<string, Dictionary<string, Dictionary<string, int>>> _maps
         = new Dictionary<string, Dictionary<string, Dictionary<string, int>>>();
 
-    /// <summary>Whether the current tag is known, i.e. relevels can be applied.</summary>
+    /// <summary>Whether the current tag is known and its tables are loaded, i.e. relevels can be applied.</summary>
     public static bool IsActive { get; private set; }
 
     public static string CurrentTag => "26.11.2";
@@ -57,6 +57,7 @@ public static class RelevelClient
         {
             if (!await LoadTags()) return;
             await LoadMaps();
+            IsActive = true;
 
             List<TrainingConfigFileSaveData> behind = FirebaseTrainingConfigs.GetConfigs(TrainingConfigType.Standard)
                 .Where(config => CompareTags(config.progressionTag, CurrentTag) < 0)
@@ -150,8 +151,7 @@ public static class RelevelClient
             ? tags.Select(tag => Convert.ToString(tag)).ToList()
             : new List<string>();
 
-        IsActive = _tags.Contains(CurrentTag);
-        return IsActive;
+        return _tags.Contains(CurrentTag);
     }
 
     private static async Task LoadMaps()
