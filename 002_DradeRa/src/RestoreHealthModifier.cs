@@ -28,7 +28,7 @@ public class RestoreHealthModifier : Modifier
 
     protected override void Apply()
     {
-        if (_controller.GetHealth() >= _controller.GetMaxHealth())
+        if (_controller.GetHealth() <= 0 || _controller.GetHealth() >= _controller.GetMaxHealth())
         {
             return;
         }
