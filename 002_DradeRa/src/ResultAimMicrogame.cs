@@ -13,16 +13,18 @@ public class ResultAimMicrogame : ResultMobaData
 	}
 
 	/// <summary>
-	/// Only base data and aim results are written here; entity counts are not serialized with them.
+	/// Base data, aim results and entity counts are written here.
 	/// </summary>
 	public override void Serialize(Dictionary<string, object> fs) {
 		base.Serialize(fs);
         resultsAim.Serialize(fs);
+        ResultsEnemyEntities.Serialize(fs);
 	}
 
 	public override void Deserialize(Dictionary<string, object> fs) {
 		base.Deserialize(fs);
         resultsAim.Deserialize(fs);
+        ResultsEnemyEntities.Deserialize(fs);
 	}
     
     public override void CalculateScore()
