@@ -58,8 +58,9 @@ public class ResultAutoSpacingMicrogame : ResultMobaData
     {
         CalculateOptimizationScore();
         // Average of gold ratio and spacing ratio as a percent: 300 gold kept, 100 lost and 0.7
-        // spacing give (0.75 + 0.7) / 2 * 100 = 72. With no gold at all the ratio is NaN.
-        int scoreGeneral = (int)((((float)totalGold / (totalGold + goldLost) + optimizationPercentage) / 2) * 100);
+        // spacing give (0.75 + 0.7) / 2 * 100 = 72. With no gold at all the gold ratio is 0.
+        float goldRatio = (totalGold + goldLost) > 0 ? (float)totalGold / (totalGold + goldLost) : 0f;
+        int scoreGeneral = (int)(((goldRatio + optimizationPercentage) / 2) * 100);
         // Survival trainings score by waves survived instead of the blended percentage.
         score = EasingUtil.IsSurvival(trainingTitle.trainingKey) ? resultsGeneral.wavesSurvived : scoreGeneral;
 
