@@ -20,8 +20,8 @@ public class ResultDodgeLastHit : ResultMobaData
     }
     public override void Deserialize(Dictionary<string, object> fs)
     {
-        // Unlike Serialize, this does not call base.Deserialize, so base fields are left as they
-        // are.
+        // Like Serialize, this calls base.Deserialize, so base fields are restored too.
+        base.Deserialize(fs);
         resultsDodge.Deserialize(fs);
         resultsLasthit.Deserialize(fs);
     }
@@ -51,8 +51,8 @@ public class ResultDodgeLastHit : ResultMobaData
                 else
                 {
                     LastHitMinionData lastHitMinionDataActual = resultsLasthit.lastHitMinionDatas[i];
-                    lastHitMinionDataActual.correctlyLastHitted += lastHitMinionData.correctlyLastHitted;
-                    lastHitMinionDataActual.totalDeadMinions += lastHitMinionData.totalDeadMinions;
+                    lastHitMinionDataActual.correctlyLastHitted = lastHitMinionData.correctlyLastHitted;
+                    lastHitMinionDataActual.totalDeadMinions = lastHitMinionData.totalDeadMinions;
                     resultsLasthit.lastHitMinionDatas[i] = lastHitMinionDataActual;
                 }
             }
