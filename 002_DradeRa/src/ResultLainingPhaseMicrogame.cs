@@ -91,11 +91,11 @@ public class ResultLainingPhaseMicrogame : ResultMobaData
         double lastHitPercent = totalLastHits > 0 ? (double)correctLastHits / totalLastHits : 1.0;
         resultSpiderStatisticDatas.Add(new ResultSpiderStatisticData<SpriteListSO.ResultsSpritesEnum>
         {
-            percentage = (int)lastHitPercent,
+            percentage = (int)(lastHitPercent * 100),
             iconId = SpriteListSO.ResultsSpritesEnum.MeleeMinion
         });
 
-        // The spider list built above is not passed on; null is returned in its place.
-        return new StatisticsLists(resultStatisticDatas, null);
+        // The spider list built above is passed on with the statistics.
+        return new StatisticsLists(resultStatisticDatas, resultSpiderStatisticDatas);
     }
 }
