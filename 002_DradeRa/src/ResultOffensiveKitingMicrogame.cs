@@ -34,10 +34,9 @@ public class ResultOffensiveKitingMicrogame : ResultMobaData
         var attackStatistics = resultsKiting.attackStatisticsCounter;
 
         //x% of correct clicks (out of total) + percentage of the level of correctness of your clicks
-        float avgCorrectnessPerFocus = attackStatistics.TotalOptimizationPercentage / attackStatistics.TotalAttacksOptimized;
-        // Zero TotalAttacks yields NaN or infinity here, and zero totalWaves makes the next line
-        // divide by zero.
-        float correctAttackRatio = attackStatistics.TotalAttacksOptimized / (float) attackStatistics.TotalAttacks;
+        float avgCorrectnessPerFocus = attackStatistics.TotalAttacksOptimized > 0 ? attackStatistics.TotalOptimizationPercentage / attackStatistics.TotalAttacksOptimized : 0f;
+        // Zero totalWaves makes the next line divide by zero.
+        float correctAttackRatio = attackStatistics.TotalAttacks > 0 ? attackStatistics.TotalAttacksOptimized / (float) attackStatistics.TotalAttacks : 0f;
         
         // Example: 0.8 correctness, 0.5 ratio, 3 of 6 waves gives round(40) * 3 / 6 = 20.
         int attackScore = Mathf.RoundToInt(avgCorrectnessPerFocus * correctAttackRatio * 100) * resultsGeneral.wavesSurvived / totalWaves;
