@@ -48,9 +48,9 @@ public class ResultsGold : ResultsBase
   public override void Serialize(Dictionary<string, object> fs)
   {
     var goldDictionaryResults = new Dictionary<string, object>();
-    // Reflection finds only public instance fields, so the private totalGold and goldLost are not
-    // saved; in practice this writes only goldPerSecond.
-    var intFields = GetType().GetFields().Where(x => x.GetValue(this) is int);
+    // Reflection finds public and private instance fields, so totalGold, goldLost and goldPerSecond
+    // are saved.
+    var intFields = GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Where(x => x.GetValue(this) is int);
     intFields.ForEach((x) =>
     {
       // Negative values, including the -1 default, are not written, so a missing key on load means
@@ -68,7 +68,7 @@ public class ResultsGold : ResultsBase
   {
     var goldDictionaryResults = FSConverter.ToDictionary("goldResults", fs, true);
 
-    var intFields = GetType().GetFields().Where(x => x.GetValue(this) is int);
+    var intFields = GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Where(x => x.GetValue(this) is int);
     intFields.ForEach((x) =>
     {
       if (FSConverter.ExistsInDatabase(x.Name, goldDictionaryResults))
