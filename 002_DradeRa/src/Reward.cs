@@ -64,10 +64,10 @@ public class Reward
           availableValues.Add(champions[i].keyName);
         }
       }
-      else
+      else if (champions.Count > 0)
       {
         // A random reward fixes its choice on the first call, so later calls return the same
-        // champion. No champions locked makes this fail, since Random.Range(0, 0) gives 0.
+        // champion. No champions locked leaves the value empty and returns no options.
         value = champions[Random.Range(0, champions.Count)].keyName;
         availableValues.Add(value);
       }
