@@ -31,8 +31,8 @@ public class RewardPopup : PopupParent
 
     private void SetReward()
     {
-        // Champion rewards with no preset value get a random pick from the available list; an
-        // empty list makes the random index invalid.
+        // Champion rewards with no preset value get a random pick from the available list; with
+        // an empty list the popup closes and nothing is claimed.
         _reward = _challengeClass.GetReward();
         switch (_reward.type)
         {
@@ -40,6 +40,11 @@ public class RewardPopup : PopupParent
                 if (string.IsNullOrEmpty(_reward.value))
                 {
                     var availableChampions = _reward.AvailableRewardValues();
+                    if (availableChampions.Count == 0)
+                    {
+                        PopupsManager.instance.Close();
+                        break;
+                    }
                     _reward.value = availableChampions[Random.Range(0, availableChampions.Count)];
                 }
 
@@ -47,8 +52,8 @@ public class RewardPopup : PopupParent
                 break;
             case RewardType.Champion_Selectable:
                 var selectionAvailableChampions = _reward.AvailableRewardValues();
-                // With more than one choice the user picks in a child popup; with one or none a
-                // value is picked at random.
+                // With more than one choice the user picks in a child popup; with one it is
+                // picked directly; with none the popup closes.
                 if (selectionAvailableChampions.Count > 1)
                 {
                     PopupsManager.instance.OpenPopUp(_championRewardSelectablePopUp);
@@ -59,6 +64,10 @@ public class RewardPopup : PopupParent
                     championSelectionPopUp.SetSelectedChampion(null);
                     championSelectionPopUp.OnClosedPopUpEvent += SelectablePopupClosed;
                     championSelectionPopUp.OnChampionChanged += SetChampionReward;
+                }
+                else if (selectionAvailableChampions.Count == 0)
+                {
+                    PopupsManager.instance.Close();
                 }
                 else
                 {
@@ -97,6 +106,8 @@ public class RewardPopup : PopupParent
     private void SaveReward()
     {
         // The portrait lives outside the popup hierarchy and is destroyed with this popup.
+        if(_portraitInstance)
+            Destroy(_portraitInstance);
         _portraitInstance = Instantiate(_chestCameraPortraitPrefab);
         var chestCameraPortrait = _portraitInstance.GetComponent<ChestCameraPortrait>();
         chestCameraPortrait.Display(_reward);
