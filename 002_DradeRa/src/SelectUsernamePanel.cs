@@ -161,6 +161,11 @@ public class SelectUsernamePanel : MonoBehaviour, ILoginErrorHandler, ILoginVisu
             ShowStatus(UsernameStatus.Pending);
             UsernameStatus status = await CheckUsernameAvailability(username, cancellationToken);
 
+            if (cancellationToken.IsCancellationRequested)
+            {
+                return;
+            }
+
             ShowStatus(status);
         }
         catch (TaskCanceledException)
