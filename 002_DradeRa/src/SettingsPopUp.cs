@@ -199,6 +199,7 @@ public class SettingsPopUp : PopupParent
     public void SetSettingsMode(SettingsMode settingsMode)
     {
         bool isInFTUE = MainManager.IsInFTUE();
+        _currentSettingsMode = settingsMode;
         
         switch (settingsMode)
         {
