@@ -33,7 +33,7 @@ public class ShowWhenNearRangeDisplayVisibility : AbstractRangeDisplayVisibility
 	{
 		float distance = _rangeDisplay.GetDistanceToTarget(_owner, _target);
 		int rangeInLolUnit = EasingUtil.EspaceUniToLol(_rangeValue.GetRange());
-		// True when the distance is at or beyond the range.
-		return distance >= rangeInLolUnit;
+		// True when the distance is within the range.
+		return distance <= rangeInLolUnit;
 	}
 }
