@@ -120,7 +120,11 @@ public class Condition_OutOfRange : Condition
     }
     public override bool CheckCondition()
     {
-        // No null check on the target, unlike Condition_AtDistance.
+        // A missing or destroyed target counts as out of range.
+        if (_target == null)
+        {
+            return true;
+        }
         return Vector3.Distance(_myself.position, _target.position) > _range;
     }
 }
