@@ -70,8 +70,10 @@ public class SingleChampionConsoleElementsSelector : MonoBehaviour
 
     public void SetNewValue()
     {
-        // Only the key is switched. The shown element still reflects the previous champion.
+        // The key is switched and the shown element is rebuilt for the new champion.
         _singleChasingCasterDefinition.SetChampion(_selectedChampionKey);
+        Destroy(_consoleElement.gameObject);
+        AddNewElement(_singleChasingCasterDefinition.GetChampion());
         setVariableButton.interactable = false;
     }
 }
