@@ -69,6 +69,8 @@ public class SingleChampionLogaritmicConsoleElementsSelector : MonoBehaviour
     public void SetNewValue()
     {
         _singleChasingCasterDefinition.SetChampion(_selectedChampionKey);
+        Destroy(_consoleElement.gameObject);
+        AddNewElement(_singleChasingCasterDefinition.GetChampion(), _selectedChampionKey.ToString());
         setVariableButton.interactable = false;
     }
 }
