@@ -55,7 +55,15 @@ public class SliderToggle : MonoBehaviour, IPointerClickHandler
             // Stops a running animation so two coroutines never fight over the handle when toggled
             // quickly.
             StopAllCoroutines();
-            StartCoroutine(SetHandlerPosition(_slider.value, GetSliderTargetValue(_isOn), _handlerTimeToReach));
+            if (gameObject.activeInHierarchy)
+            {
+                StartCoroutine(SetHandlerPosition(_slider.value, GetSliderTargetValue(_isOn), _handlerTimeToReach));
+            }
+            else
+            {
+                // Coroutines cannot run on an inactive object, so the handle snaps to the target.
+                _slider.SetValueWithoutNotify(GetSliderTargetValue(_isOn));
+            }
         }
     }
 
