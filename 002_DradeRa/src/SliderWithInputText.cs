@@ -30,7 +30,8 @@ public class SliderWithInputText : MonoBehaviour
         slider.value = Mathf.Clamp(newNumber, slider.minValue, slider.maxValue);
         // Writes back the clamped value so that out-of-range input is corrected on screen without
         // firing the input's change event again.
-        inputField.SetTextWithoutNotify(textInPercentage ? ((int)(slider.value*100)).ToString() : slider.value.ToString());
+        if (slider.value != newNumber)
+            inputField.SetTextWithoutNotify(textInPercentage ? ((int)(slider.value*100)).ToString() : slider.value.ToString());
     }
     
     public void OnIncreaseSliderValue()
