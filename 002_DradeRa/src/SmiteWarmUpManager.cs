@@ -38,6 +38,12 @@ public class SmiteWarmUpManager : WarmupTrainingParent, ITargetSolver
         _allySpawner.SpawnEntities();
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        SpellSlotsHandler.OnSpellSlotSwaped -= SetInteractKeySmite;
+    }
+
     private KeyAction[] GetKeyMap()
     {
         var actions = new List<KeyAction>
