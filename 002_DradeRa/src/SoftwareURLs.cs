@@ -320,6 +320,8 @@ public static class SoftwareURLs
     public static async Task TrackReferAFriendURLClick()
     {
         DocumentSnapshot document = GetDocumentSnapshot("ReferAFriend");
+        if (document == null)
+            return;
         await document.Reference.UpdateAsync("totalClicks", FieldValue.Increment(1L));
     }
 
