@@ -47,8 +47,8 @@ private ChampionController _playerChampionController;
 
         SetInitialAbility(championDefinition.skillshotToUse);
 
-        // Only this overload falls back when the named skillshot is missing; with no abilities at
-        // all it returns before states exist, so the machine stays without states.
+        // Both overloads fall back when the named skillshot is missing; with no abilities at
+        // all they return before states exist, so the machine stays without states.
         if (_abilityToCast == null)
         {
             Debug.LogError($">>>SpacingTopAI: Ability {championDefinition.skillshotToUse} not found on {name}");
@@ -98,6 +98,23 @@ private ChampionController _playerChampionController;
         gameObject.AddComponent<MoveSpeedOverTimeModifier>().SetParameters(parameters.enemyMovementSpeed, 5);
 
         SetInitialAbility(casterEnemyDefinition.GetChampion().skillshotToUse);
+
+        if (_abilityToCast == null)
+        {
+            Debug.LogError($">>>SpacingTopAI: Ability {casterEnemyDefinition.GetChampion().skillshotToUse} not found on {name}");
+            // Fallback to first available ability
+            var abilities = _spellCaster.GetAllAbilities();
+            if (abilities.Count > 0)
+            {
+                _abilityToCast = abilities[0];
+                Debug.LogWarning($">>>SpacingTopAI: Fallback ability found: {_abilityToCast.name}");
+            }
+            else
+            {
+                Debug.LogError(">>>SpacingTopAI: No abilities found");
+                return;
+            }
+        }
 
         float castingPercentage = parameters.distanceToCastAbility.GetValue();
 
@@ -242,8 +259,8 @@ private ChampionController _playerChampionController;
 
     public void SetInitialAbility(AbilityType aimAbility)
     {
-        // May leave _abilityToCast null when the caster lacks this type; the first Initialize
-        // checks for that.
+        // May leave _abilityToCast null when the caster lacks this type; both Initialize overloads
+        // check for that.
         _abilityToCast = _spellCaster.GetAbility(aimAbility);
     }
 
