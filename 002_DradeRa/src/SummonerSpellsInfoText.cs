@@ -11,9 +11,13 @@ public class SummonerSpellsInfoText : MonoBehaviour
 
     void Start()
     {
-        // Subscribes to a static event with no matching unsubscribe shown, so the handler outlives
-        // this panel if it is destroyed.
+        // Subscribes to a static event; the handler is removed again when this panel is destroyed.
         SpellSlotsHandler.OnSpellSlotSwaped += SwapTexts;
+    }
+
+    void OnDestroy()
+    {
+        SpellSlotsHandler.OnSpellSlotSwaped -= SwapTexts;
     }
 
     public void SwapTexts()
