@@ -23,8 +23,8 @@ public class TailoredRoutineUIHandler : MonoBehaviour
     
     void Awake()
     {
-        // The first status is shown in Awake. Later status changes are only received while the
-        // object is enabled.
+        // The first status is shown in Awake. Later status changes are received while the object
+        // is enabled, and OnEnable shows the current status again.
         DisplayCurrentTailoredRoutineStatus(TailoredRoutineManager.CurrentStatus);
         
         _evaluateMeButton.onClick.AddListener(OpenEvaluationConfirmPanel);
@@ -37,6 +37,7 @@ public class TailoredRoutineUIHandler : MonoBehaviour
     void OnEnable()
     {
         TailoredRoutineManager.OnTailoredRoutineStatusChanged += DisplayCurrentTailoredRoutineStatus;
+        DisplayCurrentTailoredRoutineStatus(TailoredRoutineManager.CurrentStatus);
     }
 
     void OnDisable()
