@@ -99,9 +99,8 @@ public class TeamDataFS
 
       for (int i = 0, count = _data.usernames.Count; i < count; i++)
       {
-        // The key is written both as key and value, so stored values repeat the key and any value
-        // held in memory is lost. A repeated key throws.
-        tempUsernames.Add(_data.usernames[i].key, _data.usernames[i].key);
+        // Each member is written with its key and its value. A repeated key throws.
+        tempUsernames.Add(_data.usernames[i].key, _data.usernames[i].value);
       }
 
       return tempUsernames;
