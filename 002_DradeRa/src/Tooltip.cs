@@ -92,13 +92,13 @@ public class Tooltip : MonoBehaviour
         // Converts the reference-resolution height into screen pixels for the bounds test.
         float localHeight = tooltipRect.sizeDelta.y * Screen.height / EXPECTED_SCREEN_HEIGHT;
 
-        // Edges are tested with pivot.y only, and when the pivot is 0 both tests reduce to the
-        // anchor point alone.
+        // The bottom edge is tested with pivot.y and the top edge with its complement, so the
+        // part of the box on each side of the anchor point is counted.
         if (tooltipRect.position.y - localHeight * tooltipRect.pivot.y < 0f)
         {
             directionFactor = 1f;
         }
-        else if (tooltipRect.position.y + localHeight * tooltipRect.pivot.y > Screen.height)
+        else if (tooltipRect.position.y + localHeight * (1f - tooltipRect.pivot.y) > Screen.height)
         {
             directionFactor = -1f;
         }
