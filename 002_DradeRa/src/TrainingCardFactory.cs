@@ -285,7 +285,7 @@ public class TrainingCardFactory : MonoBehaviour
         var orderedPriorities = _priorityCards.OrderByDescending(pair => (int)pair.Key);
         foreach (var priorityToCardsPair in orderedPriorities)
         {
-            foreach (TrainingCard trainingCard in priorityToCardsPair.Value)
+            foreach (TrainingCard trainingCard in priorityToCardsPair.Value.OrderByDescending(card => card.transform.GetSiblingIndex()))
             {
                 trainingCard.gameObject.transform.SetAsFirstSibling();
             }
