@@ -143,7 +143,7 @@ public class TrainingConfigData
         }
 
         // An unknown saved champion key falls back to a clone of Ezreal.
-        championSO = ChampionManager.GetPlayableChampion(trainingConfigFileSaveData.playerChampionKey);
+        championSO = ChampionManager.GetPlayableChampion(trainingConfigFileSaveData.playerChampionKey)?.Clone();
         if (championSO == null)
         {
             championSO = ChampionManager.GetPlayableChampion(ChampionKey.Ezreal.ToString()).Clone();
