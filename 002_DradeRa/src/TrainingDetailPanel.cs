@@ -634,24 +634,29 @@ public class TrainingDetailPanel : MonoBehaviour
         _committing = true;
 
         CustomSaveState saved;
-        if (_editingState == null)
+        try
         {
-            // A new save starts with an empty override list. Its settings come from the snapshot
-            // of _createConfigData.
-            saved = await CustomDB.CreateSaveState(
-                CurrentBaseKey(), name, new List<DradeRa.ValueOverride>(), _createConfigData,
-                _customTaskMode);
+            if (_editingState == null)
+            {
+                // A new save starts with an empty override list. Its settings come from the snapshot
+                // of _createConfigData.
+                saved = await CustomDB.CreateSaveState(
+                    CurrentBaseKey(), name, new List<DradeRa.ValueOverride>(), _createConfigData,
+                    _customTaskMode);
+            }
+            else
+            {
+                _editingState.name = name;
+                _editingState.configJson = CustomSaveConfigSnapshot.Capture(_createConfigData);
+                _editingState.taskMode = _customTaskMode;
+                await CustomDB.UpdateSaveState(_editingState);
+                saved = _editingState;
+            }
         }
-        else
+        finally
         {
-            _editingState.name = name;
-            _editingState.configJson = CustomSaveConfigSnapshot.Capture(_createConfigData);
-            _editingState.taskMode = _customTaskMode;
-            await CustomDB.UpdateSaveState(_editingState);
-            saved = _editingState;
+            _committing = false;
         }
-
-        _committing = false;
         // A successful create or update launches the saved setup right away.
         HandleSaveStatePlay(saved);
     }
