@@ -32,6 +32,8 @@ public class UIFader : MonoBehaviour, IUIDurationAnimatable
     {
         // Zero duration skips the loop and sets the end alpha immediately.
         StartFade(startAlpha, endAlpha, 0);
+        // The zero-duration routine has already finished here, so restore the end alpha that hideOnEnd cleared.
+        SetOpacity(endAlpha);
     }
 
     public void Hide()
