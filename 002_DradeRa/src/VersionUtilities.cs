@@ -153,7 +153,7 @@ public static class VersionUtilities
         }
 
         var currentVersion = VersionToInts(ClearDevTag(Application.version));
-        var newVersion = VersionToInts(newVersionString);
+        var newVersion = VersionToInts(ClearDevTag(newVersionString));
 
         bool isUpToDate = true;
         // The first figure that differs decides, from major down. Current 1.10.0 against 1.9.5
