@@ -103,13 +103,13 @@ public class VideoCapture : MonoBehaviour
     }
     private void OnDisable()
     {
-        if (_isCapturing) StopCapture();
+        if (_isCapturing) FinishCapture();
         TrainingParent.OnTrainingEnd -= OnEnd;
     }
 
     private void OnApplicationQuit()
     {
-        if (_isCapturing) StopCapture();
+        if (_isCapturing) FinishCapture();
     }
 
     /// <summary>
@@ -312,7 +312,7 @@ public class VideoCapture : MonoBehaviour
         // Start GPU readback
         AsyncGPUReadback.Request(_captureRT, 0, TextureFormat.RGBA32, (AsyncGPUReadbackRequest req) =>
         {
-            if (req.hasError)
+            if (req.hasError || _encoder == null)
             {
                 // On a readback error the buffer goes back to the pool and the frame is skipped
                 // without counting.
@@ -480,6 +480,13 @@ public class VideoCapture : MonoBehaviour
         _framePool = new ConcurrentQueue<byte[]>();
 
         // Release GPU resources
+        if (_screenRT != null)
+        {
+            _screenRT.Release();
+            DestroyImmediate(_screenRT);
+            _screenRT = null;
+        }
+
         if (_captureRT != null)
         {
             _captureRT.Release();
