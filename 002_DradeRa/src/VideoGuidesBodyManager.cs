@@ -12,6 +12,8 @@ public class VideoGuidesBodyManager : MonoBehaviour
     public static event BodyStateChangedEventClass.BodyStateChanged OnVideoGuidesBodyOpened;
 
     private List<TitleTipItemToggle> _videoCards = new List<TitleTipItemToggle>();
+    private List<GameObject> _generatedFilterObjects = new List<GameObject>();
+    private Coroutine _thumbnailCoroutine;
 
     private int _currentSectionId = -1;
 
@@ -152,8 +154,9 @@ public class VideoGuidesBodyManager : MonoBehaviour
             // The lambda captures the loop variable; with foreach each toggle keeps its own type.
             filter.GetComponent<Toggle>().onValueChanged.AddListener(delegate { FilterVideos(type); });
             videoFilterToggles.Add(filter);
+            _generatedFilterObjects.Add(filter.gameObject);
 
-            Instantiate(filterSeparatorPrefab, filterPanel);
+            _generatedFilterObjects.Add(Instantiate(filterSeparatorPrefab, filterPanel));
         }
     }
 
@@ -203,6 +206,21 @@ public class VideoGuidesBodyManager : MonoBehaviour
         _currentTipData = null;
         tipsScroll.verticalNormalizedPosition = 1;
 
+        StopAllCoroutines();
+        _thumbnailCoroutine = null;
+        foreach (var card in _videoCards)
+        {
+            Destroy(card.gameObject);
+        }
+        _videoCards.Clear();
+        videoTypes.Clear();
+        foreach (var generated in _generatedFilterObjects)
+        {
+            Destroy(generated);
+        }
+        _generatedFilterObjects.Clear();
+        videoFilterToggles.Clear();
+
         videoPanel.gameObject.SetActive(false);
     }
 
@@ -214,9 +232,11 @@ public class VideoGuidesBodyManager : MonoBehaviour
     {
         videoPanel.gameObject.SetActive(true);
         videoSearchPanel.gameObject.SetActive(false);
-        // Stops every running coroutine on this object, including card thumbnail downloads, which
-        // then leave those cards hidden.
-        StopAllCoroutines();
+        // Stops only the previous tip thumbnail download; card thumbnail downloads keep running.
+        if (_thumbnailCoroutine != null)
+        {
+            StopCoroutine(_thumbnailCoroutine);
+        }
         _currentTipData = tipData;
         RefreshTexts();
         youtubePlayer.SetUrl(tipData.videoURL);
@@ -232,7 +252,7 @@ public class VideoGuidesBodyManager : MonoBehaviour
         }
         else
         {
-            StartCoroutine(LoadImageCoroutine(tipData.imageURL, youtubePlayer.thumbnail));
+            _thumbnailCoroutine = StartCoroutine(LoadImageCoroutine(tipData.imageURL, youtubePlayer.thumbnail));
         }
         youtubePlayer.gameObject.SetActive(true);
     }
