@@ -10,8 +10,8 @@ public struct VisualSoundEffects
 
     public void PlayEffects(Transform hitTransform, Actor owner, bool randomPitch = false)
     {
-        pitchValues = new RangeValues(0, 1.5f);
-        float pitchValue = pitchValues.GetValueInRange();
+        // An unset range (0 to 0) falls back to 0 to 1.5.
+        float pitchValue = (pitchValues.Max > 0f ? pitchValues : new RangeValues(0, 1.5f)).GetValueInRange();
         
         if (hitAudioClip)
         {
