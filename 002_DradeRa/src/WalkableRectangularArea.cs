@@ -52,8 +52,8 @@ public class WalkableRectangularArea : ISpawnPositions
         // Height comes from the state machine's transform, so spawns share its ground level.
         Vector3 spawnPosition = new Vector3(x, _finiteStateMachine.transform.position.y, z);
 
-        // After 50 tries the last point is used even if near the player. The counter only resets
-        // here, so the count carries over between calls.
+        // After 50 tries the last point is used even if near the player. The counter resets
+        // here and whenever a point clear of the player is returned.
         if(_currentRecursiveCalls >= MAX_RECURSIVE_CALLS)
         {
             _currentRecursiveCalls = 0;
@@ -65,6 +65,7 @@ public class WalkableRectangularArea : ISpawnPositions
             return GetRandomPosition();
         }
 
+        _currentRecursiveCalls = 0;
         return spawnPosition;
     }
     // -----------------------------------------------------------------------------------------------------------------
