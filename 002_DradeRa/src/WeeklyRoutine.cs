@@ -144,8 +144,8 @@ public class WeeklyRoutine : IFSSerializable
         SetRoutine(routines);
 
         // Moves on only when the current day is completed and was last saved on an earlier
-        // calendar day. Throws if currentRoutineDay is at or beyond totalDays.
-        if (_weeklyRoutine[_currentDay].IsRoutineCompleted())
+        // calendar day. With at least one day, throws if currentRoutineDay is at or beyond totalDays.
+        if (_weeklyRoutine.Count > 0 && _weeklyRoutine[_currentDay].IsRoutineCompleted())
         {
             Debug.Log($">>> Routine Day {_currentDay} is completed!");
 
