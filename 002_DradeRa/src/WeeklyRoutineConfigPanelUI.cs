@@ -104,9 +104,9 @@ public class WeeklyRoutineConfigPanelUI : MonoBehaviour
             return;
         }
         
-        // The panel's copy is stored directly, so later edits to it also change the user data
-        // until the next enable makes a new copy.
-        PlayerDB.userData.weeklyRoutineUserConfig = _temporalRoutineConfig;
+        // A separate copy is stored, so later unsaved edits to the panel's copy do not change the
+        // user data.
+        PlayerDB.userData.weeklyRoutineUserConfig = new WeeklyRoutineUserConfig(_temporalRoutineConfig);
         PlayerDB.SaveUserData();
         
         TailoredRoutineManager.SetWeeklyRoutineConfiguration(PlayerDB.userData.weeklyRoutineUserConfig);
