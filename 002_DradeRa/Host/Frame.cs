@@ -305,7 +305,7 @@ namespace DradeRaHost
             var picker = (RankPickerUI)Get(profile, "_leagueRankPicker");
             string PickedRank() => picker.GetComponentsInChildren<Toggle>().FirstOrDefault(x => x.isOn)?.name ?? "none";
             var subscription = profile.GetComponentInChildren<ProfileSubscriptionUI>();
-            Say($"profile: username {profile.username.text}, level {profile.ugLevel.text}, e-mail {profile.emailInputField.text}, rank {PickedRank()}, " +
+            Say($"profile: username {profile.username.text}, level {profile.ugLevel.text}, e-mail {profile.emailInputField.text}, rank {PickedRank()}, League rank {profile.lolRankDivisionTMP.text}, " +
                 $"subscription panel shown: {(((GameObject)Get(subscription, "_unsubscribedPanel")).activeSelf ? "unpaid (get premium)" : "paid (manage)")}");
 
             // The League rank and division, in the popup the profile opens.

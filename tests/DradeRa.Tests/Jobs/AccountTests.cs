@@ -94,5 +94,11 @@ namespace DradeRa.Tests.Jobs
                 Assert.Contains("[host] installer not started (errors panel shown True): There was an error opening the installer", output);
             });
         }
+
+        [Fact]
+        public void AnOperatorVersionWithABuildTagIsComparedByItsFigures()
+        {
+            Assert.False(VersionUtilities.IsCurrentVersionUpToDate("9.9.9_Beta"));
+        }
     }
 }

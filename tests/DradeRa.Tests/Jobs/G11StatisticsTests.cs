@@ -54,6 +54,7 @@ namespace DradeRa.Tests.Jobs
                 Assert.Contains("lolRank 4, lolDivision 2, routine rank Platinum", HostFlowTests.HostLine(first, "profile saved"));
                 string shown = HostFlowTests.HostLine(HostFlowTests.RunHost("--data", data, "--visit", "profile"), "profile: username");
                 Assert.Contains("username Player One, level 1, e-mail player@example.com, rank Platinum", shown);
+                Assert.Contains("League rank Gold 2", shown);
                 Assert.Contains("unpaid (get premium)", shown);
             });
         }
