@@ -5,13 +5,13 @@ namespace DradeRa.Runtime
 {
     public partial class TrainingDesignerConsole : MonoBehaviour
     {
-        private sealed partial class aev
+        private sealed partial class EntryFilter
         {
             /// <summary>
             /// Forwards only the new string of a UI Toolkit change event; the previous value is
             /// dropped.
             /// </summary>
-            internal void faz(ChangeEvent<string> evt)
+            internal void OnFilterChanged(ChangeEvent<string> evt)
             {
                 ApplyFilter(evt.newValue);
             }

@@ -12,7 +12,7 @@ namespace DradeRa.Runtime
     public partial class TrainingDesignerConsole : MonoBehaviour
     {
         // Searchable dropdown: a text field filters a suggestion list under it; Escape closes it.
-        private sealed partial class adb
+        private sealed partial class SearchableDropdown
         {
             public Button anchor;
             public List<string> names;
@@ -24,7 +24,7 @@ namespace DradeRa.Runtime
             public int highlighted;
 
             // Highlights the current row and scrolls it into view.
-            internal void evf()
+            internal void HighlightCurrent()
             {
                 if (filtered.Count == 0 || highlighted >= list.contentContainer.childCount) return;
                 for (int i = 0; i < list.contentContainer.childCount; i++)
@@ -33,7 +33,7 @@ namespace DradeRa.Runtime
             }
 
             // Picks a value and closes the dropdown.
-            internal void eve(string value)
+            internal void Pick(string value)
             {
                 onPicked?.Invoke(value);
                 backdrop.RemoveFromHierarchy();
@@ -58,11 +58,11 @@ namespace DradeRa.Runtime
                     row.style.fontSize = 11; row.style.paddingLeft = 6; row.style.paddingTop = 3; row.style.paddingBottom = 3;
                     row.style.color = new StyleColor(value == anchor.text ? P.Accent : P.TextPrimary);
                     Radius(row, 3f);
-                    row.RegisterCallback<PointerEnterEvent>(_ => { highlighted = index; evf(); });
+                    row.RegisterCallback<PointerEnterEvent>(_ => { highlighted = index; HighlightCurrent(); });
                     row.RegisterCallback<PointerDownEvent>(evt =>
                     {
                         evt.StopPropagation();                                       // beat the backdrop's close handler.
-                        eve(value);
+                        Pick(value);
                     });
                     list.Add(row);
                 }
@@ -76,7 +76,7 @@ namespace DradeRa.Runtime
                 // Highlighting runs on the next scheduler tick, after the new rows are attached
                 // and laid out, so scrolling into view uses real row positions. It is skipped when
                 // only the "No matches" label is present.
-                if (filtered.Count > 0) list.schedule.Execute(evf);
+                if (filtered.Count > 0) list.schedule.Execute(HighlightCurrent);
             }
 
             internal void OnSearchChanged(ChangeEvent<string> evt)
@@ -93,7 +93,7 @@ namespace DradeRa.Runtime
                     case KeyCode.KeypadEnter:
                         // The clamp guards against a stale highlight index left from a longer
                         // list.
-                        if (filtered.Count > 0) eve(filtered[Mathf.Clamp(highlighted, 0, filtered.Count - 1)]);
+                        if (filtered.Count > 0) Pick(filtered[Mathf.Clamp(highlighted, 0, filtered.Count - 1)]);
                         evt.StopPropagation(); break;
                     case KeyCode.UpArrow:
                     case KeyCode.DownArrow:
@@ -104,7 +104,7 @@ namespace DradeRa.Runtime
                             // from row 0 wraps to the last row. Example: 0 + -1 + 5 = 4, and 4 % 5
                             // = 4.
                             highlighted = (highlighted + dir + filtered.Count) % filtered.Count;
-                            evf();                                                   // re-highlight + scroll the row into view.
+                            HighlightCurrent();                                      // re-highlight + scroll the row into view.
                         }
                         evt.StopPropagation(); evt.PreventDefault(); break;          // keep the caret from moving.
                 }
@@ -619,7 +619,7 @@ namespace DradeRa.Runtime
             }
         }
 
-        private sealed partial class aev
+        private sealed partial class EntryFilter
         {
             public TrainingDesignerConsole owner;
             public string coll;
