@@ -1,5 +1,5 @@
 // Part of the host example: the settings' movement mode (mouse or WASD, with how Flash aims in WASD) and cursor colour
-// (G13), and the training HUD: the restart button with its confirmation and the retry held on a key (both training
+// and the training HUD: the restart button with its confirmation and the retry held on a key (both training
 // scenes), a brain training's settings side panel (Tab; in the brain prefab), the key rain's hit grades (WU0). Their
 // scripted visits: controls, restart, tune.
 using System;

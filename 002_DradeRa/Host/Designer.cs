@@ -1,4 +1,4 @@
-// Part of the host example: the designer's other tools in the training scene (G19): the legacy value console that
+// Part of the host example: the designer's other tools in the training scene: the legacy value console that
 // ConsoleInstantiator spawns for an account that edits configs (the console prefab with ConsoleManager, ConsoleGenerator
 // and the elements its code instantiates), and the F2 tools hub's "Level debug" and "Generation target" rows; the
 // `console` visit.

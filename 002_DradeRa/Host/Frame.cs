@@ -168,7 +168,7 @@ namespace DradeRaHost
             return text;
         }
 
-        // ---------------- statistics (G11) ----------------
+        // ---------------- statistics ----------------
 
         /// <summary>The statistics body: the spider of the skills' evaluation and one performance bar per evaluated skill.</summary>
         static GameObject StatisticsBody()
@@ -220,7 +220,7 @@ namespace DradeRaHost
             return true;
         }
 
-        // ---------------- profile (G11) ----------------
+        // ---------------- profile ----------------
 
         static GameObject ProfilePrefab()
         {
@@ -328,7 +328,7 @@ namespace DradeRaHost
             return PopupsManager.instance.currentPopup == null || Flow.Fail("the profile stayed open");
         }
 
-        // ---------------- settings (G13), language (G14) ----------------
+        // ---------------- settings, language ----------------
 
         /// <summary>The key actions the controls panel lists, each with its two bindings.</summary>
         static readonly KeyAction[] ControlsActions =
@@ -537,7 +537,7 @@ namespace DradeRaHost
             return true;
         }
 
-        // ---------------- exit (G18 analytics flush) ----------------
+        // ---------------- exit (analytics flush) ----------------
 
         static bool VisitExit()
         {

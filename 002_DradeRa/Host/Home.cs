@@ -1,6 +1,6 @@
-// Part of the host example: the home screen (MainManager.Bodies.Main) as its prefab holds it — daily missions (G9), the
-// tailored routine panels (G10), the house banners (G23) — and the MainScene parts it needs: the tutorials (G22) and the
-// banners' impression saver. The in-app notifications (G15) are a data file (Resources/Notifications.json) naming the
+// Part of the host example: the home screen (MainManager.Bodies.Main) as its prefab holds it — daily missions, the
+// tailored routine panels, the house banners — and the MainScene parts it needs: the tutorials and the
+// banners' impression saver. The in-app notifications are a data file (Resources/Notifications.json) naming the
 // popup prefab defined here. The visits click the game's own buttons and print what the screen shows.
 using System;
 using System.Linq;
@@ -57,13 +57,13 @@ namespace DradeRaHost
         {
             GameObject body = Node("MainBody", null, typeof(MainBodyManager));
 
-            // G9: the daily missions, one row each.
+            // The daily missions, one row each.
             var missions = Node<ChallengesController>("DailyMissions", body.transform);
             Set(missions, "_isAchievement", false);
             Set(missions, "_prefab", Prefab("ChallengeItem"));
             Set(missions, "_content", Node("Content", missions.transform).transform);
 
-            // G10: the tailored routine: configuration, evaluation and weekly panels, one shown at a time.
+            // The tailored routine: configuration, evaluation and weekly panels, one shown at a time.
             GameObject routine = Node("TailoredRoutine", body.transform);
             GameObject config = ConfigPanel(routine.transform);
             var evaluation = Node<EvaluationRoutineUIHandler>("EvaluationPanel", routine.transform);
@@ -82,7 +82,7 @@ namespace DradeRaHost
             Set(handler, "_evaluateMeButton", Node<Button>("EvaluateMeButton", routine.transform, typeof(Image)));
             Set(handler, "_configurationButtons", new[] { Node<Button>("ConfigurationButton", routine.transform, typeof(Image)) });
 
-            // G23: the house banner and the operator's promotion buttons.
+            // The house banner and the operator's promotion buttons.
             Set(Node<AdElement>("HouseBanner", body.transform, typeof(Image)), "_id", "home_banner");
             var promotions = Node<PromotionButtonsSpawner>("PromotionButtons", body.transform);
             Set(promotions, "_container", promotions.transform);

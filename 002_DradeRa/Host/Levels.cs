@@ -1,7 +1,7 @@
 // Part of the host example: the level track (the game's LevelSelectorTrack with its slot, rail and badge views; blank
 // art) that the results screen's progression track and the training detail panel's level selector hold, the results
 // screen's level parts (ResultsProgressionTrack, the level moments' animations, the per-source level callbacks) and the
-// scripted "play next level" / "play lower level" steps (G7).
+// scripted "play next level" / "play lower level" steps.
 using System;
 using System.Linq;
 using System.Reflection;

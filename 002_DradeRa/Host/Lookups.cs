@@ -1,4 +1,4 @@
-// Part of the host example: the game's two outside lookups, the profile's account link (G11) and the IP lookup at start.
+// Part of the host example: the game's two outside lookups, the profile's account link and the IP lookup at start.
 // The lookup stand-in (stubs/LookupServices) runs in-process for the run on a free port of 127.0.0.1 with the accounts
 // and addresses of Host/Lookups.json, and the game's two settings point at it. --visit link: the profile's account field
 // given a malformed name, an unknown one and a known one (linked: the profile keeps its name and puuid, and the next

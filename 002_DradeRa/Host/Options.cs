@@ -1,4 +1,4 @@
-// Part of the host example: the training section's options (G3) as the game's prefab files make them: the detail panel's
+// Part of the host example: the training section's options as the game's prefab files make them: the detail panel's
 // configuration items (level, locked level, survival record, lane, team, AI enemy), its training / survival tabs, its
 // champion button and favourite heart; the champion choice and the routine's configuration popups (their factories stand
 // in MainScene); the survival variant's own manager (ShootvivalManager). The `options` visit clicks the game's own buttons.

@@ -1,4 +1,4 @@
-// Part of the host example: the rankings (G8) and the result submission (G7). The results backend stand-in
+// Part of the host example: the rankings and the result submission. The results backend stand-in
 // (stubs/ResultsBackend) runs in-process for the run, with its results in the data folder, and CLOUD_FUNCTIONS_URL points
 // the game's submitResult and getLeaderboard calls at it. The results screen holds the ranking parts as its prefab
 // would (the filters with their dropdowns, the board with its list, the player's pinned row and the row prefab), and so

@@ -1,5 +1,5 @@
-// Part of the host example: the paywall and shop (G12), the companion's notifications tab (G16) and the custom setups of
-// the training section (G21). The paywall's offer rows come from the operator's prices (PricesTable_v2.0); the plans and
+// Part of the host example: the paywall and shop, the companion's notifications tab and the custom setups of
+// the training section. The paywall's offer rows come from the operator's prices (PricesTable_v2.0); the plans and
 // the checkout from the billing functions named in SoftwareURLs/Stripe, which the host serves on this machine with the
 // billing stand-in (stubs/Billing: every checkout answers unpaid). The game runs as the Windows player it is built for, so
 // that its companion handshake runs; the companion is started beside it as its README says, with the same data folder.

@@ -1,6 +1,6 @@
-// Part of the host example: the video guides body (G17), replay capture in the training scene and its save button on
-// the results screen (G17), the designer tools a permission-99 account gets (G19: the F2 tools hub and the training
-// designer console; G20: the main menu's F9+F11 debug panels), their scripted visits, and the operator options that
+// Part of the host example: the video guides body, replay capture in the training scene and its save button on
+// the results screen, the designer tools a permission-99 account gets (the F2 tools hub and the training
+// designer console; the main menu's F9+F11 debug panels), their scripted visits, and the operator options that
 // link the registered account to a content creator and grant it a permission (as an operator would in the database
 // console; never a default).
 using System;
