@@ -1,4 +1,4 @@
-// The profile's account link (G11) and the IP lookup at start, through the host's lookup stand-in: the account field's
+// The profile's account link and the IP lookup at start, through the host's lookup stand-in: the account field's
 // name must read name#tag and be one the account lookup holds; a known one is linked, its name and puuid saved in the
 // profile.
 using Xunit;

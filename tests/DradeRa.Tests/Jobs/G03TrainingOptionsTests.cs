@@ -3,7 +3,7 @@ using static DradeRa.Tests.HostFlowTests;
 
 namespace DradeRa.Tests.Jobs
 {
-    /// <summary>G3: the training section's options through the host (--visit options): lane and team, the survival tabs,
+    /// <summary>The training section's options through the host (--visit options): lane and team, the survival tabs,
     /// the champion choice, the favourite; the routine item's settings and champion buttons for a subscriber.</summary>
     [Collection("Game")]
     public class G03TrainingOptionsTests

@@ -4,7 +4,7 @@ using static DradeRa.Tests.HostFlowTests;
 
 namespace DradeRa.Tests.Jobs
 {
-    /// <summary>G7: the results screen's level track, and the next or a lower level played from it (the host's
+    /// <summary>The results screen's level track, and the next or a lower level played from it (the host's
     /// --visit levels, on from the default run's results screen).</summary>
     public class G07ResultsLevelTrackTests
     {

@@ -1,4 +1,4 @@
-// G8 rankings and leaderboard: two runs of the host example with one data folder, each a new player playing the same
+// Rankings and leaderboard: two runs of the host example with one data folder, each a new player playing the same
 // training; the second run's results screen shows the board that the results backend stand-in answers from both stored
 // results, ranked by score, with the second player's own row highlighted. Without a signed-in player the host's ranking
 // panel says the board is not available.

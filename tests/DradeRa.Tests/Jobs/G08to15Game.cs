@@ -1,4 +1,4 @@
-// Shared set-up of the G8–G15 job tests: the game's data in a temp folder of its own (PlayerPrefs, Firestore and Auth
+// Shared set-up of the job tests: the game's data in a temp folder of its own (PlayerPrefs, Firestore and Auth
 // stand-ins), the frame loop started afresh on this thread, the game's own Resources folder, and a player signed in
 // and loaded the way the login does it (account, profile saved, PlayerDB.LoadUserData).
 using System.Runtime.CompilerServices;

@@ -1,4 +1,4 @@
-// G10 routines: the configuration, the evaluation and its first training run from the host's home screen (HomeScreenTests);
+// Routines: the configuration, the evaluation and its first training run from the host's home screen (HomeScreenTests);
 // here, the weekly routine that a finished evaluation gives is made from the shipped structure and reinforcement-day files.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// G11 statistics and profile: the player's skill evaluations are kept in their profile, read again at the next
+// Statistics and profile: the player's skill evaluations are kept in their profile, read again at the next
 // sign-in, and the statistics page shows one bar per skill of their role, comparing the current evaluation with the
 // first one; the spider shows the current evaluation.
 using TMPro;

@@ -1,4 +1,4 @@
-// G12 subscription, paywall, trial and purchases: the host's main menu, visited as a player would (--visit paywall,shop):
+// Subscription, paywall, trial and purchases: the host's main menu, visited as a player would (--visit paywall,shop):
 // the footer's premium button opens the free-trial paywall for a trial-eligible player, its plan comparison lists the
 // operator's offers, a plan's checkout is opened at the billing stand-in and answers unpaid, so the subscription stays
 // invalid and a premium training stays locked; the shop lists the same plans. An expired subscription stays locked too,
@@ -62,7 +62,7 @@ namespace DradeRa.Tests.Jobs
             Assert.Contains("[host] after checkout: subscription NoSubscription, valid False", output);
             Assert.Matches(@"\[host\] MOUSE_REACTION after checkout: locked True, training started: False, popup: FreeTrialPopUp", output);
             Assert.Contains("[host] shop: ShopPopUp", output);
-            // G21's try of an unpaid player: SHOOTVIVAL_V2's Custom button opens the paywall.
+            // The custom setups' try of an unpaid player: SHOOTVIVAL_V2's Custom button opens the paywall.
             Assert.Contains("[host] Custom opens the paywall: FreeTrialPopUp", output);
         }
 

@@ -1,4 +1,4 @@
-// G13 settings: in the host's settings popup the player changes the screen, the sound, rebinds a key and imports an input
+// Settings: in the host's settings popup the player changes the screen, the sound, rebinds a key and imports an input
 // file chosen through the file browser (SFB); Save keeps them in the settings document and PlayerPrefs, and the next
 // start shows them again.
 using Xunit;

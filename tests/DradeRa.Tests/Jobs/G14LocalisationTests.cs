@@ -1,4 +1,4 @@
-// G14 localisation: the language chosen in the host's settings relabels what they show, reaches the preferences and the
+// Localisation: the language chosen in the host's settings relabels what they show, reaches the preferences and the
 // player's profile, and is the language of the next start.
 using UnityEngine;
 using Xunit;

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace DradeRa.Tests.Jobs
 {
-    /// <summary>G16: the game (the Windows player) reads the files the companion writes in its data folder: the settings'
+    /// <summary>The game (the Windows player) reads the files the companion writes in its data folder: the settings'
     /// notifications tab lists the companion's catalog and writes the preferences the companion reads.</summary>
     [Collection("Game")]
     public class G16CompanionTests

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace DradeRa.Tests.Jobs
 {
     /// <summary>
-    /// What the jobs G16–G23 share: the engine, PlayerDB and the stand-ins are one state a process, so these tests run one at a
+    /// What these job tests share: the engine, PlayerDB and the stand-ins are one state a process, so these tests run one at a
     /// time (collection "Game"); each gets its own data folders through the stand-ins' environment variables.
     /// </summary>
     [CollectionDefinition("Game", DisableParallelization = true)]

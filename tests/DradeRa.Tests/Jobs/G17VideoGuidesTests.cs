@@ -10,7 +10,7 @@ using YoutubePlayer;
 
 namespace DradeRa.Tests.Jobs
 {
-    /// <summary>G17: video guides and tips from the content creator's store, and a training's replay captured to a file.</summary>
+    /// <summary>Video guides and tips from the content creator's store, and a training's replay captured to a file.</summary>
     [Collection("Game")]
     public class G17VideoGuidesTests
     {

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace DradeRa.Tests.Jobs
 {
-    /// <summary>G18: analytics as startup and sign-in join it: the services backend, the player's id, consent, and every event's common details.</summary>
+    /// <summary>Analytics as startup and sign-in join it: the services backend, the player's id, consent, and every event's common details.</summary>
     [Collection("Game")]
     public class G18AnalyticsTests
     {

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace DradeRa.Tests.Jobs
 {
-    /// <summary>G19 and G20: the designer tools from the start. An ordinary account gets no debug panels; once the operator
+    /// <summary>The designer tools from the start. An ordinary account gets no debug panels; once the operator
     /// grants the account permission 99, F9+F11 shows the main menu's debug panels, and in the brain training F2 opens the
     /// tools hub, whose designer console loads the training's level documents and uploads an edit that the next load reads.</summary>
     [Collection("Game")]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DradeRa.Tests.Jobs
 {
-    /// <summary>G19: the designer's other tools in the training scene. An ordinary account gets none; with permission 99,
+    /// <summary>The designer's other tools in the training scene. An ordinary account gets none; with permission 99,
     /// F2's legacy value console shows a microgame's values and applies an edit that the restarted training reads, Level
     /// debug changes the player's level, which the reload plays, and Generation target loads the documents it edits.</summary>
     [Collection("Game")]

@@ -3,7 +3,7 @@ using DradeRa;
 
 namespace DradeRa.Tests.Jobs
 {
-    /// <summary>G21: custom setups saved to the player's store, edited live in a custom training, flushed at its end, and shared.</summary>
+    /// <summary>Custom setups saved to the player's store, edited live in a custom training, flushed at its end, and shared.</summary>
     [Collection("Game")]
     public class G21CustomSetupsTests
     {

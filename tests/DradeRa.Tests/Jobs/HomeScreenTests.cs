@@ -1,6 +1,6 @@
-// The home screen's jobs as the host example reaches them from its start (002_DradeRa/Host/Home.cs): G9 daily missions,
-// G10 the tailored routine as far as an unpaid player goes, G15 the notification after a training, G22 the intro tutorial
-// (once per account), G23 a house banner's impressions stored. The host runs as its own process on a data folder of its
+// The home screen's jobs as the host example reaches them from its start (002_DradeRa/Host/Home.cs): daily missions,
+// the tailored routine as far as an unpaid player goes, the notification after a training, the intro tutorial
+// (once per account), a house banner's impressions stored. The host runs as its own process on a data folder of its
 // own; a second run on the same folder must not show the intro tutorial again.
 using System.Diagnostics;
 using System.Text.RegularExpressions;

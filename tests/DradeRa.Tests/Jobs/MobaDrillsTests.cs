@@ -1,4 +1,4 @@
-// The MOBA drills as the game plays them (issue 27): auto-attacks go through the actors' attack prefabs (a ranged one is a
+// The MOBA drills as the game plays them: auto-attacks go through the actors' attack prefabs (a ranged one is a
 // projectile that flies to its target and hits it there), a skill shot stops on its first hit, and in the default (normal)
 // cast mode a cast key shows the ability's indicators and the select click casts it; the settings' quick-cast toggle
 // hands the key over to quick cast.
