@@ -34,7 +34,7 @@ namespace DradeRa.Tests.Jobs
         [Fact]
         public void ABrainTrainingsSettingsPanelSavesAValueThatItsCustomSetupKeeps()
         {
-            string data = G08to15Game.TempFolder("hud-tune");
+            string data = GameSetUp.TempFolder("hud-tune");
             bool played = false, subscribed = false;
             bool? saveStateShown = null, resetShown = null;
             // The host's main run, then SHOOTVIVAL_V2's Custom button (--visit custom) launches a setup, whose settings panel

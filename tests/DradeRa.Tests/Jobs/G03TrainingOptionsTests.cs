@@ -11,7 +11,7 @@ namespace DradeRa.Tests.Jobs
         [Fact]
         public void Options_chosen_on_the_detail_panel_are_played_and_a_subscriber_opens_the_routine_items_popups()
         {
-            string data = G08to15Game.TempFolder("g03-host");
+            string data = GameSetUp.TempFolder("g03-host");
             // The operator's copy (billing on a free port) with shorter trainings: AIM_WARM_UP and SKILLSHOOTER 5 s, LH one
             // wave, LH_SURVIVAL one life.
             string operatorFile = HostProcess.OperatorFile(data);

@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using DradeRaHost;
 using UnityEngine;
 using Xunit;
-using static DradeRa.Tests.Jobs.G08to15Game;
+using static DradeRa.Tests.Jobs.GameSetUp;
 
 namespace DradeRa.Tests.Jobs
 {

@@ -1,7 +1,7 @@
 // Daily missions: the home screen lists the day's missions and a training advances them (HomeScreenTests); on a later
 // day the unfinished missions are renewed and the finished ones kept.
 using Xunit;
-using static DradeRa.Tests.Jobs.G08to15Game;
+using static DradeRa.Tests.Jobs.GameSetUp;
 
 namespace DradeRa.Tests.Jobs
 {

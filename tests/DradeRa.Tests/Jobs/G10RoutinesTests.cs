@@ -2,7 +2,7 @@
 // here, the weekly routine that a finished evaluation gives is made from the shipped structure and reinforcement-day files.
 using UnityEngine;
 using Xunit;
-using static DradeRa.Tests.Jobs.G08to15Game;
+using static DradeRa.Tests.Jobs.GameSetUp;
 
 namespace DradeRa.Tests.Jobs
 {

@@ -6,7 +6,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using Xunit;
-using static DradeRa.Tests.Jobs.G08to15Game;
+using static DradeRa.Tests.Jobs.GameSetUp;
 
 namespace DradeRa.Tests.Jobs
 {

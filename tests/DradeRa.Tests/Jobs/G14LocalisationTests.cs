@@ -3,7 +3,7 @@
 using UnityEngine;
 using Xunit;
 using static DradeRa.Tests.HostFlowTests;
-using static DradeRa.Tests.Jobs.G08to15Game;
+using static DradeRa.Tests.Jobs.GameSetUp;
 
 namespace DradeRa.Tests.Jobs
 {

@@ -12,7 +12,7 @@ namespace DradeRa.Tests.Jobs
         [Fact]
         public void With_a_subscription_the_custom_button_creates_saves_and_launches_a_setup()
         {
-            string data = G08to15Game.TempFolder("g21-host");
+            string data = GameSetUp.TempFolder("g21-host");
             bool played = false, subscribed = false, launched = false;
             Task saved = null;
             // The host's main run, then SHOOTVIVAL_V2's Custom button (--visit custom). Once the training has been played the

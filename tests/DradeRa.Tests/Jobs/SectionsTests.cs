@@ -4,7 +4,7 @@
 // refer-a-friend popup and the operator's link addresses.
 using System.Text.RegularExpressions;
 using Xunit;
-using static DradeRa.Tests.Jobs.G08to15Game;
+using static DradeRa.Tests.Jobs.GameSetUp;
 
 namespace DradeRa.Tests.Jobs
 {

@@ -50,9 +50,9 @@ namespace DradeRa.Tests.Jobs
         public void Dispose() { _listener.Stop(); _listener.Close(); }
     }
 
-    internal static class G08to15Game
+    internal static class GameSetUp
     {
-        static G08to15Game()
+        static GameSetUp()
         {
             // Firestore keeps its folder for the whole run: one temp folder, and a new player key per test.
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(Firebase.StandInData.FolderVariable)))
