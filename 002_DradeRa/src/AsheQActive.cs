@@ -8,7 +8,7 @@ public class AsheQActive : Buff
     [Header("Ranger's Focus")]
     [Tooltip("Fraction of attack speed added on top of the base one for the whole duration of the buff.")]
     [Range(0f, 3f)]
-    [SerializeField] private float _bonusAttackSpeedPercentage = 0.2f;
+    [SerializeField] private float _bonusAttackSpeedPercentage = DEFAULT_BONUS_ATTACK_SPEED;
 
     public override BuffApplicationType ApplicationType => BuffApplicationType.UNIQUE;
 

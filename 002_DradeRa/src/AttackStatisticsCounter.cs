@@ -197,12 +197,12 @@ public class AttackStatisticsCounter : IFSSerializable
         };
         // Dictionary.Add throws when the key is already in fs, so this can be serialized into one
         // dictionary only once.
-        fs.Add("Auto Attack Statistics", value);
+        fs.Add(DATABASE_DICTIONARY_NAME, value);
     }
 
     public void Deserialize(Dictionary<string, object> fs)
     {
-        Dictionary<string, object> dictionary = FSConverter.ToDictionary("Auto Attack Statistics", fs);
+        Dictionary<string, object> dictionary = FSConverter.ToDictionary(DATABASE_DICTIONARY_NAME, fs);
         TotalAttacksCancelled = FSConverter.ToInt("totalAutoAttacksCancelled", dictionary, 0);
         TotalAttacksOptimized = FSConverter.ToInt("totalAutoAttacksOptimized", dictionary, 0);
         // The float totals are read back through ToInt, so any fraction they had is lost on load.

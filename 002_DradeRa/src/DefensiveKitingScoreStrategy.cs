@@ -37,7 +37,7 @@ public class DefensiveKitingScoreStrategy : ScoreStrategySO
 		int num7 = num + num2;
 		float x = ScoreHelper.Rate(num7, num7 + num3);
 		float x2 = ScoreHelper.Rate(num4, num4 + num5);
-		int result2 = ScoreHelper.ToScore(ScoreHelper.CurvedPoints(x, 65f, 1.5f) + ScoreHelper.CurvedPoints(num6, 15f, 1.1f) + ScoreHelper.CurvedPoints(x2, 20f, 1.5f));
+		int result2 = ScoreHelper.ToScore(ScoreHelper.CurvedPoints(x, KILLS_OVER_HITS_WEIGHT, KILLS_OVER_HITS_CURVE_EXPONENT) + ScoreHelper.CurvedPoints(num6, OPTIMIZATION_WEIGHT, OPTIMIZATION_CURVE_EXPONENT) + ScoreHelper.CurvedPoints(x2, AUTOS_NOT_CANCELLED_WEIGHT, AUTOS_NOT_CANCELLED_CURVE_EXPONENT));
 		// Survival trainings score the raw kill count instead of the curved points.
 		int result3 = num7;
 		if (result.trainingTitle != null && EasingUtil.IsSurvival(result.trainingTitle.trainingKey))

@@ -23,6 +23,6 @@ public class DodgeMicrogameScoreStrategy : ScoreStrategySO
 		{
 			return result.trainingTime;
 		}
-		return ScoreHelper.ToScore(ScoreHelper.CurvedPoints(ScoreHelper.Rate(num, num + num2), 100f, 1.75f));
+		return ScoreHelper.ToScore(ScoreHelper.CurvedPoints(ScoreHelper.Rate(num, num + num2), DODGE_RATE_WEIGHT, DODGE_RATE_CURVE_EXPONENT));
 	}
 }

@@ -35,7 +35,7 @@ public class ProjectileEkkoQ : Projectile
     /// This is in full turns per second. 3.33 is about 1200 degrees per second, and the expanded
     /// 0.25 is 90.
     /// </summary>
-    float rotationSpeed = 3.33f;
+    float rotationSpeed = ROTATION_SPEED_SHRINKED;
     const float ROTATION_SPEED_SHRINKED = 3.33f;
     const float ROTATION_SPEED_EXPAND = 0.25f;
     
