@@ -16,8 +16,8 @@ namespace DradeRa.Tests.Jobs
 
         public AccountRuns()
         {
-            First = G17VideoGuidesTests.Host(Data, "--visit", "avatar,password,signin,emaillink");
-            Second = G17VideoGuidesTests.Host(Data, "--visit", "avatar");
+            First = VideoGuidesTests.Host(Data, "--visit", "avatar,password,signin,emaillink");
+            Second = VideoGuidesTests.Host(Data, "--visit", "avatar");
         }
 
         public void Dispose() => Directory.Delete(Data, true);
@@ -88,7 +88,7 @@ namespace DradeRa.Tests.Jobs
                 File.WriteAllText(Path.Combine(data, "operator.json"), setup.ToString());
                 File.WriteAllBytes(Path.Combine(data, "SetupUG.exe"), new byte[4096]);
 
-                string output = G17VideoGuidesTests.Host(data, "--operator", Path.Combine(data, "operator.json"));
+                string output = VideoGuidesTests.Host(data, "--operator", Path.Combine(data, "operator.json"));
                 Assert.Contains("[host] update popup: this build 1.0.0, the operator's version 9.9.9, 'New version: 9.9.9', 'Faster loading.', skippable False", output);
                 Assert.Contains($"[host] update downloaded: {data}/Downloads/SetupUG.exe, 4096 bytes", output);
                 Assert.Contains("[host] installer not started (errors panel shown True): There was an error opening the installer", output);

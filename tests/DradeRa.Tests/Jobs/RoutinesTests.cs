@@ -7,7 +7,7 @@ using static DradeRa.Tests.Jobs.GameSetUp;
 namespace DradeRa.Tests.Jobs
 {
     [Collection("Game")]
-    public class G10RoutinesTests
+    public class RoutinesTests
     {
         internal static void RoutineAssets()
         {

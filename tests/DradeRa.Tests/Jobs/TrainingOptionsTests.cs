@@ -6,7 +6,7 @@ namespace DradeRa.Tests.Jobs
     /// <summary>The training section's options through the host (--visit options): lane and team, the survival tabs,
     /// the champion choice, the favourite; the routine item's settings and champion buttons for a subscriber.</summary>
     [Collection("Game")]
-    public class G03TrainingOptionsTests
+    public class TrainingOptionsTests
     {
         [Fact]
         public void Options_chosen_on_the_detail_panel_are_played_and_a_subscriber_opens_the_routine_items_popups()

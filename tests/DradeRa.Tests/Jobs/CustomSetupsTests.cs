@@ -5,7 +5,7 @@ namespace DradeRa.Tests.Jobs
 {
     /// <summary>Custom setups saved to the player's store, edited live in a custom training, flushed at its end, and shared.</summary>
     [Collection("Game")]
-    public class G21CustomSetupsTests
+    public class CustomSetupsTests
     {
         static T Run<T>(Task<T> task) { Assert.True(Scene.TickUntil(() => task.IsCompleted)); return task.Result; }
 

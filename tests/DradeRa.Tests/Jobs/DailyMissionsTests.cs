@@ -6,7 +6,7 @@ using static DradeRa.Tests.Jobs.GameSetUp;
 namespace DradeRa.Tests.Jobs
 {
     [Collection("Game")]
-    public class G09DailyMissionsTests
+    public class DailyMissionsTests
     {
         [Fact]
         public void OnALaterDayUnfinishedMissionsAreRenewedAndFinishedOnesKept()

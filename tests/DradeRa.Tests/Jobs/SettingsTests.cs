@@ -6,7 +6,7 @@ using static DradeRa.Tests.HostFlowTests;
 
 namespace DradeRa.Tests.Jobs
 {
-    public class G13SettingsTests
+    public class SettingsTests
     {
         [Fact]
         public void SavedSettingsAndAnImportedInputFileAreFoundAgainOnTheNextStart()

@@ -7,7 +7,7 @@ namespace DradeRa.Tests.Jobs
     /// <summary>The game (the Windows player) reads the files the companion writes in its data folder: the settings'
     /// notifications tab lists the companion's catalog and writes the preferences the companion reads.</summary>
     [Collection("Game")]
-    public class G16CompanionTests
+    public class CompanionTests
     {
         static string CompanionFolder(string dir)
         {

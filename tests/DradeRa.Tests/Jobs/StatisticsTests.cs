@@ -11,13 +11,13 @@ using static DradeRa.Tests.Jobs.GameSetUp;
 namespace DradeRa.Tests.Jobs
 {
     [Collection("Game")]
-    public class G11StatisticsTests
+    public class StatisticsTests
     {
         [Fact]
         public void EvaluationsAreKeptAndShownAgainstTheFirstOne()
         {
             StartSignedIn();
-            G10RoutinesTests.RoutineAssets();
+            RoutinesTests.RoutineAssets();
             var performance = PlayerDB.userData.performance;
             performance.RecordSkillEvaluation(new SkillEvaluation(TrainingSkillV2.Aim, 50));
             performance.FinalizeCurrentEvaluation();

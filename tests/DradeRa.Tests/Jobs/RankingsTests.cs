@@ -12,7 +12,7 @@ using static DradeRa.Tests.Jobs.GameSetUp;
 namespace DradeRa.Tests.Jobs
 {
     [Collection("Game")]
-    public class G08RankingsTests
+    public class RankingsTests
     {
         static string Host(params string[] args)
         {

@@ -12,7 +12,7 @@ namespace DradeRa.Tests.Jobs
 {
     /// <summary>Video guides and tips from the content creator's store, and a training's replay captured to a file.</summary>
     [Collection("Game")]
-    public class G17VideoGuidesTests
+    public class VideoGuidesTests
     {
         /// <summary>The host example as its own process with a data folder (and home, where the recording is saved) of its
         /// own; its output.</summary>

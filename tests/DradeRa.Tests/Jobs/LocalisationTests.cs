@@ -8,7 +8,7 @@ using static DradeRa.Tests.Jobs.GameSetUp;
 namespace DradeRa.Tests.Jobs
 {
     [Collection("Game")]
-    public class G14LocalisationTests
+    public class LocalisationTests
     {
         [Fact]
         public void ChangingLanguageRelabelsTextsAndIsKeptInTheProfile()

@@ -7,7 +7,7 @@ namespace DradeRa.Tests.Jobs
     /// F2's legacy value console shows a microgame's values and applies an edit that the restarted training reads, Level
     /// debug changes the player's level, which the reload plays, and Generation target loads the documents it edits.</summary>
     [Collection("Game")]
-    public class G19LegacyConsoleTests
+    public class LegacyConsoleTests
     {
         [Fact]
         public void The_legacy_console_level_debug_and_generation_target_open_for_a_granted_account_only()
@@ -15,9 +15,9 @@ namespace DradeRa.Tests.Jobs
             string data = Scene.Fresh();
             Assert.Contains("designer tools: closed for permission 0 (F2 opens no tools hub; legacy console in the scene: False); the tools' checks: " +
                             "Legacy value console: No legacy console in this training | Level debug: Dev builds or permission 99 | Generation target (levels 11+): Team accounts only",
-                G17VideoGuidesTests.Host(data, "--visit", "console"));
+                VideoGuidesTests.Host(data, "--visit", "console"));
 
-            string granted = G17VideoGuidesTests.Host(data, "--grant-permission", "99", "--visit", "console");
+            string granted = VideoGuidesTests.Host(data, "--grant-permission", "99", "--visit", "console");
             Assert.Contains("legacy console panel \"Enemy Champions Variables\": Spawn Weight 1, Skillshot Offset Area 0, Movement Speed 325, Attack Range Min 70, Attack Range Max 90", granted);
             Assert.Contains("legacy console: Ezreal movementSpeed 325 -> 400; Save interactable False; Apply", granted);
             Assert.Contains("legacy console panel \"Enemy Champions Variables\": Spawn Weight 1, Skillshot Offset Area 0, Movement Speed 400", granted);

@@ -6,7 +6,7 @@ namespace DradeRa.Tests.Jobs
 {
     /// <summary>The results screen's level track, and the next or a lower level played from it (the host's
     /// --visit levels, on from the default run's results screen).</summary>
-    public class G07ResultsLevelTrackTests
+    public class ResultsLevelTrackTests
     {
         [Fact]
         public void The_track_presents_the_unlock_and_the_next_and_a_lower_level_are_played_from_it()

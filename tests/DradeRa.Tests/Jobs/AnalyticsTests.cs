@@ -4,7 +4,7 @@ namespace DradeRa.Tests.Jobs
 {
     /// <summary>Analytics as startup and sign-in join it: the services backend, the player's id, consent, and every event's common details.</summary>
     [Collection("Game")]
-    public class G18AnalyticsTests
+    public class AnalyticsTests
     {
         [Fact]
         public void Events_reach_the_analytics_service_only_after_initialization_and_consent_with_the_players_details()

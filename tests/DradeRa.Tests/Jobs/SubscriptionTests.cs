@@ -44,7 +44,7 @@ namespace DradeRa.Tests.Jobs
     }
 
     [Collection("Game")]
-    public class G12SubscriptionTests
+    public class SubscriptionTests
     {
         [Fact]
         public void ThePaywallOffersTheOperatorsPlansAndACheckoutAnswersUnpaid()
