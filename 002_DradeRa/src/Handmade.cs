@@ -733,8 +733,8 @@ public class FocusHandler : MonoBehaviour
     {
         if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainScene") return;
 
-        // The count of windows below ours in the z-order. A larger number means our window is
-        // higher.
+        // The count of windows above ours in the z-order. A larger number means our window is
+        // lower.
         _melneDexZBuffer = GetWindowZOrder(_melneDexApp);
 
         FindLeagueClientAndCheckIfQueuePops();
@@ -748,7 +748,7 @@ public class FocusHandler : MonoBehaviour
 
         var leagueZBuffer = GetWindowZOrder(_leagueClientAppWindow);
 
-        // If our window is above the game client and no popup is open, show settings. This runs
+        // If our window is below the game client and no popup is open, show settings. This runs
         // every frame but stops once a popup is open.
         if (_melneDexZBuffer > leagueZBuffer && PopupsManager.instance.currentPopup == null)
         {
@@ -771,10 +771,10 @@ public class FocusHandler : MonoBehaviour
 
     private int GetWindowZOrder(IntPtr hWnd)
     {
-        // Counts how many windows come after this one in z-order by walking next-window handles
-        // until none is left.
+        // Counts how many windows come before this one in z-order by walking previous-window
+        // handles until none is left.
         int z = 0;
-        while ((hWnd = GetWindow(hWnd, 3)) != IntPtr.Zero) z++; // 3 = GW_HWNDNEXT
+        while ((hWnd = GetWindow(hWnd, 3)) != IntPtr.Zero) z++; // 3 = GW_HWNDPREV
         return z;
     }
 
