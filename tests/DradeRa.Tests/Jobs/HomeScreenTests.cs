@@ -36,7 +36,7 @@ namespace DradeRa.Tests.Jobs
         }
 
         [Fact]
-        public void G09_a_mission_advanced_by_the_training_is_claimed_for_its_xp()
+        public void a_mission_advanced_by_the_training_is_claimed_for_its_xp()
         {
             Assert.Contains("[host] mission CHALLENGES.TRAINING.TRAININGCOMPLETED 20%", Runs.Value.first);
             Match claimed = Regex.Match(Runs.Value.first, @"claimed CHALLENGES.TRAINING.WARMUP.MIN 100% \+(\d+)xp \[claimed\]: xp (\d+) -> (\d+)");
@@ -45,7 +45,7 @@ namespace DradeRa.Tests.Jobs
         }
 
         [Fact]
-        public void G10_the_configured_routine_plays_its_evaluation_as_far_as_an_unpaid_player_goes()
+        public void the_configured_routine_plays_its_evaluation_as_far_as_an_unpaid_player_goes()
         {
             Assert.Contains("routine status EvaluationPending, panel shown: _evaluationPanel", Runs.Value.first);
             Assert.Contains("[host] routine training SKILLSHOOTER (EvaluationRoutine)", Runs.Value.first);
@@ -55,14 +55,14 @@ namespace DradeRa.Tests.Jobs
         }
 
         [Fact]
-        public void G15_the_notification_opens_after_its_training()
+        public void the_notification_opens_after_its_training()
         {
             Assert.Contains("popup TrainingTipPopUp shown after 1 trainings", Runs.Value.first);
             Assert.Contains("[host] notification TRAINING_TIP: shown 1 times (at Lobby/Main)", Runs.Value.first);
         }
 
         [Fact]
-        public void G22_the_intro_tutorial_is_shown_once_per_account()
+        public void the_intro_tutorial_is_shown_once_per_account()
         {
             // The game's analytics event marks each tutorial start.
             const string introShown = "tutorialName=Intro, tutorialPhase=start";
@@ -72,7 +72,7 @@ namespace DradeRa.Tests.Jobs
         }
 
         [Fact]
-        public void G23_a_banners_impression_is_stored()
+        public void a_banners_impression_is_stored()
         {
             Assert.Matches(@"AdTracking/home_banner: totalImpressions=\d+, totalDuration=\d", Runs.Value.first);
             Assert.Matches(@"impression: .*userId=\w+, isPremium=False", Runs.Value.first);
