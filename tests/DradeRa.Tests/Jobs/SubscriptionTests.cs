@@ -88,6 +88,11 @@ namespace DradeRa.Tests.Jobs
 
             Wait(BillingService.OpenCheckoutAsync("year"));
             Assert.Equal(SoftwareURLs.GetShopifyCheckoutFallbackUrl(), Application.OpenedUrls.Last());
+
+            // The expired subscription that this test's own call stored ends with it, so later tests start unsubscribed.
+            Wait(FirebaseFirestore.DefaultInstance.Document("UserSubscriptions/" + PlayerDB.PLAYER_KEY).DeleteAsync());
+            Wait(SubscriptionHandler.LoadSubscription());
+            Assert.Equal(SubscriptionState.NoSubscription, SubscriptionHandler.SubscriptionState);
         }
     }
 }
