@@ -45,26 +45,9 @@ private ChampionController _playerChampionController;
 
         _controller.SetBaseMovementSpeed(parameters.enemyMovementSpeed);
 
-        SetInitialAbility(championDefinition.skillshotToUse);
-
-        // Both overloads fall back when the named skillshot is missing; with no abilities at
-        // all they return before states exist, so the machine stays without states.
-        if (_abilityToCast == null)
-        {
-            Debug.LogError($">>>SpacingTopAI: Ability {championDefinition.skillshotToUse} not found on {name}");
-            // Fallback to first available ability
-            var abilities = _spellCaster.GetAllAbilities();
-            if (abilities.Count > 0)
-            {
-                _abilityToCast = abilities[0];
-                Debug.LogWarning($">>>SpacingTopAI: Fallback ability found: {_abilityToCast.name}");
-            }
-            else
-            {
-                Debug.LogError(">>>SpacingTopAI: No abilities found");
-                return;
-            }
-        }
+        // With no abilities at all it returns before states exist, so the machine stays without
+        // states.
+        if (!SetAbilityToCast(championDefinition.skillshotToUse)) return;
 
         float castingPercentage = parameters.distanceToCastAbilityPercentage;
 
@@ -97,24 +80,7 @@ private ChampionController _playerChampionController;
         // it from the same progression with 5 as its parameter.
         gameObject.AddComponent<MoveSpeedOverTimeModifier>().SetParameters(parameters.enemyMovementSpeed, 5);
 
-        SetInitialAbility(casterEnemyDefinition.GetChampion().skillshotToUse);
-
-        if (_abilityToCast == null)
-        {
-            Debug.LogError($">>>SpacingTopAI: Ability {casterEnemyDefinition.GetChampion().skillshotToUse} not found on {name}");
-            // Fallback to first available ability
-            var abilities = _spellCaster.GetAllAbilities();
-            if (abilities.Count > 0)
-            {
-                _abilityToCast = abilities[0];
-                Debug.LogWarning($">>>SpacingTopAI: Fallback ability found: {_abilityToCast.name}");
-            }
-            else
-            {
-                Debug.LogError(">>>SpacingTopAI: No abilities found");
-                return;
-            }
-        }
+        if (!SetAbilityToCast(casterEnemyDefinition.GetChampion().skillshotToUse)) return;
 
         float castingPercentage = parameters.distanceToCastAbility.GetValue();
 
@@ -257,10 +223,32 @@ private ChampionController _playerChampionController;
 
 
 
+    /// <summary>
+    /// Sets the named skillshot, or the first ability when the caster lacks it; false when the
+    /// caster has no abilities at all.
+    /// </summary>
+    private bool SetAbilityToCast(AbilityType aimAbility)
+    {
+        SetInitialAbility(aimAbility);
+        if (_abilityToCast != null) return true;
+
+        Debug.LogError($">>>SpacingTopAI: Ability {aimAbility} not found on {name}");
+        // Fallback to first available ability
+        var abilities = _spellCaster.GetAllAbilities();
+        if (abilities.Count > 0)
+        {
+            _abilityToCast = abilities[0];
+            Debug.LogWarning($">>>SpacingTopAI: Fallback ability found: {_abilityToCast.name}");
+            return true;
+        }
+        Debug.LogError(">>>SpacingTopAI: No abilities found");
+        return false;
+    }
+
     public void SetInitialAbility(AbilityType aimAbility)
     {
-        // May leave _abilityToCast null when the caster lacks this type; both Initialize overloads
-        // check for that.
+        // May leave _abilityToCast null when the caster lacks this type; SetAbilityToCast checks
+        // for that.
         _abilityToCast = _spellCaster.GetAbility(aimAbility);
     }
 
