@@ -63,13 +63,12 @@ namespace DradeRa.Runtime
                 return;
             }
 
-            // Loading runs before the cards are built, so each card is created from the restored
-            // overrides. At this point catalog may still be null, which means saved object ids
-            // cannot be resolved yet and those overrides load with no object reference.
-            TryLoadFromDisk();
             // A catalog is only loaded when none was assigned in the Inspector, so an assigned
             // catalog always wins.
             if (catalog == null) catalog = RuntimeAssetCatalog.Load();
+            // Loading runs after the catalog is known, so saved object ids resolve, and before the
+            // cards are built, so each card is created from the restored overrides.
+            TryLoadFromDisk();
             BuildPanel();
         }
 
