@@ -13,6 +13,7 @@ namespace DradeRa.Modules
 
         private Dictionary<string, int> _runtimeScores = new Dictionary<string, int>();
         private Dictionary<string, int> _hudScores = new Dictionary<string, int>();
+        private readonly List<(string, System.Action)> _registeredEvents = new List<(string, System.Action)>();
 
         public override void OnTrainingStart()
         {
@@ -41,8 +42,10 @@ namespace DradeRa.Modules
                 if (!string.IsNullOrEmpty(rule.blackboardEventName))
                 {
                     // The lambda captures this rule, so every fired event adds exactly that rule's
-                    // value.
-                    Blackboard.RegisterEvent(rule.blackboardEventName, () => AddScore(rule));
+                    // value. It is kept so the end of the run can unregister it.
+                    System.Action handler = () => AddScore(rule);
+                    Blackboard.RegisterEvent(rule.blackboardEventName, handler);
+                    _registeredEvents.Add((rule.blackboardEventName, handler));
                 }
 
                 if (!string.IsNullOrEmpty(rule.blackboardValueName))
@@ -55,6 +58,15 @@ namespace DradeRa.Modules
                     Publish(rule.blackboardValueName, 0);
                 }
             }
+        }
+
+        public override void OnTrainingEnd()
+        {
+            // Unregistered so a later start does not add each rule's score twice.
+            foreach (var (eventName, handler) in _registeredEvents)
+                Blackboard?.UnregisterEvent(eventName, handler);
+            _registeredEvents.Clear();
+            base.OnTrainingEnd();
         }
 
         private void AddScore(ScoreRule rule)
