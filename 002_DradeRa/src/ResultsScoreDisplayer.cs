@@ -31,7 +31,7 @@ public class ResultsScoreDisplayer : MonoBehaviour
 
         // Reaction time and survival results fill the slider completely
         // instead of by percentage.
-        if (resultData.trainingTitle.trainingTaskV2 == TrainingTaskV2._MAX)
+        if (resultData.trainingTitle.trainingTask == TrainingTask.Test)
         {
             _scoreTitleText.text = LocalizationManager.instance.GetLocalizedValue("RESULT.REACTTIME").ToUpper();
         }

@@ -66,6 +66,8 @@ namespace DradeRa.Tests
                 HostRun run = HostRun.Start("--training", "COMPLEX_REACTION", "--data", data);
                 Assert.Equal(0, run.ExitCode);
                 Assert.True(int.TryParse(run.ResultsScore, out int milliseconds) && milliseconds > 0, "no reaction time: " + run.ResultsScore);
+                // The score ring is titled as a reaction time (the key, as the host's language files don't carry it).
+                Assert.Equal("RESULT.REACTTIME", run.ResultsScoreTitle);
             });
         }
 
@@ -228,7 +230,7 @@ namespace DradeRa.Tests
             /// <summary>Called each frame with the run (a test's own calls into the running game).</summary>
             Action<HostRun> _onFrame;
             public int ExitCode;
-            public string ResultsScore, ResultsXpGained;
+            public string ResultsScore, ResultsScoreTitle, ResultsXpGained;
             public bool RegisterPanelShown, PremiumPopupShown;
             public int? XpAtMainMenu;
             public readonly List<string> TrainingsStarted = new List<string>();
@@ -298,6 +300,7 @@ namespace DradeRa.Tests
                 if (results == null) return;
                 object shown = Field(results, "trainingResultsDisplayer");
                 ResultsScore = Text(Field(Field(shown, "resultsScoreDisplayer"), "_scoreValueText"));
+                ResultsScoreTitle = Text(Field(Field(shown, "resultsScoreDisplayer"), "_scoreTitleText"));
                 ResultsXpGained = Text(Field(Field(shown, "resultsXpDisplayer"), "_xpGainedText"));
             }
 
