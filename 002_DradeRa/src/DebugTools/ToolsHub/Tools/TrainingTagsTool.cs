@@ -15,10 +15,14 @@ namespace DebugTools.ToolsHub.Tools
                 return false;
             }
 
-            // Past the account check this always returns false, so Open is never reached from the
-            // hub.
-            reason = "Dev builds only";
-            return false;
+            if (!VersionUtilities.IsDevelopmentBuild())
+            {
+                reason = "Dev builds only";
+                return false;
+            }
+
+            reason = null;
+            return true;
         }
 
         public void Open(TrainingToolContext context)
