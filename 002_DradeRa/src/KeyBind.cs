@@ -9,7 +9,7 @@ public struct KeyBind : IEquatable<KeyBind>
     /// Arrays must have at least InputManager.additionalKeysPressed.Length entries or the checks
     /// throw.
     /// </summary>
-    public bool[] additionalKeys; // 0 == Control, 1 == Shift, 2 == Alt
+    public bool[] additionalKeys; // 0 == Alt, 1 == Control, 2 == Shift
 
     /// <summary>
     /// A new array each access, so instances never share modifier state.
