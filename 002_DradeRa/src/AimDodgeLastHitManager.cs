@@ -60,6 +60,7 @@ public class AimDodgeLastHitManager : MobaTrainingParent
     {
         TrainingConfigData data = TrainingConfig.GetCurrentTrainingData();
         System.Collections.Generic.Dictionary<string, object> args = data.args;
+        trainingKey = data.trainingTitle.trainingKey;
 
         _timer = gameObject.AddComponent<ChronometerTimer>();
         // The player and the minions may only target minions in this mode.
@@ -389,8 +390,7 @@ public class AimDodgeLastHitManager : MobaTrainingParent
     {
         if (_championPlayer.GetState() == ActorStates.Dead)
         {
-            // In this survival mode death ends the training; compared with trainingKey, which this
-            // class never assigns.
+            // In this survival mode death ends the training.
             if (trainingKey == TrainingKey.AIM_DODGE_LASTHIT_SURVIVAL)
             {
                 cvv = TrainingState.End;
