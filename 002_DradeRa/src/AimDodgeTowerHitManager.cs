@@ -72,6 +72,7 @@ public class AimDodgeTowerHitManager : MobaTrainingParent
 	protected override void LoadTrainingProperties()
 	{
 		Dictionary<string, object> args = TrainingConfig.GetCurrentTrainingData().args;
+		trainingKey = TrainingConfig.GetCurrentTrainingData().trainingTitle.trainingKey;
 		// TEAM 0 is the left field (blue spawners). Any other value selects the red spawners, and
 		// the lane path is later reversed for it.
 		isLeftField = (int)args["TEAM"] == 0;
@@ -380,8 +381,6 @@ public class AimDodgeTowerHitManager : MobaTrainingParent
 	{
 		cvv = TrainingState.None;
 		base.enabled = false;
-		// trainingKey is compared here but never assigned in this class, so whether this branch
-		// runs depends on how the field is set.
 		if (trainingKey == TrainingKey.AIM_DODGE_TOWERHIT_SURVIVAL)
 		{
 			_championPlayer.ToDie();
