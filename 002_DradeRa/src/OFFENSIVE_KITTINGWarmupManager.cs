@@ -28,6 +28,9 @@ public class OFFENSIVE_KITTINGWarmupManager : WarmupTrainingParent, ITargetSolve
 
     protected override void Start()
     {
+        // Read before base.Start, whose SetTrainingProperties or SetSurvivalProperties passes it
+        // to the targets.
+        isSurvival = EasingUtil.IsSurvival(TrainingConfig.GetCurrentTrainingData().trainingTitle.trainingKey);
         base.Start();
 
         // One target at a time, spawned at most every second; the spawner runs without a time
@@ -40,10 +43,6 @@ public class OFFENSIVE_KITTINGWarmupManager : WarmupTrainingParent, ITargetSolve
         keyMap = GetKeyMap();
 
         _spawner.StartSpawner(float.MaxValue);
-
-        // Read after SetTrainingProperties may already have used isSurvival, which is then still
-        // false.
-        isSurvival = EasingUtil.IsSurvival(TrainingConfig.GetCurrentTrainingData().trainingTitle.trainingKey);
     }
 
     protected override void SetTrainingProperties(TrainingParentSO trainingParentSo)
