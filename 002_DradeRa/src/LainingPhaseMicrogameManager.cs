@@ -218,7 +218,7 @@ public class LainingPhaseMicrogameManager : MobaTrainingParent
         if (_isOutsideZone)
             StartPenaltyDisplay();
 
-        // UpdateGold ignores negative amounts, so this call changes no gold.
+        // Gold penalty for each emptied patience bar
         UpdateGold(-20, _championPlayer.transform.position);
     }
 
@@ -440,11 +440,9 @@ public class LainingPhaseMicrogameManager : MobaTrainingParent
         // Subscribe to enemy AI ability misses
         foreach (AbilityType ability in System.Enum.GetValues(typeof(AbilityType)))
         {
-            // Registers on the player's abilities, not the enemy's.
-            if (ability != AbilityType.None && _championPlayer.ChampionDataSo.AimAbilities.HasFlag(ability))
+            if (ability != AbilityType.None && _enemyAI.ChampionDataSo.AimAbilities.HasFlag(ability))
             {
-                // So these calls add enemy misses when the player's own abilities miss.
-                _championPlayer.SpellCasterManager.GetAbility(ability).AddCallbackOnMissedAbility(OnEnemyAIMissedAbility);
+                _enemyAI.SpellCasterManager.GetAbility(ability).AddCallbackOnMissedAbility(OnEnemyAIMissedAbility);
             }
         }
 
@@ -593,9 +591,6 @@ public class LainingPhaseMicrogameManager : MobaTrainingParent
 
     private void UpdateGold(int amount, Vector3 positionToSpawnGold = new Vector3())
     {
-        // Negative amounts return early, so penalties change no gold total.
-        if (amount < 0) return;
-
         _currentGold += amount;
         _hudController.UpdateParameter(ScoreType.Gold, _currentGold.ToString());
 

@@ -210,6 +210,45 @@ namespace DradeRa.Tests
             });
         }
 
+        [Fact]
+        public void LaningMicrogameMarkedFreeByTheOperatorChargesItsGoldPenalties()
+        {
+            InDataFolder(data =>
+            {
+                // LAINING_MICROGAME is premium in the committed operator file: the operator marks it free in a copy of its own.
+                // Gold is the score: last hits and hits on the AI Caitlyn earn it, a hit taken, a missed skill shot and time
+                // outside the lane zone cost it, so the total falls at times; the enemy's misses are those of Caitlyn's Q.
+                int gold = 0, falls = 0;
+                var caitlynMisses = new Counter();
+                object result = null, enemy = null;
+                HostRun run = HostRun.Start(r =>
+                {
+                    object manager = r.Find("LainingPhaseMicrogameManager");
+                    if (manager == null) return;
+                    int now = (int)HostRun.Field(manager, "_currentGold");
+                    if (now < gold) falls++;
+                    gold = now;
+                    result = HostRun.Field(manager, "_resultData");
+                    if (enemy != null || (enemy = HostRun.Field(manager, "_enemyAI")) == null) return;
+                    object q = ((System.Collections.IEnumerable)HostRun.Field(HostRun.Field(enemy, "SpellCasterManager"), "castingSlots")).Cast<object>()
+                        .Select(s => s == null ? null : HostRun.Field(s, "BaseCasteable")).First(c => c != null);
+                    EventInfo missed = q.GetType().GetEvent("OnAbilityMissedEvent");
+                    missed.AddEventHandler(q, Delegate.CreateDelegate(missed.EventHandlerType, caitlynMisses, nameof(Counter.Add)));
+                }, "--training", "LAINING_MICROGAME", "--data", data, "--operator", OperatorCopy(data, new[] { "LAINING_MICROGAME" }));
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal(new[] { "LainingPhaseMicrogameManager" }, run.TrainingsStarted);
+                Assert.True(falls > 0, $"the gold never fell (score {run.ResultsScore}, hits taken {HostRun.Field(result, "GotHit")})");
+                Assert.Equal(caitlynMisses.Count, (int)HostRun.Field(HostRun.Field(result, "EnemyResultsAim"), "abilityMisses"));
+            });
+        }
+
+        /// <summary>Counts the calls of a game event it is added to.</summary>
+        sealed class Counter
+        {
+            public int Count;
+            public void Add() => Count++;
+        }
+
         /// <summary>Runs a test with a data folder of its own for the host's stand-ins, removed afterwards.</summary>
         internal static void InDataFolder(Action<string> test)
         {
