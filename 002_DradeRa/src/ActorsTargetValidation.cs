@@ -20,10 +20,9 @@ public static class ActorsTargetValidation
 public class ActorTargetValidation
 {
     /// <summary>
-    /// Static, so Player, Monster and Minion all share one mask; setting it through any instance
-    /// changes it for all three.
+    /// Each of Player, Monster and Minion keeps its own mask.
     /// </summary>
-    public static ActorType validTargetTypes = ActorType.Minion | ActorType.Champion | ActorType.Tower | ActorType.Monster;
+    public ActorType validTargetTypes = ActorType.Minion | ActorType.Champion | ActorType.Tower | ActorType.Monster;
 
     public bool CheckActorType(Actor target)
     {

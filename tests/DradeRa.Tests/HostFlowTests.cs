@@ -151,7 +151,8 @@ namespace DradeRa.Tests
         public void CombinedLaneDrillsPlayToTheirResultsWhenTheOperatorMarksThemFree()
         {
             // The combined drills are premium in the committed operator file; the operator's copy marks them free. Each plays
-            // its lane's waves (under its tower, with the dodge casters or the aim dummies) to its results screen.
+            // its lane's waves (under its tower, with the dodge casters or the aim dummies) to its results screen. The aim
+            // drills let the player target minions only, while their minions may also target the tower.
             var drills = new Dictionary<string, string>
             {
                 ["DODGE_LAST_HIT"] = "DodgeLastHitManager", ["DODGE_TOWER_HIT"] = "DodgeTowerHitManager",
@@ -161,10 +162,17 @@ namespace DradeRa.Tests
             foreach (KeyValuePair<string, string> drill in drills)
                 InDataFolder(data =>
                 {
-                    HostRun run = HostRun.Start("--training", drill.Key, "--data", data, "--operator", OperatorCopy(data, drills.Keys));
+                    string playerTargets = null;
+                    HostRun run = HostRun.Start(r =>
+                    {
+                        if (r.Find(drill.Value) == null) return;
+                        object player = r.Type("DradeRa", "ActorsTargetValidation").GetField("Player").GetValue(null);
+                        playerTargets = player.GetType().GetMethod("GetActorValidation").Invoke(player, null).ToString();
+                    }, "--training", drill.Key, "--data", data, "--operator", OperatorCopy(data, drills.Keys));
                     Assert.Equal(0, run.ExitCode);
                     Assert.Equal(new[] { drill.Value }, run.TrainingsStarted);
                     Assert.True(run.ResultsScore != null, drill.Key + " showed no results screen");
+                    if (drill.Key.StartsWith("AIM_")) Assert.Equal("Minion", playerTargets);
                 });
         }
 
