@@ -24,7 +24,7 @@ public class AimMapColiider : MonoBehaviour
                 collision.rigidbody.AddForce(reflect * 5);
             }
             // close bottom
-            else if (collision.collider.transform.position.x > contactBottom.x)
+            else if (collision.collider.transform.position.y > contactBottom.y)
             {
                 Vector3 reflect = Vector3.Reflect(collision.relativeVelocity, new Vector3(0, 1, 0));
                 collision.rigidbody.AddForce(reflect * 5);
