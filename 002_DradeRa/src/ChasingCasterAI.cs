@@ -115,8 +115,8 @@ public class ChasingCasterAI : CastAndDieAI
 
     /// <summary>
     /// Raises the timer window each wave. For example, with a min of 2, an increment of 0.5 and
-    /// wave 3, the new min is 3.5. This changes only the stored fields; the timer built in
-    /// InitStates already holds its own range.
+    /// wave 3, the new min is 3.5. Call it after Initialize, which sets the base window; the timer
+    /// built in InitStates at Start reads the fields then.
     /// </summary>
     public void SetRangeTimesToCast(RangeValues timeToCastIncrement, int currentWave)
     {

@@ -140,14 +140,14 @@ public class KitingDodgeSpawner : MonoBehaviour
 
             if (_survival)
             {
-                chasingCasterAI.SetRangeTimeToCast(_rangedCasterSurvivalDefinition.minTimeToCast, _rangedCasterSurvivalDefinition.maxTimeToCast);
                 chasingCasterAI.Initialize(_rangedCasterSurvivalDefinition, rangedEnemy.ChampionDataSo.AimAbilities, null, null);
+                chasingCasterAI.SetRangeTimeToCast(_rangedCasterSurvivalDefinition.minTimeToCast, _rangedCasterSurvivalDefinition.maxTimeToCast);
                 rangedEnemy.SetBaseMovementSpeed(_rangedCasterSurvivalDefinition.rangedSpeed.GetValue());
             }
             else
             {
-                chasingCasterAI.SetRangeTimesToCast(_rangedCasterStandardDefinition.timeToCastIncremental, currentWave);
                 chasingCasterAI.Initialize(_rangedCasterStandardDefinition, rangedEnemy.ChampionDataSo.AimAbilities, null, null);
+                chasingCasterAI.SetRangeTimesToCast(_rangedCasterStandardDefinition.timeToCastIncremental, currentWave);
                 rangedEnemy.SetBaseMovementSpeed(_rangedCasterStandardDefinition.enemyMovementSpeed);
             }
             

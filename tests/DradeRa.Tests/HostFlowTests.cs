@@ -204,6 +204,29 @@ namespace DradeRa.Tests
         }
 
         [Fact]
+        public void KitingDodgeCastersCastLaterEachWaveByTheLevelsIncrement()
+        {
+            InDataFolder(data =>
+            {
+                // KITING_DODGE's level gives a cast window of 2 to 3 seconds; the operator's copy adds 0.5 a wave, so each
+                // wave's caster waits 0.5 longer than the last one's.
+                JObject setup = JObject.Parse(File.ReadAllText(OperatorCopy(data, new[] { "KITING_DODGE" })));
+                JToken level = setup["TrainingsUG_Live/26.11.2/Trainings/KITING_DODGE/Training/1"];
+                level["minTimeToCastIncremental"] = level["maxTimeToCastIncremental"] = 0.5;
+                File.WriteAllText(Path.Combine(data, "operator.json"), setup.ToString());
+                var windows = new SortedDictionary<int, string>();
+                HostRun run = HostRun.Start(r =>
+                {
+                    object spawner = r.Find("KitingDodgeSpawner"), caster = r.Find("ChasingCasterAI");
+                    if (spawner != null && caster != null)
+                        windows[(int)HostRun.Field(spawner, "currentWave")] = $"{HostRun.Field(caster, "_minTimeToCast")}-{HostRun.Field(caster, "_maxTimeToCast")}";
+                }, "--training", "KITING_DODGE", "--data", data, "--operator", Path.Combine(data, "operator.json"));
+                Assert.Equal(0, run.ExitCode);
+                Assert.Equal("0:2-3 1:2.5-3.5 2:3-4", string.Join(" ", windows.Select(w => $"{w.Key}:{w.Value}")));
+            });
+        }
+
+        [Fact]
         public void AutoSpacingMarkedFreeByTheOperatorPlaysItsWavesToTheResults()
         {
             InDataFolder(data =>
