@@ -71,7 +71,7 @@ public class DodgeCooldownInvisEnemy : DodgeCooldownBasicEnemy
         }
     }
 
-    IEnumerator FadeIn()
+    IEnumerator FadeOut()
     {
         while (_rend.GetComponentInChildren<SpriteRenderer>().color.a > 0.0f)
         {
@@ -85,7 +85,7 @@ public class DodgeCooldownInvisEnemy : DodgeCooldownBasicEnemy
         }
     }
 
-    IEnumerator FadeOut()
+    IEnumerator FadeIn()
     {
         while (_rend.GetComponentInChildren<SpriteRenderer>().color.a < 1.0f)
         {

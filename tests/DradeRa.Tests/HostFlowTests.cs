@@ -227,6 +227,33 @@ namespace DradeRa.Tests
         }
 
         [Fact]
+        public void DodgeWarmUpsInvisibleSphereFadesOutForItsInvisibleTimeThenShows()
+        {
+            InDataFolder(data =>
+            {
+                // DODGE_WARM's level gives the invisible sphere 0.5 seconds unseen, then 1 second seen: it fades out over
+                // its first half second and is back in full view from 0.9 to 1.4 seconds.
+                var firstSeen = new Dictionary<object, float>();
+                float earliestLowest = 1f, latestHighest = -1f;
+                HostRun run = HostRun.Start(r =>
+                {
+                    float time = (float)r.Type("UnityEngine", "UnityEngine.Time").GetProperty("time").GetValue(null);
+                    foreach (object sphere in (Array)r.Type("UnityEngine", "UnityEngine.Object").GetMethod("FindObjectsOfType", new[] { typeof(Type) })
+                        .Invoke(null, new object[] { r.Type("DradeRa", "DodgeCooldownInvisEnemy") }))
+                    {
+                        float age = time - (firstSeen.TryGetValue(sphere, out float seen) ? seen : firstSeen[sphere] = time);
+                        object color = HostRun.Field(HostRun.Field(sphere, "_rend"), "color");
+                        float alpha = (float)color.GetType().GetField("a").GetValue(color);
+                        if (age < 0.45f) earliestLowest = Math.Min(earliestLowest, alpha);
+                        if (age > 0.9f && age < 1.4f) latestHighest = Math.Max(latestHighest, alpha);
+                    }
+                }, "--training", "DODGE_WARM", "--data", data);
+                Assert.Equal(0, run.ExitCode);
+                Assert.True(earliestLowest < 0.1f && latestHighest > 0.9f, $"lowest alpha in the first 0.45 s {earliestLowest}, highest from 0.9 to 1.4 s {latestHighest}");
+            });
+        }
+
+        [Fact]
         public void AutoSpacingMarkedFreeByTheOperatorPlaysItsWavesToTheResults()
         {
             InDataFolder(data =>
