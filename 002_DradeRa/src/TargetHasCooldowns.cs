@@ -6,12 +6,12 @@ public class TargetHasCooldowns : Conditional
     public SharedChampionController TargetChampion;
 
     /// <summary>
-    /// Always succeeds; the readiness result is not used.
+    /// Succeeds when the target has an ability off cooldown, else fails.
     /// </summary>
     public override TaskStatus OnUpdate()
     {
-        var targetOnCooldown = HasReadyAbility(TargetChampion.Value.SpellCasterManager);
-        return TaskStatus.Success;
+        var targetHasReadyAbility = HasReadyAbility(TargetChampion.Value.SpellCasterManager);
+        return targetHasReadyAbility ? TaskStatus.Success : TaskStatus.Failure;
     }
 
     /// <summary>
