@@ -30,12 +30,12 @@ public class WaterfallRangeDisplayColor : IRangeDisplayColorSetter
 		
 		_insideRangeColor = attackRangeDisplayConfig.insideRangeColor;
 		_colorOnRangeWaterfall = new List<ColorInRange>();
+		// With no bands added yet, the last colour is the inside colour at the base range.
+		lastColorInRange = new((int)rangeDisplay.GetRange(), _insideRangeColor);
 		// Requires rangeDisplay to already have a range value, since GetWaterfallColor reads it
 		// and the target's distance.
 		targetColor  = GetWaterfallColor();
 		_previousColor = targetColor;
-		// With no bands added yet, the last colour is the inside colour at the base range.
-		lastColorInRange = new((int)rangeDisplay.GetRange(), _insideRangeColor);
 		_rangeDisplay.SetColor(_insideRangeColor);
 	}
 //---------------------------------------------------------------------

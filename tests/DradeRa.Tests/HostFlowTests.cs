@@ -260,11 +260,20 @@ namespace DradeRa.Tests
             {
                 // AUTO_SPACING is premium in the committed operator file: the operator marks it free in a copy of its own.
                 // Each wave a ranged AI champion chases and evades the champion, which attacks it; the next wave (and the
-                // results after the last) comes only when the enemy's death animation ends with its event.
-                HostRun run = HostRun.Start("--training", "AUTO_SPACING", "--data", data, "--operator", OperatorCopy(data, new[] { "AUTO_SPACING" }));
+                // results after the last) comes only when the enemy's death animation ends with its event. Each wave's range
+                // circle starts with the colour for where the champion stands, never a blank one.
+                var startColors = new HashSet<string>();
+                HostRun run = HostRun.Start(r =>
+                {
+                    foreach (object range in (Array)r.Type("UnityEngine", "UnityEngine.Object").GetMethod("FindObjectsOfType", new[] { typeof(Type) })
+                        .Invoke(null, new object[] { r.Type("DradeRa", "RangeDisplay") }))
+                        if (HostRun.Field(range, "_colorSetter") is object setter && setter.GetType().Name == "WaterfallRangeDisplayColor")
+                            startColors.Add(HostRun.Field(setter, "targetColor").ToString());
+                }, "--training", "AUTO_SPACING", "--data", data, "--operator", OperatorCopy(data, new[] { "AUTO_SPACING" }));
                 Assert.Equal(0, run.ExitCode);
                 Assert.Equal(new[] { "AutoSpacingMicrogameManager" }, run.TrainingsStarted);
                 Assert.True(int.TryParse(run.ResultsScore, out int score) && score > 0, "no spacing scored: " + run.ResultsScore);
+                Assert.Equal(new[] { "RGBA(1.000, 1.000, 1.000, 0.500)" }, startColors);
             });
         }
 
