@@ -180,7 +180,7 @@ public class FFmpegEncoder : IDisposable
             Thread.Sleep(2000);
             lock (_fallbackLock)  // Use the dedicated lock object
             {
-                if (_faulted || _encoderConfirmed || !_running)
+                if (_faulted || !_running)
                     return;
 
                 if (_process == null || _process.HasExited)
