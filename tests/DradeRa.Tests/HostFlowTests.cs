@@ -238,8 +238,7 @@ namespace DradeRa.Tests
                 HostRun run = HostRun.Start(r =>
                 {
                     float time = (float)r.Type("UnityEngine", "UnityEngine.Time").GetProperty("time").GetValue(null);
-                    foreach (object sphere in (Array)r.Type("UnityEngine", "UnityEngine.Object").GetMethod("FindObjectsOfType", new[] { typeof(Type) })
-                        .Invoke(null, new object[] { r.Type("DradeRa", "DodgeCooldownInvisEnemy") }))
+                    foreach (object sphere in r.FindAll("DodgeCooldownInvisEnemy"))
                     {
                         float age = time - (firstSeen.TryGetValue(sphere, out float seen) ? seen : firstSeen[sphere] = time);
                         object color = HostRun.Field(HostRun.Field(sphere, "_rend"), "color");
@@ -265,8 +264,7 @@ namespace DradeRa.Tests
                 var startColors = new HashSet<string>();
                 HostRun run = HostRun.Start(r =>
                 {
-                    foreach (object range in (Array)r.Type("UnityEngine", "UnityEngine.Object").GetMethod("FindObjectsOfType", new[] { typeof(Type) })
-                        .Invoke(null, new object[] { r.Type("DradeRa", "RangeDisplay") }))
+                    foreach (object range in r.FindAll("RangeDisplay"))
                         if (HostRun.Field(range, "_colorSetter") is object setter && setter.GetType().Name == "WaterfallRangeDisplayColor")
                             startColors.Add(HostRun.Field(setter, "targetColor").ToString());
                 }, "--training", "AUTO_SPACING", "--data", data, "--operator", OperatorCopy(data, new[] { "AUTO_SPACING" }));
@@ -422,6 +420,10 @@ namespace DradeRa.Tests
                 // A destroyed object compares equal to null in Unity's sense.
                 return found != null && !found.Equals(null) ? found : null;
             }
+
+            /// <summary>Every live object of a game type.</summary>
+            public Array FindAll(string type) => (Array)_engine.GetType("UnityEngine.Object").GetMethod("FindObjectsOfType", new[] { typeof(Type) })
+                .Invoke(null, new object[] { _game.GetType(type) });
 
             public static object Field(object target, string name)
             {
