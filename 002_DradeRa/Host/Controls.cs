@@ -185,8 +185,9 @@ namespace DradeRaHost
 
         // ---------- visits ----------
 
-        /// <summary>Settings: WASD chosen with its mode button, Flash aimed by movement, the retry key bound to 7, the cursor
-        /// coloured red; saved. Then a blue cursor cancelled keeps the red one.</summary>
+        /// <summary>Settings: automatic attack and drag scroll saved on; WASD chosen with its mode button, Flash aimed by movement,
+        /// the tab's defaults (turning those two off), the retry key bound to 7, the cursor coloured red; saved. Then a blue
+        /// cursor cancelled keeps the red one.</summary>
         static bool VisitControls()
         {
             SettingsPopUp settings = Frame.OpenSettings();
@@ -195,11 +196,20 @@ namespace DradeRaHost
             Flow.Click(Flow.Child(settings.gameObject, "MouseTab"));
             ShowControls(settings, "shown");
             Flow.Click(Flow.Child(settings.gameObject, "ControlsTab"));
+            // Automatic attack and drag scroll turned on and saved; after the WASD choice the tab's defaults (which reset the keys too)
+            // turn them off.
+            Flow.Click(settings.automaticAttackToggle.gameObject);
+            Flow.Click(settings.mouseButtonDragScrollToggle.gameObject);
+            Flow.Click(Flow.Child(settings.gameObject, "SaveButton"));
+            Player.Wait(1f);
+            settings = Frame.OpenSettings();
+            Flow.Click(Flow.Child(settings.gameObject, "ControlsTab"));
             if (!settings.IsDraftMovementModeWasd()) Flow.Click(Flow.Child(settings.gameObject, "WASDModeButton"));
             Player.Frame();
             var flash = settings.GetComponentInChildren<FlashSettingsDropdown>();
             if (flash == null) return Flow.Fail("WASD shows no Flash handling");
             Frame.Choose(flash.GetComponent<TMP_Dropdown>(), (int)FlashHandlingType.Movement);
+            Flow.Click(Flow.Child(settings.gameObject, "DefaultButton"));
             Flow.Click(Flow.Child(settings.gameObject, $"{KeyAction.evtUseItem7}_0"));
             Player.Frame();
             Flow.Press(KeyCode.Alpha7);
@@ -211,7 +221,7 @@ namespace DradeRaHost
             var saved = new UserSettings();
             saved.Deserialize(Frame.Document("v3_Users/" + PlayerDB.PLAYER_KEY + "/Settings/Settings"));
             Frame.Say($"controls saved: WASD {saved.UseWASDMovement}, Flash handling {saved.flashHandlingWhenWASD}, cursor colour {saved.cursorColorKey}, " +
-                      $"retry key {saved.keyMappingWASD[(int)KeyAction.evtUseItem7].firstKeyBind.mainKey}");
+                      $"retry key {saved.keyMappingWASD[(int)KeyAction.evtUseItem7].firstKeyBind.mainKey}, automatic attack {saved.automaticAttack}, drag scroll {saved.mouseButtonDragScroll}");
 
             // A colour picked and cancelled: the popup's close puts the saved one back.
             settings = Frame.OpenSettings();

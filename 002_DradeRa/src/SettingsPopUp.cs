@@ -396,11 +396,17 @@ public class SettingsPopUp : PopupParent
         
     private void LoadDefaultControlsConfiguration()
     {
+        // The key map reset reloads the saved options into InputManager, so the defaults are set after it.
+        keyBindChangerManager.ResetValues();
+
         attackMoveOnCursorToggle.SetIsOnWithoutNotify(InputManager.DEFAULT_ATTACK_MOVE_ON_CURSOR);
         attackMoveToLeftClickToggle.SetIsOnWithoutNotify(InputManager.DEFAULT_ATTACK_MOVE_TO_LEFT_CLICK);
         automaticAttackToggle.SetIsOnWithoutNotify(InputManager.DEFAULT_AUTO_ATTACK);
-
-        keyBindChangerManager.ResetValues();
+        mouseButtonDragScrollToggle.SetIsOnWithoutNotify(InputManager.DEFAULT_MOUSE_BUTTON_DRAG_SCROLL);
+        InputManager.SetAttackMoveOnCursor(InputManager.DEFAULT_ATTACK_MOVE_ON_CURSOR);
+        InputManager.SetAttackMoveToLeftClick(InputManager.DEFAULT_ATTACK_MOVE_TO_LEFT_CLICK);
+        InputManager.SetAutomaticAttack(InputManager.DEFAULT_AUTO_ATTACK);
+        InputManager.SetMouseButtonDragScroll(InputManager.DEFAULT_MOUSE_BUTTON_DRAG_SCROLL);
     }
     
 

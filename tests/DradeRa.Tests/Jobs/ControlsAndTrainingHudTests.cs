@@ -17,7 +17,7 @@ namespace DradeRa.Tests.Jobs
             InDataFolder(data =>
             {
                 string first = RunHost("--data", data, "--visit", "controls,restart");
-                Assert.Equal("[host] controls saved: WASD True, Flash handling Movement, cursor colour Red, retry key Alpha7", HostLine(first, "controls saved"));
+                Assert.Equal("[host] controls saved: WASD True, Flash handling Movement, cursor colour Red, retry key Alpha7, automatic attack False, drag scroll False", HostLine(first, "controls saved"));
                 Assert.Equal("[host] closed without saving: cursor colour Red", HostLine(first, "closed without saving"));
                 Assert.Contains("the training goes on True", HostLine(first, "restart cancelled"));
                 foreach (string how in new[] { "the button:", "the button again, without asking (do not remind: 1)", "holding [Alpha7]" })
