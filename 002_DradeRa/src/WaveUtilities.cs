@@ -51,9 +51,6 @@ public class WaveUtilities
         _shouldReloadMinionsList = shouldReloadMinionsList;
         var currentTrainingData = TrainingConfig.GetCurrentTrainingData();
         LaneForwardHint = LanePathUtils.GetLaneDirection(currentTrainingData.GetLane(), currentTrainingData.GetSide());
-        // This constructor alone negates the lane direction, so its hint points the opposite way
-        // from the (lane, side) and portal constructors.
-        LaneForwardHint = -LaneForwardHint;
         TryLoadPath(currentTrainingData.GetLane());
     }
 
