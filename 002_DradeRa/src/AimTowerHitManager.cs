@@ -668,7 +668,7 @@ public class ResultAimTowerHit : ResultMobaData
 
         var lastHitCountMod = 0;
         if (totalValidMinionsCount > 0)
-            lastHitCountMod += (correctlyLastHittedCount / totalValidMinionsCount);
+            lastHitCountMod += EasingUtil.GetPercentage(correctlyLastHittedCount, totalValidMinionsCount);
 
         // Survival is scored by how long the player lasted; the other modes by the last-hit ratio.
         score = EasingUtil.IsSurvival(trainingTitle.trainingKey) ? trainingTime : lastHitCountMod;

@@ -152,7 +152,8 @@ namespace DradeRa.Tests
         {
             // The combined drills are premium in the committed operator file; the operator's copy marks them free. Each plays
             // its lane's waves (under its tower, with the dodge casters or the aim dummies) to its results screen. The aim
-            // drills let the player target minions only, while their minions may also target the tower.
+            // drills let the player target minions only, while their minions may also target the tower. AIM_LAST_HIT and
+            // AIM_TOWER_HIT score the share of dead minions that the player last-hit.
             var drills = new Dictionary<string, string>
             {
                 ["DODGE_LAST_HIT"] = "DodgeLastHitManager", ["DODGE_TOWER_HIT"] = "DodgeTowerHitManager",
@@ -173,6 +174,7 @@ namespace DradeRa.Tests
                     Assert.Equal(new[] { drill.Value }, run.TrainingsStarted);
                     Assert.True(run.ResultsScore != null, drill.Key + " showed no results screen");
                     if (drill.Key.StartsWith("AIM_")) Assert.Equal("Minion", playerTargets);
+                    if (drill.Value == "AimTowerHitManager") Assert.True(int.Parse(run.ResultsScore) > 0, drill.Key + " scored none of its last hits");
                 });
         }
 
