@@ -61,7 +61,7 @@ public class ChallengeDeadActors : Challenge
     /// <summary>
     /// Update progress of challenge Dead Actors. It's activated when results of training are shown
     /// </summary>
-    /// <param name="activator">type of activator, by default is "SCORES"</param>
+    /// <param name="activator">type of activator, by default is "TrainingCompleted"</param>
     /// <param name="data">Result of training</param>
     public override bool UpdateProgress(ChallengeActivator activator, object data)
     {

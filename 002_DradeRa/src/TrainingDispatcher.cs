@@ -74,8 +74,8 @@ public static class TrainingDispatcher
             Debug.LogWarning($">>>{nameof(TrainingDispatcher)}: Couldn't find training with these parameters: " +
                 $"Skill:{queryParameters.Skill}, Task:{queryParameters.Task}, NumberOfSkillsTrained:{queryParameters.NumberOfSkillsTrained}.");
 
-            // Survival queries fall back to Passive_Shootvival, and other queries to
-            // Active_Landmines.
+            // Survival queries fall back to SHOOTVIVAL_V2_SURVIVAL, and other queries to
+            // SHOOTVIVAL_V2.
             TrainingKey key = queryParameters.Survival ? TrainingKey.SHOOTVIVAL_V2_SURVIVAL : TrainingKey.SHOOTVIVAL_V2;
             filteredTrainings.Add(key);
             Debug.LogWarning(">>>TrainingDispatcher: Adding Shootvival as default training");
